@@ -1,0 +1,606 @@
+using Flexibility.Properties;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Types;
+using Rhino;
+using Rhino.Collections;
+using Rhino.Display;
+using Rhino.Geometry;
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+
+namespace Flexibility.View;
+
+/// <summary>
+/// Grasshopper component that runs a Rhino hidden-line drawing of the active view, optionally cut
+/// by clipping planes, and previews the result as coloured, dashed curves.
+/// </summary>
+public class Make2d_OBSOLETE : GH_Component
+{
+    /// <summary>
+    /// Union of the bounding boxes of every previewed curve; returned as ClippingBox so the preview
+    /// is not culled.
+    /// </summary>
+    private BoundingBox _clip;
+
+    /// <summary>
+    /// _curves, _colors and _widths are parallel lists: index i of each describes one drawn piece,
+    /// so they must always grow and clear together.
+    /// </summary>
+    private readonly List<Curve> _curves = new List<Curve>();
+
+    private readonly List<Color> _colors = new List<Color>();
+
+    private readonly List<int> _widths = new List<int>();
+    public bool CorrectFrame { get; set; }
+
+    public Make2d_OBSOLETE()
+        : base("Make2d+", "Make2d+", "Flexibility\n\u000C Make2d+Section Cliping Plan separate  in Active view Windows Rhino\n best Remove dublicate Curve in Section", "Flexibility", "View")
+    {
+        // New instances start with the current frame behaviour; Read turns this off for files
+        // saved without the flag.
+        CorrectFrame = true;
+    }
+
+    private void CorrectFrameClicked(object sender, EventArgs e)
+    {
+        RecordUndoEvent("Correct Frame");
+        CorrectFrame = true;
+        ExpireSolution(true);
+    }
+
+    protected override void AppendAdditionalComponentMenuItems(System.Windows.Forms.ToolStripDropDown menu)
+    {
+        if (!CorrectFrame)
+        {
+            GH_DocumentObject.Menu_AppendItem(menu, "Correct frame", CorrectFrameClicked).ToolTipText = "This component is using old code to compute frames." + Environment.NewLine + "Click here to update it so that surface direction reversal is taken into account.";
+        }
+    }
+    /// <summary>
+    /// A saved file lacking the "CorrectFrame" key loads as false, which puts the component in
+    /// legacy mode.
+    /// </summary>
+    public override bool Read(GH_IO.Serialization.GH_IReader reader)
+    {
+        CorrectFrame = false;
+        if (reader.ItemExists("CorrectFrame"))
+        {
+            CorrectFrame = reader.GetBoolean("CorrectFrame");
+        }
+        return base.Read(reader);
+    }
+    protected override void RegisterInputParams(GH_InputParamManager pManager)
+    {
+        pManager.AddBooleanParameter("ComputRun", "Run?", "ComputRun", GH_ParamAccess.item);
+        pManager.AddGeometryParameter("Geometry", "Geo", "Geometry", GH_ParamAccess.list);
+        pManager.AddPlaneParameter("ClippingPlanes", "ClippingPl", "ClippingPlanes", GH_ParamAccess.list);
+        pManager[2].Optional = true;
+        pManager.AddBooleanParameter("flipclip", "flipclip", "flipclip", GH_ParamAccess.item);
+        pManager[3].Optional = true;
+        pManager.AddBooleanParameter("TangentEdges", "TangentEdges", "TangentEdges", GH_ParamAccess.item);
+        pManager.AddBooleanParameter("TangentSeams", "TangentSeams", "TangentSeams", GH_ParamAccess.item);
+        pManager.AddColourParameter("Viscolor", "Vcolor", "visible Curves color", GH_ParamAccess.item, Color.Black);
+        pManager.AddColourParameter("hidcolor", "hcolor", "hidden Curves color", GH_ParamAccess.item, Color.Green);
+        pManager.AddColourParameter("Seccolor", "Scolor", "Section Curves color", GH_ParamAccess.item, Color.DarkRed);
+    }
+
+    protected override void RegisterOutputParams(GH_OutputParamManager pManager)
+    {
+        pManager.AddCurveParameter("visibleCurves", "visibleCurves", "visibleCurves", GH_ParamAccess.list);
+        pManager.AddCurveParameter("hiddenCurves", "hiddenCurves", "hiddenCurves", GH_ParamAccess.list);
+        pManager.AddTextParameter("visibletype", "visibletype", "visibletype", GH_ParamAccess.list);
+        pManager.AddCurveParameter("Section", "Section", "Section", GH_ParamAccess.list);
+        pManager.AddBrepParameter("SecSrf", "SecSrf", "Section ASurface", GH_ParamAccess.list);
+    }
+
+    /// <summary>
+    /// In legacy mode this returns early, so the preview lists and clip box are not cleared and
+    /// earlier curves keep being drawn on top of new ones.
+    /// </summary>
+    protected override void BeforeSolveInstance()
+    {
+        if (!CorrectFrame)
+        {
+            base.Message = "Legacy Frame";
+            return;
+        }
+        base.Message = null;
+        _clip = BoundingBox.Empty;
+        _curves.Clear();
+        _colors.Clear();
+        _widths.Clear();
+    }
+
+    /// <summary>
+    /// Input order: 0 run flag, 1 geometry, 2 clipping planes, 3 flip, 4 tangent edges, 5 tangent
+    /// seams, 6 to 8 colours. Outputs 3 and 4 are only set when clipping planes arrive.
+    /// </summary>
+    protected override void SolveInstance(IGH_DataAccess da)
+    {
+        bool flag = true;
+        List<GeometryBase> list = new List<GeometryBase>();
+        List<Plane> clippingplanes = new List<Plane>();
+        bool clipflip = false;
+        bool tangentedges = false;
+        bool tangentseams = false;
+        Color viscolor = default(Color);
+        Color hidcolor = default(Color);
+        Color seccolor = default(Color);
+        List<IGH_GeometricGoo> input = new List<IGH_GeometricGoo>();
+        // Without geometry the solve stops before any output is set.
+        if (!da.GetDataList(1, input))
+        {
+            return;
+        }
+        List<GeometryBase> list2 = new List<GeometryBase>();
+        checked
+        {
+            foreach (IGH_GeometricGoo item in input)
+            {
+                // Grasshopper primitives are converted to curves or breps the hidden-line engine
+                // accepts; goo of any other type is dropped without a warning.
+                switch (item)
+                {
+                    case GH_Circle gH_Circle:
+                        list2.Add(gH_Circle.Value.ToNurbsCurve());
+                        break;
+                    case GH_Rectangle gH_Rectangle:
+                        list2.Add(gH_Rectangle.Value.ToNurbsCurve());
+                        break;
+                    case GH_Arc gH_Arc:
+                        list2.Add(gH_Arc.Value.ToNurbsCurve());
+                        break;
+                    case GH_Line gH_Line:
+                        list2.Add(gH_Line.Value.ToNurbsCurve());
+                        break;
+                    case GH_Box gH_Box:
+                        list2.Add(gH_Box.Value.ToBrep());
+                        break;
+                    case GH_Surface gH_Surface:
+                        list2.Add(gH_Surface.Value);
+                        break;
+                    case GH_Curve gH_Curve:
+                        list2.Add(gH_Curve.Value);
+                        break;
+                    case GH_Mesh gH_Mesh:
+                        list2.Add(gH_Mesh.Value);
+                        break;
+                    case GH_Brep gH_Brep:
+                        list2.Add(gH_Brep.Value);
+                        break;
+                    case GH_SubD gH_SubD:
+                        list2.Add(gH_SubD.Value);
+                        break;
+                    case GH_Extrusion gH_Extrusion:
+                        list2.Add(gH_Extrusion.Value);
+                        break;
+                }
+            }
+        }
+        list = list2;
+        da.GetData(0, ref flag);
+        // Whether any clipping plane arrived decides the section path both for outputs and for
+        // preview.
+        bool flag2 = da.GetDataList(2, clippingplanes);
+        da.GetData(3, ref clipflip);
+        da.GetData(4, ref tangentedges);
+        da.GetData(5, ref tangentseams);
+        da.GetData(6, ref viscolor);
+        da.GetData(7, ref hidcolor);
+        da.GetData(8, ref seccolor);
+        List<Curve> list3 = new List<Curve>();
+        List<Curve> list4 = new List<Curve>();
+        List<Curve> list5 = new List<Curve>();
+        RhinoView activeView = RhinoDoc.ActiveDoc.Views.ActiveView;
+        HiddenLineDrawingParameters hiddenLineDrawingParameters = new HiddenLineDrawingParameters
+        {
+            AbsoluteTolerance = GH_Component.DocumentTolerance(),
+            IncludeTangentEdges = tangentedges,
+            IncludeHiddenCurves = true,
+            IncludeTangentSeams = tangentseams
+        };
+        // This overrides the TangentSeams input set just above, so seams are never included.
+        hiddenLineDrawingParameters.IncludeTangentSeams = false;
+        hiddenLineDrawingParameters.SetViewport(activeView.ActiveViewport);
+        if (flag2)
+        {
+            foreach (Plane item2 in clippingplanes)
+            {
+                if (clipflip)
+                {
+                    // Plane is a struct, so this flips the foreach copy that is then added, not
+                    // the list entry.
+                    item2.Flip();
+                }
+                hiddenLineDrawingParameters.AddClippingPlane(item2);
+            }
+        }
+        foreach (GeometryBase item3 in list)
+        {
+            if (item3 != null)
+            {
+                hiddenLineDrawingParameters.AddGeometry(item3, null);
+            }
+        }
+        List<string> list6 = new List<string>();
+        List<Curve> list7 = new List<Curve>();
+        List<Curve> list8 = new List<Curve>();
+        if (flag)
+        {
+            // The second argument asks for multiple threads.
+            HiddenLineDrawing hiddenLineDrawing = HiddenLineDrawing.Compute(hiddenLineDrawingParameters, true);
+            if (hiddenLineDrawing != null)
+            {
+                foreach (HiddenLineDrawingSegment segment in hiddenLineDrawing.Segments)
+                {
+                    if (segment == null)
+                    {
+                        continue;
+                    }
+                    // Segments are duplicated so the projection below leaves the drawing's own
+                    // geometry unchanged.
+                    Curve curve = segment.CurveGeometry.DuplicateCurve();
+                    if (curve == null)
+                    {
+                        continue;
+                    }
+                    if (segment.SegmentVisibility == HiddenLineDrawingSegment.Visibility.Visible)
+                    {
+                        // The silhouette type name is stored in step with list7; make.section
+                        // depends on this pairing to pick out "SectionCut" curves.
+                        string item4 = segment.ParentCurve.SilhouetteType.ToString();
+                        list7.Add(curve);
+                        list6.Add(item4);
+                    }
+                    else if (segment.SegmentVisibility == HiddenLineDrawingSegment.Visibility.Hidden)
+                    {
+                        list8.Add(curve);
+                    }
+                }
+                // Flattens the view-space result onto world XY so the drawing lies in a plane.
+                Transform xform = Transform.PlanarProjection(Plane.WorldXY);
+                foreach (Curve item5 in list7)
+                {
+                    item5.Transform(xform);
+                }
+                foreach (Curve item6 in list8)
+                {
+                    item6.Transform(xform);
+                }
+                List<Curve> list9 = list7;
+                List<Curve> list10 = list8;
+                List<string> list11 = list6;
+                // Curves get the domain 0 to 1 so that PointAt(0.5) below lands mid-parameter.
+                Interval collapsedInterval = new Interval(0.0, 1.0);
+                if (flag2)
+                {
+                    List<Curve> section = new List<Curve>();
+                    List<Curve> arc = new List<Curve>();
+                    make.section(list7, list6, out list3, out section);
+                    list3 = Curve.JoinCurves(list3).ToList();
+                    // Each joined section curve is closed with a straight chord between its ends
+                    // so it can serve as a boundary for containment and planar breps.
+                    list3 = make.closecurve(list3);
+                    foreach (Curve item8 in section)
+                    {
+                        item8.Domain = collapsedInterval;
+                        // Codes 2 (inside exactly one closed section) and 3 (ambiguous) drop the
+                        // curve; visible lines passing through the cut material are removed this
+                        // way.
+                        int num = make.pointinCurve(list3, item8.PointAt(0.5));
+                        if (num != 2 && num != 3)
+                        {
+                            arc.Add(item8);
+                        }
+                    }
+                    list4 = arc.ToList();
+                    list5 = list8.ToList();
+                    arc.AddRange(list3);
+                    // Visible output then holds the kept non-section curves followed by the closed
+                    // section curves.
+                    list9 = arc;
+                    Brep[] value = Brep.CreatePlanarBreps(list3, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
+                    da.SetDataList(3, list3);
+                    da.SetDataList(4, value);
+                }
+                da.SetDataList(0, list9);
+                da.SetDataList(1, list10);
+                da.SetDataList(2, list11);
+            }
+            checked
+            {
+                // Without clipping planes only visible and hidden lines are previewed, then the
+                // method returns.
+                if (!flag2)
+                {
+                    foreach (Curve item9 in list7)
+                    {
+                        prvc(item9, 0, viscolor, 1);
+                    }
+                    {
+                        foreach (Curve item10 in list8)
+                        {
+                            prvc(item10, 2, hidcolor, 1);
+                        }
+                        return;
+                    }
+                }
+                // Section outlines are drawn twice as wide as the other lines.
+                foreach (Curve item11 in list3)
+                {
+                    prvc(item11, 0, seccolor, 2);
+                }
+                foreach (Curve item12 in list4)
+                {
+                    prvc(item12, 0, viscolor, 1);
+                }
+                foreach (Curve item13 in list5)
+                {
+                    prvc(item13, 2, hidcolor, 1);
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Mode picks a dash pattern: 0 solid, 1 dotted, 2 even dashes, other values dash-dot. Colour
+    /// and width are stored per dash for DrawViewportWires.
+    /// </summary>
+    private void prvc(Curve curve, int mode, Color Colour, int Width)
+    {
+        string pattern = "";
+        pattern = checked(mode switch
+        {
+            0 => "",
+            1 => "0.1 1.0",
+            2 => "1.0",
+            _ => "1.0 1.0 0.1 1.0",
+        });
+        double[] pattern2 = ParseDashPattern(pattern);
+        IEnumerable<Curve> enumerable = ApplyDashPattern(curve, pattern2);
+        // The box uses the whole curve and not its dashes, so gaps are still inside the clipping
+        // box.
+        _clip = BoundingBox.Union(_clip, curve.GetBoundingBox(accurate: false));
+        foreach (Curve item in enumerable)
+        {
+            _curves.Add(item);
+            _colors.Add(Colour);
+            _widths.Add(Width);
+        }
+    }
+
+    /// <summary>
+    /// Reads a space-separated list of alternating dash and gap lengths. Blank input yields null,
+    /// which means a solid line. Double spaces give empty items that fail to parse.
+    /// </summary>
+    private double[] ParseDashPattern(string pattern)
+    {
+        if (string.IsNullOrWhiteSpace(pattern))
+        {
+            return null;
+        }
+        string[] array = pattern.Split(' ');
+        if (array == null || array.Length == 0)
+        {
+            return null;
+        }
+        checked
+        {
+            double[] array2 = new double[array.Length - 1 + 1];
+            int num = array.Length - 1;
+            for (int i = 0; i <= num; i++)
+            {
+                double result;
+                if (!double.TryParse(array[i], out result))
+                {
+                    throw new Exception(array[i] + " is a not a valid number.");
+                }
+                // A zero or negative length would stop ApplyDashPattern from advancing along the
+                // curve.
+                if (result <= 0.0)
+                {
+                    throw new Exception("Dashes or gaps must have a strictly positive length.");
+                }
+                array2[i] = result;
+            }
+            return array2;
+        }
+    }
+
+    /// <summary>
+    /// Walks along the curve by arc length, taking a dash and then a gap from the cyclic pattern.
+    /// With "1.0" on a curve 3.5 long, the dashes cover 0 to 1 and 2 to 3.
+    /// </summary>
+    private IEnumerable<Curve> ApplyDashPattern(Curve curve, double[] pattern)
+    {
+        checked
+        {
+            if (pattern == null || pattern.Length == 0)
+            {
+                return new[] { curve };
+            }
+            double length = curve.GetLength();
+            List<Curve> list = new List<Curve>();
+            double num = 0.0;
+            int num2 = 0;
+            while (true)
+            {
+                double num3 = pattern[num2++];
+                if (num2 >= pattern.Length)
+                {
+                    num2 = 0;
+                }
+                double num4 = num + num3;
+                if (num4 > length)
+                {
+                    // The final dash is clamped at the curve's end; the loop ends once the next
+                    // start reaches the length.
+                    num4 = length;
+                }
+                curve.LengthParameter(num, out var t);
+                curve.LengthParameter(num4, out var t2);
+                // Trim may return null for a piece that is too short, and such a piece is skipped.
+                Curve curve2 = curve.Trim(t, t2);
+                if (curve2 != null)
+                {
+                    list.Add(curve2);
+                }
+                double num5 = pattern[num2++];
+                if (num2 >= pattern.Length)
+                {
+                    num2 = 0;
+                }
+                num = num4 + num5;
+                if (!(num < length))
+                {
+                    break;
+                }
+            }
+            return list;
+        }
+    }
+
+    public override BoundingBox ClippingBox
+    {
+        get
+        {
+            return _clip;
+        }
+    }
+
+    public override void DrawViewportWires(IGH_PreviewArgs args)
+    {
+        checked
+        {
+            for (int i = 0; i < _curves.Count; i++)
+            {
+                args.Display.DrawCurve(_curves[i], _colors[i], _widths[i]);
+            }
+        }
+    }
+
+    protected override Bitmap Icon => Resources.Make2D;
+
+    public override GH_Exposure Exposure => GH_Exposure.hidden;
+
+    public override bool Write(GH_IO.Serialization.GH_IWriter writer)
+    {
+        if (CorrectFrame)
+        {
+            writer.SetBoolean("CorrectFrame", true);
+        }
+        return base.Write(writer);
+    }
+
+    public override Guid ComponentGuid => new Guid("3E81F52B-BC0C-47C7-AF84-6613669E0868");
+
+    public static class make
+    {
+        /// <summary>
+        /// Splits curves by the tag at the same index in z: "SectionCut" goes to A and everything
+        /// else to B. z must be at least as long as x.
+        /// </summary>
+        public static void section(List<Curve> x, List<string> z, out List<Curve> A, out List<Curve> B)
+        {
+            List<Curve> list = new List<Curve>();
+            List<Curve> list2 = new List<Curve>();
+            checked
+            {
+                int num = 0;
+                foreach (Curve item in x)
+                {
+                    if (!(z[num] == "SectionCut"))
+                    {
+                        list2.Add(item);
+                    }
+                    else
+                    {
+                        list.Add(item);
+                    }
+                    num++;
+                }
+                A = list;
+                B = list2;
+            }
+        }
+
+        public static List<Curve> closecurve(List<Curve> curve)
+        {
+            Interval collapsedInterval = new Interval(0.0, 1.0);
+            List<Curve> list = new List<Curve>();
+            checked
+            {
+                foreach (Curve item in curve)
+                {
+                    List<NurbsCurve> list2 = new List<NurbsCurve>();
+                    NurbsCurve nurbsCurve = item.ToNurbsCurve();
+                    nurbsCurve.Domain = collapsedInterval;
+                    list2.Add(nurbsCurve);
+                    list2.Add(new Line(nurbsCurve.PointAt(0.0), nurbsCurve.PointAt(1.0)).ToNurbsCurve());
+                    list.AddRange(Curve.JoinCurves(list2).ToList());
+                }
+                return list;
+            }
+        }
+
+        /// <summary>
+        /// Return codes: 2 inside a single curve, 0 on a single curve, 1 outside every curve, 3
+        /// when several curves report inside or coincident.
+        /// </summary>
+        public static int pointinCurve(List<Curve> crv, Point3d pts)
+        {
+            List<PointContainment> list = new List<PointContainment>();
+            List<PointContainment> list2 = new List<PointContainment>();
+            List<int> list3 = new List<int>();
+            int result;
+            Interval collapsedInterval = new Interval(0.0, 1.0);
+            checked
+            {
+                foreach (Curve item in crv)
+                {
+                    // This changes the domain of the caller's curves in place.
+                    item.Domain = collapsedInterval;
+                    // The test plane passes through three points on the curve, which gives the
+                    // curve's own plane when the curve is planar.
+                    PointContainment item2 = item.Contains(pts, new Plane(item.PointAt(0.0), item.PointAt(0.25), item.PointAt(0.75)), RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
+                    list.Add(item2);
+                }
+                int num = 0;
+                foreach (PointContainment item3 in list)
+                {
+                    if (item3 == PointContainment.Inside)
+                    {
+                        list2.Add(item3);
+                        list3.Add(2);
+                        continue;
+                    }
+                    if (item3 == PointContainment.Coincident)
+                    {
+                        list2.Add(item3);
+                        list3.Add(0);
+                        continue;
+                    }
+                    // Outside is only recorded when the last result is reached; earlier outside
+                    // results add nothing.
+                    if (num == list.Count - 1)
+                    {
+                        list2.Add(item3);
+                        list3.Add(1);
+                        break;
+                    }
+                    num++;
+                }
+                if (list2.Count == 1)
+                {
+                    result = list3[0];
+                }
+                else
+                {
+                    result = 3;
+                }
+                return result;
+            }
+        }
+    }
+}
