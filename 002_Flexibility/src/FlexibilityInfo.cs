@@ -6,7 +6,7 @@ namespace Flexibility
 
 
 {
-    public class FlexibilityInfo : GH_AssemblyInfo
+    public partial class FlexibilityInfo : GH_AssemblyInfo
     {
         public override string Name => "Flexibility";
         public override Bitmap Icon => Properties.Resources.ehs;

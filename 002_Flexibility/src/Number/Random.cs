@@ -4,6 +4,7 @@ using System.Drawing;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
 using Grasshopper.Kernel.Parameters;
+using static Flexibility.Panel.Isotrim_Random;
 namespace Flexibility.number
 {
     /// <summary>

@@ -7,7 +7,6 @@ using System.Linq;
 using Grasshopper;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
-using Rhino.Commands;
 namespace Flexibility.Panel
 {
     public class Isotrim_Random : GH_Component

@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Flexibility
+{
+    /// <summary>
+    /// Shared number helpers for remapping values.
+    /// </summary>
+    public static class Remap
+    {
+        /// <summary>
+        /// The numbers 0 to 1 in count equal steps, count + 1 values; Range(4) gives 0, 0.25, 0.5,
+        /// 0.75, 1.
+        /// </summary>
+        public static List<double> Range(int count) =>
+            Enumerable.Range(0, count + 1).Select(i => count == 0 ? 0.0 : (double)i / count).ToList();
+    }
+}

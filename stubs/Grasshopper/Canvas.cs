@@ -1,0 +1,141 @@
+// Stand-in for the Grasshopper SDK: object attributes (layout and rendering on the canvas) and a
+// canvas that draws a document with GDI+ on a bitmap.
+using System;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Linq;
+using Grasshopper.GUI.Canvas;
+using Grasshopper.Kernel;
+
+namespace Grasshopper.Kernel.Attributes
+{
+    public interface IGH_Attributes
+    {
+        IGH_DocumentObject DocObject { get; }
+        RectangleF Bounds { get; set; }
+        PointF Pivot { get; set; }
+        bool Selected { get; set; }
+        void ExpireLayout();
+        void PerformLayout();
+        void RenderToCanvas(GH_Canvas canvas, GH_CanvasChannel channel);
+    }
+
+    public abstract class GH_Attributes<T> : IGH_Attributes where T : IGH_DocumentObject
+    {
+        protected GH_Attributes(T owner) { Owner = owner; }
+        public T Owner { get; }
+        public IGH_DocumentObject DocObject => Owner;
+        public RectangleF Bounds { get; set; }
+        public PointF Pivot { get; set; }
+        public bool Selected { get; set; }
+        public virtual void ExpireLayout() { }
+        public void PerformLayout() => Layout();
+        protected virtual void Layout() => Bounds = new RectangleF(Pivot.X, Pivot.Y, 120, 60);
+        public void RenderToCanvas(GH_Canvas canvas, GH_CanvasChannel channel) => Render(canvas, canvas.Graphics, channel);
+        protected virtual void Render(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel) { }
+    }
+
+    public class GH_ComponentAttributes : GH_Attributes<IGH_Component>
+    {
+        public GH_ComponentAttributes(IGH_Component owner) : base(owner) { }
+        protected override void Layout()
+        {
+            int rows = Math.Max(Owner.Params.Input.Count, Owner.Params.Output.Count);
+            Bounds = new RectangleF(Pivot.X, Pivot.Y, 120, Math.Max(40, rows * 20));
+        }
+        /// <summary>Draws the component's box, its nickname and message.</summary>
+        protected override void Render(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel)
+        {
+            if (channel != GH_CanvasChannel.Objects) return;
+            using (var fill = new SolidBrush(Selected ? Color.LightGreen : Color.Gainsboro))
+                graphics.FillRectangle(fill, Bounds);
+            graphics.DrawRectangle(Pens.Black, Bounds.X, Bounds.Y, Bounds.Width, Bounds.Height);
+            using (var font = new Font(FontFamily.GenericSansSerif, 8f))
+            {
+                graphics.DrawString(Owner.NickName ?? "", font, Brushes.Black, Bounds.X + 4, Bounds.Y + 4);
+                if (!string.IsNullOrEmpty(Owner.Message)) graphics.DrawString(Owner.Message, font, Brushes.DimGray, Bounds.X + 4, Bounds.Bottom + 2);
+            }
+        }
+    }
+
+    public class GH_FloatingParamAttributes : GH_Attributes<IGH_Param>
+    {
+        public GH_FloatingParamAttributes(IGH_Param owner) : base(owner) { }
+    }
+}
+
+namespace Grasshopper.GUI.Canvas
+{
+    public enum GH_CanvasChannel { Groups, Wires, Objects, Overlay, First = Groups, Last = Overlay }
+
+    public class GH_Viewport
+    {
+        public float Zoom { get; set; } = 1f;
+    }
+
+    /// <summary>Draws a document's objects, channel by channel, with GDI+ on a bitmap.</summary>
+    public class GH_Canvas
+    {
+        public GH_Document Document { get; set; }
+        public GH_Viewport Viewport { get; } = new GH_Viewport();
+        public Graphics Graphics { get; private set; }
+        public int RefreshCount { get; private set; }
+        public void Refresh() => RefreshCount++;
+
+        public Bitmap Render(int width, int height)
+        {
+            var bmp = new Bitmap(width, height);
+            using (Graphics = Graphics.FromImage(bmp))
+            {
+                Graphics.SmoothingMode = SmoothingMode.AntiAlias;
+                Graphics.Clear(Color.FromArgb(212, 208, 200));
+                var objects = Document?.Objects ?? Enumerable.Empty<IGH_DocumentObject>();
+                float y = 10;
+                foreach (var o in objects) { o.Attributes.Pivot = new PointF(10, y); o.Attributes.PerformLayout(); y = o.Attributes.Bounds.Bottom + 40; }
+                foreach (GH_CanvasChannel ch in new[] { GH_CanvasChannel.Groups, GH_CanvasChannel.Wires, GH_CanvasChannel.Objects, GH_CanvasChannel.Overlay })
+                    foreach (var o in objects) o.Attributes.RenderToCanvas(this, ch);
+            }
+            Graphics = null;
+            return bmp;
+        }
+    }
+}
+
+namespace Grasshopper.GUI
+{
+    /// <summary>Maps the unit square onto a pixel rectangle for small graphs, values from min to max.</summary>
+    public class GH_QuickGraphFrame
+    {
+        private readonly RectangleF _rect;
+        private readonly double _min, _max;
+        public GH_QuickGraphFrame(RectangleF rect, float zoom, double min, double max) { _rect = rect; _min = min; _max = max; }
+        public float MapX(float x) => _rect.Left + x * _rect.Width;
+        public float MapY(float y) => _rect.Bottom - y * _rect.Height;
+        public double UnevaluateY(double value) => _max == _min ? 0.5 : (value - _min) / (_max - _min);
+    }
+
+    public static class GH_GraphicsUtil
+    {
+        /// <summary>Draws a grid of square cells of the given size over the rectangle.</summary>
+        public static void Grid(Graphics g, RectangleF rect, int size)
+        {
+            using (var pen = new Pen(Color.FromArgb(40, 0, 0, 0)))
+            {
+                for (float x = rect.Left; x <= rect.Right; x += size) g.DrawLine(pen, x, rect.Top, x, rect.Bottom);
+                for (float y = rect.Top; y <= rect.Bottom; y += size) g.DrawLine(pen, rect.Left, y, rect.Right, y);
+            }
+        }
+    }
+}
+
+namespace Grasshopper.Kernel.Special
+{
+    /// <summary>A text panel on the canvas.</summary>
+    public class GH_Panel : GH_PersistentParam<Types.GH_String>
+    {
+        public GH_Panel() : base("Panel", "Panel", "A panel for text", "Params", "Input") { }
+        public override Guid ComponentGuid => new Guid("1f5e4b6a-2c51-4f6b-9d3e-6a1c1e0c7a44");
+        public string UserText { get; set; } = "";
+        public void SetUserText(string text) { UserText = text; SetPersistentData(text); }
+    }
+}

@@ -1,0 +1,160 @@
+// Stand-in for the Grasshopper SDK: the document that solves its objects, the component server
+// that loads a plug-in assembly, and Grasshopper.Instances.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using Grasshopper.Kernel;
+
+namespace Grasshopper.Kernel
+{
+    /// <summary>A definition: its objects, solved in order, sources before recipients.</summary>
+    public class GH_Document
+    {
+        private readonly Queue<GH_ScheduleDelegate> _scheduled = new Queue<GH_ScheduleDelegate>();
+        private bool _solving;
+        public delegate void GH_ScheduleDelegate(GH_Document doc);
+        public List<IGH_DocumentObject> Objects { get; } = new List<IGH_DocumentObject>();
+        public List<string> UndoRecords { get; } = new List<string>();
+        public int ObjectCount => Objects.Count;
+        public bool Enabled { get; set; } = true;
+        public string FilePath { get; set; }
+        public int SolutionCount { get; private set; }
+
+        public bool AddObject(IGH_DocumentObject obj, bool update, int index = -1)
+        {
+            if (obj is GH_DocumentObject d) d.Document = this;
+            if (obj is GH_Component c) foreach (var p in c.Params) ((GH_DocumentObject)p).Document = this;
+            if (index < 0 || index > Objects.Count) Objects.Add(obj); else Objects.Insert(index, obj);
+            if (update) NewSolution(false);
+            return true;
+        }
+        public bool RemoveObject(IGH_DocumentObject obj, bool update)
+        {
+            bool removed = Objects.Remove(obj);
+            if (update) NewSolution(false);
+            return removed;
+        }
+        public IGH_DocumentObject FindObject(Guid instanceId, bool topLevelOnly) => Objects.FirstOrDefault(o => o.InstanceGuid == instanceId);
+
+        /// <summary>Solves every object whose solution is expired (or all, when asked).</summary>
+        public void NewSolution(bool expireAllObjects)
+        {
+            if (_solving || !Enabled) return;
+            _solving = true;
+            try
+            {
+                if (expireAllObjects) foreach (var o in Objects.OfType<IGH_ActiveObject>()) o.ClearData();
+                foreach (var o in Objects.OfType<IGH_ActiveObject>()) Solve(o);
+                SolutionCount++;
+            }
+            finally { _solving = false; }
+            while (_scheduled.Count > 0) { _scheduled.Dequeue()(this); NewSolution(false); }
+        }
+        private void Solve(IGH_ActiveObject o)
+        {
+            if (o.Phase != GH_SolutionPhase.Blank || o.Locked) return;
+            o.Phase = GH_SolutionPhase.Collecting;
+            var inputs = o is GH_Component c ? c.Params.Input : new List<IGH_Param> { (IGH_Param)o };
+            foreach (var source in inputs.SelectMany(p => p.Sources))
+            {
+                var owner = Objects.OfType<GH_Component>().FirstOrDefault(k => k.Params.Output.Contains(source));
+                Solve(owner ?? (IGH_ActiveObject)source);
+            }
+            if (o is IGH_Param) o.CollectData(); else o.ComputeData();
+        }
+        public void ScheduleSolution(int delay, GH_ScheduleDelegate callback)
+        {
+            if (callback != null) _scheduled.Enqueue(callback);
+            if (!_solving) { while (_scheduled.Count > 0) _scheduled.Dequeue()(this); NewSolution(false); }
+        }
+
+        /// <summary>Draws every previewable, visible object into the display.</summary>
+        public void DrawPreviews(Rhino.Display.DisplayPipeline display)
+        {
+            var args = new GH_PreviewArgs(display);
+            foreach (var p in Objects.OfType<IGH_PreviewObject>().Where(p => !p.Hidden))
+            {
+                p.DrawViewportMeshes(args);
+                p.DrawViewportWires(args);
+            }
+        }
+    }
+
+    public interface IGH_ObjectProxy
+    {
+        Guid Guid { get; }
+        Type Type { get; }
+        IGH_InstanceDescription Desc { get; }
+        GH_Exposure Exposure { get; }
+        bool Obsolete { get; }
+        Bitmap Icon { get; }
+        IGH_DocumentObject CreateInstance();
+    }
+
+    internal class GH_ObjectProxy : IGH_ObjectProxy
+    {
+        public GH_ObjectProxy(IGH_DocumentObject sample)
+        {
+            Type = sample.GetType(); Guid = sample.ComponentGuid; Desc = sample; Exposure = sample.Exposure; Obsolete = sample.Obsolete; Icon = sample.Icon_24x24;
+        }
+        public Guid Guid { get; }
+        public Type Type { get; }
+        public IGH_InstanceDescription Desc { get; }
+        public GH_Exposure Exposure { get; }
+        public bool Obsolete { get; }
+        public Bitmap Icon { get; }
+        public IGH_DocumentObject CreateInstance() => (IGH_DocumentObject)Activator.CreateInstance(Type);
+    }
+
+    /// <summary>Loads plug-in assemblies and creates their objects.</summary>
+    public class GH_ComponentServer
+    {
+        public List<GH_AssemblyInfo> Libraries { get; } = new List<GH_AssemblyInfo>();
+        public List<IGH_ObjectProxy> ObjectProxies { get; } = new List<IGH_ObjectProxy>();
+        public Dictionary<string, Bitmap> CategoryIcons { get; } = new Dictionary<string, Bitmap>();
+        public Dictionary<string, char> CategorySymbolNames { get; } = new Dictionary<string, char>();
+        public List<string> LoadErrors { get; } = new List<string>();
+
+        public void AddCategoryIcon(string category, Bitmap icon) => CategoryIcons[category] = icon;
+        public void AddCategorySymbolName(string category, char symbol) => CategorySymbolNames[category] = symbol;
+
+        /// <summary>
+        /// Loads an assembly as a .gha is loaded: its assembly info, then each priority loader
+        /// (an Abort stops the load), then one proxy for every document object it can create.
+        /// </summary>
+        public bool LoadAssembly(Assembly assembly)
+        {
+            var types = assembly.GetTypes().Where(t => t.IsClass && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null).ToList();
+            foreach (var t in types.Where(t => typeof(GH_AssemblyInfo).IsAssignableFrom(t))) Libraries.Add((GH_AssemblyInfo)Activator.CreateInstance(t));
+            foreach (var t in types.Where(t => typeof(GH_AssemblyPriority).IsAssignableFrom(t)))
+                if (((GH_AssemblyPriority)Activator.CreateInstance(t)).PriorityLoad() == GH_LoadingInstruction.Abort) return false;
+            foreach (var t in types.Where(t => typeof(IGH_DocumentObject).IsAssignableFrom(t)))
+            {
+                try
+                {
+                    var sample = (IGH_DocumentObject)Activator.CreateInstance(t);
+                    if (ObjectProxies.Any(p => p.Guid == sample.ComponentGuid)) LoadErrors.Add($"{t.FullName}: duplicate ComponentGuid {sample.ComponentGuid}");
+                    else ObjectProxies.Add(new GH_ObjectProxy(sample));
+                }
+                catch (Exception ex) { LoadErrors.Add($"{t.FullName}: {(ex.InnerException ?? ex).Message}"); }
+            }
+            return true;
+        }
+        public IGH_ObjectProxy FindObjectProxy(Guid id) => ObjectProxies.FirstOrDefault(p => p.Guid == id);
+        public IGH_DocumentObject EmitObject(Guid id) => FindObjectProxy(id)?.CreateInstance();
+        public IGH_ObjectProxy FindObjectByName(string name, bool ignoreCase, bool searchObsolete) =>
+            ObjectProxies.FirstOrDefault(p => (searchObsolete || !p.Obsolete) && (string.Equals(p.Desc.Name, name, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal) || string.Equals(p.Desc.NickName, name, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal)));
+    }
+}
+
+namespace Grasshopper
+{
+    public static class Instances
+    {
+        public static GH_ComponentServer ComponentServer { get; } = new GH_ComponentServer();
+        public static GUI.Canvas.GH_Canvas ActiveCanvas { get; set; } = new GUI.Canvas.GH_Canvas();
+        public static void RedrawCanvas() => ActiveCanvas?.Refresh();
+    }
+}

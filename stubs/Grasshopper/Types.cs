@@ -1,0 +1,319 @@
+// Stand-in for the Grasshopper SDK: the Goo types that wrap values in parameters, and the casts
+// between them (GH_Convert).
+using System;
+using Color = System.Drawing.Color;
+using System.Globalization;
+using Rhino.Geometry;
+
+namespace Grasshopper.Kernel.Types
+{
+    public interface IGH_Goo
+    {
+        bool IsValid { get; }
+        string TypeName { get; }
+        string TypeDescription { get; }
+        IGH_Goo Duplicate();
+        bool CastFrom(object source);
+        bool CastTo<Q>(out Q target);
+        object ScriptVariable();
+    }
+
+    public interface IGH_GeometricGoo : IGH_Goo
+    {
+        BoundingBox Boundingbox { get; }
+    }
+
+    public abstract class GH_Goo<T> : IGH_Goo
+    {
+        public T m_value;
+        protected GH_Goo() { }
+        protected GH_Goo(T value) { m_value = value; }
+        public virtual T Value { get => m_value; set => m_value = value; }
+        public virtual bool IsValid => m_value != null;
+        public virtual string TypeName => typeof(T).Name;
+        public virtual string TypeDescription => TypeName;
+        public virtual IGH_Goo Duplicate() => (IGH_Goo)MemberwiseClone();
+        public virtual bool CastFrom(object source)
+        {
+            if (GH_Convert.TryConvert(source, out T value)) { m_value = value; return true; }
+            return false;
+        }
+        public virtual bool CastTo<Q>(out Q target) => GH_Convert.TryConvert(m_value, out target);
+        public virtual object ScriptVariable() => m_value;
+        public override string ToString() => GH_Convert.ToText(m_value);
+    }
+
+    public abstract class GH_GeometricGoo<T> : GH_Goo<T>, IGH_GeometricGoo
+    {
+        protected GH_GeometricGoo() { }
+        protected GH_GeometricGoo(T value) : base(value) { }
+        public virtual BoundingBox Boundingbox => m_value is GeometryBase g ? g.GetBoundingBox(true) : BoundingBox.Empty;
+    }
+
+    public class GH_Number : GH_Goo<double> { public GH_Number() { } public GH_Number(double v) : base(v) { } }
+    public class GH_Integer : GH_Goo<int> { public GH_Integer() { } public GH_Integer(int v) : base(v) { } }
+    public class GH_Boolean : GH_Goo<bool> { public GH_Boolean() { } public GH_Boolean(bool v) : base(v) { } }
+    public class GH_String : GH_Goo<string> { public GH_String() { } public GH_String(string v) : base(v) { } }
+    public class GH_Interval : GH_Goo<Interval> { public GH_Interval() { } public GH_Interval(Interval v) : base(v) { } }
+    public class GH_Colour : GH_Goo<Color> { public GH_Colour() { } public GH_Colour(Color v) : base(v) { } }
+    public class GH_Point : GH_GeometricGoo<Point3d>
+    {
+        public GH_Point() { } public GH_Point(Point3d v) : base(v) { }
+        public override BoundingBox Boundingbox => new BoundingBox(m_value, m_value);
+    }
+    public class GH_Vector : GH_Goo<Vector3d> { public GH_Vector() { } public GH_Vector(Vector3d v) : base(v) { } }
+    public class GH_Plane : GH_Goo<Plane> { public GH_Plane() { } public GH_Plane(Plane v) : base(v) { } }
+    public class GH_Line : GH_Goo<Line> { public GH_Line() { } public GH_Line(Line v) : base(v) { } }
+    public class GH_Circle : GH_Goo<Circle> { public GH_Circle() { } public GH_Circle(Circle v) : base(v) { } }
+    public class GH_Arc : GH_Goo<Arc> { public GH_Arc() { } public GH_Arc(Arc v) : base(v) { } }
+    public class GH_Box : GH_Goo<Box> { public GH_Box() { } public GH_Box(Box v) : base(v) { } }
+    public class GH_Rectangle : GH_Goo<Rectangle3d> { public GH_Rectangle() { } public GH_Rectangle(Rectangle3d v) : base(v) { } }
+    public class GH_Transform : GH_Goo<Transform> { public GH_Transform() { } public GH_Transform(Transform v) : base(v) { } }
+    public class GH_Guid : GH_Goo<Guid> { public GH_Guid() { } public GH_Guid(Guid v) : base(v) { } }
+    public class GH_Curve : GH_GeometricGoo<Curve> { public GH_Curve() { } public GH_Curve(Curve v) : base(v) { } }
+    public class GH_Surface : GH_GeometricGoo<Brep> { public GH_Surface() { } public GH_Surface(Brep v) : base(v) { } public GH_Surface(Surface v) : base(v?.ToBrep()) { } }
+    public class GH_Brep : GH_GeometricGoo<Brep> { public GH_Brep() { } public GH_Brep(Brep v) : base(v) { } }
+    public class GH_Mesh : GH_GeometricGoo<Mesh> { public GH_Mesh() { } public GH_Mesh(Mesh v) : base(v) { } }
+    public class GH_SubD : GH_GeometricGoo<SubD> { public GH_SubD() { } public GH_SubD(SubD v) : base(v) { } }
+    public class GH_PointCloud : GH_GeometricGoo<PointCloud> { public GH_PointCloud() { } public GH_PointCloud(PointCloud v) : base(v) { } }
+    public class GH_GeometryGoo : GH_GeometricGoo<GeometryBase> { public GH_GeometryGoo() { } public GH_GeometryGoo(GeometryBase v) : base(v) { } }
+
+    /// <summary>Wraps any value that has no goo of its own.</summary>
+    public class GH_ObjectWrapper : GH_Goo<object>
+    {
+        public GH_ObjectWrapper() { }
+        public GH_ObjectWrapper(object v) : base(v) { }
+        public override bool CastFrom(object source) { m_value = source is IGH_Goo g ? g.ScriptVariable() : source; return true; }
+        public override string TypeName => m_value?.GetType().Name ?? "Null";
+    }
+}
+
+namespace Grasshopper.Kernel
+{
+    using System.Collections;
+    using Grasshopper.Kernel.Types;
+
+    /// <summary>The casts Grasshopper makes between values: numbers, text, geometry.</summary>
+    public static class GH_Convert
+    {
+        public static bool TryConvert<T>(object source, out T target)
+        {
+            target = default;
+            if (source is IGH_Goo goo) source = goo.ScriptVariable();
+            if (source == null) return false;
+            var t = typeof(T);
+            if (t.IsInstanceOfType(source)) { target = (T)source; return true; }
+            if (typeof(IGH_Goo).IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface)
+            {
+                var g = (IGH_Goo)Activator.CreateInstance(t);
+                if (!g.CastFrom(source)) return false;
+                target = (T)g; return true;
+            }
+            if (t == typeof(IGH_Goo) || t == typeof(IGH_GeometricGoo)) { var g = ToGoo(source); if (g is T tg) { target = tg; return true; } return false; }
+            object r = Convert(source, t);
+            if (r == null) return false;
+            target = (T)r; return true;
+        }
+
+        private static object Convert(object s, Type t)
+        {
+            var inv = CultureInfo.InvariantCulture;
+            if (t == typeof(double) || t == typeof(int) || t == typeof(bool))
+            {
+                double d;
+                if (s is string str)
+                {
+                    if (t == typeof(bool) && bool.TryParse(str.Trim(), out var b)) return b;
+                    if (!double.TryParse(str.Trim(), NumberStyles.Float, inv, out d)) return null;
+                }
+                else if (s is IConvertible c && !(s is DateTime)) d = c.ToDouble(inv);
+                else return null;
+                if (t == typeof(double)) return d;
+                if (t == typeof(int)) return (int)Math.Round(d);
+                return d != 0;
+            }
+            if (t == typeof(string)) return ToText(s);
+            if (t == typeof(Interval))
+            {
+                if (s is IConvertible && !(s is string)) { double d = ((IConvertible)s).ToDouble(inv); return new Interval(Math.Min(0, d), Math.Max(0, d)); }
+                if (s is string str)
+                {
+                    var parts = str.Split(new[] { " To ", " to " }, StringSplitOptions.None);
+                    if (parts.Length == 2 && double.TryParse(parts[0], NumberStyles.Float, inv, out var a) && double.TryParse(parts[1], NumberStyles.Float, inv, out var b)) return new Interval(a, b);
+                }
+                return null;
+            }
+            if (t == typeof(Point3d))
+            {
+                if (s is Point pt) return pt.Location;
+                if (s is Vector3d v) return new Point3d(v);
+                if (s is string str && TryParseTriple(str, out var x, out var y, out var z)) return new Point3d(x, y, z);
+                return null;
+            }
+            if (t == typeof(Vector3d))
+            {
+                if (s is Point3d p) return new Vector3d(p);
+                if (s is Line l) return l.Direction;
+                if (s is string str && TryParseTriple(str, out var x, out var y, out var z)) return new Vector3d(x, y, z);
+                return null;
+            }
+            if (t == typeof(Color))
+            {
+                if (s is string str)
+                {
+                    var p = str.Split(',');
+                    if (p.Length >= 3 && int.TryParse(p[0].Trim(), out var r) && int.TryParse(p[1].Trim(), out var g) && int.TryParse(p[2].Trim(), out var b))
+                        return p.Length == 4 && int.TryParse(p[3].Trim(), out var a) ? Color.FromArgb(r, g, b, a) : Color.FromArgb(r, g, b);
+                    var named = Color.FromName(str.Trim());
+                    return named.IsKnownColor ? (object)named : null;
+                }
+                return null;
+            }
+            if (t == typeof(Plane))
+            {
+                if (s is Point3d p) return new Plane(p, Vector3d.ZAxis);
+                if (s is Rectangle3d rc) return rc.Plane;
+                if (s is Circle c) return c.Plane;
+                return null;
+            }
+            if (t == typeof(Line))
+            {
+                if (s is LineCurve lc) return lc.Line;
+                if (s is Curve c && c.IsLinear()) return new Line(c.PointAtStart, c.PointAtEnd);
+                return null;
+            }
+            if (t == typeof(Circle)) { if (s is Curve c && c.TryGetCircle(out var ci)) return ci; return null; }
+            if (t == typeof(Arc)) { if (s is Curve c && c.TryGetArc(out var a)) return a; if (s is Circle ci) return new Arc(ci, Math.PI * 2); return null; }
+            if (t == typeof(Rectangle3d))
+            {
+                if (s is Curve c && c.TryGetPolyline(out var pl) && pl.Count == 5 && pl.IsClosed)
+                {
+                    var plane = new Plane(pl[0], pl[1] - pl[0], pl[3] - pl[0]);
+                    return new Rectangle3d(plane, pl[0].DistanceTo(pl[1]), pl[0].DistanceTo(pl[3]));
+                }
+                return null;
+            }
+            if (t == typeof(Box)) { if (s is BoundingBox bb) return new Box(bb); return null; }
+            if (typeof(Curve).IsAssignableFrom(t)) { var c = ToCurve(s); return c != null && t.IsInstanceOfType(c) ? c : (t == typeof(NurbsCurve) ? c?.ToNurbsCurve() : null); }
+            if (t == typeof(Brep)) return ToBrep(s);
+            if (t == typeof(Surface)) { var b = ToBrep(s); return b != null && b.Faces.Count == 1 ? b.Faces[0].DuplicateSurface() : null; }
+            if (t == typeof(Mesh)) return ToMesh(s);
+            if (t == typeof(SubD)) return s as SubD;
+            if (t == typeof(GeometryBase)) return ToGeometry(s);
+            if (t == typeof(Guid)) { if (s is string str && Guid.TryParse(str, out var g)) return g; return null; }
+            return null;
+        }
+
+        public static bool TryParseTriple(string text, out double x, out double y, out double z)
+        {
+            x = y = z = 0;
+            var p = text.Trim().TrimStart('{', '(').TrimEnd('}', ')').Split(',');
+            var inv = CultureInfo.InvariantCulture;
+            return p.Length == 3 && double.TryParse(p[0], NumberStyles.Float, inv, out x) && double.TryParse(p[1], NumberStyles.Float, inv, out y) && double.TryParse(p[2], NumberStyles.Float, inv, out z);
+        }
+
+        public static Curve ToCurve(object s)
+        {
+            switch (s)
+            {
+                case Curve c: return c;
+                case Line l: return new LineCurve(l);
+                case Polyline pl: return new PolylineCurve(pl);
+                case Circle ci: return new ArcCurve(ci);
+                case Arc a: return new ArcCurve(a);
+                case Rectangle3d r: return r.ToNurbsCurve();
+                case Ellipse e: return e.ToNurbsCurve();
+                default: return null;
+            }
+        }
+
+        public static Brep ToBrep(object s)
+        {
+            switch (s)
+            {
+                case Brep b: return b;
+                case Surface srf: return srf.ToBrep();
+                case Box bx: return bx.ToBrep();
+                case BoundingBox bb: return bb.ToBrep();
+                case Sphere sp: return sp.ToBrep();
+                default: return null;
+            }
+        }
+
+        public static Mesh ToMesh(object s)
+        {
+            return s as Mesh;
+        }
+
+        public static GeometryBase ToGeometry(object s)
+        {
+            if (s is GeometryBase g) return g;
+            if (s is Point3d p) return new Point(p);
+            return (GeometryBase)ToCurve(s) ?? ToBrep(s);
+        }
+
+        /// <summary>Wraps a value in the goo Grasshopper would choose for it.</summary>
+        public static IGH_Goo ToGoo(object v)
+        {
+            switch (v)
+            {
+                case null: return null;
+                case IGH_Goo g: return g;
+                case double d: return new GH_Number(d);
+                case float f: return new GH_Number(f);
+                case int i: return new GH_Integer(i);
+                case bool b: return new GH_Boolean(b);
+                case string s: return new GH_String(s);
+                case Interval iv: return new GH_Interval(iv);
+                case Color c: return new GH_Colour(c);
+                case Point3d p: return new GH_Point(p);
+                case Vector3d vec: return new GH_Vector(vec);
+                case Plane pl: return new GH_Plane(pl);
+                case Line l: return new GH_Line(l);
+                case Circle ci: return new GH_Circle(ci);
+                case Arc a: return new GH_Arc(a);
+                case Box bx: return new GH_Box(bx);
+                case Rectangle3d r: return new GH_Rectangle(r);
+                case Transform x: return new GH_Transform(x);
+                case Guid id: return new GH_Guid(id);
+                case Polyline pl2: return new GH_Curve(new PolylineCurve(pl2));
+                case Curve cv: return new GH_Curve(cv);
+                case Surface srf: return new GH_Surface(srf);
+                case Brep br: return new GH_Brep(br);
+                case Mesh m: return new GH_Mesh(m);
+                case SubD sd: return new GH_SubD(sd);
+                case PointCloud pc: return new GH_PointCloud(pc);
+                case Point pt: return new GH_Point(pt.Location);
+                case GeometryBase gb: return new GH_GeometryGoo(gb);
+                default: return new GH_ObjectWrapper(v);
+            }
+        }
+
+        /// <summary>The text Grasshopper shows for a value in a panel.</summary>
+        public static string ToText(object v)
+        {
+            var inv = CultureInfo.InvariantCulture;
+            switch (v)
+            {
+                case null: return "<null>";
+                case IGH_Goo g: return g.ToString();
+                case double d: return d.ToString("0.######", inv);
+                case float f: return f.ToString("0.######", inv);
+                case bool b: return b ? "True" : "False";
+                case string s: return s;
+                case Interval iv: return $"{ToText(iv.T0)} To {ToText(iv.T1)}";
+                case Point3d p: return $"{{{ToText(p.X)}, {ToText(p.Y)}, {ToText(p.Z)}}}";
+                case Vector3d p: return $"{{{ToText(p.X)}, {ToText(p.Y)}, {ToText(p.Z)}}}";
+                case Color c: return $"{c.R},{c.G},{c.B}";
+                case Line l: return $"Line (L:{ToText(l.Length)})";
+                case Rectangle3d r: return $"Rectangle (W:{ToText(r.Width)} H:{ToText(r.Height)})";
+                case Plane pl: return $"O({ToText(pl.Origin)}) Z({ToText(pl.ZAxis)})";
+                case Curve c: return $"{c.GetType().Name} (L:{ToText(c.GetLength())})";
+                case Brep b: return $"Brep (F:{b.Faces.Count}, E:{b.Edges.Count})";
+                case Mesh m: return $"Mesh (V:{m.Vertices.Count} F:{m.Faces.Count})";
+                case IEnumerable e when !(v is string): var n = 0; foreach (var _ in e) n++; return $"{v.GetType().Name} ({n} items)";
+                default: return v.ToString();
+            }
+        }
+    }
+}

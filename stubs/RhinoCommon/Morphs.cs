@@ -1,0 +1,101 @@
+// Stand-in for RhinoCommon space morphs that Rhino3dm lacks. A morph moves each control point of
+// the geometry (the simplified form of Rhino's morph).
+using System;
+using System.Linq;
+using Rhino.Geometry;
+
+namespace Rhino.Geometry
+{
+    public static class SpaceMorphStandIn
+    {
+        extension(SpaceMorph morph)
+        {
+            /// <summary>Morphs the geometry in place; false for a kind it can't move.</summary>
+            public bool Morph(GeometryBase geometry)
+            {
+                switch (geometry)
+                {
+                    case NurbsCurve nc:
+                        for (int i = 0; i < nc.Points.Count; i++)
+                        {
+                            var cp = nc.Points[i];
+                            nc.Points.SetPoint(i, morph.MorphPoint(cp.Location), cp.Weight);
+                        }
+                        return true;
+                    case PolylineCurve pc:
+                        for (int i = 0; i < pc.PointCount; i++) pc.SetPoint(i, morph.MorphPoint(pc.Point(i)));
+                        return true;
+                    case LineCurve lc:
+                        lc.Line = new Line(morph.MorphPoint(lc.Line.From), morph.MorphPoint(lc.Line.To));
+                        return true;
+                    case Point pt:
+                        pt.Location = morph.MorphPoint(pt.Location);
+                        return true;
+                    case Mesh m:
+                        for (int i = 0; i < m.Vertices.Count; i++) m.Vertices.SetVertex(i, morph.MorphPoint(m.Vertices[i]));
+                        return true;
+                    default:
+                        return false;
+                }
+            }
+        }
+    }
+}
+
+namespace Rhino.Geometry.Morphs
+{
+    /// <summary>
+    /// Flows space along curve0 onto curve1: a point's distance along curve0 and its offset in the
+    /// perpendicular frame there are carried to the same share of curve1 (or the same length, when
+    /// stretching is prevented) and the same offset in curve1's frame.
+    /// </summary>
+    public class FlowSpaceMorph : SpaceMorph
+    {
+        private readonly Curve _from, _to;
+        private readonly bool _preventStretching;
+        public FlowSpaceMorph(Curve curve0, Curve curve1, bool preventStretching)
+        {
+            _from = curve0; _to = curve1; _preventStretching = preventStretching;
+        }
+
+        public override Point3d MorphPoint(Point3d point)
+        {
+            double t = ClosestParameter(_from, point);
+            _from.PerpendicularFrameAt(t, out Plane f0);
+            f0.ClosestParameter(point, out double x, out double y);
+            double along = _from.Trim(_from.Domain.T0, t)?.GetLength() ?? 0;
+            double len0 = _from.GetLength(), len1 = _to.GetLength();
+            double target = _preventStretching ? along : (len0 > 0 ? along / len0 * len1 : 0);
+            double t1 = ParameterAtLength(_to, target);
+            _to.PerpendicularFrameAt(t1, out Plane f1);
+            return f1.PointAt(x, y);
+        }
+
+        internal static double ClosestParameter(Curve c, Point3d p)
+        {
+            var ts = CurveStandIn.Samples(c);
+            double best = ts.OrderBy(t => c.PointAt(t).DistanceTo(p)).First();
+            double step = (c.Domain.Length) / (ts.Length - 1);
+            for (int k = 0; k < 40; k++)
+            {
+                step *= 0.5;
+                foreach (var cand in new[] { best - step, best + step })
+                    if (c.Domain.IncludesParameter(cand) && c.PointAt(cand).DistanceTo(p) < c.PointAt(best).DistanceTo(p)) best = cand;
+            }
+            return best;
+        }
+
+        internal static double ParameterAtLength(Curve c, double length)
+        {
+            var ts = CurveStandIn.Samples(c);
+            double acc = 0;
+            for (int i = 1; i < ts.Length; i++)
+            {
+                double seg = c.PointAt(ts[i - 1]).DistanceTo(c.PointAt(ts[i]));
+                if (acc + seg >= length) return ts[i - 1] + (seg > 0 ? (length - acc) / seg : 0) * (ts[i] - ts[i - 1]);
+                acc += seg;
+            }
+            return c.Domain.T1;
+        }
+    }
+}
