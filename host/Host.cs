@@ -108,6 +108,7 @@ namespace FlexibilityHost
                 case "rectangle": return new Rectangle3d(new Plane(origin, Vector3d.ZAxis), nums[0], nums[1]).ToNurbsCurve();
                 case "box": return new Box(new BoundingBox(pts[0], pts[1])).ToBrep();
                 case "sphere": return new Sphere(origin, nums[0]).ToBrep();
+                case "cylinder": return SubD.CreateFromCylinder(new Cylinder(new Circle(new Plane(origin, Vector3d.ZAxis), nums[0]), nums[1]), 8, 2, SubDEndCapStyle.Quads, SubDEdgeTag.Crease, SubDComponentLocation.Surface);
                 case "surface": return NurbsSurface.CreateRuledSurface(new LineCurve(pts[0], pts[1]), new LineCurve(pts[3], pts[2]));
                 default: throw new ArgumentException($"Unknown shape '{m.Groups[1].Value}'");
             }

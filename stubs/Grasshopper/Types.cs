@@ -306,11 +306,14 @@ namespace Grasshopper.Kernel
                 case Vector3d p: return $"{{{ToText(p.X)}, {ToText(p.Y)}, {ToText(p.Z)}}}";
                 case Color c: return $"{c.R},{c.G},{c.B}";
                 case Line l: return $"Line (L:{ToText(l.Length)})";
+                case Arc a: return $"Arc (R:{ToText(a.Radius)} A:{ToText(a.Angle)})";
+                case Circle ci: return $"Circle (R:{ToText(ci.Radius)})";
                 case Rectangle3d r: return $"Rectangle (W:{ToText(r.Width)} H:{ToText(r.Height)})";
                 case Plane pl: return $"O({ToText(pl.Origin)}) Z({ToText(pl.ZAxis)})";
                 case Curve c: return $"{c.GetType().Name} (L:{ToText(c.GetLength())})";
                 case Brep b: return $"Brep (F:{b.Faces.Count}, E:{b.Edges.Count})";
                 case Mesh m: return $"Mesh (V:{m.Vertices.Count} F:{m.Faces.Count})";
+                case SubD sd: return $"SubD (F:{sd.Faces.Count})";
                 case IEnumerable e when !(v is string): var n = 0; foreach (var _ in e) n++; return $"{v.GetType().Name} ({n} items)";
                 default: return v.ToString();
             }

@@ -14,5 +14,26 @@ namespace Flexibility.Tests
             Assert.True(patches.Count >= 4);
             Assert.Equal(100, patches.Sum(b => { var box = b.GetBoundingBox(true); return box.Diagonal.X * box.Diagonal.Y; }), 6);
         }
+    
+        [Fact]
+        public void Hexagon_panel_builds_hexagons_and_half_hexagons_from_a_point_grid()
+        {
+            var grid = string.Join("|", Enumerable.Range(0, 5).SelectMany(i => Enumerable.Range(0, 8).Select(j => $"{{{j},{i},0}}")));
+            var c = Run.Component("Hexagon_Panel", "pts=" + grid, "U=4", "V=7");
+            var hexagons = c.Values(0).Cast<Curve>().ToList();
+            Assert.Equal(5, hexagons.Count);
+            Assert.All(hexagons, h => Assert.Equal(2 + 4 * System.Math.Sqrt(2), h.GetLength(), 6));
+            Assert.Equal(2, c.Values(1).Count);
+            Assert.Equal("{3.5, 2, 0}", c.Texts(2)[4]);
+        }
+
+        [Fact]
+        public void Isotrim_parameter_cuts_the_surface_at_the_parameters()
+        {
+            var c = Run.Component("Parameter_Subdivide_Surface", "Srf=surface({0,0,0},{10,0,0},{10,10,0},{0,10,0})", "U=0|0.5|1", "V=0|1");
+            var pieces = c.Values(0).Cast<Brep>().Select(b => b.GetBoundingBox(true)).ToList();
+            Assert.Equal(2, pieces.Count);
+            Assert.All(pieces, b => Assert.Equal(50, b.Diagonal.X * b.Diagonal.Y, 6));
+        }
     }
 }

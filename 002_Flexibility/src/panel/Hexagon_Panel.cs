@@ -31,7 +31,7 @@ namespace Flexibility.Panel
                 "Points", "pts", "Ponts from divide  Surface", GH_ParamAccess.list);
             pManager.AddIntegerParameter("U", "U", "U divide", GH_ParamAccess.item);
             pManager.AddIntegerParameter("V", "V", "V divide", GH_ParamAccess.item);
-            pManager[0].DataMapping = GH_DataMapping.Graft;
+            pManager[0].DataMapping = GH_DataMapping.Flatten;
 
         }
 

@@ -1,0 +1,65 @@
+using System;
+using System.Linq;
+using FlexibilityHost;
+using Grasshopper.Kernel;
+using Xunit;
+
+namespace Flexibility.Tests
+{
+    public class ActionTests
+    {
+        [Fact]
+        public void Beep_reports_what_it_played_or_that_nothing_was_triggered()
+        {
+            Assert.StartsWith("No beep triggered", Run.Component("Beep").Texts(0).Single());
+            Assert.StartsWith("RunCar:", Run.Component("Beep", "Car=true").Texts(0).Single());
+        }
+
+        [Fact]
+        public void Component_name_lists_the_names_of_the_document_objects()
+        {
+            var c = Run.Component("Component Name", "Update=true");
+            Assert.Equal(new[] { "Generic Data", "Component Name" }, c.Texts(1));
+        }
+
+        [Fact]
+        public void Find_cluster_adress_describes_the_selected_objects()
+        {
+            var c = Run.Component("Find_Cluster_Adress");
+            Assert.Empty(c.Texts(0));
+            var other = (GH_Component)Host.Find("Find_Text").CreateInstance();
+            c.OnPingDocument().AddObject(other, false);
+            other.Attributes.Selected = true;
+            c.ExpireSolution(true);
+            Assert.Equal(new[] { "Find Text (Find Text) | Flexibility > Action" }, c.Texts(0));
+        }
+
+        [Fact]
+        public void Find_text_finds_the_texts_holding_the_search_string()
+        {
+            var c = Run.Component("Find_Text", "T=apple|Banana|cherry", "F=an");
+            Assert.Equal(new[] { "Banana" }, c.Texts(0));
+            Assert.Equal(new[] { 1.0 }, c.Numbers(1));
+            Assert.Empty(Run.Component("Find_Text", "T=apple|Banana|cherry", "F=AN", "IC=false").Texts(0));
+        }
+
+        [Fact]
+        public void Font_lists_installed_fonts_picks_by_index_and_filters_by_name()
+        {
+            var c = Run.Component("Font", "index F=0", "Name=a");
+            var names = c.Texts(0);
+            Assert.NotEmpty(names);
+            Assert.Equal(names[0], c.Texts(1).Single());
+            Assert.Equal(names.Where(n => n.IndexOf("a", StringComparison.OrdinalIgnoreCase) >= 0), c.Texts(2));
+            Assert.Contains("Index is out of range.", Run.Component("Font", "index F=100000").Errors());
+        }
+
+        [Fact]
+        public void Remove_duplicate_points_keeps_one_of_each()
+        {
+            var c = Run.Component("RemoveDuplicatrPoints", "Pts={0,0,0}|{1,0,0}|{0,0,0}");
+            Assert.Equal(new[] { "{0, 0, 0}", "{1, 0, 0}" }, c.Texts(0));
+            Assert.Equal("\fbefore=3\fAfter=2", c.Message);
+        }
+    }
+}
