@@ -38,6 +38,8 @@ namespace Grasshopper.Kernel
             }
         }
         public int RunCount { get; private set; }
+        public static double DocumentTolerance() => Rhino.RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
+        public static double DocumentAngleTolerance() => Rhino.RhinoDoc.ActiveDoc.ModelAngleToleranceRadians;
         protected abstract void RegisterInputParams(GH_InputParamManager pManager);
         protected abstract void RegisterOutputParams(GH_OutputParamManager pManager);
         protected abstract void SolveInstance(IGH_DataAccess DA);
@@ -93,9 +95,10 @@ namespace Grasshopper.Kernel
         {
             Menu_AppendItem(menu, "Preview", (s, e) => { Hidden = !Hidden; ExpirePreview(true); }, true, !Hidden);
             Menu_AppendItem(menu, "Enabled", (s, e) => { Locked = !Locked; ExpireSolution(true); }, true, !Locked);
-            AppendAdditionalComponentMenuItems(menu);
+            AppendAdditionalMenuItems(menu);
             return true;
         }
+        public override void AppendAdditionalMenuItems(ToolStripDropDown menu) => AppendAdditionalComponentMenuItems(menu);
         protected virtual void AppendAdditionalComponentMenuItems(ToolStripDropDown menu) { }
 
         public virtual void DrawViewportWires(IGH_PreviewArgs args)

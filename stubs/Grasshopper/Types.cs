@@ -73,6 +73,7 @@ namespace Grasshopper.Kernel.Types
     public class GH_Curve : GH_GeometricGoo<Curve> { public GH_Curve() { } public GH_Curve(Curve v) : base(v) { } }
     public class GH_Surface : GH_GeometricGoo<Brep> { public GH_Surface() { } public GH_Surface(Brep v) : base(v) { } public GH_Surface(Surface v) : base(v?.ToBrep()) { } }
     public class GH_Brep : GH_GeometricGoo<Brep> { public GH_Brep() { } public GH_Brep(Brep v) : base(v) { } }
+    public class GH_Extrusion : GH_GeometricGoo<Extrusion> { public GH_Extrusion() { } public GH_Extrusion(Extrusion v) : base(v) { } }
     public class GH_Mesh : GH_GeometricGoo<Mesh> { public GH_Mesh() { } public GH_Mesh(Mesh v) : base(v) { } }
     public class GH_SubD : GH_GeometricGoo<SubD> { public GH_SubD() { } public GH_SubD(SubD v) : base(v) { } }
     public class GH_PointCloud : GH_GeometricGoo<PointCloud> { public GH_PointCloud() { } public GH_PointCloud(PointCloud v) : base(v) { } }
@@ -242,7 +243,12 @@ namespace Grasshopper.Kernel
 
         public static Mesh ToMesh(object s)
         {
-            return s as Mesh;
+            if (s is Mesh m) return m;
+            var b = ToBrep(s);
+            if (b == null) return null;
+            var mesh = new Mesh();
+            foreach (var part in Mesh.CreateFromBrep(b, MeshingParameters.Default)) mesh.Append(part);
+            return mesh;
         }
 
         public static GeometryBase ToGeometry(object s)

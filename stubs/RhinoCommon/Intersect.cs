@@ -2,20 +2,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Rhino.Geometry;
 
 namespace Rhino.Geometry.Intersect
 {
-    public class IntersectionEvent
-    {
-        public bool IsPoint { get; internal set; } = true;
-        public bool IsOverlap => !IsPoint;
-        public Point3d PointA { get; internal set; }
-        public Point3d PointB { get; internal set; }
-        public double ParameterA { get; internal set; }
-        public double ParameterB { get; internal set; }
-    }
-
     public class CurveIntersections : IEnumerable<IntersectionEvent>
     {
         private readonly List<IntersectionEvent> _events;
@@ -33,6 +24,20 @@ namespace Rhino.Geometry
 
     public static class IntersectStandIn
     {
+        /// <summary>A point event of Rhino3dm's own type, its fields set as Rhino sets them.</summary>
+        internal static IntersectionEvent Event(Point3d a, Point3d b, double ta, double tb)
+        {
+            var e = new IntersectionEvent();
+            var t = typeof(IntersectionEvent);
+            const System.Reflection.BindingFlags F = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            t.GetField("m_type", F).SetValue(e, 1);
+            t.GetField("m_A0", F).SetValue(e, a); t.GetField("m_A1", F).SetValue(e, a);
+            t.GetField("m_B0", F).SetValue(e, b); t.GetField("m_B1", F).SetValue(e, b);
+            t.GetField("m_a0", F).SetValue(e, ta); t.GetField("m_a1", F).SetValue(e, ta);
+            t.GetField("m_b0", F).SetValue(e, tb); t.GetField("m_b1", F).SetValue(e, tb);
+            return e;
+        }
+
         extension(Intersection)
         {
             /// <summary>Where the curve crosses the plane: sign changes of the distance, bisected.</summary>
@@ -58,13 +63,49 @@ namespace Rhino.Geometry
                 }
                 return new CurveIntersections(events);
             }
+
+            /// <summary>
+            /// Where two curves meet: pairs of sample segments that come within the tolerance,
+            /// then refined by alternating closest points; one event per crossing.
+            /// </summary>
+            public static CurveIntersections CurveCurve(Curve curveA, Curve curveB, double tolerance, double overlapTolerance)
+            {
+                var ta = CurveStandIn.Samples(curveA); var tb = CurveStandIn.Samples(curveB);
+                var pa = ta.Select(curveA.PointAt).ToArray(); var pb = tb.Select(curveB.PointAt).ToArray();
+                var events = new List<IntersectionEvent>();
+                double tol = Math.Max(tolerance, 1e-9);
+                for (int i = 0; i + 1 < pa.Length; i++)
+                {
+                    var segA = new Line(pa[i], pa[i + 1]);
+                    var boxA = new BoundingBox(new[] { pa[i], pa[i + 1] }); boxA.Inflate(tol + segA.Length);
+                    for (int j = 0; j + 1 < pb.Length; j++)
+                    {
+                        if (!boxA.Contains(pb[j]) && !boxA.Contains(pb[j + 1])) continue;
+                        var segB = new Line(pb[j], pb[j + 1]);
+                        if (!Intersection.LineLine(segA, segB, out double a, out double b, tol, true)) continue;
+                        if (segA.PointAt(a).DistanceTo(segB.PointAt(b)) > tol + 0.5 * (segA.Length + segB.Length)) continue;
+                        double u = ta[i] + a * (ta[i + 1] - ta[i]), v = tb[j] + b * (tb[j + 1] - tb[j]);
+                        for (int k = 0; k < 30; k++)
+                        {
+                            curveB.ClosestPoint(curveA.PointAt(u), out v);
+                            curveA.ClosestPoint(curveB.PointAt(v), out u);
+                        }
+                        Point3d A = curveA.PointAt(u), B = curveB.PointAt(v);
+                        if (A.DistanceTo(B) > tol) continue;
+                        if (events.Any(e => e.PointA.DistanceTo(A) <= tol)) continue;
+                        events.Add(Event(A, B, u, v));
+                    }
+                }
+                events.Sort((x, y) => x.ParameterA.CompareTo(y.ParameterA));
+                return new CurveIntersections(events);
+            }
         }
 
         private static void Add(List<IntersectionEvent> events, Curve c, Plane plane, double t, double tolerance)
         {
             var p = c.PointAt(t);
             if (events.Count > 0 && events[events.Count - 1].PointA.DistanceTo(p) <= Math.Max(tolerance, 1e-9)) return;
-            events.Add(new IntersectionEvent { PointA = p, PointB = plane.ClosestPoint(p), ParameterA = t });
+            events.Add(Event(p, plane.ClosestPoint(p), t, 0));
         }
     }
 }

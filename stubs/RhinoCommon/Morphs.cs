@@ -60,42 +60,15 @@ namespace Rhino.Geometry.Morphs
 
         public override Point3d MorphPoint(Point3d point)
         {
-            double t = ClosestParameter(_from, point);
+            double t = CurveStandIn.ClosestParameter(_from, point);
             _from.PerpendicularFrameAt(t, out Plane f0);
             f0.ClosestParameter(point, out double x, out double y);
             double along = _from.Trim(_from.Domain.T0, t)?.GetLength() ?? 0;
             double len0 = _from.GetLength(), len1 = _to.GetLength();
             double target = _preventStretching ? along : (len0 > 0 ? along / len0 * len1 : 0);
-            double t1 = ParameterAtLength(_to, target);
+            double t1 = CurveStandIn.ParameterAtLength(_to, target);
             _to.PerpendicularFrameAt(t1, out Plane f1);
             return f1.PointAt(x, y);
-        }
-
-        internal static double ClosestParameter(Curve c, Point3d p)
-        {
-            var ts = CurveStandIn.Samples(c);
-            double best = ts.OrderBy(t => c.PointAt(t).DistanceTo(p)).First();
-            double step = (c.Domain.Length) / (ts.Length - 1);
-            for (int k = 0; k < 40; k++)
-            {
-                step *= 0.5;
-                foreach (var cand in new[] { best - step, best + step })
-                    if (c.Domain.IncludesParameter(cand) && c.PointAt(cand).DistanceTo(p) < c.PointAt(best).DistanceTo(p)) best = cand;
-            }
-            return best;
-        }
-
-        internal static double ParameterAtLength(Curve c, double length)
-        {
-            var ts = CurveStandIn.Samples(c);
-            double acc = 0;
-            for (int i = 1; i < ts.Length; i++)
-            {
-                double seg = c.PointAt(ts[i - 1]).DistanceTo(c.PointAt(ts[i]));
-                if (acc + seg >= length) return ts[i - 1] + (seg > 0 ? (length - acc) / seg : 0) * (ts[i] - ts[i - 1]);
-                acc += seg;
-            }
-            return c.Domain.T1;
         }
     }
 }

@@ -61,5 +61,24 @@ namespace Flexibility.Tests
             Assert.Equal(new[] { "{0, 0, 0}", "{1, 0, 0}" }, c.Texts(0));
             Assert.Equal("\fbefore=3\fAfter=2", c.Message);
         }
+
+        [Fact]
+        public void Boolean_toggle_flips_from_its_menu_and_keeps_the_state_in_the_file()
+        {
+            var c = Run.Component("BooleanToggle");
+            Assert.Equal(new object[] { false }, c.Values(0));
+            c.Click("Toggle State");
+            Assert.Equal(new object[] { true }, c.Values(0));
+            var chunk = new GH_IO.Serialization.GH_LooseChunk("c");
+            c.Write(chunk);
+            Assert.True(chunk.GetBoolean("ToggleState"));
+        }
+
+        [Fact]
+        public void Remove_duplicate_line_drops_repeated_and_with_flip_reversed_lines()
+        {
+            var c = Run.Component("RemoveDuplicateLine", "L=line({0,0,0},{1,0,0})|line({0,0,0},{1,0,0})|line({1,0,0},{0,0,0})", "F?=true");
+            Assert.Single(c.Values(0));
+        }
     }
 }

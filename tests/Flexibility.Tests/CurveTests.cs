@@ -68,5 +68,69 @@ namespace Flexibility.Tests
             var spiral = (Curve)Run.Component("SpiralNgon", "len=6.85", "n=2", "Seg=4", "gap=0.08").Values(0).Single();
             Assert.Equal(6.77 + 6.69 + 6.61 + 6.53, spiral.GetLength(), 6);
         }
+
+        [Fact]
+        public void Polygon_angle_gives_inner_and_completing_angles_at_each_corner()
+        {
+            var c = Run.Component("PolygonAngle", "pLine=polyline({0,0,0},{1,0,0},{1,1,0},{0,0,0})");
+            Assert.Equal(new[] { 45.0, 90, 45 }, c.Numbers(0).Select(v => Math.Round(v, 6)));
+            Assert.Equal(new[] { 315.0, 270, 315 }, c.Numbers(1).Select(v => Math.Round(v, 6)));
+        }
+
+        [Fact]
+        public void Array_along_curve_places_copies_of_the_shape_along_the_path()
+        {
+            var copies = Run.Component("Array_along_curve", "S=circle({0,0,0},0.2)", "P=line({0,0,0},{10,0,0})", "n?=3").Values(0).Cast<Curve>().ToList();
+            Assert.Equal(4, copies.Count);
+            Assert.All(copies, k => Assert.Equal(2 * Math.PI * 0.2, k.GetLength(), 3));
+        }
+
+        [Fact]
+        public void Curve_closest_point_finds_points_and_parameters_on_the_curve()
+        {
+            var c = Run.Component("Curve_Closest_Point", "C=line({0,0,0},{10,0,0})", "P={3,2,0}|{11,0,0}");
+            Assert.Equal(new[] { "{3, 0, 0}", "{10, 0, 0}" }, c.Texts(1));
+            Assert.Equal(new[] { 3.0, 10 }, c.Numbers(3).Select(v => Math.Round(v, 9)));
+        }
+
+        [Fact]
+        public void Curve_region_3_finds_the_regions_closed_by_crossing_curves()
+        {
+            var regions = Run.Component("CurveRegion__", "Crves=rectangle({0,0,0},4,4)|rectangle({2,2,0},4,4)").Values(0).Cast<Curve>().ToList();
+            Assert.All(regions, r => Assert.True(r.IsClosed));
+            Assert.Contains(regions, r => Math.Abs(r.GetLength() - 8) < 1e-6);
+        }
+
+        [Fact]
+        public void Fractal_a_grows_the_polyline_by_one_generation()
+        {
+            var c = Run.Component("FractalA", "pline=polyline({0,0,0},{3,0,0},{3,3,0},{0,0,0})", "N=1");
+            var grown = (Curve)c.Values(0).Single();
+            Assert.True(grown.GetLength() > 6 + 3 * Math.Sqrt(2));
+            Assert.Equal("triangular", c.Message);
+        }
+
+        [Fact]
+        public void Shape_rotate_needs_its_centre()
+        {
+            Assert.Contains("Input parameter pts failed to collect data", Run.Component("ShapeRotate").Errors());
+            Assert.NotEmpty(Run.Component("ShapeRotate", "pts={0,0,0}", "n=2").Values(0));
+        }
+
+        [Fact]
+        public void Split_all_curve_splits_each_curve_where_the_others_cross_it()
+        {
+            var pieces = Run.Component("SplitAllCrv", "Crv=rectangle({0,0,0},4,4)|rectangle({2,2,0},4,4)").Values(0).Cast<Curve>().Select(k => Math.Round(k.GetLength(), 6)).ToList();
+            Assert.Equal(new[] { 4.0, 4, 12, 12 }, pieces.OrderBy(v => v));
+        }
+
+        [Fact]
+        public void Sierpinski_fractal_fills_the_pentagon_with_five_smaller_ones()
+        {
+            var curves = Run.Component("sierpinski_Fractal", "R=1", "N?=1").Values(0).Cast<Curve>().ToList();
+            // The outline is the pentagon of radius 1; the five inner pentagons are equal.
+            Assert.Equal(10 * Math.Sin(Math.PI / 5), curves.Last().GetLength(), 6);
+            Assert.Equal(5, curves.Count(k => Math.Abs(k.GetLength() - curves[0].GetLength()) < 1e-9));
+        }
     }
 }

@@ -46,9 +46,7 @@ namespace Flexibility.Tests
         public void Remap_numbers_parallel_menu_item_keeps_the_order_and_is_saved()
         {
             var c = Run.Component("Remap_Numbers", "V=2|4|6|5", "T=0 To 10");
-            var menu = new ContextMenuStrip();
-            c.AppendMenuItems(menu);
-            menu.Items.OfType<ToolStripMenuItem>().First(i => i.Text == "Use Parallel").PerformClick();
+            c.Click("Use Parallel");
             Assert.Equal("Parallel", c.Message);
             Assert.Equal(new[] { 0, 5, 10, 7.5 }, c.Numbers(0));
             var chunk = new GH_LooseChunk("c");
@@ -83,9 +81,7 @@ namespace Flexibility.Tests
         {
             var c = Run.Component("RemapByCurve", "C=line({0,0,0},{10,1,0})", "R=0|5|10");
             Assert.Equal(new[] { 0, 0.5, 1 }, c.Numbers(0).Select(v => Math.Round(v, 6)));
-            var menu = new ContextMenuStrip();
-            c.AppendMenuItems(menu);
-            menu.Items.OfType<ToolStripMenuItem>().First(i => i.Text == "AutoFix").PerformClick();
+            c.Click("AutoFix");
             Assert.StartsWith("Fix: No", c.Message);
             Assert.Equal(new[] { 0, 0.05, 0.1 }, c.Numbers(0).Select(v => Math.Round(v, 6)));
         }

@@ -35,5 +35,21 @@ namespace Flexibility.Tests
             Assert.Equal(2, pieces.Count);
             Assert.All(pieces, b => Assert.Equal(50, b.Diagonal.X * b.Diagonal.Y, 6));
         }
+
+        [Fact]
+        public void Move_2_point_moves_the_geometry_by_the_vector_between_the_points_times_amplitude()
+        {
+            Assert.Equal("{2, 1, 1}", Run.Component("Move2Point", "G*={1,1,1}", "Pt1={0,0,0}", "Pt2={1,0,0}").Texts(0).Single());
+            var moved = (Curve)Run.Component("Move2Point", "G*=line({0,0,0},{1,1,0})", "Pt1={0,0,0}", "Pt2={0,0,2}", "amp=2", "ut=true").Values(0).Single();
+            Assert.Equal(new Point3d(0, 0, 2), moved.PointAtStart);
+        }
+
+        [Fact]
+        public void IsoTrim_mesh_splits_the_faces_near_the_attractor()
+        {
+            var mesh = (Mesh)Run.Component("isoTrim_Mesh_by_Geometry", "M=surface({0,0,0},{10,0,0},{10,10,0},{0,10,0})", "L=1", "R=0 To 5", "A={0,0,0}").Values(0).Single();
+            // 20 of the 100 unit quads have their centres within 5 of the origin; each becomes four.
+            Assert.Equal(100 + 20 * 3, mesh.Faces.Count);
+        }
     }
 }

@@ -11,7 +11,7 @@ using Rhino.Geometry.Collections;
 using Rhino.Geometry.Intersect;
 using static Rhino.Geometry.Intersect.Intersection;
 
-namespace Flexibility.Intersection
+namespace Flexibility.Intersections
 {
     public class Collision_Intersect_Group : GH_Component
     {

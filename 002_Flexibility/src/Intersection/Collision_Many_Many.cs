@@ -10,7 +10,7 @@ using Flexibility.Properties;
 using System.Drawing;
 using GH_IO.Serialization;
 
-namespace Flexibility.Intersection
+namespace Flexibility.Intersections
 {
     /// <summary>
     /// Collides mixed geometry either all against all within the first list, or, when the second

@@ -10,7 +10,7 @@ using System.Windows.Forms;
 using Flexibility.Properties;
 using System.Drawing;
 
-namespace Flexibility.Intersection
+namespace Flexibility.Intersections
 {
     /// <summary>
     /// Kept hidden for existing documents; tests every pair in one list of breps against each

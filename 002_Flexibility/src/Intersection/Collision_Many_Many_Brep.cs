@@ -10,7 +10,7 @@ using System.Collections.Concurrent;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace Flexibility.Intersection
+namespace Flexibility.Intersections
 {
     /// <summary>
     /// Sorts Breps into those that intersect at least one other Brep in the same list and those

@@ -14,7 +14,7 @@ using Rhino;
 using Rhino.Geometry;
 using Rhino.Geometry.Intersect;
 
-namespace Flexibility.Intersection
+namespace Flexibility.Intersections
 {
     /// <summary>
     /// Flexibility(Plugin) single method for brep set collision detection

@@ -10,7 +10,7 @@ using Rhino;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 
-namespace Flexibility.Intersection
+namespace Flexibility.Intersections
 {
     /// <summary>
     /// Sorts each Brep of the first list by whether it touches any Brep of the second list.

@@ -11,7 +11,7 @@ using Rhino.Geometry;
 using System;
 using System.Runtime.CompilerServices;
 
-namespace Flexibility.Intersection
+namespace Flexibility.Intersections
 {
     // Tests for intersections between lists of curves
     public class Collision_Many_Many_Curve_Custom : GH_Component

@@ -10,7 +10,7 @@ using Rhino.Geometry;
 using System.Drawing;
 using System.Collections.Concurrent;
 
-namespace Flexibility.Intersection
+namespace Flexibility.Intersections
 {
     /// <summary>
     /// Hidden component that collides every curve in one list against every other curve and splits

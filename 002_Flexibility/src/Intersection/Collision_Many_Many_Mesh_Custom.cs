@@ -9,7 +9,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Rhino;
 
-namespace Flexibility.Intersection
+namespace Flexibility.Intersections
 {
     public class Collision_Many_Many_Mesh_Custom : GH_Component
     {

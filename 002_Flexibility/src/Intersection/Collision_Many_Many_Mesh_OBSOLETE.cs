@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Flexibility.Properties;
 
-namespace Flexibility.Intersection
+namespace Flexibility.Intersections
 {
     /// <summary>
     /// Kept hidden for existing documents; tests every pair in one list of meshes against each

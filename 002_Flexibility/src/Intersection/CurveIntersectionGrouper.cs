@@ -7,7 +7,7 @@ using Rhino.Geometry;
 using Grasshopper;
 using Grasshopper.Kernel.Data;
 
-namespace Flexibility.Intersection
+namespace Flexibility.Intersections
 {
     /// <summary>
     /// The result groups are the connected components of the "crosses" relation.

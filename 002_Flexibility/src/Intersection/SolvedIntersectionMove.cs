@@ -10,7 +10,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 
-namespace Flexibility.Intersection
+namespace Flexibility.Intersections
 {
     public class SolvedIntersectionMove : GH_Component
     {

@@ -10,7 +10,7 @@ using Grasshopper.Kernel.Parameters;
 using System.Drawing;
 using System.Globalization;
 using Grasshopper.Kernel.Special;
-using static Flexibility.IntersectionDifferenceFastter;
+using static Flexibility.IntersectionDifferenceFastter.TrimByRegions;
 using System.Threading.Tasks;
 
 namespace Flexibility.curve
