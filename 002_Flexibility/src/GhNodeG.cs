@@ -11,7 +11,6 @@ using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Parameters;
 using Rhino;
 using Rhino.Geometry;
-using Rhino.UI;
 using Rhino.NodeInCode;
 
 namespace Flexibility

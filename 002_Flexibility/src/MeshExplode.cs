@@ -6,8 +6,6 @@ using System.Drawing;
 using Rhino;
 using Rhino.Geometry;
 using Rhino.Geometry.Collections;
-using Rhino.Input;
-using Rhino.Input.Custom;
 
 using Grasshopper;
 using Grasshopper.Kernel.Data;

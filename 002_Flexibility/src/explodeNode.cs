@@ -7,8 +7,6 @@ using Grasshopper.Kernel.Types;
 using Rhino;
 using Rhino.Geometry;
 using Rhino.Geometry.Collections;
-using Rhino.Input;
-using Rhino.Input.Custom;
 using Rhino.NodeInCode;
 
 namespace Flexibility

@@ -3,8 +3,6 @@ using System;
 using Rhino;
 using Rhino.Geometry;
 using Rhino.Geometry.Collections;
-using Rhino.Input;
-using Rhino.Input.Custom;
 
 using Grasshopper;
 using Grasshopper.Kernel.Data;

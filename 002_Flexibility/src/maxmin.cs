@@ -5,8 +5,6 @@ using System.Linq;
 using Rhino;
 using Rhino.Geometry;
 using Rhino.Geometry.Collections;
-using Rhino.Input;
-using Rhino.Input.Custom;
 
 using Grasshopper;
 using Grasshopper.Kernel.Data;

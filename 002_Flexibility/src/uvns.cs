@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Grasshopper.Kernel;
-using Grasshopper.Kernel.Geometry;
 using KangarooSolver;
 using Rhino;
 using Rhino.Geometry;
-using Rhino.Input;
-using Rhino.Input.Custom;
 using Rhino.Geometry.Intersect;
 using Rhino.Render;
 

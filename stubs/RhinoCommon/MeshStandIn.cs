@@ -1,35 +1,227 @@
 // Stand-in for RhinoCommon mesh members that Rhino3dm lacks: meshes from surfaces by sampling a
 // grid of each face's surface (trims are not followed: the simplified form).
+using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Rhino.Geometry
 {
     public static class MeshStandIn
     {
-        extension(Mesh)
+        private static MeshFace Reversed(MeshFace f) => f.IsQuad ? new MeshFace(f.A, f.D, f.C, f.B) : new MeshFace(f.A, f.C, f.B);
+        private static double Cross(Point2d a, Point2d b, Point2d c) => (b.X - a.X) * (c.Y - a.Y) - (b.Y - a.Y) * (c.X - a.X);
+        private static bool Inside(Point2d p, Point2d a, Point2d b, Point2d c) => Cross(a, b, p) >= 0 && Cross(b, c, p) >= 0 && Cross(c, a, p) >= 0;
+
+        /// <summary>
+        /// Grid cells across a face in one direction: one for a planar face, else enough that the
+        /// normal turns by at most the grid angle (20 degrees unless set) from cell to cell, and no
+        /// cell is longer than the maximum edge length (when set).
+        /// </summary>
+        private static int GridCount(BrepFace face, int dir, MeshingParameters mp)
         {
+            if (face.IsPlanar()) return Math.Max(1, mp.GridMinCount);
+            double angle = mp.GridAngle > 0 ? mp.GridAngle : Math.PI / 9, turn = 0, length = 0;
+            Interval d = face.Domain(dir), o = face.Domain(1 - dir);
+            Func<double, Point3d> at = t => dir == 0 ? face.PointAt(t, o.Mid) : face.PointAt(o.Mid, t);
+            Func<double, Vector3d> normal = t => dir == 0 ? face.NormalAt(t, o.Mid) : face.NormalAt(o.Mid, t);
+            for (int i = 0; i < 32; i++)
+            {
+                double t0 = d.ParameterAt(i / 32.0), t1 = d.ParameterAt((i + 1) / 32.0);
+                turn += Vector3d.VectorAngle(normal(t0), normal(t1));
+                length += at(t0).DistanceTo(at(t1));
+            }
+            int n = (int)Math.Ceiling(turn / angle);
+            if (mp.MaximumEdgeLength > 0) n = Math.Max(n, (int)Math.Ceiling(length / mp.MaximumEdgeLength));
+            return Math.Max(Math.Max(1, mp.GridMinCount), Math.Min(n, mp.GridMaxCount > 0 ? mp.GridMaxCount : 256));
+        }
+
+        /// <summary>A new mesh of the given faces, with only the vertices they use.</summary>
+        internal static Mesh Extract(Mesh mesh, List<int> faces)
+        {
+            var result = new Mesh(); var map = new Dictionary<int, int>();
+            Func<int, int> v = i => { if (!map.TryGetValue(i, out int j)) { j = result.Vertices.Add(mesh.Vertices[i]); map[i] = j; } return j; };
+            foreach (var i in faces)
+            {
+                var f = mesh.Faces[i];
+                if (f.IsQuad) result.Faces.AddFace(v(f.A), v(f.B), v(f.C), v(f.D)); else result.Faces.AddFace(v(f.A), v(f.B), v(f.C));
+            }
+            result.RebuildNormals();
+            return result;
+        }
+
+        /// <summary>
+        /// Gives each corner of each face its vertex again: faces around a point share one copy
+        /// unless a split edge lies between them.
+        /// </summary>
+        private static void Resplit(Mesh mesh, HashSet<int> splitEdges)
+        {
+            var topo = mesh.TopologyEdges; var tv = mesh.TopologyVertices;
+            var faces = Enumerable.Range(0, mesh.Faces.Count).Select(i => mesh.Faces[i]).ToList();
+            var parent = new Dictionary<(int, int), (int, int)>();
+            Func<(int, int), (int, int)> find = null;
+            find = k => { if (!parent.TryGetValue(k, out var p)) return parent[k] = k; return p.Equals(k) ? k : (parent[k] = find(p)); };
+            for (int e = 0; e < topo.Count; e++)
+            {
+                var con = topo.GetConnectedFaces(e);
+                if (con.Length != 2 || splitEdges.Contains(e)) continue;
+                var ends = topo.GetTopologyVertices(e);
+                foreach (int t in new[] { ends.I, ends.J }) parent[find((con[1], t))] = find((con[0], t));
+            }
+            var ids = new Dictionary<(int, int), int>();
+            var points = new List<Point3d>();
+            Func<int, int, int> corner = (f, v) =>
+            {
+                int t = tv.TopologyVertexIndex(v);
+                var root = find((f, t));
+                if (!ids.TryGetValue(root, out int id)) { id = points.Count; points.Add(new Point3d(tv[t])); ids[root] = id; }
+                return id;
+            };
+            var rebuilt = faces.Select((f, i) => f.IsQuad ? new MeshFace(corner(i, f.A), corner(i, f.B), corner(i, f.C), corner(i, f.D)) : new MeshFace(corner(i, f.A), corner(i, f.B), corner(i, f.C))).ToList();
+            mesh.Faces.Clear(); mesh.Vertices.Clear(); mesh.Normals.Clear();
+            foreach (var p in points) mesh.Vertices.Add(p);
+            foreach (var f in rebuilt) mesh.Faces.AddFace(f);
+        }
+
+        extension(Mesh mesh)
+        {
+            /// <summary>Face and vertex normals computed anew from the faces.</summary>
+            public bool RebuildNormals()
+            {
+                mesh.Normals.Clear();
+                mesh.FaceNormals.ComputeFaceNormals();
+                return mesh.Normals.ComputeNormals();
+            }
+
+            /// <summary>
+            /// Turns faces so that neighbours agree (a shared edge runs opposite ways in the two),
+            /// spreading from the first face of each piece; returns how many were turned.
+            /// </summary>
+            public int UnifyNormals()
+            {
+                var faces = mesh.Faces; var topo = mesh.TopologyEdges;
+                var seen = new bool[faces.Count]; int flipped = 0;
+                for (int start = 0; start < faces.Count; start++)
+                {
+                    if (seen[start]) continue;
+                    seen[start] = true;
+                    var queue = new Queue<int>(); queue.Enqueue(start);
+                    while (queue.Count > 0)
+                    {
+                        int f = queue.Dequeue();
+                        foreach (int e in topo.GetEdgesForFace(f))
+                        {
+                            var con = topo.GetConnectedFaces(e, out bool[] same);
+                            if (con.Length != 2) continue;
+                            int k = con[0] == f ? 1 : 0, g = con[k];
+                            if (seen[g]) continue;
+                            seen[g] = true;
+                            if (same[0] == same[1]) { faces.SetFace(g, Reversed(faces[g])); flipped++; }
+                            queue.Enqueue(g);
+                        }
+                    }
+                }
+                if (flipped > 0) mesh.RebuildNormals();
+                return flipped;
+            }
+
+            /// <summary>Splits the vertices along every edge whose faces meet at more than the angle.</summary>
+            public bool Unweld(double angleToleranceRadians, bool modifyNormals)
+            {
+                var topo = mesh.TopologyEdges;
+                mesh.FaceNormals.ComputeFaceNormals();
+                var sharp = new HashSet<int>();
+                for (int e = 0; e < topo.Count; e++)
+                {
+                    var con = topo.GetConnectedFaces(e);
+                    if (con.Length == 2 && Vector3d.VectorAngle(mesh.FaceNormals[con[0]], mesh.FaceNormals[con[1]]) > angleToleranceRadians) sharp.Add(e);
+                }
+                Resplit(mesh, sharp);
+                if (modifyNormals) mesh.RebuildNormals();
+                return true;
+            }
+
+            /// <summary>Joins coincident vertices, then splits again where faces meet at more than the angle.</summary>
+            public void Weld(double angleToleranceRadians)
+            {
+                mesh.Vertices.CombineIdentical(true, true);
+                mesh.Unweld(angleToleranceRadians, true);
+            }
+
+            /// <summary>The pieces that share no vertex index.</summary>
+            public Mesh[] ExplodeAtUnweldedEdges()
+            {
+                var parent = Enumerable.Range(0, mesh.Vertices.Count).ToArray();
+                Func<int, int> find = null; find = i => parent[i] == i ? i : (parent[i] = find(parent[i]));
+                foreach (var f in mesh.Faces) { parent[find(f.B)] = find(f.A); parent[find(f.C)] = find(f.A); parent[find(f.D)] = find(f.A); }
+                return Enumerable.Range(0, mesh.Faces.Count).GroupBy(i => find(mesh.Faces[i].A))
+                    .Select(g => Extract(mesh, g.ToList())).ToArray();
+            }
+
+            /// <summary>The naked edges chained into polylines.</summary>
+            public Polyline[] GetNakedEdges()
+            {
+                var topo = mesh.TopologyEdges;
+                var segments = Enumerable.Range(0, topo.Count).Where(e => topo.GetConnectedFaces(e).Length == 1).Select(topo.EdgeLine).ToList();
+                if (segments.Count == 0) return null;
+                var curves = Curve.JoinCurves(segments.Select(l => new LineCurve(l)), 1e-9);
+                return curves.Select(c => { c.TryGetPolyline(out Polyline pl); return pl; }).Where(pl => pl != null).ToArray();
+            }
+
+            /// <summary>A closed polyline filled with triangles, ear by ear, in its best-fit plane.</summary>
+            public static Mesh CreateFromClosedPolyline(Polyline polyline)
+            {
+                if (polyline == null || !polyline.IsClosed || polyline.Count < 4) return null;
+                var pts = polyline.Take(polyline.Count - 1).ToList();
+                var normal = new Vector3d();
+                for (int i = 0; i < pts.Count; i++) { var a = pts[i]; var b = pts[(i + 1) % pts.Count]; normal += new Vector3d((a.Y - b.Y) * (a.Z + b.Z), (a.Z - b.Z) * (a.X + b.X), (a.X - b.X) * (a.Y + b.Y)); }
+                var plane = new Plane(new Point3d(pts.Aggregate(new Vector3d(), (acc, p) => acc + new Vector3d(p)) / pts.Count), normal);
+                var uv = pts.Select(p => { plane.ClosestParameter(p, out double u, out double v); return new Point2d(u, v); }).ToList();
+                double area = 0;
+                for (int i = 0; i < uv.Count; i++) { var a = uv[i]; var b = uv[(i + 1) % uv.Count]; area += a.X * b.Y - b.X * a.Y; }
+                var result = new Mesh();
+                foreach (var p in pts) result.Vertices.Add(p);
+                var idx = Enumerable.Range(0, pts.Count).ToList();
+                if (area < 0) idx.Reverse();
+                while (idx.Count > 3)
+                {
+                    bool cut = false;
+                    for (int i = 0; i < idx.Count && !cut; i++)
+                    {
+                        int a = idx[(i + idx.Count - 1) % idx.Count], b = idx[i], c = idx[(i + 1) % idx.Count];
+                        if (Cross(uv[a], uv[b], uv[c]) <= 0) continue;
+                        if (idx.Any(k => k != a && k != b && k != c && Inside(uv[k], uv[a], uv[b], uv[c]))) continue;
+                        result.Faces.AddFace(a, b, c); idx.RemoveAt(i); cut = true;
+                    }
+                    if (!cut) break;
+                }
+                if (idx.Count == 3) result.Faces.AddFace(idx[0], idx[1], idx[2]);
+                result.RebuildNormals();
+                return result;
+            }
+
             /// <summary>One mesh per face: a grid of quads over the face's surface.</summary>
             public static Mesh[] CreateFromBrep(Brep brep, MeshingParameters meshingParameters)
             {
                 var result = new List<Mesh>();
                 foreach (var face in brep.Faces)
                 {
-                    const int n = 10;
-                    var mesh = new Mesh();
+                    var mp = meshingParameters ?? MeshingParameters.Default;
+                    int nu = GridCount(face, 0, mp), nv = GridCount(face, 1, mp);
+                    var m = new Mesh();
                     Interval u = face.Domain(0), v = face.Domain(1);
-                    for (int i = 0; i <= n; i++)
-                        for (int j = 0; j <= n; j++)
-                            mesh.Vertices.Add(face.PointAt(u.ParameterAt((double)i / n), v.ParameterAt((double)j / n)));
-                    for (int i = 0; i < n; i++)
-                        for (int j = 0; j < n; j++)
+                    for (int i = 0; i <= nu; i++)
+                        for (int j = 0; j <= nv; j++)
+                            m.Vertices.Add(face.PointAt(u.ParameterAt((double)i / nu), v.ParameterAt((double)j / nv)));
+                    for (int i = 0; i < nu; i++)
+                        for (int j = 0; j < nv; j++)
                         {
-                            int a = i * (n + 1) + j;
-                            if (face.OrientationIsReversed) mesh.Faces.AddFace(a, a + 1, a + n + 2, a + n + 1);
-                            else mesh.Faces.AddFace(a, a + n + 1, a + n + 2, a + 1);
+                            int a = i * (nv + 1) + j;
+                            if (face.OrientationIsReversed) m.Faces.AddFace(a, a + 1, a + nv + 2, a + nv + 1);
+                            else m.Faces.AddFace(a, a + nv + 1, a + nv + 2, a + 1);
                         }
-                    mesh.Vertices.CombineIdentical(true, true);
-                    mesh.Normals.ComputeNormals();
-                    result.Add(mesh);
+                    m.Vertices.CombineIdentical(true, true);
+                    m.Normals.ComputeNormals();
+                    result.Add(m);
                 }
                 return result.ToArray();
             }

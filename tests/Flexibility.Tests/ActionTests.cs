@@ -80,5 +80,21 @@ namespace Flexibility.Tests
             var c = Run.Component("RemoveDuplicateLine", "L=line({0,0,0},{1,0,0})|line({0,0,0},{1,0,0})|line({1,0,0},{0,0,0})", "F?=true");
             Assert.Single(c.Values(0));
         }
+
+        [Fact]
+        public void Point_cloud_holds_the_points()
+        {
+            var cloud = (Rhino.Geometry.PointCloud)Run.Component("PointCloud", "Pts={0,0,0}|{1,2,3}").Values(0).Single();
+            Assert.Equal(2, cloud.Count);
+            Assert.Equal(new Rhino.Geometry.Point3d(1, 2, 3), cloud[1].Location);
+        }
+
+        [Fact]
+        public void Sel_duplicate_latches_and_runs_the_macro_when_rhino_is_idle()
+        {
+            Assert.Equal("Executing... (latched)", Run.Component("selDuplicate", "selDuplicate=true", "D=60").Texts(0).Single());
+            Rhino.RhinoApp.RaiseIdle();
+            Assert.Contains("SelDup _Pause _Delete _Enter", Rhino.RhinoApp.Scripts);
+        }
     }
 }

@@ -13,5 +13,58 @@ namespace Flexibility.Tests
             Assert.True(mesh.Faces.Count >= 6);
             Assert.True(mesh.IsValid);
         }
+
+        private const string Box = "box({0,0,0},{1,1,1})";
+
+        [Fact]
+        public void Brep_to_mesh_gives_a_mesh_per_face_finer_where_the_face_curves()
+        {
+            Assert.Equal(6, Run.Component("Brep_To_Mesh", "B =" + Box).Values(0).Count);
+            var sphere = (Mesh)Run.Component("Brep_To_Mesh", "B =sphere({0,0,0},1)").Values(0).Single();
+            // 20 degrees a cell: 18 cells round, 9 from pole to pole.
+            Assert.Equal(18 * 9, sphere.Faces.Count);
+        }
+
+        [Fact]
+        public void Mesh_explode_fast_gives_one_mesh_per_face()
+        {
+            var pieces = Run.Component("MeshExplode_Fast", "Mesh=" + Box).Values(0).Cast<Mesh>().ToList();
+            Assert.Equal(6, pieces.Count);
+            Assert.All(pieces, p => Assert.Equal(1, p.Faces.Count));
+        }
+
+        [Fact]
+        public void Mesh_explode_info_gives_the_normal_centre_and_corners_of_a_face()
+        {
+            var c = Run.Component("Mesh_ExplodeInfo", "M=" + Box, "indx=0");
+            Assert.Equal("{0, -1, 0}", c.Texts(0).Single());
+            Assert.Equal("{0.5, 0, 0.5}", c.Texts(1).Single());
+            Assert.Equal(4, c.Values(2).Count);
+        }
+
+        [Fact]
+        public void Mesh_explode_plus_lists_faces_edges_and_no_naked_edges_of_a_closed_box()
+        {
+            var c = Run.Component("Mesh_Explode_", "M=" + Box);
+            Assert.Equal(6, c.Values(2).Count);
+            Assert.Equal(12, c.Values(3).Count);
+            Assert.Empty(c.Values(4));
+            Assert.Equal(6, c.Values(5).Count);
+        }
+
+        [Fact]
+        public void Rebuild_normal_mesh_points_the_normals_out_of_a_closed_box()
+        {
+            var mesh = (Mesh)Run.Component("RebuildNormalMesh", "M=" + Box, "UN?=true").Values(0).Single();
+            var centre = new Point3d(0.5, 0.5, 0.5);
+            Assert.All(Enumerable.Range(0, mesh.Faces.Count), f => Assert.True(mesh.FaceNormals[f] * (mesh.Faces.GetFaceCenter(f) - centre) > 0));
+        }
+
+        [Fact]
+        public void Unweld_mesh_splits_at_edges_sharper_than_the_angle()
+        {
+            Assert.Equal(6, Run.Component("Unweld_Mesh_", "M=" + Box, "AngleD=30", "Exp?=true").Values(0).Count);
+            Assert.Single(Run.Component("Unweld_Mesh_", "M=sphere({0,0,0},1)", "AngleD=30", "Exp?=true").Values(0));
+        }
     }
 }

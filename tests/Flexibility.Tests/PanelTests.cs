@@ -47,9 +47,10 @@ namespace Flexibility.Tests
         [Fact]
         public void IsoTrim_mesh_splits_the_faces_near_the_attractor()
         {
-            var mesh = (Mesh)Run.Component("isoTrim_Mesh_by_Geometry", "M=surface({0,0,0},{10,0,0},{10,10,0},{0,10,0})", "L=1", "R=0 To 5", "A={0,0,0}").Values(0).Single();
-            // 20 of the 100 unit quads have their centres within 5 of the origin; each becomes four.
-            Assert.Equal(100 + 20 * 3, mesh.Faces.Count);
+            const string square = "M=surface({0,0,0},{10,0,0},{10,10,0},{0,10,0})";
+            // The square meshes to one quad, its centre 7.07 from the attractor: split within 10, kept within 5.
+            Assert.Equal(4, ((Mesh)Run.Component("isoTrim_Mesh_by_Geometry", square, "L=1", "R=0 To 10", "A={0,0,0}").Values(0).Single()).Faces.Count);
+            Assert.Equal(1, ((Mesh)Run.Component("isoTrim_Mesh_by_Geometry", square, "L=1", "R=0 To 5", "A={0,0,0}").Values(0).Single()).Faces.Count);
         }
     }
 }

@@ -31,5 +31,12 @@ namespace Flexibility.Tests
             Assert.Equal(new object[] { true, false, false }, Run.Component("SubdTagDispatch", "SubdTag=crease|Crease|smooth", "m=0").Values(0));
             Assert.Equal(new object[] { false, false, true }, Run.Component("SubdTagDispatch", "SubdTag=crease|Crease|smooth", "m=7").Values(0));
         }
+
+        [Fact]
+        public void Subd_vertex_transform_moves_the_vertex_with_the_id()
+        {
+            var subd = (SubD)Run.Component("SubD_Vertex_Transform", Cylinder, "Pts={0,0,5}", "indx=1").Values(0).Single();
+            Assert.Equal(new Point3d(0, 0, 5), subd.Vertices.Find(1).ControlNetPoint);
+        }
     }
 }

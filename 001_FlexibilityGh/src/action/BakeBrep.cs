@@ -1,6 +1,5 @@
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
-using Rhino.Commands;
 using Rhino.Geometry;
 using Rhino.Geometry.Intersect;
 using System;

@@ -5,7 +5,6 @@ using Grasshopper.Kernel;
 using Rhino.Geometry;
 using Rhino.DocObjects;
 using Grasshopper.Kernel.Types;
-using Rhino.DocObjects.Tables;
 using Rhino;
 using Rhino.Display;
 

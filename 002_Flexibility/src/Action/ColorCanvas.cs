@@ -7,7 +7,6 @@ using Grasshopper;
 using Grasshopper.GUI;
 using Grasshopper.GUI.Canvas;
 using Grasshopper.Kernel;
-using Grasshopper.Kernel.Exceptions;
 using Grasshopper.Kernel.Types;
 
 using Rhino.Geometry;

@@ -1,6 +1,5 @@
 using Grasshopper.Kernel.Parameters;
 using Rhino.DocObjects;
-using Rhino.DocObjects.Tables;
 using Rhino.Geometry;
 using Rhino.NodeInCode;
 using System;

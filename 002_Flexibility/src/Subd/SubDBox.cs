@@ -2,7 +2,6 @@ using System;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
 using Rhino.Collections;
-using Grasshopper.Kernel.Geometry.Delaunay;
 using Rhino.Geometry.Collections;
 using Grasshopper.Kernel.Types;
 using Grasshopper;

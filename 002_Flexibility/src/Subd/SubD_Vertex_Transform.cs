@@ -5,7 +5,6 @@ using Flexibility.Properties;
 using System.Collections.Generic;
 using System.Linq;
 using GH_IO.Serialization;
-using Grasshopper.Kernel.Types.Transforms;
 using System.Drawing;
 
 namespace Flexibility.Subd

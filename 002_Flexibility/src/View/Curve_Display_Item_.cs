@@ -11,7 +11,6 @@ using Flexibility.arch.Items;
 using Grasshopper.Kernel.Parameters;
 using System.Security.AccessControl;
 using Rhino.DocObjects;
-using Rhino.DocObjects.Tables;
 
 namespace Flexibility.View
 {

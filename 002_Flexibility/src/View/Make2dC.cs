@@ -20,7 +20,6 @@ using Rhino.NodeInCode;
 using Rhino.Runtime;
 using Rhino.Runtime.InteropWrappers;
 using System.Collections;
-using Rhino.Input.Custom;
 using Rhino.Geometry.Intersect;
 using Rhino.DocObjects;
 using Flexibility.Properties;

@@ -3,7 +3,6 @@ using Rhino.Geometry;
 using Grasshopper.Kernel;
 using GH = Grasshopper;
 using System.Linq;
-using Grasshopper.Kernel.Geometry;
 using Rhino.Geometry.Intersect;
 using System;
 using Rhino.DocObjects;

@@ -7,7 +7,6 @@ using Grasshopper.Kernel.Types;
 using Rhino.Geometry;
 using Rhino.Display;
 using Grasshopper.GUI;
-using Grasshopper.Kernel.Types.Transforms;
 using Rhino.Collections;
 
 

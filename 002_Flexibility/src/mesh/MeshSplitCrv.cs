@@ -8,10 +8,6 @@ using System.Windows.Forms;
 using Grasshopper;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
-using Grasshopper.Kernel.Geometry;
-using Grasshopper.Kernel.Geometry.Delaunay;
-using Grasshopper.Kernel.Geometry.SpatialTrees;
-using Grasshopper.Kernel.Geometry.Voronoi;
 using Grasshopper.Kernel.Types;
 
 using Rhino;

@@ -8,7 +8,6 @@ using Rhino.Geometry.Collections;
 using Grasshopper;
 using Grasshopper.Kernel.Data;
 using System.Linq;
-using Grasshopper.Kernel.Geometry.Delaunay;
 
 
 namespace Flexibility.mesh

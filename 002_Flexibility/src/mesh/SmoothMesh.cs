@@ -5,13 +5,9 @@ using Grasshopper.Kernel;
 using Rhino.Geometry;
 using Grasshopper.Kernel.Data;
 using Rhino;
-using Rhino.Commands;
 using Rhino.Display;
 using Rhino.DocObjects;
-using Rhino.Input;
-using Rhino.Input.Custom;
 using Rhino.DocObjects.Custom;
-using Rhino.UI;
 using Grasshopper.Kernel.Types;
 
 namespace Flexibility.mesh

@@ -12,8 +12,6 @@ using Rhino.Collections;
 using Rhino.Geometry.Collections;
 
 using Grasshopper;
-using Grasshopper.Kernel.Geometry;
-using Grasshopper.Kernel.Geometry.Delaunay;
 
 using System.Windows.Forms;
 

@@ -13,7 +13,6 @@ using Grasshopper.Kernel.Types;
 using Rhino.NodeInCode ;
 using Grasshopper.Kernel.Parameters;
 using System.Net.Configuration;
-using Grasshopper.Getters;
 namespace Flexibility.Panel
 {
     public class Isorim_Voronoi : GH_Component

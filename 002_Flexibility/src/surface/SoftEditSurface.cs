@@ -13,7 +13,6 @@ using Grasshopper.Kernel.Parameters;
 using Grasshopper.GUI.Canvas;
 using Grasshopper;
 using System.Windows.Forms;
-using GH_IO.Types;
 using System.Runtime.CompilerServices;
 
 

@@ -10,7 +10,6 @@ using Rhino.Geometry;
 using Grasshopper.Kernel.Parameters;
 using Flexibility.Properties;
 using Grasshopper.Kernel.Data;
-using Grasshopper.Kernel.Geometry;
 using Rhino;
 
 namespace Flexibility.surface
