@@ -125,6 +125,28 @@ namespace Rhino.Geometry
                 return curveA.TangentAt(curveA.Domain.Mid) * curveB.TangentAt(curveB.Domain.Mid) >= 0;
             }
 
+            /// <summary>
+            /// Where a point lies against a closed planar curve, seen in the plane: on it (within
+            /// the tolerance), inside or outside by the winding of the curve's samples around it.
+            /// </summary>
+            public PointContainment Contains(Point3d testPoint, Plane plane, double tolerance)
+            {
+                if (!curve.IsClosed) return PointContainment.Unset;
+                var pts = Samples(curve).Select(t => { plane.ClosestParameter(curve.PointAt(t), out double x, out double y); return new Point2d(x, y); }).ToList();
+                plane.ClosestParameter(testPoint, out double px, out double py);
+                var p = new Point2d(px, py);
+                double winding = 0;
+                for (int i = 0; i + 1 < pts.Count; i++)
+                {
+                    var a = pts[i]; var b = pts[i + 1];
+                    var ab = b - a; double len2 = ab.X * ab.X + ab.Y * ab.Y;
+                    double s = len2 > 0 ? Math.Max(0, Math.Min(1, ((p.X - a.X) * ab.X + (p.Y - a.Y) * ab.Y) / len2)) : 0;
+                    if (new Point2d(a.X + s * ab.X, a.Y + s * ab.Y).DistanceTo(p) <= tolerance) return PointContainment.Coincident;
+                    winding += Math.Atan2((a.X - p.X) * (b.Y - p.Y) - (a.Y - p.Y) * (b.X - p.X), (a.X - p.X) * (b.X - p.X) + (a.Y - p.Y) * (b.Y - p.Y));
+                }
+                return Math.Abs(winding) > Math.PI ? PointContainment.Inside : PointContainment.Outside;
+            }
+
             /// <summary>The plane through the point at t whose normal is the curve's tangent.</summary>
             public bool PerpendicularFrameAt(double t, out Plane plane)
             {

@@ -9,6 +9,18 @@ namespace Rhino.Geometry
     public static class MeshStandIn
     {
         private static MeshFace Reversed(MeshFace f) => f.IsQuad ? new MeshFace(f.A, f.D, f.C, f.B) : new MeshFace(f.A, f.C, f.B);
+        /// <summary>The nearest point of a triangle: inside it, else on the nearest edge.</summary>
+        private static Point3d TriangleClosest(Point3d p, Point3d a, Point3d b, Point3d c)
+        {
+            var plane = new Plane(a, b, c);
+            if (plane.IsValid)
+            {
+                var q = plane.ClosestPoint(p);
+                if (Vector3d.CrossProduct(b - a, q - a) * plane.Normal >= 0 && Vector3d.CrossProduct(c - b, q - b) * plane.Normal >= 0 && Vector3d.CrossProduct(a - c, q - c) * plane.Normal >= 0) return q;
+            }
+            return new[] { new Line(a, b), new Line(b, c), new Line(c, a) }.Select(l => l.ClosestPoint(p, true)).OrderBy(q => q.DistanceTo(p)).First();
+        }
+
         private static double Cross(Point2d a, Point2d b, Point2d c) => (b.X - a.X) * (c.Y - a.Y) - (b.Y - a.Y) * (c.X - a.X);
         private static bool Inside(Point2d p, Point2d a, Point2d b, Point2d c) => Cross(a, b, p) >= 0 && Cross(b, c, p) >= 0 && Cross(c, a, p) >= 0;
 
@@ -84,6 +96,22 @@ namespace Rhino.Geometry
 
         extension(Mesh mesh)
         {
+            /// <summary>The mesh point nearest the given one, over all its triangles.</summary>
+            public Point3d ClosestPoint(Point3d testPoint)
+            {
+                var best = Point3d.Unset;
+                foreach (var f in mesh.Faces)
+                {
+                    var tris = f.IsQuad ? new[] { new[] { f.A, f.B, f.C }, new[] { f.A, f.C, f.D } } : new[] { new[] { f.A, f.B, f.C } };
+                    foreach (var t in tris)
+                    {
+                        var q = TriangleClosest(testPoint, mesh.Vertices[t[0]], mesh.Vertices[t[1]], mesh.Vertices[t[2]]);
+                        if (!best.IsValid || q.DistanceTo(testPoint) < best.DistanceTo(testPoint)) best = q;
+                    }
+                }
+                return best;
+            }
+
             /// <summary>Face and vertex normals computed anew from the faces.</summary>
             public bool RebuildNormals()
             {

@@ -132,5 +132,37 @@ namespace Flexibility.Tests
             Assert.Equal(10 * Math.Sin(Math.PI / 5), curves.Last().GetLength(), 6);
             Assert.Equal(5, curves.Count(k => Math.Abs(k.GetLength() - curves[0].GetLength()) < 1e-9));
         }
+
+        [Fact]
+        public void Flip_and_sort_curves_turns_curves_to_the_guide_and_sorts_them_along_the_other()
+        {
+            var c = Run.Component("Flip_and_SortCurves", "Crv=line({0,2,0},{5,2,0})|line({5,0,0},{0,0,0})|line({0,1,0},{5,1,0})", "G-F =line({0,0,0},{5,0,0})", "G-S=line({0,0,0},{0,5,0})");
+            Assert.Equal(new object[] { false, true, false }, c.Values(1));
+            var sorted = c.Values(0).Cast<Curve>().ToList();
+            Assert.Equal(new[] { 0.0, 1, 2 }, sorted.Select(k => k.PointAtStart.Y));
+            Assert.All(sorted, k => Assert.Equal(0, k.PointAtStart.X));
+        }
+
+        [Fact]
+        public void Intersection_difference_gives_the_boolean_regions_of_two_squares()
+        {
+            var c = Run.Component("Intersection_Difference_Fast", "C=rectangle({0,0,0},4,4)", "R=rectangle({2,2,0},4,4)");
+            Assert.Equal(new[] { 8.0, 16, 16, 24 }, Enumerable.Range(0, 4).Select(i => Math.Round(((Curve)c.Values(i).Single()).GetLength(), 6)));
+        }
+
+        [Fact]
+        public void Sort_along_curve_orders_points_by_where_they_fall_along_it()
+        {
+            var c = Run.Component("Sort_Along_Curve_", "Pts={5,1,0}|{1,1,0}|{3,-1,0}", "Crv=line({0,0,0},{10,0,0})");
+            Assert.Equal(new[] { "{1, 1, 0}", "{3, -1, 0}", "{5, 1, 0}" }, c.Texts(1));
+            Assert.Equal(new[] { 1.0, 2, 0 }, c.Numbers(2));
+        }
+
+        [Fact]
+        public void Split_curve_cuts_each_curve_where_the_cutters_cross()
+        {
+            var c = Run.Component("SplitCurve", "Crv=line({0,0,0},{4,0,0})", "Cut=line({1,-1,0},{1,1,0})|line({3,-1,0},{3,1,0})");
+            Assert.Equal(new[] { 1.0, 2, 1 }, c.Values(0).Cast<Curve>().Select(k => Math.Round(k.GetLength(), 9)));
+        }
     }
 }

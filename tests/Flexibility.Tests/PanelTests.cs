@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Rhino.Geometry;
 using Xunit;
@@ -51,6 +52,29 @@ namespace Flexibility.Tests
             // The square meshes to one quad, its centre 7.07 from the attractor: split within 10, kept within 5.
             Assert.Equal(4, ((Mesh)Run.Component("isoTrim_Mesh_by_Geometry", square, "L=1", "R=0 To 10", "A={0,0,0}").Values(0).Single()).Faces.Count);
             Assert.Equal(1, ((Mesh)Run.Component("isoTrim_Mesh_by_Geometry", square, "L=1", "R=0 To 5", "A={0,0,0}").Values(0).Single()).Faces.Count);
+        }
+
+        private static double Area(Curve c)
+        {
+            c.TryGetPolyline(out Polyline pl);
+            return Math.Abs(Enumerable.Range(0, pl.Count - 1).Sum(i => pl[i].X * pl[i + 1].Y - pl[i + 1].X * pl[i].Y)) / 2;
+        }
+
+        [Fact]
+        public void Isorim_voronoi_gives_a_cell_per_point_tiling_the_boundary()
+        {
+            var c = Run.Component("Isorim_Voronoi", "P={1,1,0}|{4,1,0}|{2,3,0}|{4,4,0}", "N=1", "S=1", "SS=0.5", "R=0 To 1", "A={0,0,0}", "Min=0.1", "Seed=1", "Pln={0,0,0}", "B=rectangle({0,0,0},5,5)", "SV=false");
+            var cells = c.Values(0).Cast<Curve>().ToList();
+            Assert.Equal(4, cells.Count);
+            Assert.Equal(25, cells.Sum(Area), 6);
+        }
+
+        [Fact]
+        public void Isotrim_by_geometry_splits_the_surface_into_patches_that_cover_it()
+        {
+            var patches = Run.Component("Isotrim_by_Geometry", "Srf=surface({0,0,0},{10,0,0},{10,10,0},{0,10,0})", "Geo={0,0,0}", "U=2", "V=2", "D=1 To 3", "n=1").Values(0).Cast<Brep>().ToList();
+            Assert.True(patches.Count > 4);
+            Assert.Equal(100, patches.Sum(b => { var box = b.GetBoundingBox(true); return box.Diagonal.X * box.Diagonal.Y; }), 6);
         }
     }
 }

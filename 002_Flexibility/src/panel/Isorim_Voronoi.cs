@@ -564,10 +564,10 @@ namespace Flexibility.Panel
             public static List<double> Distance(List<Point3d> Point, List<GeometryBase> Geometry, out List<Point3d> ClosestPoint)
             {
 
-                // Output 1 of PullPoint is taken as the closest points and output 0 as the
-                // distances. The component is evaluated twice, once for each output.
-                var pt = ((dynamic)pull(Point, Geometry))[1];
-                var dt = ((dynamic)pull(Point, Geometry))[0];
+                // Output 0 of PullPoint holds the closest points and output 1 the distances. The
+                // component is evaluated twice, once for each output.
+                var pt = ((dynamic)pull(Point, Geometry))[0];
+                var dt = ((dynamic)pull(Point, Geometry))[1];
 
                 var dist = new List<double>();
 
