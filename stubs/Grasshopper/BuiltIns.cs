@@ -176,4 +176,31 @@ namespace Grasshopper.Kernel.Components
             return result;
         }
     }
+
+    /// <summary>
+    /// A curve between two: control points blended by the factor where both curves have the same
+    /// structure, else points at equal shares of their lengths, blended and interpolated.
+    /// </summary>
+    public class TweenCurve : GH_BuiltIn
+    {
+        public TweenCurve() : base("Tween Curve", "TweenCrv", "5f8a2c4e-6b1d-4a3f-9e7c-2d4b6f8a1c37") { }
+        protected override void RegisterInputParams(GH_InputParamManager p) { p.AddCurveParameter("Curve A", "A", "", GH_ParamAccess.item); p.AddCurveParameter("Curve B", "B", "", GH_ParamAccess.item); p.AddNumberParameter("Factor", "F", "", GH_ParamAccess.item, 0.5); }
+        protected override void RegisterOutputParams(GH_OutputParamManager p) { p.AddCurveParameter("Tween", "T", "", GH_ParamAccess.item); }
+        protected override void SolveInstance(IGH_DataAccess DA)
+        {
+            Curve a = null, b = null; double f = 0.5;
+            if (!DA.GetData(0, ref a) || !DA.GetData(1, ref b)) return;
+            DA.GetData(2, ref f);
+            NurbsCurve na = a.ToNurbsCurve(), nb = b.ToNurbsCurve();
+            if (na.Points.Count == nb.Points.Count && na.Degree == nb.Degree && !na.IsRational && !nb.IsRational)
+            {
+                var t = na.Duplicate() as NurbsCurve;
+                for (int i = 0; i < t.Points.Count; i++) t.Points.SetPoint(i, na.Points[i].Location + (nb.Points[i].Location - na.Points[i].Location) * f);
+                DA.SetData(0, t);
+                return;
+            }
+            var pa = a.DivideByCount(32, true).Select(a.PointAt).ToList(); var pb = b.DivideByCount(32, true).Select(b.PointAt).ToList();
+            DA.SetData(0, Curve.CreateInterpolatedCurve(pa.Zip(pb, (x, y) => x + (y - x) * f), 3));
+        }
+    }
 }

@@ -147,6 +147,52 @@ namespace Rhino.Geometry
                 return Math.Abs(winding) > Math.PI ? PointContainment.Inside : PointContainment.Outside;
             }
 
+            /// <summary>The curve without the given length at one end or both.</summary>
+            public Curve Trim(CurveEnd side, double length)
+            {
+                double total = curve.GetLength();
+                double t0 = (side & CurveEnd.Start) != 0 ? ParameterAtLength(curve, length) : curve.Domain.T0;
+                double t1 = (side & CurveEnd.End) != 0 ? ParameterAtLength(curve, total - length) : curve.Domain.T1;
+                return t1 > t0 ? curve.Trim(t0, t1) : null;
+            }
+
+            /// <summary>The curve made longer at one end or both, by a straight line along the end tangent.</summary>
+            public Curve Extend(CurveEnd side, double length, CurveExtensionStyle style)
+            {
+                if (length <= 0) return curve.DuplicateCurve();
+                var result = new PolyCurve();
+                if ((side & CurveEnd.Start) != 0) result.Append(new Line(curve.PointAtStart - curve.TangentAtStart * length, curve.PointAtStart));
+                result.Append(curve.DuplicateCurve());
+                if ((side & CurveEnd.End) != 0) result.Append(new Line(curve.PointAtEnd, curve.PointAtEnd + curve.TangentAtEnd * length));
+                return result;
+            }
+
+            /// <summary>The curve made longer along its end tangent until it meets the nearest of the curves.</summary>
+            public Curve Extend(CurveEnd side, CurveExtensionStyle style, System.Collections.Generic.IEnumerable<GeometryBase> geometry)
+            {
+                var targets = geometry.OfType<Curve>().ToList();
+                var box = targets.Aggregate(curve.GetBoundingBox(true), (b, c) => BoundingBox.Union(b, c.GetBoundingBox(true)));
+                double reach = box.Diagonal.Length * 2 + 1;
+                double Reach(Point3d from, Vector3d dir)
+                {
+                    var ray = new LineCurve(from, from + dir * reach);
+                    var hits = targets.SelectMany(t => Rhino.Geometry.Intersect.Intersection.CurveCurve(ray, t, 1e-6, 1e-6)).Select(e => e.ParameterA * reach / ray.Domain.Length).Where(d => d > 1e-9).ToList();
+                    return hits.Count == 0 ? -1 : hits.Min();
+                }
+                double atStart = (side & CurveEnd.Start) != 0 ? Reach(curve.PointAtStart, -curve.TangentAtStart) : -1;
+                double atEnd = (side & CurveEnd.End) != 0 ? Reach(curve.PointAtEnd, curve.TangentAtEnd) : -1;
+                if (atStart < 0 && atEnd < 0) return null;
+                var result = new PolyCurve();
+                if (atStart > 0) result.Append(new Line(curve.PointAtStart - curve.TangentAtStart * atStart, curve.PointAtStart));
+                result.Append(curve.DuplicateCurve());
+                if (atEnd > 0) result.Append(new Line(curve.PointAtEnd, curve.PointAtEnd + curve.TangentAtEnd * atEnd));
+                return result;
+            }
+
+            /// <summary>Interpolation with the parameter spacing of the knot style (uniform, chord or its square root).</summary>
+            public static Curve CreateInterpolatedCurve(IEnumerable<Point3d> points, int degree, CurveKnotStyle knots) =>
+                Interpolate(points.ToList(), degree, knots == CurveKnotStyle.Uniform || knots == CurveKnotStyle.UniformPeriodic ? 0 : knots == CurveKnotStyle.ChordSquareRoot || knots == CurveKnotStyle.ChordSquareRootPeriodic ? 0.5 : 1);
+
             /// <summary>The plane through the point at t whose normal is the curve's tangent.</summary>
             public bool PerpendicularFrameAt(double t, out Plane plane)
             {
@@ -159,27 +205,7 @@ namespace Rhino.Geometry
             /// A curve through the points: degree 3 (or less for few points), chord-length
             /// parameters, averaged knots, control points solved from the interpolation equations.
             /// </summary>
-            public static Curve CreateInterpolatedCurve(IEnumerable<Point3d> points, int degree)
-            {
-                var pts = points.ToList();
-                if (pts.Count < 2) return null;
-                int n = pts.Count, p = Math.Min(degree, n - 1);
-                var u = new double[n];
-                double total = 0;
-                for (int i = 1; i < n; i++) total += pts[i].DistanceTo(pts[i - 1]);
-                for (int i = 1; i < n; i++) u[i] = u[i - 1] + (total > 0 ? pts[i].DistanceTo(pts[i - 1]) / total : 1.0 / (n - 1));
-                u[n - 1] = 1;
-                var knots = new double[n + p + 1];
-                for (int i = 0; i <= p; i++) { knots[i] = 0; knots[n + i] = 1; }
-                for (int j = 1; j < n - p; j++) knots[j + p] = Enumerable.Range(j, p).Average(i => u[i]);
-                var a = new double[n, n];
-                for (int i = 0; i < n; i++) for (int j = 0; j < n; j++) a[i, j] = Basis(j, p, u[i], knots, n);
-                var cps = Solve(a, pts);
-                var nc = new NurbsCurve(3, false, p + 1, n);
-                for (int i = 0; i < n; i++) nc.Points.SetPoint(i, cps[i]);
-                for (int i = 1; i < knots.Length - 1; i++) nc.Knots[i - 1] = knots[i];
-                return nc;
-            }
+            public static Curve CreateInterpolatedCurve(IEnumerable<Point3d> points, int degree) => Interpolate(points.ToList(), degree, 1);
 
             /// <summary>Outlines of text in a system font, the given height, laid on the plane.</summary>
             public static Curve[] CreateTextOutlines(string text, string font, double textHeight, int textStyle, bool closeLoops, Plane plane, double smallCapsScale, double tolerance)
@@ -259,6 +285,28 @@ namespace Rhino.Geometry
                 acc += seg;
             }
             return c.Domain.T1;
+        }
+
+        /// <summary>Steps between parameters grow as the chord length to the given power (0 even, 1 chord).</summary>
+        private static Curve Interpolate(List<Point3d> pts, int degree, double power)
+        {
+            if (pts.Count < 2) return null;
+            int n = pts.Count, p = Math.Min(degree, n - 1);
+            var u = new double[n];
+            double total = 0;
+            for (int i = 1; i < n; i++) total += Math.Pow(pts[i].DistanceTo(pts[i - 1]), power);
+            for (int i = 1; i < n; i++) u[i] = u[i - 1] + (total > 0 ? Math.Pow(pts[i].DistanceTo(pts[i - 1]), power) / total : 1.0 / (n - 1));
+            u[n - 1] = 1;
+            var knots = new double[n + p + 1];
+            for (int i = 0; i <= p; i++) { knots[i] = 0; knots[n + i] = 1; }
+            for (int j = 1; j < n - p; j++) knots[j + p] = Enumerable.Range(j, p).Average(i => u[i]);
+            var a = new double[n, n];
+            for (int i = 0; i < n; i++) for (int j = 0; j < n; j++) a[i, j] = Basis(j, p, u[i], knots, n);
+            var cps = Solve(a, pts);
+            var nc = new NurbsCurve(3, false, p + 1, n);
+            for (int i = 0; i < n; i++) nc.Points.SetPoint(i, cps[i]);
+            for (int i = 1; i < knots.Length - 1; i++) nc.Knots[i - 1] = knots[i];
+            return nc;
         }
 
         private static void Close(List<Point3d> loop, List<Curve> result, bool close)

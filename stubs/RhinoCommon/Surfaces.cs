@@ -36,6 +36,81 @@ namespace Rhino.Geometry
             if (area <= 0) return null;
             return new AreaMassProperties { Area = area, Centroid = new Point3d(moment / area) };
         }
+
+        /// <summary>The area a closed planar curve encloses, by the shoelace sum over its samples.</summary>
+        public static AreaMassProperties Compute(Curve closedPlanarCurve)
+        {
+            if (closedPlanarCurve == null || !closedPlanarCurve.IsClosed) return null;
+            var pts = closedPlanarCurve.ToPolyline().ToPolyline();
+            var normal = new Vector3d(); var c = pts.CenterPoint();
+            var centroid = new Vector3d();
+            for (int i = 0; i + 1 < pts.Count; i++)
+            {
+                var cross = Vector3d.CrossProduct(pts[i] - c, pts[i + 1] - c);
+                normal += cross;
+            }
+            var unit = normal; unit.Unitize();
+            double area = 0;
+            for (int i = 0; i + 1 < pts.Count; i++)
+            {
+                double a = Vector3d.CrossProduct(pts[i] - c, pts[i + 1] - c) * unit / 2;
+                area += a;
+                centroid += (new Vector3d(c) + new Vector3d(pts[i]) + new Vector3d(pts[i + 1])) / 3 * a;
+            }
+            if (area <= 0) return null;
+            return new AreaMassProperties { Area = area, Centroid = new Point3d(centroid / area) };
+        }
+
+        /// <summary>The sum over the faces.</summary>
+        public static AreaMassProperties Compute(Brep brep) => Sum(brep.Faces.Select(f => Compute(f.UnderlyingSurface())));
+
+        /// <summary>The sum over the triangles.</summary>
+        public static AreaMassProperties Compute(Mesh mesh) => Sum(mesh.Faces.SelectMany(f => f.IsQuad ? new[] { new[] { f.A, f.B, f.C }, new[] { f.A, f.C, f.D } } : new[] { new[] { f.A, f.B, f.C } })
+            .Select(t => { Point3d a = mesh.Vertices[t[0]], b = mesh.Vertices[t[1]], c = mesh.Vertices[t[2]]; return new AreaMassProperties { Area = Vector3d.CrossProduct(b - a, c - a).Length / 2, Centroid = new Point3d((a.X + b.X + c.X) / 3, (a.Y + b.Y + c.Y) / 3, (a.Z + b.Z + c.Z) / 3) }; }));
+
+        public static AreaMassProperties Compute(System.Collections.Generic.IEnumerable<GeometryBase> geometry) =>
+            Sum(geometry.Select(g => g is Curve c ? Compute(c) : g is Brep b ? Compute(b) : g is Mesh m ? Compute(m) : g is Surface s ? Compute(s) : null));
+
+        private static AreaMassProperties Sum(System.Collections.Generic.IEnumerable<AreaMassProperties> parts)
+        {
+            var list = parts.Where(p => p != null).ToList();
+            double area = list.Sum(p => p.Area);
+            if (area <= 0) return null;
+            var m = list.Aggregate(new Vector3d(), (acc, p) => acc + new Vector3d(p.Centroid) * p.Area);
+            return new AreaMassProperties { Area = area, Centroid = new Point3d(m / area) };
+        }
+    }
+
+    public static class BrepStandIn
+    {
+        extension(Brep)
+        {
+            /// <summary>A trimmed plane for each closed planar curve; curves inside another become its holes.</summary>
+            public static Brep[] CreatePlanarBreps(System.Collections.Generic.IEnumerable<Curve> inputLoops, double tolerance)
+            {
+                var loops = inputLoops.Where(c => c != null && c.IsClosed && c.IsPlanar(tolerance)).ToList();
+                var result = new System.Collections.Generic.List<Brep>();
+                foreach (var outer in loops)
+                {
+                    if (!outer.TryGetPlane(out Plane plane, tolerance)) continue;
+                    if (loops.Any(o => o != outer && o.TryGetPlane(out Plane p2, tolerance) && outer.Contains(outer.PointAtStart, p2, tolerance) != PointContainment.Coincident && o.Contains(outer.PointAtStart, p2, tolerance) == PointContainment.Inside)) continue;
+                    var holes = loops.Where(h => h != outer && outer.Contains(h.PointAtStart, plane, tolerance) == PointContainment.Inside);
+                    var brep = Brep.CreateTrimmedPlane(plane, new[] { outer }.Concat(holes));
+                    if (brep != null) result.Add(brep);
+                }
+                return result.Count == 0 ? null : result.ToArray();
+            }
+
+            public static Brep[] CreatePlanarBreps(Curve inputLoop, double tolerance) => Brep.CreatePlanarBreps(new[] { inputLoop }, tolerance);
+
+            /// <summary>The breps appended into one (their edges are not merged: the simplified form).</summary>
+            public static Brep[] JoinBreps(System.Collections.Generic.IEnumerable<Brep> brepsToJoin, double tolerance)
+            {
+                var all = new Brep();
+                foreach (var b in brepsToJoin) if (b != null) all.Append(b);
+                return all.Faces.Count == 0 ? null : new[] { all };
+            }
+        }
     }
 
     public static class SurfaceStandIn

@@ -164,5 +164,21 @@ namespace Flexibility.Tests
             var c = Run.Component("SplitCurve", "Crv=line({0,0,0},{4,0,0})", "Cut=line({1,-1,0},{1,1,0})|line({3,-1,0},{3,1,0})");
             Assert.Equal(new[] { 1.0, 2, 1 }, c.Values(0).Cast<Curve>().Select(k => Math.Round(k.GetLength(), 9)));
         }
+
+        [Fact]
+        public void Curve_from_cross_section_profiles_runs_through_where_the_section_cuts_the_profiles()
+        {
+            var c = Run.Component("Curve_from_cross_section_profiles", "Crves=line({0,0,0},{0,0,5})|line({2,0,0},{2,0,5})|line({4,0,0},{4,0,5})", "SecLine=line({-1,0,2},{5,0,2})", "norm={0,1,0}", "Kn=1", "De=3", "Cl?=false");
+            Assert.Equal(new[] { "{0, 0, 2}", "{2, 0, 2}", "{4, 0, 2}" }, c.Texts(1));
+            Assert.Equal(4, ((Curve)c.Values(0).Single()).GetLength(), 6);
+            Assert.Equal("Open Curve", c.Message);
+        }
+
+        [Fact]
+        public void Tween_multiple_curves_gives_curves_between_each_pair_at_the_factors()
+        {
+            var tweens = Run.Component("Tween_multiple_curves", "C=line({0,0,0},{4,0,0})|line({0,4,0},{4,4,0})", "F=0.25|0.5").Values(0).Cast<Curve>().ToList();
+            Assert.Equal(new[] { 1.0, 2 }, tweens.Select(k => Math.Round(k.PointAtStart.Y, 9)));
+        }
     }
 }

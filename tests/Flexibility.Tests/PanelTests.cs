@@ -76,5 +76,14 @@ namespace Flexibility.Tests
             Assert.True(patches.Count > 4);
             Assert.Equal(100, patches.Sum(b => { var box = b.GetBoundingBox(true); return box.Diagonal.X * box.Diagonal.Y; }), 6);
         }
+
+        [Fact]
+        public void Diagrid_panels_cut_a_point_grid_into_diamond_and_edge_facets()
+        {
+            var grid = string.Join("|", Enumerable.Range(0, 3).SelectMany(i => Enumerable.Range(0, 3).Select(j => $"{{{j},{i},0}}")));
+            var facets = Run.Component("DiagridPanels", "P=" + grid, "U=2", "V=2").Values(0).Cast<Brep>().ToList();
+            Assert.Equal(5, facets.Count);
+            Assert.Equal(4, facets.Sum(f => Area(f.Edges[0])), 6);
+        }
     }
 }

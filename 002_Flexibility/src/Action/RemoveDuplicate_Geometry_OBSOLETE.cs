@@ -73,7 +73,7 @@ namespace Flexibility.action
                 }
                 else if (i is GH_Point point)
                 {
-                    geometryBase.Add(new Point(point.Value));
+                    geometryBase.Add(new Rhino.Geometry.Point(point.Value));
                 }
                 else if (i is GH_Curve curv)
                 {

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
+using Grasshopper;
 using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Parameters;
 
