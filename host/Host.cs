@@ -160,7 +160,7 @@ namespace FlexibilityHost
             foreach (var item in display.Drawn.Take(10)) sb.AppendLine("  " + item);
             var added = RhinoDoc.ActiveDoc.Objects.Skip(docObjectsBefore).ToList();
             sb.AppendLine($"Rhino document: {added.Count} objects added");
-            foreach (var obj in added) sb.AppendLine($"  {obj.Geometry.ObjectType} {obj.Id} layer {obj.Attributes.LayerIndex}");
+            foreach (var obj in added) sb.AppendLine($"  {obj.Geometry.ObjectType} {obj.Id} layer {RhinoDoc.ActiveDoc.Layers[obj.Attributes.LayerIndex]?.Name} material {obj.Attributes.MaterialIndex}");
             return sb.ToString();
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Grasshopper.Kernel;
-using KangarooSolver;
 using Rhino;
 using Rhino.Geometry;
 using Rhino.Geometry.Intersect;

@@ -15,7 +15,7 @@ using Rhino.Geometry;
 
 namespace Grasshopper.Kernel
 {
-    public abstract class GH_Component : GH_ActiveObject, IGH_Component
+    public abstract class GH_Component : GH_ActiveObject, IGH_Component, IGH_BakeAwareObject
     {
         protected GH_Component(string name, string nickname, string description, string category, string subCategory)
             : base(name, nickname, description, category, subCategory)
@@ -114,6 +114,16 @@ namespace Grasshopper.Kernel
         {
             foreach (var m in Params.Output.SelectMany(p => p.VolatileData.AllData(true)).Select(g => g.ScriptVariable()).OfType<Mesh>())
                 args.Display.DrawMeshShaded(m, args.ShadeMaterial);
+        }
+
+        public virtual bool IsBakeCapable => Params.Output.Any(p => !p.VolatileData.IsEmpty && p.VolatileData.AllData(true).Any(g => g is IGH_BakeAwareData));
+        public virtual void BakeGeometry(Rhino.RhinoDoc doc, List<Guid> obj_ids) => BakeGeometry(doc, null, obj_ids);
+
+        /// <summary>Bakes every bakeable item of every output into the document.</summary>
+        public virtual void BakeGeometry(Rhino.RhinoDoc doc, Rhino.DocObjects.ObjectAttributes att, List<Guid> obj_ids)
+        {
+            foreach (var goo in Params.Output.SelectMany(p => p.VolatileData.AllData(true)).OfType<IGH_BakeAwareData>())
+                if (goo.BakeGeometry(doc, att?.Duplicate() ?? new Rhino.DocObjects.ObjectAttributes(), out Guid id)) obj_ids.Add(id);
         }
 
         public override bool Write(GH_IWriter writer)

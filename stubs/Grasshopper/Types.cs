@@ -1,6 +1,8 @@
 // Stand-in for the Grasshopper SDK: the Goo types that wrap values in parameters, and the casts
 // between them (GH_Convert).
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Color = System.Drawing.Color;
 using System.Globalization;
 using Rhino.Geometry;
@@ -43,11 +45,25 @@ namespace Grasshopper.Kernel.Types
         public override string ToString() => GH_Convert.ToText(m_value);
     }
 
-    public abstract class GH_GeometricGoo<T> : GH_Goo<T>, IGH_GeometricGoo
+    public abstract class GH_GeometricGoo<T> : GH_Goo<T>, IGH_GeometricGoo, IGH_BakeAwareData
     {
         protected GH_GeometricGoo() { }
         protected GH_GeometricGoo(T value) : base(value) { }
         public virtual BoundingBox Boundingbox => m_value is GeometryBase g ? g.GetBoundingBox(true) : BoundingBox.Empty;
+
+        /// <summary>Adds a copy of the geometry to the document with the attributes.</summary>
+        public virtual bool BakeGeometry(Rhino.RhinoDoc doc, Rhino.DocObjects.ObjectAttributes att, ref Guid obj_guid)
+        {
+            var g = GH_Convert.ToGeometry(m_value);
+            if (doc == null || g == null) return false;
+            obj_guid = doc.Objects.Add(g.Duplicate(), att);
+            return obj_guid != Guid.Empty;
+        }
+        bool IGH_BakeAwareData.BakeGeometry(Rhino.RhinoDoc doc, Rhino.DocObjects.ObjectAttributes att, out Guid obj_guid)
+        {
+            obj_guid = Guid.Empty;
+            return BakeGeometry(doc, att, ref obj_guid);
+        }
     }
 
     public class GH_Number : GH_Goo<double> { public GH_Number() { } public GH_Number(double v) : base(v) { } }
@@ -93,6 +109,20 @@ namespace Grasshopper.Kernel
 {
     using System.Collections;
     using Grasshopper.Kernel.Types;
+
+    /// <summary>Data that can put itself into the Rhino document.</summary>
+    public interface IGH_BakeAwareData
+    {
+        bool BakeGeometry(Rhino.RhinoDoc doc, Rhino.DocObjects.ObjectAttributes att, out Guid obj_guid);
+    }
+
+    /// <summary>An object whose results can be baked into the Rhino document.</summary>
+    public interface IGH_BakeAwareObject
+    {
+        bool IsBakeCapable { get; }
+        void BakeGeometry(Rhino.RhinoDoc doc, List<Guid> obj_ids);
+        void BakeGeometry(Rhino.RhinoDoc doc, Rhino.DocObjects.ObjectAttributes att, List<Guid> obj_ids);
+    }
 
     /// <summary>The casts Grasshopper makes between values: numbers, text, geometry.</summary>
     public static class GH_Convert
@@ -194,7 +224,12 @@ namespace Grasshopper.Kernel
                 }
                 return null;
             }
-            if (t == typeof(Box)) { if (s is BoundingBox bb) return new Box(bb); return null; }
+            if (t == typeof(Box))
+            {
+                if (s is BoundingBox bb) return new Box(bb);
+                if (s is Brep b && b.Faces.Count == 6 && b.Faces.All(f => f.IsPlanar())) return new Box(b.GetBoundingBox(true));
+                return null;
+            }
             if (typeof(Curve).IsAssignableFrom(t)) { var c = ToCurve(s); return c != null && t.IsInstanceOfType(c) ? c : (t == typeof(NurbsCurve) ? c?.ToNurbsCurve() : null); }
             if (t == typeof(Brep)) return ToBrep(s);
             if (t == typeof(Surface)) { var b = ToBrep(s); return b != null && b.Faces.Count == 1 ? b.Faces[0].DuplicateSurface() : null; }

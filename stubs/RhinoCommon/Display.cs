@@ -30,6 +30,16 @@ namespace Rhino.Display
         public string Name { get; set; } = "Perspective";
     }
 
+    /// <summary>A view of the document: its name and its one viewport.</summary>
+    public class RhinoView
+    {
+        public RhinoView(string name) { MainViewport = new RhinoViewport { Name = name }; }
+        public RhinoViewport MainViewport { get; }
+        public RhinoViewport ActiveViewport => MainViewport;
+        public int RedrawCount { get; private set; }
+        public void Redraw() => RedrawCount++;
+    }
+
     public class DisplayMaterial
     {
         public DisplayMaterial() { }

@@ -1,17 +1,287 @@
-// Stand-in for Rhino's document (Rhino.RhinoDoc): its objects are kept in a Rhino3dm File3dm, so
-// what is added can be counted, read back and saved as a real .3dm file.
+// Stand-in for Rhino's document (Rhino.RhinoDoc) and its tables: the objects, layers, materials,
+// groups, dimension styles and linetypes are kept in a Rhino3dm File3dm, so what is baked can be
+// counted, read back and saved as a real .3dm file. Views are plain records of a name and a
+// viewport (Rhino's display is not rebuilt).
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using Color = System.Drawing.Color;
+using System.Linq;
+using Rhino.DocObjects;
+using Rhino.DocObjects.Tables;
 using Rhino.FileIO;
+using Rhino.Geometry;
 
 namespace Rhino
 {
     public class RhinoDoc
     {
         public static RhinoDoc ActiveDoc { get; } = new RhinoDoc();
+        public RhinoDoc()
+        {
+            Objects = new ObjectTable(this); Layers = new LayerTable(this); Materials = new MaterialTable(this);
+            Groups = new GroupTable(this); DimStyles = new DimStyleTable(this); Linetypes = new LinetypeTable(this);
+            Views = new ViewTable(); NamedViews = new NamedViewTable(this);
+            Model.AllLayers.AddLayer("Default", Color.Black);
+        }
         public File3dm Model { get; } = new File3dm();
-        public File3dmObjectTable Objects => Model.Objects;
+        public ObjectTable Objects { get; }
+        public LayerTable Layers { get; }
+        public MaterialTable Materials { get; }
+        public GroupTable Groups { get; }
+        public DimStyleTable DimStyles { get; }
+        public LinetypeTable Linetypes { get; }
+        public ViewTable Views { get; }
+        public NamedViewTable NamedViews { get; }
+        public string Path { get; set; } = "";
         public double ModelAbsoluteTolerance { get; set; } = 0.001;
         public double ModelAngleToleranceRadians { get; set; } = Math.PI / 180;
         public double ModelAngleToleranceDegrees => ModelAngleToleranceRadians * 180 / Math.PI;
+        public List<string> UndoRecords { get; } = new List<string>();
+        public uint BeginUndoRecord(string description) { UndoRecords.Add(description); return (uint)UndoRecords.Count; }
+        public bool EndUndoRecord(uint undoRecordSerialNumber) => undoRecordSerialNumber > 0 && undoRecordSerialNumber <= UndoRecords.Count;
+
+        /// <summary>Writes the document to its path as a Rhino 8 .3dm file.</summary>
+        public bool Save() => !string.IsNullOrEmpty(Path) && Model.Write(Path, 8);
+    }
+}
+
+namespace Rhino.DocObjects
+{
+    /// <summary>An object of the document: its id, geometry and attributes.</summary>
+    public class RhinoObject
+    {
+        internal RhinoObject(File3dmObject o) { Source = o; }
+        internal File3dmObject Source { get; }
+        public Guid Id => Source.Id;
+        public GeometryBase Geometry => Source.Geometry;
+        public ObjectAttributes Attributes => Source.Attributes;
+        public bool IsLocked => Attributes.Mode == ObjectMode.Locked;
+    }
+}
+
+namespace Rhino.DocObjects.Tables
+{
+    public class ObjectTable : IEnumerable<RhinoObject>
+    {
+        private readonly RhinoDoc _doc;
+        internal ObjectTable(RhinoDoc doc) { _doc = doc; }
+        private File3dmObjectTable Table => _doc.Model.Objects;
+        public int Count => Table.Count;
+        private ObjectAttributes Defaults(ObjectAttributes a) { a = a ?? new ObjectAttributes(); if (a.LayerIndex < 0) a.LayerIndex = _doc.Layers.CurrentLayerIndex; return a; }
+
+        public Guid Add(GeometryBase geometry) => Add(geometry, null);
+        public Guid Add(GeometryBase geometry, ObjectAttributes attributes) => geometry == null ? Guid.Empty : Table.Add(geometry, Defaults(attributes));
+        public Guid AddBrep(Brep brep) => Add(brep);
+        public Guid AddBrep(Brep brep, ObjectAttributes attributes) => Add(brep, attributes);
+        public Guid AddCurve(Curve curve) => Add(curve);
+        public Guid AddCurve(Curve curve, ObjectAttributes attributes) => Add(curve, attributes);
+        public Guid AddMesh(Mesh mesh) => Add(mesh);
+        public Guid AddMesh(Mesh mesh, ObjectAttributes attributes) => Add(mesh, attributes);
+        public Guid AddPoint(Point3d point) => Add(new Point(point));
+        public Guid AddPoint(Point3d point, ObjectAttributes attributes) => Add(new Point(point), attributes);
+        public Guid AddText(TextEntity text, ObjectAttributes attributes) => Add(text, attributes);
+        public Guid AddLeader(Leader leader, ObjectAttributes attributes) => Add(leader, attributes);
+
+        public RhinoObject Find(Guid objectId)
+        {
+            var o = Table.FindId(objectId);
+            return o == null ? null : new RhinoObject(o);
+        }
+
+        /// <summary>Puts new geometry in place of the object's, keeping its id and attributes.</summary>
+        public bool Replace(Guid objectId, GeometryBase geometry)
+        {
+            var o = Table.FindId(objectId);
+            if (o == null || geometry == null) return false;
+            var attributes = o.Attributes.Duplicate();
+            attributes.ObjectId = objectId;
+            Table.Delete(objectId);
+            return Table.Add(geometry, attributes) == objectId;
+        }
+        public bool Replace(Guid objectId, Brep brep, bool ignoreModes) => Replace(objectId, (GeometryBase)brep);
+
+        public bool Delete(Guid objectId, bool quiet) => Table.Delete(objectId);
+        public int Delete(IEnumerable<Guid> objectIds, bool quiet) => objectIds.Count(id => Table.Delete(id));
+
+        public bool ModifyAttributes(Guid objectId, ObjectAttributes newAttributes, bool quiet)
+        {
+            var o = Table.FindId(objectId);
+            if (o == null) return false;
+            var a = newAttributes.Duplicate(); a.ObjectId = objectId;
+            var geometry = o.Geometry.Duplicate();
+            Table.Delete(objectId);
+            return Table.Add(geometry, a) == objectId;
+        }
+
+        /// <summary>Keeps the mapping on the object's attributes for the channel.</summary>
+        public bool ModifyTextureMapping(Guid objectId, int channel, Rhino.Render.TextureMapping mapping)
+        {
+            var o = Table.FindId(objectId);
+            if (o == null || mapping == null) return false;
+            o.Attributes.SetUserString("TextureMapping" + channel, mapping.MappingType.ToString());
+            return true;
+        }
+
+        public bool Unlock(Guid objectId, bool ignoreLayerMode)
+        {
+            var o = Table.FindId(objectId);
+            if (o == null) return false;
+            o.Attributes.Mode = ObjectMode.Normal;
+            return true;
+        }
+
+        /// <summary>A transformed copy of the object; the original goes when deleteOriginal is set.</summary>
+        public Guid Transform(Guid objectId, Transform xform, bool deleteOriginal)
+        {
+            var o = Table.FindId(objectId);
+            if (o == null) return Guid.Empty;
+            var g = o.Geometry.Duplicate();
+            g.Transform(xform);
+            var a = o.Attributes.Duplicate();
+            if (deleteOriginal) { Table.Delete(objectId); a.ObjectId = objectId; } else a.ObjectId = Guid.Empty;
+            return Table.Add(g, a);
+        }
+
+        public IEnumerator<RhinoObject> GetEnumerator() => Table.Select(o => new RhinoObject(o)).GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    public class LayerTable : IEnumerable<Layer>
+    {
+        private readonly RhinoDoc _doc;
+        internal LayerTable(RhinoDoc doc) { _doc = doc; }
+        private File3dmLayerTable Table => _doc.Model.AllLayers;
+        public int Count => Table.Count;
+        public Layer this[int index] => Table.FindIndex(index);
+        private int _current = -1;
+
+        /// <summary>The layer new objects go to; a "Default" layer is made when there is none.</summary>
+        public int CurrentLayerIndex
+        {
+            get { if (_current < 0 || _current >= Count) _current = Count > 0 ? 0 : Table.AddLayer("Default", Color.Black); return _current; }
+            set => _current = value;
+        }
+        public int Add(Layer layer) { Table.Add(layer); return Count - 1; }
+        public int Add(string layerName, Color layerColor) => Find(layerName, true) >= 0 ? -1 : Table.AddLayer(layerName, layerColor);
+        public int Find(string layerName, bool ignoreDeletedLayers)
+        {
+            for (int i = 0; i < Count; i++) if (string.Equals(Table.FindIndex(i).Name, layerName, StringComparison.OrdinalIgnoreCase)) return i;
+            return -1;
+        }
+        public int FindByFullPath(string layerPath, int notFoundReturnValue)
+        {
+            for (int i = 0; i < Count; i++) if (string.Equals(Table.FindIndex(i).FullPath, layerPath, StringComparison.OrdinalIgnoreCase)) return i;
+            return notFoundReturnValue;
+        }
+        public IEnumerator<Layer> GetEnumerator() => ((IEnumerable<Layer>)Table).GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    public class MaterialTable : IEnumerable<Material>
+    {
+        private readonly RhinoDoc _doc;
+        internal MaterialTable(RhinoDoc doc) { _doc = doc; }
+        public int Count => _doc.Model.AllMaterials.Count;
+        public Material this[int index] => _doc.Model.AllMaterials.FindIndex(index);
+        public int Add(Material material) => _doc.Model.AllMaterials.AddMaterial(material);
+        public int Add() => Add(new Material());
+        public IEnumerator<Material> GetEnumerator() => ((IEnumerable<Material>)_doc.Model.AllMaterials).GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    public class GroupTable
+    {
+        private readonly RhinoDoc _doc;
+        internal GroupTable(RhinoDoc doc) { _doc = doc; }
+        public int Count => _doc.Model.AllGroups.Count;
+        public int Add() => _doc.Model.AllGroups.AddGroup();
+        public int Add(string groupName)
+        {
+            if (FindName(groupName) != null) return -1;
+            int index = Add();
+            _doc.Model.AllGroups.FindIndex(index).Name = groupName;
+            return index;
+        }
+        public Group FindName(string groupName) => _doc.Model.AllGroups.FindName(groupName);
+        public bool AddToGroup(int groupIndex, Guid objectId)
+        {
+            var o = _doc.Model.Objects.FindId(objectId);
+            if (o == null || groupIndex < 0 || groupIndex >= Count) return false;
+            o.Attributes.AddToGroup(groupIndex);
+            return true;
+        }
+        public File3dmObject[] GroupMembers(int groupIndex) => _doc.Model.AllGroups.GroupMembers(groupIndex);
+    }
+
+    public class DimStyleTable
+    {
+        private readonly RhinoDoc _doc;
+        internal DimStyleTable(RhinoDoc doc) { _doc = doc; }
+        public int Count => _doc.Model.AllDimStyles.Count;
+        public DimensionStyle this[int index] => _doc.Model.AllDimStyles.FindIndex(index);
+
+        /// <summary>The style in use; a default one is made when there is none.</summary>
+        public DimensionStyle Current
+        {
+            get
+            {
+                if (Count == 0) _doc.Model.AllDimStyles.Add(new DimensionStyle { Name = "Default" });
+                return this[0];
+            }
+        }
+        public int Add(DimensionStyle dimstyle, bool reference) { _doc.Model.AllDimStyles.Add(dimstyle); return Count - 1; }
+        public bool Modify(DimensionStyle newSettings, int dimstyleIndex, bool quiet)
+        {
+            var style = this[dimstyleIndex];
+            if (style == null) return false;
+            style.TextHeight = newSettings.TextHeight;
+            style.Font = newSettings.Font;
+            return true;
+        }
+        public DimensionStyle FindName(string name) => _doc.Model.AllDimStyles.FindName(name);
+    }
+
+    public class LinetypeTable
+    {
+        private readonly RhinoDoc _doc;
+        internal LinetypeTable(RhinoDoc doc) { _doc = doc; }
+        public int Count => _doc.Model.AllLinetypes.Count;
+        public double LinetypeScale { get; set; } = 1.0;
+
+        /// <summary>The linetype at the index; -1 and any index past the end give the continuous one.</summary>
+        public Linetype FindIndex(int index) => index >= 0 && index < Count ? _doc.Model.AllLinetypes.FindIndex(index) : Continuous;
+        public Linetype FindName(string name) => _doc.Model.AllLinetypes.FindName(name);
+        private static readonly Linetype Continuous = new Linetype { Name = "Continuous" };
+    }
+
+    public class ViewTable : IEnumerable<Rhino.Display.RhinoView>
+    {
+        private readonly List<Rhino.Display.RhinoView> _views = new List<Rhino.Display.RhinoView>
+        {
+            new Rhino.Display.RhinoView("Perspective"), new Rhino.Display.RhinoView("Top"), new Rhino.Display.RhinoView("Front"), new Rhino.Display.RhinoView("Right")
+        };
+        public Rhino.Display.RhinoView ActiveView { get; set; }
+        internal ViewTable() { ActiveView = _views[0]; }
+        public int RedrawCount { get; private set; }
+        public void Redraw() => RedrawCount++;
+        public Rhino.Display.RhinoView Find(string mainViewportName, bool compareCase) =>
+            _views.FirstOrDefault(v => string.Equals(v.MainViewport.Name, mainViewportName, compareCase ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase));
+        public Rhino.Display.RhinoView[] GetViewList(bool includeStandardViews, bool includePageViews) => includeStandardViews ? _views.ToArray() : new Rhino.Display.RhinoView[0];
+        public IEnumerator<Rhino.Display.RhinoView> GetEnumerator() => _views.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    public class NamedViewTable
+    {
+        private readonly RhinoDoc _doc;
+        internal NamedViewTable(RhinoDoc doc) { _doc = doc; }
+        public int Count => _doc.Model.AllNamedViews.Count;
+        public int Add(string name, Guid viewportId)
+        {
+            _doc.Model.AllNamedViews.Add(new ViewInfo { Name = name });
+            return Count - 1;
+        }
+        public bool Select(int index, Rhino.Display.RhinoViewport viewport) => index >= 0 && index < Count;
     }
 }

@@ -6,7 +6,6 @@ using Rhino.Geometry.Collections;
 using Grasshopper.Kernel.Types;
 using Grasshopper;
 using Rhino.DocObjects;
-using KangarooSolver;
 using Rhino;
 using Rhino.Display;
 using Grasshopper.Kernel.Data;

@@ -2,7 +2,6 @@ using System;
 using Rhino.Geometry;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
-using XFRHelpers.ComponentHelpers;
 using Surface = Rhino.Geometry.Surface;
 using IGH_BakeAwareData = Grasshopper.Kernel.IGH_BakeAwareData;
 

@@ -4,7 +4,6 @@ using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
 using Rhino.Geometry;
 using Rhino.Geometry.Collections;
-using XFRHelpers.ComponentHelpers;
 
 namespace Flexibility.surface
 {

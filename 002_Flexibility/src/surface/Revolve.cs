@@ -4,7 +4,6 @@ using Grasshopper.Kernel.Types;
 using Rhino;
 using Rhino.Geometry;
 using System;
-using XFRHelpers.ComponentHelpers;
 
 namespace Flexibility.surface
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
-using XFRHelpers.ComponentHelpers;
 using IGH_BakeAwareData = Grasshopper.Kernel.IGH_BakeAwareData;
 
 namespace Flexibility.surface
