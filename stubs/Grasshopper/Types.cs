@@ -89,6 +89,14 @@ namespace Grasshopper.Kernel.Types
     public class GH_Curve : GH_GeometricGoo<Curve> { public GH_Curve() { } public GH_Curve(Curve v) : base(v) { } }
     public class GH_Surface : GH_GeometricGoo<Brep> { public GH_Surface() { } public GH_Surface(Brep v) : base(v) { } public GH_Surface(Surface v) : base(v?.ToBrep()) { } }
     public class GH_Brep : GH_GeometricGoo<Brep> { public GH_Brep() { } public GH_Brep(Brep v) : base(v) { } }
+    /// <summary>A preview material, made from a colour or from a render material's basic colours.</summary>
+    public class GH_Material : GH_Goo<Rhino.Display.DisplayMaterial>
+    {
+        public GH_Material() { }
+        public GH_Material(Rhino.Display.DisplayMaterial v) : base(v) { }
+        public GH_Material(Color colour) : base(new Rhino.Display.DisplayMaterial(colour)) { }
+        public GH_Material(Rhino.Render.RenderMaterial material) : base(material == null ? null : new Rhino.Display.DisplayMaterial(material.Material.DiffuseColor, material.Material.Transparency)) { }
+    }
     public class GH_Extrusion : GH_GeometricGoo<Extrusion> { public GH_Extrusion() { } public GH_Extrusion(Extrusion v) : base(v) { } }
     public class GH_Mesh : GH_GeometricGoo<Mesh> { public GH_Mesh() { } public GH_Mesh(Mesh v) : base(v) { } }
     public class GH_SubD : GH_GeometricGoo<SubD> { public GH_SubD() { } public GH_SubD(SubD v) : base(v) { } }

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Linq;
+using Rhino.Geometry.Intersect;
 
 namespace Rhino.Geometry
 {
@@ -193,6 +194,42 @@ namespace Rhino.Geometry
             public static Curve CreateInterpolatedCurve(IEnumerable<Point3d> points, int degree, CurveKnotStyle knots) =>
                 Interpolate(points.ToList(), degree, knots == CurveKnotStyle.Uniform || knots == CurveKnotStyle.UniformPeriodic ? 0 : knots == CurveKnotStyle.ChordSquareRoot || knots == CurveKnotStyle.ChordSquareRootPeriodic ? 0.5 : 1);
 
+            /// <summary>
+            /// The curve moved sideways in the plane by the distance, to the right of its direction
+            /// (tangent x normal) for a positive one: polylines segment by segment with sharp
+            /// corners, arcs and circles by radius, other curves through offset samples.
+            /// </summary>
+            public Curve[] Offset(Plane plane, double distance, double tolerance, CurveOffsetCornerStyle cornerStyle)
+            {
+                var n = plane.ZAxis;
+                if (curve.TryGetPolyline(out Polyline pl)) return new Curve[] { OffsetPolyline(pl, n, distance) };
+                if (curve.TryGetArc(plane, out Arc arc, tolerance))
+                {
+                    var right = Vector3d.CrossProduct(curve.TangentAtStart, n);
+                    bool outward = right * (curve.PointAtStart - arc.Center) > 0;
+                    double r = arc.Radius + (outward ? distance : -distance);
+                    if (r <= 0) return null;
+                    var copy = curve.DuplicateCurve();
+                    copy.Transform(Rhino.Geometry.Transform.Scale(arc.Center, r / arc.Radius));
+                    return new[] { copy };
+                }
+                var pts = Samples(curve).Where((t, i) => i % 4 == 0 || t == curve.Domain.T1)
+                    .Select(t => { var side = Vector3d.CrossProduct(curve.TangentAt(t), n); side.Unitize(); return curve.PointAt(t) + side * distance; }).ToList();
+                return new[] { CreateInterpolatedCurve(pts, 3) };
+            }
+
+            /// <summary>As above, to the side of the direction point, in the plane of the normal.</summary>
+            public Curve[] Offset(Point3d directionPoint, Vector3d normal, double distance, double tolerance, CurveOffsetCornerStyle cornerStyle)
+            {
+                curve.ClosestPoint(directionPoint, out double t);
+                var right = Vector3d.CrossProduct(curve.TangentAt(t), normal);
+                double d = (directionPoint - curve.PointAt(t)) * right < 0 ? -distance : distance;
+                return curve.Offset(new Plane(curve.PointAt(t), normal), d, tolerance, cornerStyle);
+            }
+
+            public Curve[] Offset(Point3d directionPoint, Vector3d normal, double distance, double tolerance, double angleTolerance, bool loose, CurveOffsetCornerStyle cornerStyle, CurveOffsetEndStyle endStyle) =>
+                curve.Offset(directionPoint, normal, distance, tolerance, cornerStyle);
+
             /// <summary>The plane through the point at t whose normal is the curve's tangent.</summary>
             public bool PerpendicularFrameAt(double t, out Plane plane)
             {
@@ -307,6 +344,22 @@ namespace Rhino.Geometry
             for (int i = 0; i < n; i++) nc.Points.SetPoint(i, cps[i]);
             for (int i = 1; i < knots.Length - 1; i++) nc.Knots[i - 1] = knots[i];
             return nc;
+        }
+
+        /// <summary>Each segment moved by the distance to its right; neighbours meet where their lines cross.</summary>
+        private static Curve OffsetPolyline(Polyline pl, Vector3d normal, double distance)
+        {
+            bool closed = pl.IsClosed;
+            var segs = pl.GetSegments().Select(l => { var side = Vector3d.CrossProduct(l.Direction, normal); side.Unitize(); return new Line(l.From + side * distance, l.To + side * distance); }).ToList();
+            var result = new Polyline();
+            for (int i = 0; i < segs.Count; i++)
+            {
+                if (i == 0 && !closed) { result.Add(segs[0].From); continue; }
+                var prev = segs[(i + segs.Count - 1) % segs.Count];
+                result.Add(Intersection.LineLine(prev, segs[i], out double a, out double b) && !double.IsNaN(a) ? prev.PointAt(a) : segs[i].From);
+            }
+            if (closed) result.Add(result[0]); else result.Add(segs[segs.Count - 1].To);
+            return new PolylineCurve(result);
         }
 
         private static void Close(List<Point3d> loop, List<Curve> result, bool close)

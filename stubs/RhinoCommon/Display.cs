@@ -23,6 +23,24 @@ namespace Rhino.Display
         public void DrawPoint(Point3d point, Color color) => Add("Point", point, color, 1);
         public void DrawLine(Line line, Color color, int thickness) => Add("Line", line, color, thickness);
         public void DrawMeshShaded(Mesh mesh, DisplayMaterial material) => Add("Mesh", mesh, material.Diffuse, 0);
+        public void DrawMeshWires(Mesh mesh, Color color) => Add("MeshWires", mesh, color, 1);
+        public void DrawMeshWires(Mesh mesh, Color color, int thickness) => Add("MeshWires", mesh, color, thickness);
+        public void DrawBrepShaded(Brep brep, DisplayMaterial material) => Add("Brep", brep, material.Diffuse, 0);
+        public void DrawBrepWires(Brep brep, Color color, int wireDensity) => Add("BrepWires", brep, color, 1);
+        public void DrawSubDShaded(SubD subd, DisplayMaterial material) => Add("SubD", subd, material.Diffuse, 0);
+        public void DrawSubDWires(SubD subd, Color color, float thickness) => Add("SubDWires", subd, color, (int)thickness);
+        public void DrawArrow(Line line, Color color) => Add("Arrow", line, color, 1);
+        public void DrawDirectionArrow(Point3d location, Vector3d direction, Color color) => Add("Arrow", new Line(location, direction), color, 1);
+        public void DrawAnnotation(AnnotationBase annotation, Color color) => Add("Annotation", annotation, color, 1);
+        public void Draw3dText(Text3d text, Color color) => Add("Text", text.Text, color, 1);
+
+        /// <summary>Depth testing and writing states, pushed and popped as Rhino's display keeps them.</summary>
+        public Stack<bool> DepthTesting { get; } = new Stack<bool>();
+        public Stack<bool> DepthWriting { get; } = new Stack<bool>();
+        public void PushDepthTesting(bool enable) => DepthTesting.Push(enable);
+        public void PopDepthTesting() { if (DepthTesting.Count > 0) DepthTesting.Pop(); }
+        public void PushDepthWriting(bool enable) => DepthWriting.Push(enable);
+        public void PopDepthWriting() { if (DepthWriting.Count > 0) DepthWriting.Pop(); }
     }
 
     public class RhinoViewport
@@ -46,6 +64,18 @@ namespace Rhino.Display
         public DisplayMaterial(Color diffuse) { Diffuse = diffuse; }
         public DisplayMaterial(Color diffuse, double transparency) { Diffuse = diffuse; Transparency = transparency; }
         public Color Diffuse { get; set; } = Color.White;
+        public Color BackDiffuse { get; set; } = Color.White;
+        public bool IsTwoSided { get; set; }
+        public double Shine { get; set; }
         public double Transparency { get; set; }
+    }
+
+    /// <summary>Text placed on a plane at a height, to draw in a viewport.</summary>
+    public class Text3d
+    {
+        public Text3d(string text, Plane plane, double height) { Text = text; TextPlane = plane; Height = height; }
+        public string Text { get; set; }
+        public Plane TextPlane { get; set; }
+        public double Height { get; set; }
     }
 }

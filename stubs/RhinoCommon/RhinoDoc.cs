@@ -71,7 +71,17 @@ namespace Rhino.DocObjects.Tables
         private ObjectAttributes Defaults(ObjectAttributes a) { a = a ?? new ObjectAttributes(); if (a.LayerIndex < 0) a.LayerIndex = _doc.Layers.CurrentLayerIndex; return a; }
 
         public Guid Add(GeometryBase geometry) => Add(geometry, null);
-        public Guid Add(GeometryBase geometry, ObjectAttributes attributes) => geometry == null ? Guid.Empty : Table.Add(geometry, Defaults(attributes));
+        /// <summary>Adds a copy of the geometry; texts and leaders go in through their own table calls.</summary>
+        public Guid Add(GeometryBase geometry, ObjectAttributes attributes)
+        {
+            switch (geometry)
+            {
+                case null: return Guid.Empty;
+                case Leader l: return Table.AddLeader(l.PlainText, l.Plane, l.Points2D, Defaults(attributes));
+                case TextEntity t: return Table.AddText(t.PlainText, t.Plane, t.TextHeight, t.Font?.FamilyName ?? "Arial", false, false, t.Justification, Defaults(attributes));
+                default: return Table.Add(geometry, Defaults(attributes));
+            }
+        }
         public Guid AddBrep(Brep brep) => Add(brep);
         public Guid AddBrep(Brep brep, ObjectAttributes attributes) => Add(brep, attributes);
         public Guid AddCurve(Curve curve) => Add(curve);

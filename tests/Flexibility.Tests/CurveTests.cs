@@ -180,5 +180,12 @@ namespace Flexibility.Tests
             var tweens = Run.Component("Tween_multiple_curves", "C=line({0,0,0},{4,0,0})|line({0,4,0},{4,4,0})", "F=0.25|0.5").Values(0).Cast<Curve>().ToList();
             Assert.Equal(new[] { 1.0, 2 }, tweens.Select(k => Math.Round(k.PointAtStart.Y, 9)));
         }
+
+        [Fact]
+        public void Offset_curve_moves_the_curve_toward_the_side_point()
+        {
+            Assert.Equal(24, ((Curve)Run.Component("offsetCruve", "Crv=rectangle({0,0,0},4,4)", "Pt={10,10,0}", "Vec={0,0,1}", "Dist=1").Values(0).Single()).GetLength(), 6);
+            Assert.Equal(8, ((Curve)Run.Component("offsetCruve", "Crv=rectangle({0,0,0},4,4)", "Pt={2,2,0}", "Vec={0,0,1}", "Dist=1").Values(0).Single()).GetLength(), 6);
+        }
     }
 }

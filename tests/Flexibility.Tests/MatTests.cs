@@ -1,5 +1,6 @@
 using System.Linq;
 using Rhino;
+using Rhino.Geometry;
 using Xunit;
 
 namespace Flexibility.Tests
@@ -15,7 +16,7 @@ namespace Flexibility.Tests
             var added = doc.Objects.Skip(before).ToList();
             Assert.Equal(2, added.Count);
             Assert.All(added, o => Assert.Equal("Default", doc.Layers[o.Attributes.LayerIndex].Name));
-            Assert.Equal(new[] { "Default" }, c.Texts(0));
+            Assert.Equal(doc.Layers.Select(l => l.Name), c.Texts(0));
             Run.Component("Bake_With_Texture_OBSOLETE", "Geo=box({0,0,0},{1,1,1})", "Box=box({-1,-1,-1},{2,2,2})", "Bake?=false", "index?=0");
             Assert.Equal(before + 2, doc.Objects.Count);
         }
@@ -25,6 +26,71 @@ namespace Flexibility.Tests
         {
             Assert.Equal(new[] { 2.5 }, Run.Component("LinetypeScale", "Lts=2.5").Numbers(0));
             Assert.Equal(2.5, RhinoDoc.ActiveDoc.Linetypes.LinetypeScale);
+        }
+
+        private static System.Collections.Generic.List<Rhino.Display.DrawnItem> Preview(Grasshopper.Kernel.GH_Component c)
+        {
+            var display = new Rhino.Display.DisplayPipeline();
+            c.OnPingDocument().DrawPreviews(display);
+            return display.Drawn;
+        }
+
+        [Fact]
+        public void Dim_3d_curve_previews_a_dimension_and_bakes_it_as_a_group()
+        {
+            var doc = RhinoDoc.ActiveDoc;
+            int before = doc.Objects.Count;
+            var c = Run.Component("Dim_3dCurve", "C=line({0,0,0},{4,0,0})", "P={0,0,0}", "O=1", "T=0.2", "A=0.2", "E=0.2", "TV=true", "R=true", "B=true", "G=true", "BS=false", "TH=0.3", "Pr=2", "AS=0.2");
+            Assert.Equal(4.4, ((Rhino.Geometry.Curve)c.Values(0)[0]).GetLength(), 6);
+            Assert.Contains(c.Values(0), v => v is Rhino.Geometry.TextEntity);
+            var added = doc.Objects.Skip(before).ToList();
+            Assert.Equal(6, added.Count);
+            Assert.All(added, o => Assert.Single(o.Attributes.GetGroupList()));
+        }
+
+        [Fact]
+        public void Dim_curve_previews_the_dimension_line_extended_by_the_extensions()
+        {
+            var c = Run.Component("DimCurve_OBSOLETE", "Crv=line({0,0,0},{4,0,0})", "Side={0,1,0}", "Offset=1", "Toward=0.2", "Away=0.2", "Ext=0.2", "TextView=true", "Run=true", "Bake=false", "Group=false", "ByStyle=false", "TextHeight=0.3", "Precision=2", "ArrowSize=0.2", "ArrowStyle=SolidTriangle");
+            Assert.Equal(4.4, ((Rhino.Geometry.Curve)c.Values(0)[0]).GetLength(), 6);
+            Assert.Equal(2, c.Values(0).OfType<Rhino.Geometry.Leader>().Count());
+        }
+
+        [Fact]
+        public void Curve_preview_draws_the_curve_in_its_colour_and_width()
+        {
+            var drawn = Preview(Run.Component("Curve_Preview", "Crv=line({0,0,0},{3,0,0})", "W=3", "Col=255,0,0"));
+            var item = Assert.Single(drawn);
+            Assert.Equal(3, item.Thickness);
+            Assert.Equal(System.Drawing.Color.FromArgb(255, 0, 0).ToArgb(), item.Colour.ToArgb());
+        }
+
+        [Fact]
+        public void Side_display_shades_the_front_colour_and_lists_the_naked_edges()
+        {
+            var c = Run.Component("SideDisplay", "G=surface({0,0,0},{1,0,0},{1,1,0},{0,1,0})", "F=255,0,0", "B=0,0,255", "W=true", "WC=0,0,0", "MS=0.5");
+            Assert.Equal(4, ((Rhino.Geometry.Curve)c.Values(0).Single()).GetLength(), 6);
+            Assert.Contains(Preview(c), d => d.Kind == "Mesh" && d.Colour.R == 255);
+            Assert.Empty(Run.Component("SideDisplay", "G=box({0,0,0},{1,1,1})", "F=255,0,0", "B=0,0,255", "W=true", "WC=0,0,0", "MS=0.5").Values(0));
+        }
+
+        [Fact]
+        public void Mapping_material_maps_the_mesh_and_gives_the_material_its_colours()
+        {
+            var c = Run.Component("MappingMaterial", "Geo=box({0,0,0},{1,1,1})", "Bx=box({0,0,0},{1,1,1})", "Dif-C=255,0,0", "Amb-C=0,0,0", "Emi-C=0,0,0", "Ref-C=0,0,0", "Sp-C=255,255,255", "Ref=0.1", "Glos=0.5", "Refc=0.5", "Fresl=false", "IOR=1.5", "Trans=0.2");
+            Assert.Equal(6, ((Rhino.Geometry.Mesh)c.Values(0).Single()).Faces.Count);
+            var material = (Rhino.Display.DisplayMaterial)c.Values(1).Single();
+            Assert.Equal(255, material.Diffuse.R);
+        }
+
+        [Fact]
+        public void Bake_with_texture_plus_bakes_into_the_named_layer()
+        {
+            var doc = RhinoDoc.ActiveDoc;
+            int before = doc.Objects.Count;
+            Run.Component("Bake_With_Texture_", "Geo=box({0,0,0},{1,1,1})", "Bake?=true", "Nam=Tex", "MatN=M1", "Dif-C=255,0,0");
+            var baked = doc.Objects.Skip(before).Single();
+            Assert.Equal("Tex", doc.Layers[baked.Attributes.LayerIndex].Name);
         }
     }
 }
