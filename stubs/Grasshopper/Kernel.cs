@@ -23,7 +23,7 @@ namespace Grasshopper.Kernel
     public enum GH_Exposure
     {
         hidden = -1, primary = 2, secondary = 4, tertiary = 8, quarternary = 16, quinary = 32,
-        senary = 64, septenary = 128, octonary = 256, obscure = 65536
+        senary = 64, septenary = 128, octonary = 256, obscure = 65536, dropdown = 131072
     }
 
     /// <summary>What a plug-in assembly tells the host about itself.</summary>

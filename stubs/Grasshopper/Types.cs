@@ -242,7 +242,14 @@ namespace Grasshopper.Kernel
             if (t == typeof(Brep)) return ToBrep(s);
             if (t == typeof(Surface)) { var b = ToBrep(s); return b != null && b.Faces.Count == 1 ? b.Faces[0].DuplicateSurface() : null; }
             if (t == typeof(Mesh)) return ToMesh(s);
-            if (t == typeof(SubD)) return s as SubD;
+            if (t == typeof(SubD))
+            {
+                if (s is SubD sd) return sd;
+                var m = ToMesh(s)?.DuplicateMesh();
+                if (m == null) return null;
+                m.Vertices.CombineIdentical(true, true);
+                return SubD.CreateFromMesh(m);
+            }
             if (t == typeof(GeometryBase)) return ToGeometry(s);
             if (t == typeof(Guid)) { if (s is string str && Guid.TryParse(str, out var g)) return g; return null; }
             return null;

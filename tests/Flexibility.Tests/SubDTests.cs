@@ -38,5 +38,57 @@ namespace Flexibility.Tests
             var subd = (SubD)Run.Component("SubD_Vertex_Transform", Cylinder, "Pts={0,0,5}", "indx=1").Values(0).Single();
             Assert.Equal(new Point3d(0, 0, 5), subd.Vertices.Find(1).ControlNetPoint);
         }
+
+        private static SubD Made(string component, params string[] inputs) => (SubD)Run.Component(component, inputs).Values(0).Single();
+
+        [Fact]
+        public void Subd_primitives_give_a_face_per_cell_of_their_grids()
+        {
+            Assert.Equal(25, Made("SubD_Plane").Faces.Count);
+            Assert.Equal(6 * 2 * 2, Made("SubDBox", "X.C=2", "Y.C=2", "Z.C=2").Faces.Count);
+            Assert.Equal(20 * 16, Made("SubD_Sphere").Faces.Count);
+            Assert.Equal(6 * 8, Made("SubD_Torus", " U=6", " V=8").Faces.Count);
+        }
+
+        [Fact]
+        public void Subd_plane_gives_a_mesh_instead_when_asked()
+        {
+            var mesh = (Mesh)Run.Component("SubD_Plane", "X.C=3", "Y.C=2", "Sbd?=false").Values(0).Single();
+            Assert.Equal(6, mesh.Faces.Count);
+        }
+
+        [Fact]
+        public void Subd_cylinder_and_cone_wrap_their_side_cells_around_the_axis()
+        {
+            var cylinder = Made("SubDCylinder", "X.C=2", "Y.C=8", "h=2", "R=1");
+            var box = cylinder.GetBoundingBox(true);
+            Assert.True(box.Max.Z > 1 && box.Max.Z <= 2 + 1e-9);
+            Assert.True(Made("SubDCone", "X.C=2", "Y.C=8").Faces.Count > 8);
+        }
+
+        [Fact]
+        public void Subd_friendly_curves_are_uniform_cubics_with_the_point_count()
+        {
+            var fromCurve = (NurbsCurve)Run.Component("CurveToSubDFriendely", "Crv=circle({0,0,0},2)", "c=8").Values(0).Single();
+            Assert.Equal(3, fromCurve.Degree);
+            Assert.True(fromCurve.IsClosed);
+            var fromPoints = (NurbsCurve)Run.Component("SubDFriendelyCurve", "Pts={0,0,0}|{1,1,0}|{2,0,0}|{3,1,0}").Values(0).Single();
+            Assert.Equal(3, fromPoints.Degree);
+        }
+
+        [Fact]
+        public void Subd_to_nurbs_gives_a_brep_face_per_subd_face()
+        {
+            var brep = (Brep)Run.Component("SubDToNurbs", "S=box({0,0,0},{1,1,1})").Values(0).Single();
+            Assert.Equal(6, brep.Faces.Count);
+        }
+
+        [Fact]
+        public void Subd_corner_point_tags_the_vertices_near_the_points_as_corners()
+        {
+            var subd = (SubD)Run.Component("SubdCornerPoint", "S=box({0,0,0},{1,1,1})", "pts={0,0,0}", "d=0.1").Values(0).Single();
+            var tagged = Enumerable.Range(1, subd.Vertices.Count).Select(i => subd.Vertices.Find(i)).Where(v => v.Tag == SubDVertexTag.Corner).ToList();
+            Assert.Equal(new Point3d(0, 0, 0), Assert.Single(tagged).ControlNetPoint);
+        }
     }
 }

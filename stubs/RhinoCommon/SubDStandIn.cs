@@ -1,0 +1,114 @@
+// Stand-in for RhinoCommon SubD members that Rhino3dm's managed side lacks. SubD from a mesh is
+// made by the OpenNURBS code that ships in Rhino3dm's native library (its ON_SubD_CreateFromMesh
+// export); interpolation moves control points until the limit surface meets the mesh vertices.
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+namespace Rhino.Geometry
+{
+    public static class SubDStandIn
+    {
+        [DllImport("librhino3dm_native", CallingConvention = CallingConvention.Cdecl)]
+        private static extern IntPtr ON_SubD_CreateFromMesh(IntPtr meshConstPtr, IntPtr toSubDParameters);
+
+        private const BindingFlags Internal = BindingFlags.Instance | BindingFlags.NonPublic;
+        private static readonly ConditionalWeakTable<SubDCreationOptions, StrongBox<bool>> Interpolate = new ConditionalWeakTable<SubDCreationOptions, StrongBox<bool>>();
+
+        private static IntPtr Pointer(object o) => (IntPtr)o.GetType().GetMethod("ConstPointer", Internal, null, Type.EmptyTypes, null).Invoke(o, null);
+
+        extension(SubDCreationOptions options)
+        {
+            /// <summary>Whether the SubD's limit surface is to pass through the mesh vertices.</summary>
+            public bool InterpolateMeshVertices
+            {
+                get => Interpolate.TryGetValue(options, out var b) && b.Value;
+                set => Interpolate.GetOrCreateValue(options).Value = value;
+            }
+        }
+
+        extension(SubD)
+        {
+            public static SubD CreateFromMesh(Mesh mesh) => SubD.CreateFromMesh(mesh, null);
+
+            /// <summary>A SubD whose control net is the mesh, creases and corners as the options say.</summary>
+            public static SubD CreateFromMesh(Mesh mesh, SubDCreationOptions options)
+            {
+                if (mesh == null || mesh.Faces.Count == 0) return null;
+                var ptr = ON_SubD_CreateFromMesh(Pointer(mesh), options == null ? IntPtr.Zero : Pointer(options));
+                if (ptr == IntPtr.Zero) return null;
+                var subd = (SubD)typeof(SubD).GetConstructor(Internal, null, new[] { typeof(IntPtr), typeof(object) }, null).Invoke(new object[] { ptr, null });
+                if (options != null && options.InterpolateMeshVertices) InterpolateVertices(subd);
+                return subd;
+            }
+        }
+
+        extension(SubD subd)
+        {
+            /// <summary>
+            /// A faceted brep of the SubD: its control net with each vertex moved to its limit
+            /// point (the simplified form of Rhino's exact conversion).
+            /// </summary>
+            public Brep ToBrep(SubDToBrepOptions options)
+            {
+                var net = Mesh.CreateFromSubDControlNet(subd);
+                if (net == null) return null;
+                for (int i = 1; ; i++)
+                {
+                    var v = subd.Vertices.Find(i);
+                    if (v == null) break;
+                    var cp = v.ControlNetPoint;
+                    for (int k = 0; k < net.Vertices.Count; k++) if (new Point3d(net.Vertices[k]).DistanceTo(cp) < 1e-9) net.Vertices.SetVertex(k, v.SurfacePoint());
+                }
+                return Brep.CreateFromMesh(net, false);
+            }
+        }
+
+        extension(NurbsCurve)
+        {
+            /// <summary>
+            /// A degree-3 curve with uniform knots, the kind a SubD edge can take: its control
+            /// points at equal lengths along the curve, periodic when asked and the curve is closed.
+            /// </summary>
+            public static NurbsCurve CreateSubDFriendly(Curve curve, int pointCount, bool periodicClosedCurve)
+            {
+                if (curve == null || pointCount < 4) return null;
+                bool periodic = periodicClosedCurve && curve.IsClosed;
+                var ts = curve.DivideByCount(periodic ? pointCount : pointCount - 1, true);
+                return NurbsCurve.Create(periodic, 3, ts.Select(curve.PointAt));
+            }
+
+            /// <summary>As above through points; interpolating first when asked.</summary>
+            public static NurbsCurve CreateSubDFriendly(System.Collections.Generic.IEnumerable<Point3d> points, bool interpolatePoints, bool periodicClosedCurve)
+            {
+                var pts = points.ToList();
+                if (pts.Count < 2) return null;
+                if (!interpolatePoints) return NurbsCurve.Create(periodicClosedCurve, 3, pts);
+                var through = Curve.CreateInterpolatedCurve(pts, 3);
+                return NurbsCurve.CreateSubDFriendly(through, Math.Max(4, pts.Count), periodicClosedCurve);
+            }
+        }
+
+        /// <summary>Moves each control point by what its limit point misses, until they all meet.</summary>
+        private static void InterpolateVertices(SubD subd)
+        {
+            var vertices = Enumerable.Range(0, int.MaxValue).Select(i => subd.Vertices.Find(i + 1)).TakeWhile(v => v != null).ToList();
+            var targets = vertices.Select(v => v.ControlNetPoint).ToList();
+            for (int k = 0; k < 50; k++)
+            {
+                double worst = 0;
+                var limits = vertices.Select(v => v.SurfacePoint()).ToList();
+                for (int i = 0; i < vertices.Count; i++)
+                {
+                    var miss = targets[i] - limits[i];
+                    worst = Math.Max(worst, miss.Length);
+                    vertices[i].SetControlNetPoint(vertices[i].ControlNetPoint + miss, true);
+                }
+                subd.ClearEvaluationCache();
+                if (worst < 1e-9) break;
+            }
+        }
+    }
+}
