@@ -636,7 +636,7 @@ namespace Flexibility
 
     public static class pl
     {
-        public static Polyline topoly(Curve c)
+        public static Polyline topoly(this Curve c)
         {
            Polyline poly = c.ToPolyline(0.00001, 0.00001, 0.000, 000000).ToPolyline();
 

@@ -103,6 +103,22 @@ namespace Grasshopper.Kernel.Types
     public class GH_PointCloud : GH_GeometricGoo<PointCloud> { public GH_PointCloud() { } public GH_PointCloud(PointCloud v) : base(v) { } }
     public class GH_GeometryGoo : GH_GeometricGoo<GeometryBase> { public GH_GeometryGoo() { } public GH_GeometryGoo(GeometryBase v) : base(v) { } }
 
+    /// <summary>Several geometric items held and moved as one.</summary>
+    public class GH_GeometryGroup : IGH_GeometricGoo
+    {
+        public System.Collections.Generic.List<IGH_GeometricGoo> Objects { get; } = new System.Collections.Generic.List<IGH_GeometricGoo>();
+        public int Count => Objects.Count;
+        public bool IsValid => Objects.Count > 0 && Objects.All(o => o != null && o.IsValid);
+        public string TypeName => "Group";
+        public string TypeDescription => "A group of geometry";
+        public BoundingBox Boundingbox => Objects.Aggregate(BoundingBox.Empty, (b, o) => BoundingBox.Union(b, o.Boundingbox));
+        public IGH_Goo Duplicate() { var g = new GH_GeometryGroup(); g.Objects.AddRange(Objects.Select(o => (IGH_GeometricGoo)o.Duplicate())); return g; }
+        public bool CastFrom(object source) => false;
+        public bool CastTo<Q>(out Q target) { target = default; return false; }
+        public object ScriptVariable() => this;
+        public override string ToString() => $"Group ({Count} objects)";
+    }
+
     /// <summary>Wraps any value that has no goo of its own.</summary>
     public class GH_ObjectWrapper : GH_Goo<object>
     {

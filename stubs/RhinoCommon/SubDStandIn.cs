@@ -2,6 +2,7 @@
 // made by the OpenNURBS code that ships in Rhino3dm's native library (its ON_SubD_CreateFromMesh
 // export); interpolation moves control points until the limit surface meets the mesh vertices.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -63,6 +64,33 @@ namespace Rhino.Geometry
                     for (int k = 0; k < net.Vertices.Count; k++) if (new Point3d(net.Vertices[k]).DistanceTo(cp) < 1e-9) net.Vertices.SetVertex(k, v.SurfacePoint());
                 }
                 return Brep.CreateFromMesh(net, false);
+            }
+        }
+
+        extension(SubD)
+        {
+            /// <summary>
+            /// A SubD whose control net runs through the curves' control points: the curves are
+            /// rebuilt SubD-friendly with one point count, then joined row by row into quads.
+            /// </summary>
+            public static SubD CreateFromLoft(IEnumerable<NurbsCurve> curves, bool closed, bool addCorners, bool addCreases, int divisions)
+            {
+                var list = curves.Where(c => c != null).ToList();
+                if (list.Count < 2) return null;
+                int count = Math.Max(4, list.Max(c => c.Points.Count));
+                var rows = list.Select(c => c.Points.Count == count ? c : NurbsCurve.CreateSubDFriendly(c, count, c.IsClosed)).Select(c => Enumerable.Range(0, c.Points.Count).Select(i => c.Points[i].Location).ToList()).ToList();
+                bool periodic = list[0].IsPeriodic;
+                int cols = rows[0].Count;
+                var mesh = new Mesh();
+                foreach (var row in rows) foreach (var p in row) mesh.Vertices.Add(p);
+                int rowCount = closed ? rows.Count : rows.Count - 1;
+                for (int r = 0; r < rowCount; r++)
+                    for (int i = 0; i < (periodic ? cols : cols - 1); i++)
+                    {
+                        int r2 = (r + 1) % rows.Count, i2 = (i + 1) % cols;
+                        mesh.Faces.AddFace(r * cols + i, r * cols + i2, r2 * cols + i2, r2 * cols + i);
+                    }
+                return SubD.CreateFromMesh(mesh, addCreases ? SubDCreationOptions.ConvexCornersAndInteriorCreases : SubDCreationOptions.Smooth);
             }
         }
 

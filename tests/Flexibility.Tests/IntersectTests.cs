@@ -13,5 +13,25 @@ namespace Flexibility.Tests
             Assert.Single(c.Values(1));
             Assert.Equal(new object[] { true, true, false }, c.Values(2));
         }
+
+        private const string Overlapping = "box({0,0,0},{2,2,2})|box({1,1,1},{3,3,3})|box({5,5,5},{6,6,6})";
+
+        [Fact]
+        public void Collision_many_many_brep_and_mesh_find_the_touching_solids()
+        {
+            Assert.Equal(new object[] { true, true, false }, Run.Component("Collision_Many_Many_Brep", "Br=" + Overlapping).Values(2));
+            Assert.Equal(new object[] { true, true, false }, Run.Component("Collision_Many_Many_Mesh", "Ms=" + Overlapping).Values(2));
+            var combined = Run.Component("Collision_Many_Many_Brep_Combined", "Br=" + Overlapping);
+            Assert.Equal(2, combined.Values(0).Count);
+            Assert.Single(combined.Values(1));
+        }
+
+        [Fact]
+        public void Collision_intersect_group_branches_the_solids_by_what_they_touch()
+        {
+            var c = Run.Component("Collision_Intersect_Group", "B=" + Overlapping);
+            Assert.Equal(new[] { "{0}", "{1}" }, c.Paths(2));
+            Assert.Equal(3, c.Values(2).Count);
+        }
     }
 }

@@ -92,5 +92,45 @@ namespace Flexibility.Tests
             var baked = doc.Objects.Skip(before).Single();
             Assert.Equal("Tex", doc.Layers[baked.Attributes.LayerIndex].Name);
         }
+
+        [Fact]
+        public void Bake_brep_bakes_the_brep_when_asked()
+        {
+            var doc = RhinoDoc.ActiveDoc;
+            int before = doc.Objects.Count;
+            Run.Component("BakeBrep", "Brep=box({0,0,0},{1,1,1})", "SplitFaces?=true", "bake=true");
+            Assert.IsType<Brep>(doc.Objects.Skip(before).Single().Geometry);
+        }
+
+        [Fact]
+        public void Bake_by_color_layer_bakes_onto_the_named_layer_in_its_colour()
+        {
+            var doc = RhinoDoc.ActiveDoc;
+            int before = doc.Objects.Count;
+            var c = Run.Component("Bake_By_Color_Layer", "B=true", "Geo=box({0,0,0},{1,1,1})|line({0,0,0},{1,1,1})", "Lay=Red", "LayCol=255,0,0", "DCol=255,0,0");
+            var added = doc.Objects.Skip(before).ToList();
+            Assert.Equal(2, added.Count);
+            var layer = doc.Layers[added[0].Attributes.LayerIndex];
+            Assert.Equal("Red", layer.Name);
+            Assert.Equal(255, layer.Color.R);
+            Assert.NotEmpty(c.Values(0));
+        }
+
+        [Fact]
+        public void Bake_by_color_layer_full_bakes_onto_the_named_layer()
+        {
+            var doc = RhinoDoc.ActiveDoc;
+            int before = doc.Objects.Count;
+            Run.Component("Bake_By_Color_Layer_Full", "B=true", "G=box({0,0,0},{1,1,1})", "LN=Full");
+            Assert.Equal("Full", doc.Layers[doc.Objects.Skip(before).Single().Attributes.LayerIndex].Name);
+        }
+
+        [Fact]
+        public void Uv_display_draws_the_surface_directions_as_arrows()
+        {
+            var drawn = Preview(Run.Component("UVDisplay2", "Srf=surface({0,0,0},{4,0,0},{4,4,0},{0,4,0})", "Size=1", "D=2"));
+            Assert.Contains(drawn, d => d.Kind == "Arrow" && d.Colour.R == 255 && d.Colour.G == 0);
+            Assert.Contains(drawn, d => d.Kind == "Arrow" && d.Colour.G == 128);
+        }
     }
 }

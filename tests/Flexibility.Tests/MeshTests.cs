@@ -66,5 +66,13 @@ namespace Flexibility.Tests
             Assert.Equal(6, Run.Component("Unweld_Mesh_", "M=" + Box, "AngleD=30", "Exp?=true").Values(0).Count);
             Assert.Single(Run.Component("Unweld_Mesh_", "M=sphere({0,0,0},1)", "AngleD=30", "Exp?=true").Values(0));
         }
+
+        [Fact]
+        public void Mesh_from_surface_control_net_has_a_face_per_control_cell()
+        {
+            var mesh = (Mesh)Run.Component("MeshFromSurfaceControlNet", "Srf=surface({0,0,0},{4,0,0},{4,4,0},{0,4,0})").Values(0).Single();
+            Assert.Equal(1, mesh.Faces.Count);
+            Assert.Equal(4, mesh.Vertices.Count);
+        }
     }
 }

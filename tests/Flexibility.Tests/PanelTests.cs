@@ -81,9 +81,37 @@ namespace Flexibility.Tests
         public void Diagrid_panels_cut_a_point_grid_into_diamond_and_edge_facets()
         {
             var grid = string.Join("|", Enumerable.Range(0, 3).SelectMany(i => Enumerable.Range(0, 3).Select(j => $"{{{j},{i},0}}")));
-            var facets = Run.Component("DiagridPanels", "P=" + grid, "U=2", "V=2").Values(0).Cast<Brep>().ToList();
+            var facets = Run.Component("d5ea3291-3cd5-4481-af9e-a29cc9f33d3e", "P=" + grid, "U=2", "V=2").Values(0).Cast<Brep>().ToList();
             Assert.Equal(5, facets.Count);
             Assert.Equal(4, facets.Sum(f => Area(f.Edges[0])), 6);
+        }
+
+        private static readonly string Grid5 = "pts=" + string.Join("|", Enumerable.Range(0, 5).SelectMany(i => Enumerable.Range(0, 5).Select(j => $"{{{j},{i},0}}")));
+
+        [Fact]
+        public void Diagrid_panel_draws_diamonds_over_the_point_grid()
+        {
+            var diamonds = Run.Component("46524b80-b1c9-4655-8cc1-a1f6fdd3bb1c", Grid5, "U=4", "V=4").Values(0).Cast<Curve>().ToList();
+            Assert.Equal(5, diamonds.Count);
+            Assert.All(diamonds, d => Assert.Equal(4 * Math.Sqrt(2), d.GetLength(), 6));
+        }
+
+        [Fact]
+        public void Quad_panels_give_a_panel_per_grid_cell()
+        {
+            var c = Run.Component("QuadPanels", Grid5, "U=4", "V=4");
+            Assert.Equal(16, c.Values(0).Count);
+            Assert.All(c.Values(0).Cast<Curve>(), q => Assert.Equal(4, q.GetLength(), 6));
+        }
+
+        [Fact]
+        public void Inset_mesh_splits_each_face_into_a_frame_and_a_panel()
+        {
+            var c = Run.Component("Inset_Mesh", "mesh=surface({0,0,0},{4,0,0},{4,4,0},{0,4,0})", "dist=0.5", "P?=true");
+            Assert.Equal(4, ((Mesh)c.Values(0).Single()).Faces.Count);
+            var panel = ((Mesh)c.Values(1).Single()).GetBoundingBox(true);
+            // The distance scales the panel about its face centre: 4 x 0.5.
+            Assert.Equal(2, panel.Diagonal.X, 6);
         }
     }
 }

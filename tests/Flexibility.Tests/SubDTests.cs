@@ -90,5 +90,14 @@ namespace Flexibility.Tests
             var tagged = Enumerable.Range(1, subd.Vertices.Count).Select(i => subd.Vertices.Find(i)).Where(v => v.Tag == SubDVertexTag.Corner).ToList();
             Assert.Equal(new Point3d(0, 0, 0), Assert.Single(tagged).ControlNetPoint);
         }
+
+        [Fact]
+        public void Subd_loft_builds_a_subd_through_the_sections()
+        {
+            var subd = (SubD)Run.Component("SubDLoft", "Crv=line({0,0,0},{4,0,0})|line({0,2,1},{4,2,1})|line({0,4,0},{4,4,0})").Values(0).Single();
+            var box = subd.GetBoundingBox(true);
+            Assert.Equal(4, box.Diagonal.Y, 6);
+            Assert.True(subd.Faces.Count >= 2);
+        }
     }
 }

@@ -20,5 +20,40 @@ namespace Flexibility.Tests
             Assert.Equal(new object[] { false }, c.Values(2));
             Assert.Equal(100, ((Rhino.Geometry.Brep)c.Values(0).Single()).GetBoundingBox(true).Diagonal.X * 10, 6);
         }
+
+        [Fact]
+        public void Flip_reverses_the_surface_normal()
+        {
+            var c = Run.Component("Flip", "Srf=surface({0,0,0},{4,0,0},{4,4,0},{0,4,0})", "Run=true", "S=1");
+            var face = ((Rhino.Geometry.Brep)c.Values(0).Single()).Faces[0];
+            Assert.True(face.NormalAt(face.Domain(0).Mid, face.Domain(1).Mid).Z < 0);
+            Assert.Equal("Flipped", c.Message);
+        }
+
+        [Fact]
+        public void Flip_direction_reverses_the_chosen_direction()
+        {
+            var c = Run.Component("Flip_direction", "Brp=surface({0,0,0},{4,0,0},{4,4,0},{0,4,0})", "dir=1", "Flp?=true", "Den=2");
+            Assert.Single(c.Values(0));
+            Assert.StartsWith("Revers U", c.Message);
+        }
+
+        [Fact]
+        public void Revolve_turns_the_profile_round_the_axis()
+        {
+            var brep = (Rhino.Geometry.Brep)Run.Component("Revolve", "P=line({1,0,0},{1,0,2})", "Axis=line({0,0,0},{0,0,1})", "D=0 To 6.283185307179586", "SplitF?=false", "deg?=3").Values(0).Single();
+            var box = brep.GetBoundingBox(true);
+            Assert.Equal(2, box.Diagonal.X, 3);
+            Assert.Equal(2, box.Diagonal.Z, 6);
+        }
+
+        [Fact]
+        public void Split_kinky_surface_splits_a_surface_at_its_kinks()
+        {
+            var kinked = Rhino.Geometry.NurbsSurface.CreateRuledSurface(new Rhino.Geometry.PolylineCurve(new[] { new Rhino.Geometry.Point3d(0, 0, 0), new Rhino.Geometry.Point3d(1, 0, 0), new Rhino.Geometry.Point3d(1, 1, 0) }), new Rhino.Geometry.PolylineCurve(new[] { new Rhino.Geometry.Point3d(0, 0, 1), new Rhino.Geometry.Point3d(1, 0, 1), new Rhino.Geometry.Point3d(1, 1, 1) }));
+            var c = Run.WithTree("Split_Kinky_Surface", 0, Run.Tree((new Grasshopper.Kernel.Data.GH_Path(0), new object[] { kinked })));
+            Assert.Equal(2, ((Rhino.Geometry.Brep)c.Values(0).Single()).Faces.Count);
+            Assert.Single(Run.Component("Split_Kinky_Surface", "Srf=surface({0,0,0},{4,0,0},{4,4,0},{0,4,0})").Values(0).Cast<Rhino.Geometry.Brep>().Single().Faces);
+        }
     }
 }

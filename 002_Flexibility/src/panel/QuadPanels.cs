@@ -25,9 +25,9 @@ namespace Flexibility.Panel
             pManager.AddPointParameter("Points", "pts", "Ponts from divide  Surface", GH_ParamAccess.list);
             pManager.AddIntegerParameter("U", "U", "U divide", GH_ParamAccess.item);
             pManager.AddIntegerParameter("V", "V", "V divide", GH_ParamAccess.item);
-            // The point input is grafted, so when the input is a tree, each branch is solved as a
-            // separate grid.
-            pManager[0].DataMapping = GH_DataMapping.Graft;
+            // The point input is read a branch at a time, so when the input is a tree, each branch
+            // is solved as a separate grid.
+            pManager[0].DataMapping = GH_DataMapping.None;
 
         }
 
