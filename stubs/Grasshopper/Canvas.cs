@@ -33,6 +33,10 @@ namespace Grasshopper.Kernel.Attributes
         protected virtual void Layout() => Bounds = new RectangleF(Pivot.X, Pivot.Y, 120, 60);
         public void RenderToCanvas(GH_Canvas canvas, GH_CanvasChannel channel) => Render(canvas, canvas.Graphics, channel);
         protected virtual void Render(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel) { }
+        public virtual GH_ObjectResponse RespondToMouseDown(GH_Canvas sender, GH_CanvasMouseEvent e) => GH_ObjectResponse.Ignore;
+        public virtual GH_ObjectResponse RespondToMouseUp(GH_Canvas sender, GH_CanvasMouseEvent e) => GH_ObjectResponse.Ignore;
+        public virtual GH_ObjectResponse RespondToMouseMove(GH_Canvas sender, GH_CanvasMouseEvent e) => GH_ObjectResponse.Ignore;
+        public virtual GH_ObjectResponse RespondToMouseDoubleClick(GH_Canvas sender, GH_CanvasMouseEvent e) => GH_ObjectResponse.Ignore;
     }
 
     public class GH_ComponentAttributes : GH_Attributes<IGH_Component>
@@ -67,6 +71,50 @@ namespace Grasshopper.Kernel.Attributes
 namespace Grasshopper.GUI.Canvas
 {
     public enum GH_CanvasChannel { Groups, Wires, Objects, Overlay, First = Groups, Last = Overlay }
+    public enum GH_ObjectResponse { Ignore, Capture, Release, Handled }
+    public enum GH_Palette { Normal, Hidden, Locked, Warning, Error, White, Black, Grey, Pink, Blue, Brown, Transparent }
+
+    /// <summary>A mouse event on the canvas: the button and where it happened.</summary>
+    public class GH_CanvasMouseEvent
+    {
+        public GH_CanvasMouseEvent(System.Windows.Forms.MouseButtons button, PointF canvasLocation, int clicks) { Button = button; CanvasLocation = canvasLocation; Clicks = clicks; }
+        public System.Windows.Forms.MouseButtons Button { get; }
+        public PointF CanvasLocation { get; }
+        public int Clicks { get; }
+    }
+
+    /// <summary>A rounded box with text, drawn on the canvas.</summary>
+    public class GH_Capsule : IDisposable
+    {
+        private readonly RectangleF _box; private readonly string _text; private readonly GH_Palette _palette;
+        private GH_Capsule(RectangleF box, string text, GH_Palette palette) { _box = box; _text = text; _palette = palette; }
+        public static GH_Capsule CreateTextCapsule(RectangleF box, RectangleF textbox, GH_Palette palette, string text) => new GH_Capsule(box, text, palette);
+        public static GH_Capsule CreateTextCapsule(RectangleF box, RectangleF textbox, GH_Palette palette, string text, int radius, int highlight) => new GH_Capsule(box, text, palette);
+        public void Render(Graphics graphics, bool selected, bool locked, bool hidden)
+        {
+            using (var fill = new SolidBrush(_palette == GH_Palette.Warning ? Color.Orange : selected ? Color.LightGreen : Color.Gainsboro)) graphics.FillRectangle(fill, _box);
+            graphics.DrawRectangle(Pens.Black, _box.X, _box.Y, _box.Width, _box.Height);
+            graphics.DrawString(_text ?? "", GH_FontServer.Standard, Brushes.Black, _box.X + 2, _box.Y + 2);
+        }
+        public void Dispose() { }
+    }
+
+    /// <summary>The canvas colours.</summary>
+    public static class GH_Skin
+    {
+        public static Color canvas_back { get; set; } = Color.FromArgb(212, 208, 200);
+        public static Color canvas_grid { get; set; } = Color.FromArgb(30, 0, 0, 0);
+        public static int canvas_grid_col { get; set; } = 150;
+        public static int canvas_grid_row { get; set; } = 50;
+        public static Color canvas_edge { get; set; } = Color.Black;
+        public static Color canvas_shade { get; set; } = Color.FromArgb(80, 0, 0, 0);
+    }
+
+    public static class GH_FontServer
+    {
+        public static Font Standard { get; } = new Font(FontFamily.GenericSansSerif, 8f);
+        public static Font NewFont(Font font, FontStyle style) => new Font(font, style);
+    }
 
     public class GH_Viewport
     {

@@ -155,6 +155,18 @@ namespace Grasshopper
     {
         public static GH_ComponentServer ComponentServer { get; } = new GH_ComponentServer();
         public static GUI.Canvas.GH_Canvas ActiveCanvas { get; set; } = new GUI.Canvas.GH_Canvas();
+        private static GUI.GH_DocumentEditor _editor;
+        /// <summary>The editor window, made when first asked for (it is not shown).</summary>
+        public static GUI.GH_DocumentEditor DocumentEditor => _editor ?? (_editor = new GUI.GH_DocumentEditor());
         public static void RedrawCanvas() => ActiveCanvas?.Refresh();
+    }
+}
+
+namespace Grasshopper.GUI
+{
+    /// <summary>The window that holds the canvas.</summary>
+    public class GH_DocumentEditor : System.Windows.Forms.Form
+    {
+        public GH_DocumentEditor() { Text = "Grasshopper"; }
     }
 }

@@ -71,8 +71,9 @@ namespace Rhino.Display
     }
 
     /// <summary>Text placed on a plane at a height, to draw in a viewport.</summary>
-    public class Text3d
+    public class Text3d : System.IDisposable
     {
+        public void Dispose() { }
         public Text3d(string text, Plane plane, double height) { Text = text; TextPlane = plane; Height = height; }
         public string Text { get; set; }
         public Plane TextPlane { get; set; }

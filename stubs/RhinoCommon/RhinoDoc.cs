@@ -282,8 +282,10 @@ namespace Rhino.DocObjects.Tables
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
-    public class NamedViewTable
+    public class NamedViewTable : IEnumerable<ViewInfo>
     {
+        public IEnumerator<ViewInfo> GetEnumerator() => ((IEnumerable<ViewInfo>)_doc.Model.AllNamedViews).GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
         private readonly RhinoDoc _doc;
         internal NamedViewTable(RhinoDoc doc) { _doc = doc; }
         public int Count => _doc.Model.AllNamedViews.Count;

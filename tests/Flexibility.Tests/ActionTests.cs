@@ -96,5 +96,23 @@ namespace Flexibility.Tests
             Rhino.RhinoApp.RaiseIdle();
             Assert.Contains("SelDup _Pause _Delete _Enter", Rhino.RhinoApp.Scripts);
         }
+
+        [Fact]
+        public void Test_component_runs_without_inputs_or_outputs()
+        {
+            var c = Run.Component("7a0aa1a5-fcf2-47dd-a5ce-ea2bd20e0fae");
+            Assert.Equal(GH_RuntimeMessageLevel.Blank, c.RuntimeMessageLevel);
+            Assert.Empty(c.Params.Output);
+        }
+
+        [Fact]
+        public void Delete_input_from_rhino_removes_the_objects_from_the_document()
+        {
+            var doc = Rhino.RhinoDoc.ActiveDoc;
+            var id = doc.Objects.AddPoint(new Rhino.Geometry.Point3d(1, 2, 3));
+            var c = Run.Component("Delete_inputFromRhino", "guid=" + id, "Del?=true", "delay=1");
+            Assert.Null(doc.Objects.Find(id));
+            Assert.Equal(" Objects Removed!", c.Message);
+        }
     }
 }

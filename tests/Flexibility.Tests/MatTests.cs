@@ -132,5 +132,16 @@ namespace Flexibility.Tests
             Assert.Contains(drawn, d => d.Kind == "Arrow" && d.Colour.R == 255 && d.Colour.G == 0);
             Assert.Contains(drawn, d => d.Kind == "Arrow" && d.Colour.G == 128);
         }
+
+        [Fact]
+        public void Bake_with_texture_bakes_the_geometry_and_lists_the_ids()
+        {
+            var doc = RhinoDoc.ActiveDoc;
+            int before = doc.Objects.Count;
+            var c = Run.Component("Bake_With_Texture", "B=true", "Geo=box({0,0,0},{1,1,1})|sphere({3,0,0},1)", "Lay=Textured");
+            var added = doc.Objects.Skip(before).ToList();
+            Assert.Equal(2, added.Count);
+            Assert.Equal(added.Select(o => o.Id.ToString()), c.Texts(1));
+        }
     }
 }

@@ -15,5 +15,29 @@ namespace Flexibility.Tests
             Assert.True(File.Exists(Path.Combine(dir, "Extract Icon.png")));
             Assert.Contains("Save path is empty.", Run.Component("ExtractIconComponent", "R=true").Errors());
         }
+
+        [Fact]
+        public void Color_canvas_sets_the_canvas_grid_and_the_editor_look()
+        {
+            Run.Component("ColorCanvas", "run=true", "Grid?=10,20,30", "fade=0.8", "Column=40", "Row=20", "Reset=false", "RunTab=false", "ClrTab?=255,0,0");
+            Assert.Equal(40, Grasshopper.GUI.Canvas.GH_Skin.canvas_grid_col);
+            Assert.Equal(0.8, Grasshopper.Instances.DocumentEditor.Opacity, 6);
+        }
+
+        [Fact]
+        public void Named_views_lists_the_views_and_the_active_one()
+        {
+            var c = Run.Component("Named_Views", "U=true");
+            Assert.Equal(new[] { "Perspective", "Top", "Front", "Right" }, c.Texts(1));
+            Assert.Single(c.Texts(2));
+        }
+
+        [Fact]
+        public void Change_viewport_runs_the_view_command_for_the_chosen_view()
+        {
+            var c = Run.Component("ChangeViewport_Names", "Run=true", "ix=1");
+            Assert.Equal("Front", c.Texts(2).Single());
+            Assert.Equal("Front", Rhino.RhinoApp.Scripts.Last());
+        }
     }
 }

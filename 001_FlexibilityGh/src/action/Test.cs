@@ -1,4 +1,5 @@
 using Grasshopper.Kernel;
+using Grasshopper;
 using Rhino.Geometry;
 using System;
 using System.Collections.Generic;

@@ -125,7 +125,7 @@ namespace Flexibility.Intersections
             if (_isSelfCollision != newSelfCollisionState)
             {
                 _isSelfCollision = newSelfCollisionState;
-                Rhino.RhinoApp.InvokeOnUiThread((Action)delegate { OnDisplayExpired(true); });
+                Rhino.RhinoApp.InvokeOnUiThread((System.Action)delegate { OnDisplayExpired(true); });
             }
 
             // Falls back to 0.001 when no document is open, and the same value is used for both

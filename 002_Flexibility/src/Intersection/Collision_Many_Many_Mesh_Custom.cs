@@ -105,7 +105,7 @@ namespace Flexibility.Intersections
                 _isSelfCollision = newSelfCollisionValue;
                 // The redraw is sent to the UI thread so the canvas picks up the other Icon getter
                 // result.
-                RhinoApp.InvokeOnUiThread(new Action(() => OnDisplayExpired(true)));
+                RhinoApp.InvokeOnUiThread(new System.Action(() => OnDisplayExpired(true)));
             }
             if (hasMeshIx)
             {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Flexibility.Intersections;
 using Grasshopper.Kernel;
+using Grasshopper;
 using Grasshopper.Kernel.Data;
 using Rhino.Geometry;
 using Rhino.NodeInCode;
