@@ -65,6 +65,8 @@ namespace Rhino.Geometry
         /// Gives each corner of each face its vertex again: faces around a point share one copy
         /// unless a split edge lies between them.
         /// </summary>
+        internal static void ResplitEdges(Mesh mesh, HashSet<int> splitEdges) => Resplit(mesh, splitEdges);
+
         private static void Resplit(Mesh mesh, HashSet<int> splitEdges)
         {
             var topo = mesh.TopologyEdges; var tv = mesh.TopologyVertices;

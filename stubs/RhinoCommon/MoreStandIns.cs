@@ -199,7 +199,7 @@ namespace Rhino.Geometry
                 for (int i = 0; i + 1 < ts.Length; i++)
                     foreach (var t in tris)
                         if (SegmentTriangle(curve.PointAt(ts[i]), curve.PointAt(ts[i + 1]), t, out var hit) && !pts.Any(p => p.DistanceTo(hit) <= Math.Max(tolerance, 1e-9))) pts.Add(hit);
-                intersectionPoints = pts.ToArray();
+                intersectionPoints = pts.Select(p => Refine(curve, brep, p)).ToArray();
                 return true;
             }
 
@@ -209,6 +209,29 @@ namespace Rhino.Geometry
                 curveParameters = intersectionPoints.Select(p => { curve.ClosestPoint(p, out double t); return t; }).ToArray();
                 return ok;
             }
+        }
+
+        /// <summary>A crossing found on the mesh moved onto the brep's own surface: secant steps on the signed distance.</summary>
+        private static Point3d Refine(Curve curve, Brep brep, Point3d hit)
+        {
+            var surfaces = brep.Faces.Select(f => f.UnderlyingSurface()).ToList();
+            Func<double, double> signed = t =>
+            {
+                var p = curve.PointAt(t);
+                var best = surfaces.Select(sf => { sf.ClosestPoint(p, out double u, out double v); return (q: sf.PointAt(u, v), n: sf.NormalAt(u, v)); }).OrderBy(x => x.q.DistanceTo(p)).First();
+                return (p - best.q) * best.n;
+            };
+            curve.ClosestPoint(hit, out double t0);
+            double step = curve.Domain.Length * 1e-3, t1 = Math.Min(curve.Domain.T1, t0 + step);
+            if (t1 == t0) t1 = t0 - step;
+            double f0 = signed(t0), f1 = signed(t1);
+            for (int k = 0; k < 30 && Math.Abs(f1) > 1e-12 && f1 != f0; k++)
+            {
+                double t2 = t1 - f1 * (t1 - t0) / (f1 - f0);
+                if (!curve.Domain.IncludesParameter(t2)) break;
+                t0 = t1; f0 = f1; t1 = t2; f1 = signed(t1);
+            }
+            return Math.Abs(f1) < 1e-6 ? curve.PointAt(t1) : hit;
         }
 
         private static Mesh Grasshopper_Mesh(Brep b)

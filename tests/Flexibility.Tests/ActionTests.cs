@@ -114,5 +114,12 @@ namespace Flexibility.Tests
             Assert.Null(doc.Objects.Find(id));
             Assert.Equal(" Objects Removed!", c.Message);
         }
+
+        [Fact]
+        public void Remove_duplicate_curves_keeps_one_of_each_by_hash_or_by_geometry()
+        {
+            Assert.Equal(2, Run.Component("RemoveDuplicateCurves", "Crvs=line({0,0,0},{1,0,0})|line({0,0,0},{1,0,0})|line({0,0,0},{2,0,0})").Values(0).Count);
+            Assert.Equal(2, Run.Component("RemoveDuplicateCurves", "Crvs=line({0,0,0},{1,0,0})|line({0,0,0},{1,0,0})|line({0,1,0},{1,1,0})", "Fast=false").Values(0).Count);
+        }
     }
 }

@@ -187,5 +187,47 @@ namespace Flexibility.Tests
             Assert.Equal(24, ((Curve)Run.Component("offsetCruve", "Crv=rectangle({0,0,0},4,4)", "Pt={10,10,0}", "Vec={0,0,1}", "Dist=1").Values(0).Single()).GetLength(), 6);
             Assert.Equal(8, ((Curve)Run.Component("offsetCruve", "Crv=rectangle({0,0,0},4,4)", "Pt={2,2,0}", "Vec={0,0,1}", "Dist=1").Values(0).Single()).GetLength(), 6);
         }
+
+        private const string Bottom = "CrvA=line({0,0,0},{4,0,0})", Side = "CrvB=line({5,1,0},{5,5,0})";
+
+        [Fact]
+        public void Fillet_curve_rounds_the_corner_and_also_gives_the_chamfer_and_the_sharp_join()
+        {
+            var c = Run.Component("FilletCurve", Bottom, Side, "R=1", "RSide=1");
+            Assert.Equal(8 + Math.PI / 2, ((Curve)c.Values(0).Single()).GetLength(), 6);
+            Assert.Equal(10, ((Curve)c.Values(2).Single()).GetLength(), 6);
+        }
+
+        [Fact]
+        public void Chamfer_curve_cuts_the_corner_at_the_distances()
+        {
+            var c = Run.Component("ChamferCurve", Bottom, Side, "d-A=1", "d-B=1");
+            Assert.Equal(Math.Sqrt(2), ((Curve)c.Values(0)[2]).GetLength(), 6);
+        }
+
+        [Fact]
+        public void Connect_curve_runs_both_curves_on_to_where_they_meet()
+        {
+            var c = Run.Component("ConnectCurve", Bottom, Side);
+            Assert.Equal(new[] { 5.0, 5 }, c.Values(0).Cast<Curve>().Select(k => Math.Round(k.GetLength(), 6)));
+            Assert.Equal(10, ((Curve)c.Values(1).Single()).GetLength(), 6);
+        }
+
+        [Fact]
+        public void Blend_curve_2_joins_the_curves_through_a_blend()
+        {
+            var blend = (Curve)Run.Component("BlendCurve2", Bottom, Side).Values(0).Single();
+            Assert.Equal(new Point3d(0, 0, 0), blend.PointAtStart);
+            Assert.Equal(new Point3d(5, 5, 0), blend.PointAtEnd);
+        }
+
+        [Fact]
+        public void Divide_distance_steps_the_distances_in_turn_along_the_curve()
+        {
+            var c = Run.Component("Divide_Distance_multi", "Crve=line({0,0,0},{11,0,0})", "d=2|3");
+            Assert.Equal(new[] { 0.0, 2, 5, 7, 10 }, c.Values(0).Cast<Point3d>().Select(p => Math.Round(p.X, 6)));
+            var old = Run.Component("Divide_Distance_multiOLD_OBSOLETE", "Crve=line({0,0,0},{11,0,0})", "d=2|3");
+            Assert.Equal(new[] { 0.0, 2, 5, 7, 10, 11 }, old.Values(0).Cast<Point3d>().Select(p => Math.Round(p.X, 6)));
+        }
     }
 }

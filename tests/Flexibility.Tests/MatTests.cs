@@ -143,5 +143,13 @@ namespace Flexibility.Tests
             Assert.Equal(2, added.Count);
             Assert.Equal(added.Select(o => o.Id.ToString()), c.Texts(1));
         }
+
+        [Fact]
+        public void Mapping_material_obsolete_maps_the_mesh_and_makes_the_material()
+        {
+            var c = Run.Component("MappingMatrial_OBSOLETE", "MeshMap=box({0,0,0},{1,1,1})", "Box=box({0,0,0},{1,1,1})", "Trancep=0.2", "reflect=0.1", "Smoot=0.5", "Color=255,0,0");
+            Assert.Equal(((Mesh)c.Values(0).Single()).Vertices.Count, ((Mesh)c.Values(0).Single()).TextureCoordinates.Count);
+            Assert.Equal(255, ((Rhino.Display.DisplayMaterial)c.Values(1).Single()).Diffuse.R);
+        }
     }
 }

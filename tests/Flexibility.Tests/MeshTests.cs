@@ -74,5 +74,38 @@ namespace Flexibility.Tests
             Assert.Equal(1, mesh.Faces.Count);
             Assert.Equal(4, mesh.Vertices.Count);
         }
+
+        [Fact]
+        public void Mesh_fill_holes_closes_the_open_boundary()
+        {
+            var mesh = (Mesh)Run.Component("Mesh_FillHoles", "M=surface({0,0,0},{1,0,0},{1,1,0},{0,1,0})").Values(0).Single();
+            // The square's whole boundary is the hole: two triangles cap it.
+            Assert.Equal(1 + 2, mesh.Faces.Count);
+            Assert.Equal(4, mesh.Vertices.Count);
+        }
+
+        [Fact]
+        public void Unweld_mesh_edge_unwelds_a_share_of_the_edges_and_explodes()
+        {
+            var pieces = Run.Component("Unweld_Mesh_Edge", "M=" + Box, "p=0.5", "Exp?=true").Values(0).Cast<Mesh>().ToList();
+            Assert.True(pieces.Count > 1);
+            Assert.All(pieces, p => Assert.True(p.Faces.Count <= 6));
+        }
+
+        [Fact]
+        public void Patch_mesh_fills_the_outer_boundary()
+        {
+            var mesh = (Mesh)Run.Component("patch_Mesh", "out=polyline({0,0,0},{2,0,0},{2,2,0},{0,2,0},{0,0,0})", "trimb=true", "div=4").Values(0).Single();
+            Assert.Equal(4, AreaOf(mesh), 6);
+        }
+
+        private static double AreaOf(Mesh m) => Enumerable.Range(0, m.Faces.Count).Sum(i =>
+        {
+            var f = m.Faces[i];
+            Point3d a = m.Vertices[f.A], b = m.Vertices[f.B], c = m.Vertices[f.C];
+            double s = Vector3d.CrossProduct(b - a, c - a).Length / 2;
+            if (f.IsQuad) { Point3d d = m.Vertices[f.D]; s += Vector3d.CrossProduct(c - a, d - a).Length / 2; }
+            return s;
+        });
     }
 }

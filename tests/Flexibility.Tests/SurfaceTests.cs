@@ -55,5 +55,14 @@ namespace Flexibility.Tests
             Assert.Equal(2, ((Rhino.Geometry.Brep)c.Values(0).Single()).Faces.Count);
             Assert.Single(Run.Component("Split_Kinky_Surface", "Srf=surface({0,0,0},{4,0,0},{4,4,0},{0,4,0})").Values(0).Cast<Rhino.Geometry.Brep>().Single().Faces);
         }
+
+        [Fact]
+        public void Surface_from_point_uv_takes_the_points_as_its_control_grid()
+        {
+            var c = Run.Component("Surface_From_Point_u_v_", "pts={0,0,0}|{1,0,0}|{2,0,0}|{0,1,1}|{1,1,1}|{2,1,1}|{0,2,0}|{1,2,0}|{2,2,0}", "u=2", "V=2", "Udeg =2", "mode=2");
+            var box = ((Rhino.Geometry.Brep)c.Values(0).Single()).GetBoundingBox(true);
+            Assert.Equal(2, box.Diagonal.X, 6);
+            Assert.True(box.Max.Z > 0 && box.Max.Z <= 1);
+        }
     }
 }

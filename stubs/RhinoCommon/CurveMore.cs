@@ -1,0 +1,280 @@
+// Stand-in for more RhinoCommon curve, mesh and surface members that Rhino3dm lacks: equidistant
+// division, extremes, simplification, fillets and blends, planar unions, projections and pulls,
+// extrusions and point-grid surfaces, computed from Rhino3dm's geometry (simplified forms where
+// noted).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Rhino.Geometry.Intersect;
+
+namespace Rhino.Geometry
+{
+    public static class CurveMore
+    {
+        extension(Curve curve)
+        {
+            /// <summary>Points along the curve, each the given straight distance from the one before.</summary>
+            public Point3d[] DivideEquidistant(double distance)
+            {
+                if (distance <= 0) return null;
+                var ts = CurveStandIn.Samples(curve);
+                var pts = new List<Point3d> { curve.PointAtStart };
+                int i = 0;
+                while (i < ts.Length - 1)
+                {
+                    var from = pts[pts.Count - 1];
+                    int j = i + 1;
+                    while (j < ts.Length && curve.PointAt(ts[j]).DistanceTo(from) < distance) j++;
+                    if (j >= ts.Length) break;
+                    double a = ts[j - 1], b = ts[j];
+                    for (int k = 0; k < 60; k++) { double m = (a + b) / 2; if (curve.PointAt(m).DistanceTo(from) < distance) a = m; else b = m; }
+                    pts.Add(curve.PointAt(b));
+                    i = j - 1;
+                    ts[i] = b;
+                }
+                return pts.ToArray();
+            }
+
+            /// <summary>Parameters where the curve turns back along the direction (its local extremes).</summary>
+            public double[] ExtremeParameters(Vector3d direction)
+            {
+                var ts = CurveStandIn.Samples(curve);
+                Func<double, double> slope = t => curve.TangentAt(t) * direction;
+                var result = new List<double>();
+                for (int i = 0; i + 1 < ts.Length; i++)
+                {
+                    double a = ts[i], b = ts[i + 1], fa = slope(a), fb = slope(b);
+                    if (Math.Sign(fa) == Math.Sign(fb) || fa == 0) continue;
+                    for (int k = 0; k < 60; k++) { double m = (a + b) / 2; if (Math.Sign(slope(m)) == Math.Sign(fa)) a = m; else b = m; }
+                    result.Add((a + b) / 2);
+                }
+                return result.ToArray();
+            }
+
+            /// <summary>A polyline without the vertices that lie on a straight run; null when there are none.</summary>
+            public Curve Simplify(CurveSimplifyOptions options, double distanceTolerance, double angleToleranceRadians)
+            {
+                if (!curve.TryGetPolyline(out Polyline pl) || pl.Count < 3) return null;
+                int before = pl.Count;
+                pl.ReduceSegments(distanceTolerance);
+                pl.CollapseShortSegments(distanceTolerance);
+                return pl.Count < before ? new PolylineCurve(pl) : null;
+            }
+
+            /// <summary>The curve made longer along its end tangent to a point (a straight line to it).</summary>
+            public Curve Extend(CurveEnd side, CurveExtensionStyle style, Point3d endPoint)
+            {
+                var result = new PolyCurve();
+                if (side == CurveEnd.Start) result.Append(new Line(endPoint, curve.PointAtStart));
+                result.Append(curve.DuplicateCurve());
+                if (side == CurveEnd.End) result.Append(new Line(curve.PointAtEnd, endPoint));
+                return result;
+            }
+
+            /// <summary>
+            /// The points of the curve's samples projected along the direction onto the mesh,
+            /// as a polyline (the simplified form of Rhino's projection).
+            /// </summary>
+            public static Curve[] ProjectToMesh(Curve curveToProject, Mesh mesh, Vector3d direction, double tolerance)
+            {
+                var hits = CurveStandIn.Samples(curveToProject).Select(t => MeshRay(mesh, curveToProject.PointAt(t), direction)).Where(p => p.IsValid).ToList();
+                return hits.Count < 2 ? new Curve[0] : new Curve[] { new PolylineCurve(hits) };
+            }
+
+            /// <summary>A blend from the end of one curve to the start of the other: a cubic leaving and arriving along their tangents.</summary>
+            public static Curve CreateBlendCurve(Curve curveA, Curve curveB, BlendContinuity continuity, double bulgeA, double bulgeB)
+            {
+                Point3d p0 = curveA.PointAtEnd, p3 = curveB.PointAtStart;
+                double d = p0.DistanceTo(p3) / 3;
+                var cps = new[] { p0, p0 + curveA.TangentAtEnd * d * bulgeA, p3 - curveB.TangentAtStart * d * bulgeB, p3 };
+                return NurbsCurve.Create(false, 3, cps);
+            }
+
+            /// <summary>
+            /// The union of closed planar curves: each split where the others cross it, the pieces
+            /// outside all the others joined into outlines.
+            /// </summary>
+            public static Curve[] CreateBooleanUnion(IEnumerable<Curve> curves, double tolerance)
+            {
+                var list = curves.Where(c => c != null && c.IsClosed).ToList();
+                if (list.Count == 0 || !list[0].TryGetPlane(out Plane plane, Math.Max(tolerance, 1e-6))) return new Curve[0];
+                var keep = new List<Curve>();
+                for (int i = 0; i < list.Count; i++)
+                {
+                    var ts = list.Where((c, j) => j != i).SelectMany(c => Intersection.CurveCurve(list[i], c, tolerance, tolerance).Select(e => e.ParameterA)).OrderBy(t => t).ToList();
+                    var pieces = ts.Count == 0 ? new[] { list[i] } : list[i].Split(ts);
+                    keep.AddRange(pieces.Where(p => list.Where((c, j) => j != i).All(c => c.Contains(p.PointAt(p.Domain.Mid), plane, tolerance) == PointContainment.Outside)));
+                }
+                return Curve.JoinCurves(keep, Math.Max(tolerance, 1e-6));
+            }
+
+            /// <summary>
+            /// A fillet arc of the radius (at least the tolerance) between two curves near the
+            /// picked points, on their tangent lines there. Trimmed, the result is the first curve
+            /// and the second cut back (or drawn on) to the arc, then the arc; joined when asked.
+            /// </summary>
+            public static Curve[] CreateFilletCurves(Curve curve0, Point3d point0, Curve curve1, Point3d point1, double radius, bool join, bool trim, bool arcExtension, double tolerance, double angleTolerance)
+            {
+                radius = Math.Max(radius, Math.Max(tolerance, 1e-9));
+                curve0.ClosestPoint(point0, out double t0); curve1.ClosestPoint(point1, out double t1);
+                var l0 = new Line(curve0.PointAt(t0), curve0.PointAt(t0) + curve0.TangentAt(t0));
+                var l1 = new Line(curve1.PointAt(t1), curve1.PointAt(t1) + curve1.TangentAt(t1));
+                if (!Intersection.LineLine(l0, l1, out double a, out double b) || double.IsNaN(a)) return null;
+                var corner = l0.PointAt(a);
+                var d0 = Away(curve0, corner, point0); var d1 = Away(curve1, corner, point1);
+                double half = Vector3d.VectorAngle(d0, d1) / 2;
+                if (half <= 1e-9 || Math.Abs(half - Math.PI / 2) < 1e-9) return null;
+                double reach = radius / Math.Tan(half);
+                Point3d s = corner + d0 * reach, e = corner + d1 * reach;
+                var bis = d0 + d1; bis.Unitize();
+                var arc = new Arc(s, corner + bis * (radius / Math.Sin(half) - radius), e);
+                if (!arc.IsValid) return null;
+                var result = trim ? new List<Curve> { UpTo(curve0, s, corner), UpTo(curve1, e, corner), new ArcCurve(arc) } : new List<Curve> { new ArcCurve(arc) };
+                return join ? Curve.JoinCurves(result, Math.Max(tolerance, 1e-6)) : result.ToArray();
+            }
+        }
+
+        /// <summary>The unit direction from the corner along the curve, toward its far end.</summary>
+        private static Vector3d Away(Curve c, Point3d corner, Point3d picked)
+        {
+            var far = c.PointAtStart.DistanceTo(corner) > c.PointAtEnd.DistanceTo(corner) ? c.PointAtStart : c.PointAtEnd;
+            var d = far - corner; d.Unitize(); return d;
+        }
+
+        /// <summary>The part of the curve from its end away from the corner up to the point, a line added when the point lies past it.</summary>
+        private static Curve UpTo(Curve c, Point3d p, Point3d corner)
+        {
+            bool startFar = c.PointAtStart.DistanceTo(corner) > c.PointAtEnd.DistanceTo(corner);
+            c.ClosestPoint(p, out double t);
+            var q = c.PointAt(t);
+            Curve part = startFar ? c.Trim(c.Domain.T0, t) : c.Trim(t, c.Domain.T1);
+            if (part == null) part = c.DuplicateCurve();
+            if (q.DistanceTo(p) < 1e-9) return part;
+            var joined = Curve.JoinCurves(new Curve[] { part, new LineCurve(q, p) }, 1e-9);
+            return joined.Length == 1 ? joined[0] : part;
+        }
+
+        /// <summary>The first point where the line through the point along the direction (either way) meets the mesh.</summary>
+        internal static Point3d MeshRay(Mesh mesh, Point3d from, Vector3d direction)
+        {
+            var box = mesh.GetBoundingBox(true);
+            double reach = box.Diagonal.Length + from.DistanceTo(box.Center) + 1;
+            var dir = direction; dir.Unitize();
+            var a = from - dir * reach; var b = from + dir * reach;
+            var hits = Intersection.MeshLine(mesh, new Line(a, b));
+            return hits.Length == 0 ? Point3d.Unset : hits.OrderBy(p => p.DistanceTo(from)).First();
+        }
+
+        extension(Intersection)
+        {
+            /// <summary>Where the line crosses the mesh's triangles.</summary>
+            public static Point3d[] MeshLine(Mesh mesh, Line line)
+            {
+                var hits = new List<Point3d>();
+                foreach (var f in mesh.Faces)
+                {
+                    var tris = f.IsQuad ? new[] { new[] { f.A, f.B, f.C }, new[] { f.A, f.C, f.D } } : new[] { new[] { f.A, f.B, f.C } };
+                    foreach (var t in tris)
+                        if (Hit(line.From, line.To, mesh.Vertices[t[0]], mesh.Vertices[t[1]], mesh.Vertices[t[2]], out Point3d p) && !hits.Any(h => h.DistanceTo(p) < 1e-9)) hits.Add(p);
+                }
+                return hits.ToArray();
+            }
+
+            /// <summary>Each point moved along the direction (either way) to the nearest brep it meets.</summary>
+            public static Point3d[] ProjectPointsToBreps(IEnumerable<Brep> breps, IEnumerable<Point3d> points, Vector3d direction, double tolerance)
+            {
+                var meshes = breps.Select(b => { var m = new Mesh(); foreach (var part in Mesh.CreateFromBrep(b, MeshingParameters.Default)) m.Append(part); return m; }).ToList();
+                return points.SelectMany(p => meshes.Select(m => MeshRay(m, p, direction)).Where(q => q.IsValid).OrderBy(q => q.DistanceTo(p)).Take(1)).ToArray();
+            }
+        }
+
+        private static bool Hit(Point3d a, Point3d b, Point3d t0, Point3d t1, Point3d t2, out Point3d hit)
+        {
+            hit = Point3d.Unset;
+            var e1 = t1 - t0; var e2 = t2 - t0; var d = b - a;
+            var pv = Vector3d.CrossProduct(d, e2); double det = e1 * pv;
+            if (Math.Abs(det) < 1e-14) return false;
+            var tv = a - t0; double u = tv * pv / det; if (u < -1e-12 || u > 1 + 1e-12) return false;
+            var qv = Vector3d.CrossProduct(tv, e1); double v = d * qv / det; if (v < -1e-12 || u + v > 1 + 1e-12) return false;
+            double s = e2 * qv / det; if (s < -1e-12 || s > 1 + 1e-12) return false;
+            hit = a + d * s; return true;
+        }
+
+        extension(Mesh mesh)
+        {
+            /// <summary>Each hole (a loop of naked edges) closed with triangles.</summary>
+            public bool FillHoles()
+            {
+                var holes = mesh.GetNakedEdges();
+                if (holes == null) return true;
+                foreach (var hole in holes.Where(h => h.IsClosed))
+                {
+                    var patch = Mesh.CreateFromClosedPolyline(hole);
+                    if (patch != null) mesh.Append(patch);
+                }
+                mesh.Vertices.CombineIdentical(true, true);
+                mesh.UnifyNormals();
+                return true;
+            }
+
+            /// <summary>The points of the curve's samples pulled to the nearest points of the mesh.</summary>
+            public PolylineCurve PullCurve(Curve curve, double tolerance) =>
+                new PolylineCurve(CurveStandIn.Samples(curve).Select(t => mesh.ClosestPoint(curve.PointAt(t))));
+
+            /// <summary>Splits the vertices along the given topology edges only.</summary>
+            public bool UnweldEdge(IEnumerable<int> edgeIndices, bool modifyNormals)
+            {
+                MeshStandIn.ResplitEdges(mesh, new HashSet<int>(edgeIndices));
+                if (modifyNormals) mesh.RebuildNormals();
+                return true;
+            }
+
+            /// <summary>
+            /// A mesh filling the closed outer polyline (the simplified form of Rhino's patch: the
+            /// other boundaries and points are not followed).
+            /// </summary>
+            public static Mesh CreatePatch(Polyline outerBoundary, double angleToleranceRadians, Surface pullbackSurface, IEnumerable<Curve> innerBoundaryCurves, IEnumerable<Curve> innerBothSideCurves, IEnumerable<Point3d> innerPoints, bool trimback, int divisions)
+            {
+                if (outerBoundary == null) return null;
+                var closed = new Polyline(outerBoundary);
+                if (!closed.IsClosed) closed.Add(closed[0]);
+                return Mesh.CreateFromClosedPolyline(closed);
+            }
+        }
+
+        extension(Surface)
+        {
+            /// <summary>The profile swept straight along the direction.</summary>
+            public static Surface CreateExtrusion(Curve profile, Vector3d direction)
+            {
+                var moved = profile.DuplicateCurve();
+                moved.Translate(direction);
+                return NurbsSurface.CreateRuledSurface(profile, moved);
+            }
+        }
+
+        extension(NurbsSurface)
+        {
+            /// <summary>A surface with the points as its control grid, u rows of v points.</summary>
+            public static NurbsSurface CreateFromPoints(IEnumerable<Point3d> points, int uCount, int vCount, int uDegree, int vDegree)
+            {
+                var pts = points.ToList();
+                if (pts.Count != uCount * vCount || uCount < 2 || vCount < 2) return null;
+                int du = Math.Min(uDegree, uCount - 1), dv = Math.Min(vDegree, vCount - 1);
+                var s = NurbsSurface.Create(3, false, du + 1, dv + 1, uCount, vCount);
+                for (int i = 0; i < uCount; i++) for (int j = 0; j < vCount; j++) s.Points.SetPoint(i, j, pts[i * vCount + j]);
+                s.KnotsU.CreateUniformKnots(1.0 / (uCount - du)); s.KnotsV.CreateUniformKnots(1.0 / (vCount - dv));
+                return s;
+            }
+        }
+
+        extension(GeometryBase)
+        {
+            /// <summary>True when both are the same kind of geometry with the same data.</summary>
+            public static bool GeometryEquals(GeometryBase first, GeometryBase second) =>
+                first != null && second != null && first.GetType() == second.GetType() && DataCrc(first) == DataCrc(second);
+        }
+
+        private static uint DataCrc(GeometryBase g) => (uint)g.GetType().GetMethod("DataCRC", new[] { typeof(uint) }).Invoke(g, new object[] { 0u });
+    }
+}
