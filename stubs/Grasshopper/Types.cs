@@ -49,7 +49,7 @@ namespace Grasshopper.Kernel.Types
     {
         protected GH_GeometricGoo() { }
         protected GH_GeometricGoo(T value) : base(value) { }
-        public virtual BoundingBox Boundingbox => m_value is GeometryBase g ? g.GetBoundingBox(true) : BoundingBox.Empty;
+        public virtual BoundingBox Boundingbox => (m_value as GeometryBase ?? GH_Convert.ToGeometry(m_value))?.GetBoundingBox(true) ?? BoundingBox.Empty;
 
         /// <summary>Adds a copy of the geometry to the document with the attributes.</summary>
         public virtual bool BakeGeometry(Rhino.RhinoDoc doc, Rhino.DocObjects.ObjectAttributes att, ref Guid obj_guid)
@@ -78,13 +78,13 @@ namespace Grasshopper.Kernel.Types
         public GH_Point() { } public GH_Point(Point3d v) : base(v) { }
         public override BoundingBox Boundingbox => new BoundingBox(m_value, m_value);
     }
-    public class GH_Vector : GH_Goo<Vector3d> { public GH_Vector() { } public GH_Vector(Vector3d v) : base(v) { } }
-    public class GH_Plane : GH_Goo<Plane> { public GH_Plane() { } public GH_Plane(Plane v) : base(v) { } }
-    public class GH_Line : GH_Goo<Line> { public GH_Line() { } public GH_Line(Line v) : base(v) { } }
-    public class GH_Circle : GH_Goo<Circle> { public GH_Circle() { } public GH_Circle(Circle v) : base(v) { } }
-    public class GH_Arc : GH_Goo<Arc> { public GH_Arc() { } public GH_Arc(Arc v) : base(v) { } }
-    public class GH_Box : GH_Goo<Box> { public GH_Box() { } public GH_Box(Box v) : base(v) { } }
-    public class GH_Rectangle : GH_Goo<Rectangle3d> { public GH_Rectangle() { } public GH_Rectangle(Rectangle3d v) : base(v) { } }
+    public class GH_Vector : GH_GeometricGoo<Vector3d> { public GH_Vector() { } public GH_Vector(Vector3d v) : base(v) { } }
+    public class GH_Plane : GH_GeometricGoo<Plane> { public GH_Plane() { } public GH_Plane(Plane v) : base(v) { } }
+    public class GH_Line : GH_GeometricGoo<Line> { public GH_Line() { } public GH_Line(Line v) : base(v) { } }
+    public class GH_Circle : GH_GeometricGoo<Circle> { public GH_Circle() { } public GH_Circle(Circle v) : base(v) { } }
+    public class GH_Arc : GH_GeometricGoo<Arc> { public GH_Arc() { } public GH_Arc(Arc v) : base(v) { } }
+    public class GH_Box : GH_GeometricGoo<Box> { public GH_Box() { } public GH_Box(Box v) : base(v) { } }
+    public class GH_Rectangle : GH_GeometricGoo<Rectangle3d> { public GH_Rectangle() { } public GH_Rectangle(Rectangle3d v) : base(v) { } }
     public class GH_Transform : GH_Goo<Transform> { public GH_Transform() { } public GH_Transform(Transform v) : base(v) { } }
     public class GH_Guid : GH_Goo<Guid> { public GH_Guid() { } public GH_Guid(Guid v) : base(v) { } }
     public class GH_Curve : GH_GeometricGoo<Curve> { public GH_Curve() { } public GH_Curve(Curve v) : base(v) { } }

@@ -255,6 +255,17 @@ namespace Rhino.Geometry
 
         extension(NurbsSurface)
         {
+            /// <summary>A planar surface over the intervals with the degrees and an even grid of control points.</summary>
+            public static NurbsSurface CreateFromPlane(Plane plane, Interval uInterval, Interval vInterval, int uDegree, int vDegree, int uPointCount, int vPointCount)
+            {
+                if (uPointCount < 2 || vPointCount < 2) return null;
+                var pts = new List<Point3d>();
+                for (int i = 0; i < uPointCount; i++)
+                    for (int j = 0; j < vPointCount; j++)
+                        pts.Add(plane.PointAt(uInterval.ParameterAt((double)i / (uPointCount - 1)), vInterval.ParameterAt((double)j / (vPointCount - 1))));
+                return NurbsSurface.CreateFromPoints(pts, uPointCount, vPointCount, uDegree, vDegree);
+            }
+
             /// <summary>A surface with the points as its control grid, u rows of v points.</summary>
             public static NurbsSurface CreateFromPoints(IEnumerable<Point3d> points, int uCount, int vCount, int uDegree, int vDegree)
             {

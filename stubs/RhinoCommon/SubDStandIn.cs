@@ -94,6 +94,80 @@ namespace Rhino.Geometry
             }
         }
 
+        extension(SubD)
+        {
+            /// <summary>
+            /// A SubD swept along a rail: the first shape's control points carried, in the rail's
+            /// frame at its start, to the frame at each of the rail's SubD-friendly control points.
+            /// </summary>
+            public static SubD CreateFromSweep(NurbsCurve rail1, IEnumerable<NurbsCurve> shapes, bool closed, bool addCorners, bool roadlikeFrame, Vector3d roadlikeNormal)
+            {
+                var shape = shapes?.FirstOrDefault();
+                if (rail1 == null || shape == null) return null;
+                var rows = RailParameters(rail1).Select(t => Frame(rail1, t, roadlikeFrame, roadlikeNormal)).ToList();
+                var first = rows[0];
+                var section = Enumerable.Range(0, shape.Points.Count).Select(i => shape.Points[i].Location).ToList();
+                return Grid(rows.Select(f => section.Select(p => { first.RemapToPlaneSpace(p, out Point3d local); return f.PointAt(local.X, local.Y, local.Z); }).ToList()).ToList(), shape.IsClosed, closed);
+            }
+
+            /// <summary>
+            /// A SubD swept between two rails: the shape's control points carried so that its
+            /// first and last points follow the rails, turning and scaling with the span between them.
+            /// </summary>
+            public static SubD CreateFromSweep(NurbsCurve rail1, NurbsCurve rail2, IEnumerable<NurbsCurve> shapes, bool closed, bool addCorners)
+            {
+                var shape = shapes?.FirstOrDefault();
+                if (rail1 == null || rail2 == null || shape == null) return null;
+                var section = Enumerable.Range(0, shape.Points.Count).Select(i => shape.Points[i].Location).ToList();
+                var ts1 = RailParameters(rail1);
+                Point3d a0 = rail1.PointAtStart, b0 = rail2.PointAtStart;
+                var rows = ts1.Select((t, i) =>
+                {
+                    double share = ts1.Count == 1 ? 0 : (double)i / (ts1.Count - 1);
+                    Point3d a = rail1.PointAt(t), b = rail2.PointAt(rail2.Domain.ParameterAt(share));
+                    var xf = Transform.Translation(a - a0) * Transform.Identity;
+                    var rot = Transform.Rotation(b0 - a0, b - a, a0);
+                    double scale = (b - a).Length / Math.Max(1e-12, (b0 - a0).Length);
+                    return section.Select(p => { var q = p; q.Transform(rot); q.Transform(Transform.Scale(a0, scale)); q.Transform(xf); return q; }).ToList();
+                }).ToList();
+                return Grid(rows, shape.IsClosed, closed);
+            }
+        }
+
+        private static List<double> RailParameters(NurbsCurve rail)
+        {
+            int n = Math.Max(4, rail.Points.Count);
+            return rail.DivideByCount(n - 1, true).ToList();
+        }
+
+        private static Plane Frame(NurbsCurve rail, double t, bool roadlike, Vector3d up)
+        {
+            if (roadlike && up.IsValid && !up.IsZero)
+            {
+                var tangent = rail.TangentAt(t);
+                var x = Vector3d.CrossProduct(up, tangent);
+                return new Plane(rail.PointAt(t), x, up);
+            }
+            rail.PerpendicularFrameAt(t, out Plane plane);
+            return plane;
+        }
+
+        /// <summary>A SubD on a grid of rows of points, each row's ends joined when closedRows, the last row to the first when closed.</summary>
+        private static SubD Grid(List<List<Point3d>> rows, bool closedRows, bool closed)
+        {
+            int cols = rows[0].Count;
+            if (closedRows && cols > 2 && rows[0][0].DistanceTo(rows[0][cols - 1]) < 1e-9) { rows = rows.Select(r => r.Take(cols - 1).ToList()).ToList(); cols--; }
+            var mesh = new Mesh();
+            foreach (var row in rows) foreach (var p in row) mesh.Vertices.Add(p);
+            for (int r = 0; r < (closed ? rows.Count : rows.Count - 1); r++)
+                for (int i = 0; i < (closedRows ? cols : cols - 1); i++)
+                {
+                    int r2 = (r + 1) % rows.Count, i2 = (i + 1) % cols;
+                    mesh.Faces.AddFace(r * cols + i, r * cols + i2, r2 * cols + i2, r2 * cols + i);
+                }
+            return SubD.CreateFromMesh(mesh, SubDCreationOptions.Smooth);
+        }
+
         extension(NurbsCurve)
         {
             /// <summary>

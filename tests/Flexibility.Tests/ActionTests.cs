@@ -121,5 +121,31 @@ namespace Flexibility.Tests
             Assert.Equal(2, Run.Component("RemoveDuplicateCurves", "Crvs=line({0,0,0},{1,0,0})|line({0,0,0},{1,0,0})|line({0,0,0},{2,0,0})").Values(0).Count);
             Assert.Equal(2, Run.Component("RemoveDuplicateCurves", "Crvs=line({0,0,0},{1,0,0})|line({0,0,0},{1,0,0})|line({0,1,0},{1,1,0})", "Fast=false").Values(0).Count);
         }
+
+        private const string Square1 = "surface({0,0,0},{1,0,0},{1,1,0},{0,1,0})", Square2 = "surface({2,0,0},{3,0,0},{3,1,0},{2,1,0})";
+
+        [Fact]
+        public void Remove_duplicate_brep_keeps_one_of_each_brep()
+        {
+            Assert.Equal(2, Run.Component("RemoveDuplicateBrep", $"Brep={Square1}|{Square1}|{Square2}").Values(0).Count);
+            Assert.Equal(2, Run.Component("RemoveDuplicateBrep_OBSOLETE", $"B={Square1}|{Square1}|{Square2}").Values(0).Count);
+        }
+
+        [Fact]
+        public void Remove_duplicate_geometry_keeps_one_of_each_across_kinds()
+        {
+            var c = Run.Component("RemoveDuplicate_Geometry", $"Geometry={Square1}|{Square1}|line({{0,0,0}},{{1,0,0}})|line({{0,0,0}},{{1,0,0}})");
+            Assert.Equal(new[] { "Brep", "LineCurve" }, c.Values(0).Select(v => v.GetType().Name));
+            Assert.Equal(2, Run.Component("RemoveDuplicate_Geometry_OBSOLETE", $"Geometry={Square1}|{Square1}|line({{0,0,0}},{{1,0,0}})").Values(0).Count);
+        }
+
+        [Fact]
+        public void Reparameterize_surface_curve_sets_the_domains_to_zero_one()
+        {
+            var c = Run.Component("ReparameterizeSurfaceCurve", "Srf=surface({0,0,0},{5,0,0},{5,5,0},{0,5,0})", "Crv=line({0,0,0},{5,0,0})");
+            var face = ((Rhino.Geometry.Brep)c.Values(0).Single()).Faces[0];
+            Assert.Equal(new Rhino.Geometry.Interval(0, 1), face.Domain(0));
+            Assert.Equal(new Rhino.Geometry.Interval(0, 1), ((Rhino.Geometry.Curve)c.Values(1).Single()).Domain);
+        }
     }
 }

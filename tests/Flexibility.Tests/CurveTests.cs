@@ -229,5 +229,29 @@ namespace Flexibility.Tests
             var old = Run.Component("Divide_Distance_multiOLD_OBSOLETE", "Crve=line({0,0,0},{11,0,0})", "d=2|3");
             Assert.Equal(new[] { 0.0, 2, 5, 7, 10, 11 }, old.Values(0).Cast<Point3d>().Select(p => Math.Round(p.X, 6)));
         }
+
+        [Fact]
+        public void Fractal_b_grows_each_edge_of_the_polyline()
+        {
+            var c = Run.Component("FractalB", "plline=polyline({0,0,0},{3,0,0},{3,3,0},{0,0,0})", "n=1", "seg=3", "amp=0.3");
+            Assert.Equal(3, c.Values(0).Count);
+            Assert.Equal(3, Run.Component("FractalB_OBSOLETE", "plline=polyline({0,0,0},{3,0,0},{3,3,0},{0,0,0})", "n=1", "seg=3", "amp=0.3").Values(0).Count);
+        }
+
+        [Fact]
+        public void Offset_point_avg_gives_the_polylines_of_segment_and_vertex_averages()
+        {
+            var c = Run.Component("OffsetPointAvg", "Ply=polyline({0,0,0},{2,0,0},{2,2,0},{0,2,0},{0,0,0})", "p=0.5");
+            Assert.True(((Curve)c.Values(0).Single()).IsClosed);
+            Assert.True(((Curve)c.Values(1).Single()).GetLength() < 8);
+        }
+
+        [Fact]
+        public void Seam_curves_move_the_seam_of_each_closed_curve()
+        {
+            var seams = Run.Component("SeamCurves", "C=circle({0,0,0},1)|circle({0,0,1},1)", "P=0.5").Values(0).Cast<Curve>().ToList();
+            Assert.All(seams, k => Assert.Equal(-1, k.PointAtStart.X, 6));
+            Assert.Equal(2, Run.Component("SeamCurves_OBSOLETE", "Curves=circle({0,0,0},1)|circle({0,0,1},1)", "P=0.5").Values(0).Count);
+        }
     }
 }

@@ -107,5 +107,13 @@ namespace Flexibility.Tests
             if (f.IsQuad) { Point3d d = m.Vertices[f.D]; s += Vector3d.CrossProduct(c - a, d - a).Length / 2; }
             return s;
         });
+
+        [Fact]
+        public void Offset_polyline_mesh_gives_the_frame_around_the_inset_panel()
+        {
+            var c = Run.Component("OffsetPolylineMesh", "Poly=polyline({0,0,0},{2,0,0},{2,2,0},{0,2,0},{0,0,0})", "d?=0.3", "j?=true", "tol=0.01", "m?=0");
+            Assert.Equal(4, ((Mesh)c.Values(0).Single()).Faces.Count);
+            Assert.Single(c.Values(1));
+        }
     }
 }

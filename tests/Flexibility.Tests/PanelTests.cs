@@ -113,5 +113,13 @@ namespace Flexibility.Tests
             // The distance scales the panel about its face centre: 4 x 0.5.
             Assert.Equal(2, panel.Diagonal.X, 6);
         }
+
+        [Fact]
+        public void Bounding_box_obsolete_boxes_the_union_of_the_geometry()
+        {
+            var c = Run.Component("BondingBox__OBSOLETE", "G=box({0,0,0},{1,1,1})|box({2,2,2},{3,3,3})", "Pl={0,0,0}", "un =true", "ix=0", "St=1");
+            var box = (Box)c.Values(0).Single();
+            Assert.Equal(27, box.Volume, 6);
+        }
     }
 }

@@ -99,5 +99,22 @@ namespace Flexibility.Tests
             Assert.Equal(4, box.Diagonal.Y, 6);
             Assert.True(subd.Faces.Count >= 2);
         }
+
+        [Fact]
+        public void Subd_sweeps_carry_the_section_along_the_rails()
+        {
+            var one = (SubD)Run.Component("SubDSweep1", "r=line({0,0,0},{0,0,5})", "sec=circle({0,0,0},1)").Values(0).Single();
+            Assert.Equal(5, one.GetBoundingBox(true).Diagonal.Z, 6);
+            var two = (SubD)Run.Component("SubDSweep2", "r1=line({0,0,0},{0,5,0})", "r2=line({2,0,0},{2,5,0})", "shape=polyline({0,0,0},{1,0,1},{2,0,0})").Values(0).Single();
+            Assert.Equal(5, two.GetBoundingBox(true).Diagonal.Y, 6);
+        }
+
+        [Fact]
+        public void Inset_mesh_or_subd_gives_frames_and_panels_as_meshes_when_asked()
+        {
+            var c = Run.Component("InsetMeshSubD", "M=surface({0,0,0},{4,0,0},{4,4,0},{0,4,0})", "dist=0.5", "join=true", "tol=0.01", "mode=0", "subd?=false", "P mode=true");
+            Assert.Equal(4, ((Mesh)c.Values(0).Single()).Faces.Count);
+            Assert.Equal("Mesh Output", c.Message);
+        }
     }
 }

@@ -64,5 +64,22 @@ namespace Flexibility.Tests
             Assert.Equal(2, box.Diagonal.X, 6);
             Assert.True(box.Max.Z > 0 && box.Max.Z <= 1);
         }
+
+        [Fact]
+        public void Unify_uvn_turns_the_surfaces_to_the_guide()
+        {
+            var c = Run.Component("Unify_UVN", "Srf=surface({0,0,0},{1,0,0},{1,1,0},{0,1,0})|surface({2,0,0},{2,1,0},{3,1,0},{3,0,0})", "Guide=surface({0,0,0},{1,0,0},{1,1,0},{0,1,0})", "Auto=true");
+            var normals = c.Values(0).Cast<Rhino.Geometry.Brep>().Select(b => b.Faces[0].NormalAt(0.5, 0.5)).ToList();
+            Assert.Equal(2, normals.Count);
+            Assert.All(normals, n => Assert.True(n.Z > 0));
+        }
+
+        [Fact]
+        public void Plane_surface_gives_a_surface_and_its_control_net_mesh()
+        {
+            var c = Run.Component("Plane_Surface", "Pln={0,0,0}", "X=0 To 2", "Y=0 To 3", "Udeg=2", "Vdeg=2", "Upt=4", "Vpt=4");
+            Assert.Equal(6, ((Rhino.Geometry.Brep)c.Values(0).Single()).GetBoundingBox(true).Diagonal.X * 3, 6);
+            Assert.Equal(9, ((Rhino.Geometry.Mesh)c.Values(1).Single()).Faces.Count);
+        }
     }
 }
