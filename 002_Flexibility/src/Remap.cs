@@ -14,5 +14,12 @@ namespace Flexibility
         /// </summary>
         public static List<double> Range(int count) =>
             Enumerable.Range(0, count + 1).Select(i => count == 0 ? 0.0 : (double)i / count).ToList();
+
+        /// <summary>
+        /// The colours at the range values along a gradient through the colours, as the colour
+        /// interpolation component computes them.
+        /// </summary>
+        public static List<System.Drawing.Color> interpolateColor(List<System.Drawing.Color> colors, List<double> range) =>
+            action.ColorInterpolate.interpolate(colors, range);
     }
 }

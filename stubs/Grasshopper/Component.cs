@@ -199,6 +199,7 @@ namespace Grasshopper.Kernel
         public int AddPlaneParameter(string name, string nickname, string description, GH_ParamAccess access, Plane @default) => Add(new Param_Plane(), name, nickname, description, access, One(@default));
         public int AddColourParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Colour(), name, nickname, description, access, null);
         public int AddColourParameter(string name, string nickname, string description, GH_ParamAccess access, Color @default) => Add(new Param_Colour(), name, nickname, description, access, One(@default));
+        public int AddColourParameter(string name, string nickname, string description, GH_ParamAccess access, IEnumerable<Color> @default) => Add(new Param_Colour(), name, nickname, description, access, Many(@default));
         public int AddLineParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Line(), name, nickname, description, access, null);
         public int AddLineParameter(string name, string nickname, string description, GH_ParamAccess access, Line @default) => Add(new Param_Line(), name, nickname, description, access, One(@default));
         public int AddCircleParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Circle(), name, nickname, description, access, null);

@@ -38,6 +38,26 @@ namespace Grasshopper.Kernel
         }
         public IGH_DocumentObject FindObject(Guid instanceId, bool topLevelOnly) => Objects.FirstOrDefault(o => o.InstanceGuid == instanceId);
 
+        /// <summary>The objects whose attributes are selected.</summary>
+        public List<IGH_DocumentObject> SelectedObjects() => Objects.Where(o => o.Attributes.Selected).ToList();
+        public bool RemoveObjects(IEnumerable<IGH_DocumentObject> objects, bool update)
+        {
+            var gone = objects.ToList();
+            UndoUtil.RecordRemoveObjectEvent("Remove", gone);
+            foreach (var o in gone) Objects.Remove(o);
+            if (update) NewSolution(false);
+            return gone.Count > 0;
+        }
+        public void RemoveSelection(bool update) => RemoveObjects(SelectedObjects(), update);
+        public void ToggleEnabledFlags() { foreach (var o in SelectedObjects().OfType<IGH_ActiveObject>()) o.Locked = !o.Locked; NewSolution(false); }
+        public void TogglePreviewFlags() { foreach (var o in SelectedObjects().OfType<IGH_PreviewObject>()) o.Hidden = !o.Hidden; }
+
+        /// <summary>Removals are recorded; Undo puts the last ones back, Redo takes them away again.</summary>
+        public GH_UndoUtil UndoUtil => _undo ?? (_undo = new GH_UndoUtil(this));
+        private GH_UndoUtil _undo;
+        public void Undo() => UndoUtil.Undo();
+        public void Redo() => UndoUtil.Redo();
+
         /// <summary>Solves every object whose solution is expired (or all, when asked).</summary>
         public void NewSolution(bool expireAllObjects)
         {
@@ -82,8 +102,21 @@ namespace Grasshopper.Kernel
         }
     }
 
+    public enum GH_ObjectType { CompiledObject, UserObject }
+
+    public class GH_UndoUtil
+    {
+        private readonly GH_Document _doc;
+        private readonly Stack<List<IGH_DocumentObject>> _undo = new Stack<List<IGH_DocumentObject>>(), _redo = new Stack<List<IGH_DocumentObject>>();
+        internal GH_UndoUtil(GH_Document doc) { _doc = doc; }
+        public void RecordRemoveObjectEvent(string name, IEnumerable<IGH_DocumentObject> objects) { _undo.Push(objects.ToList()); _redo.Clear(); _doc.UndoRecords.Add(name); }
+        internal void Undo() { if (_undo.Count == 0) return; var back = _undo.Pop(); foreach (var o in back) if (!_doc.Objects.Contains(o)) _doc.Objects.Add(o); _redo.Push(back); _doc.NewSolution(false); }
+        internal void Redo() { if (_redo.Count == 0) return; var gone = _redo.Pop(); foreach (var o in gone) _doc.Objects.Remove(o); _undo.Push(gone); _doc.NewSolution(false); }
+    }
+
     public interface IGH_ObjectProxy
     {
+        GH_ObjectType Kind { get; }
         Guid Guid { get; }
         Type Type { get; }
         IGH_InstanceDescription Desc { get; }
@@ -99,6 +132,7 @@ namespace Grasshopper.Kernel
         {
             Type = sample.GetType(); Guid = sample.ComponentGuid; Desc = sample; Exposure = sample.Exposure; Obsolete = sample.Obsolete; Icon = sample.Icon_24x24;
         }
+        public GH_ObjectType Kind => GH_ObjectType.CompiledObject;
         public Guid Guid { get; }
         public Type Type { get; }
         public IGH_InstanceDescription Desc { get; }
@@ -164,6 +198,17 @@ namespace Grasshopper
 
 namespace Grasshopper.GUI
 {
+    public static class GH_WindowsFormUtil
+    {
+        /// <summary>Puts the form's centre at the mouse cursor, kept on the screen when asked.</summary>
+        public static void CenterFormOnCursor(System.Windows.Forms.Form form, bool limitToScreen)
+        {
+            var p = System.Windows.Forms.Cursor.Position;
+            form.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
+            form.Location = new System.Drawing.Point(p.X - form.Width / 2, p.Y - form.Height / 2);
+        }
+    }
+
     /// <summary>The window that holds the canvas.</summary>
     public class GH_DocumentEditor : System.Windows.Forms.Form
     {

@@ -14,6 +14,7 @@ namespace GH_IO.Serialization
         void SetInt32(string name, int value);
         void SetDouble(string name, double value);
         void SetDecimal(string name, decimal value);
+        void SetDecimal(string name, int index, decimal value);
         void SetString(string name, string value);
         void SetGuid(string name, Guid value);
         GH_IWriter CreateChunk(string name);
@@ -30,6 +31,7 @@ namespace GH_IO.Serialization
         Guid GetGuid(string name);
         bool TryGetBoolean(string name, ref bool value);
         bool TryGetDecimal(string name, ref decimal value);
+        bool TryGetDecimal(string name, int index, ref decimal value);
         GH_IReader FindChunk(string name);
     }
 
@@ -47,6 +49,7 @@ namespace GH_IO.Serialization
         public void SetInt32(string name, int value) => _items[name] = value.ToString(Inv);
         public void SetDouble(string name, double value) => _items[name] = value.ToString("R", Inv);
         public void SetDecimal(string name, decimal value) => _items[name] = value.ToString(Inv);
+        public void SetDecimal(string name, int index, decimal value) => SetDecimal(name + "[" + index + "]", value);
         public void SetString(string name, string value) => _items[name] = value ?? "";
         public void SetGuid(string name, Guid value) => _items[name] = value.ToString();
         public GH_IWriter CreateChunk(string name) => _chunks[name] = new GH_LooseChunk(name);
@@ -73,6 +76,7 @@ namespace GH_IO.Serialization
             if (!_items.TryGetValue(name, out var v) || !decimal.TryParse(v, NumberStyles.Number, Inv, out var d)) return false;
             value = d; return true;
         }
+        public bool TryGetDecimal(string name, int index, ref decimal value) => TryGetDecimal(name + "[" + index + "]", ref value);
         public GH_IReader FindChunk(string name) => _chunks.TryGetValue(name, out var c) ? c : null;
 
         public string Serialize_Xml() => ToXml().ToString();

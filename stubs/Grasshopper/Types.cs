@@ -23,6 +23,9 @@ namespace Grasshopper.Kernel.Types
     public interface IGH_GeometricGoo : IGH_Goo
     {
         BoundingBox Boundingbox { get; }
+        /// <summary>The id of the Rhino object the value was referenced from, or empty.</summary>
+        Guid ReferenceID { get; set; }
+        bool IsReferencedGeometry { get; }
     }
 
     public abstract class GH_Goo<T> : IGH_Goo
@@ -49,6 +52,8 @@ namespace Grasshopper.Kernel.Types
     {
         protected GH_GeometricGoo() { }
         protected GH_GeometricGoo(T value) : base(value) { }
+        public Guid ReferenceID { get; set; }
+        public bool IsReferencedGeometry => ReferenceID != Guid.Empty;
         public virtual BoundingBox Boundingbox => (m_value as GeometryBase ?? GH_Convert.ToGeometry(m_value))?.GetBoundingBox(true) ?? BoundingBox.Empty;
 
         /// <summary>Adds a copy of the geometry to the document with the attributes.</summary>
@@ -112,6 +117,8 @@ namespace Grasshopper.Kernel.Types
         public bool IsValid => Objects.Count > 0 && Objects.All(o => o != null && o.IsValid);
         public string TypeName => "Group";
         public string TypeDescription => "A group of geometry";
+        public Guid ReferenceID { get; set; }
+        public bool IsReferencedGeometry => false;
         public BoundingBox Boundingbox => Objects.Aggregate(BoundingBox.Empty, (b, o) => BoundingBox.Union(b, o.Boundingbox));
         public IGH_Goo Duplicate() { var g = new GH_GeometryGroup(); g.Objects.AddRange(Objects.Select(o => (IGH_GeometricGoo)o.Duplicate())); return g; }
         public bool CastFrom(object source) => false;
@@ -326,6 +333,7 @@ namespace Grasshopper.Kernel
         }
 
         public static IGH_GeometricGoo ToGeometricGoo(object data) => ToGoo(data) as IGH_GeometricGoo;
+        public static GeometryBase ToGeometryBase(object data) => ToGeometry(data is IGH_Goo g ? g.ScriptVariable() : data);
 
         /// <summary>Wraps a value in the goo Grasshopper would choose for it.</summary>
         public static IGH_Goo ToGoo(object v)

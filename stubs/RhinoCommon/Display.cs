@@ -43,9 +43,31 @@ namespace Rhino.Display
         public void PopDepthWriting() { if (DepthWriting.Count > 0) DepthWriting.Pop(); }
     }
 
+    /// <summary>A viewport's camera: where it stands, what it looks at, which way is up.</summary>
     public class RhinoViewport
     {
         public string Name { get; set; } = "Perspective";
+        public System.Guid Id { get; } = System.Guid.NewGuid();
+        public Point3d CameraLocation { get; set; } = new Point3d(-20, -20, 15);
+        public Point3d CameraTarget { get; set; } = Point3d.Origin;
+        public Vector3d CameraUp { get; set; } = Vector3d.ZAxis;
+        public Vector3d CameraDirection => CameraTarget - CameraLocation;
+
+        /// <summary>Turns the camera about the axis through the centre.</summary>
+        public bool Rotate(double angleRadians, Vector3d rotationAxis, Point3d rotationCenter)
+        {
+            var xf = Transform.Rotation(angleRadians, rotationAxis, rotationCenter);
+            var loc = CameraLocation; loc.Transform(xf); var target = CameraTarget; target.Transform(xf); var up = CameraUp; up.Transform(xf);
+            CameraLocation = loc; CameraTarget = target; CameraUp = up;
+            return true;
+        }
+
+        /// <summary>Turns the camera round its target: left/right about the up axis, else up/down about the camera's side.</summary>
+        public bool KeyboardRotate(bool leftRight, double angleRadians)
+        {
+            var axis = leftRight ? CameraUp : Vector3d.CrossProduct(CameraDirection, CameraUp);
+            return Rotate(angleRadians, axis, CameraTarget);
+        }
     }
 
     /// <summary>A view of the document: its name and its one viewport.</summary>
@@ -54,6 +76,7 @@ namespace Rhino.Display
         public RhinoView(string name) { MainViewport = new RhinoViewport { Name = name }; }
         public RhinoViewport MainViewport { get; }
         public RhinoViewport ActiveViewport => MainViewport;
+        public System.Guid ActiveViewportID => MainViewport.Id;
         public int RedrawCount { get; private set; }
         public void Redraw() => RedrawCount++;
     }

@@ -93,6 +93,17 @@ namespace Rhino.DocObjects.Tables
         public Guid AddText(TextEntity text, ObjectAttributes attributes) => Add(text, attributes);
         public Guid AddLeader(Leader leader, ObjectAttributes attributes) => Add(leader, attributes);
 
+        public RhinoObject FindId(Guid id) => Find(id);
+
+        /// <summary>Hidden objects keep their place in the document with their mode set to hidden.</summary>
+        public bool Hide(Guid objectId, bool ignoreLayerMode)
+        {
+            var o = Table.FindId(objectId);
+            if (o == null) return false;
+            o.Attributes.Mode = ObjectMode.Hidden;
+            return true;
+        }
+
         public RhinoObject Find(Guid objectId)
         {
             var o = Table.FindId(objectId);

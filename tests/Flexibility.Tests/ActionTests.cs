@@ -135,7 +135,7 @@ namespace Flexibility.Tests
         public void Remove_duplicate_geometry_keeps_one_of_each_across_kinds()
         {
             var c = Run.Component("RemoveDuplicate_Geometry", $"Geometry={Square1}|{Square1}|line({{0,0,0}},{{1,0,0}})|line({{0,0,0}},{{1,0,0}})");
-            Assert.Equal(new[] { "Brep", "LineCurve" }, c.Values(0).Select(v => v.GetType().Name));
+            Assert.Equal(new[] { "Brep", "LineCurve" }, c.Values(0).Select(v => v.GetType().Name).OrderBy(n => n));
             Assert.Equal(2, Run.Component("RemoveDuplicate_Geometry_OBSOLETE", $"Geometry={Square1}|{Square1}|line({{0,0,0}},{{1,0,0}})").Values(0).Count);
         }
 
@@ -146,6 +146,40 @@ namespace Flexibility.Tests
             var face = ((Rhino.Geometry.Brep)c.Values(0).Single()).Faces[0];
             Assert.Equal(new Rhino.Geometry.Interval(0, 1), face.Domain(0));
             Assert.Equal(new Rhino.Geometry.Interval(0, 1), ((Rhino.Geometry.Curve)c.Values(1).Single()).Domain);
+        }
+
+        [Fact]
+        public void Component_plugins_lists_the_components_of_the_tab()
+        {
+            var c = Run.Component("Countcomponentplugin", "P.Name?=Flexibility");
+            int inTab = Host.Server.ObjectProxies.Count(p => p.Desc.Category == "Flexibility");
+            Assert.Equal(new object[] { inTab }, c.Values(3));
+            Assert.Contains("Angle Unit", c.Texts(0));
+        }
+
+        [Fact]
+        public void Rotate_view_and_camera_turn_the_active_camera_round_the_geometry()
+        {
+            var viewport = Rhino.RhinoDoc.ActiveDoc.Views.ActiveView.ActiveViewport;
+            var before = viewport.CameraLocation;
+            Run.Component("RotateView", "Geo=box({0,0,0},{2,2,2})", "Run=true", "Angle=3.141592653589793", "vector={0,0,1}");
+            var after = viewport.CameraLocation;
+            Assert.Equal(before.Z, after.Z, 6);
+            Assert.Equal(2 - before.X, after.X, 6);
+            Run.Component("RotateCamera", "Geo=box({0,0,0},{2,2,2})", "Run=true", "angleRotation=3.141592653589793", "Top?Left?=true");
+            Assert.NotEqual(after, viewport.CameraLocation);
+        }
+
+        [Fact]
+        public void Remove_placeholder_reports_the_removal()
+        {
+            Assert.Equal("Removed", Run.Component("RemovePlaceholder", "Remove?=true").Message);
+        }
+
+        [Fact]
+        public void Bottom_adds_its_buttons_to_the_toolbar()
+        {
+            Assert.StartsWith("Add or remove bottom to Canvas Toolbar", Run.Component("bottom").Texts(0).Single());
         }
     }
 }

@@ -253,5 +253,13 @@ namespace Flexibility.Tests
             Assert.All(seams, k => Assert.Equal(-1, k.PointAtStart.X, 6));
             Assert.Equal(2, Run.Component("SeamCurves_OBSOLETE", "Curves=circle({0,0,0},1)|circle({0,0,1},1)", "P=0.5").Values(0).Count);
         }
+
+        [Fact]
+        public void Fractal_tree_grows_branches_from_a_root_of_the_root_height()
+        {
+            var curves = Run.Component("FractalTree", "n=2", "hR=2", "h=2", "r=1", "c=3", "s=1").Values(0).Cast<Curve>().ToList();
+            Assert.True(curves.Count > 1);
+            Assert.Equal(2, curves[0].GetLength(), 6);
+        }
     }
 }

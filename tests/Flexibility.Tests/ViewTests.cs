@@ -39,5 +39,19 @@ namespace Flexibility.Tests
             Assert.Equal("Front", c.Texts(2).Single());
             Assert.Equal("Front", Rhino.RhinoApp.Scripts.Last());
         }
+
+        [Fact]
+        public void Color_interpolate_blends_the_colours_at_the_range_values()
+        {
+            var colours = Run.Component("ColorInterpolate", "Colors=255,0,0|0,0,255", "R=0|0.5|1|2").Values(0).Cast<System.Drawing.Color>().ToList();
+            Assert.Equal(new[] { "255,0,0", "128,0,128", "0,0,255" }, colours.Select(c => $"{c.R},{c.G},{c.B}"));
+        }
+
+        [Fact]
+        public void Save_named_views_adds_the_view_under_its_name()
+        {
+            Run.Component("Save_Named_Views", "VName=Mine", "SView=true");
+            Assert.Contains(Rhino.RhinoDoc.ActiveDoc.NamedViews, v => v.Name == "Mine");
+        }
     }
 }
