@@ -16,6 +16,17 @@ namespace Flexibility
             Enumerable.Range(0, count + 1).Select(i => count == 0 ? 0.0 : (double)i / count).ToList();
 
         /// <summary>
+        /// The values mapped linearly from their own smallest..largest onto the target; all to the
+        /// target's middle when either has no length.
+        /// </summary>
+        public static List<double> RemapFast(List<double> values, Rhino.Geometry.Interval target)
+        {
+            if (values.Count == 0) return new List<double>();
+            var source = new Rhino.Geometry.Interval(values.Min(), values.Max());
+            return values.Select(v => source.IsSingleton || target.IsSingleton ? target.Mid : target.T0 + (v - source.T0) / source.Length * target.Length).ToList();
+        }
+
+        /// <summary>
         /// The colours at the range values along a gradient through the colours, as the colour
         /// interpolation component computes them.
         /// </summary>

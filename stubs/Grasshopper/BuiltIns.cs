@@ -203,4 +203,50 @@ namespace Grasshopper.Kernel.Components
             DA.SetData(0, Curve.CreateInterpolatedCurve(pa.Zip(pb, (x, y) => x + (y - x) * f), 3));
         }
     }
+
+    /// <summary>
+    /// Pairs each item with the one at the relative offset "{paths}(items)": A holds the items
+    /// that have a partner, B the partners; paths and items wrap round when asked.
+    /// </summary>
+    public class RelativeItem : GH_BuiltIn
+    {
+        public RelativeItem() : base("Relative Item", "RelItem", "2c6e8a4f-0b1d-4e3a-9f5c-7d2b4e6a8c19") { }
+        protected override void RegisterInputParams(GH_InputParamManager p) { p.AddGenericParameter("Tree", "T", "", GH_ParamAccess.tree); p.AddTextParameter("Offset", "O", "", GH_ParamAccess.item, "{0}(1)"); p.AddBooleanParameter("Wrap Paths", "Wp", "", GH_ParamAccess.item, false); p.AddBooleanParameter("Wrap Items", "Wi", "", GH_ParamAccess.item, false); }
+        protected override void RegisterOutputParams(GH_OutputParamManager p) { p.AddGenericParameter("Item A", "A", "", GH_ParamAccess.tree); p.AddGenericParameter("Item B", "B", "", GH_ParamAccess.tree); }
+        protected override void SolveInstance(IGH_DataAccess DA)
+        {
+            DA.GetDataTree(0, out Data.GH_Structure<Types.IGH_Goo> tree);
+            string offset = "{0}(1)"; bool wrapPaths = false, wrapItems = false;
+            DA.GetData(1, ref offset); DA.GetData(2, ref wrapPaths); DA.GetData(3, ref wrapItems);
+            var m = System.Text.RegularExpressions.Regex.Match(offset.Replace(" ", ""), @"^\{([-0-9;]*)\}\((-?\d+)\)$");
+            if (!m.Success) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Offset must look like {0}(1)"); return; }
+            var pathOffset = m.Groups[1].Value.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
+            int itemOffset = int.Parse(m.Groups[2].Value);
+            var paths = tree.Paths.ToList();
+            var a = new DataTree<object>(); var b = new DataTree<object>();
+            for (int pi = 0; pi < paths.Count; pi++)
+            {
+                var path = paths[pi];
+                var idx = path.Indices;
+                for (int k = 0; k < pathOffset.Length && k < idx.Length; k++) idx[idx.Length - pathOffset.Length + k] += pathOffset[k];
+                var target = new Data.GH_Path(idx);
+                if (!tree.PathExists(target))
+                {
+                    if (!wrapPaths || paths.Count == 0) continue;
+                    int shift = pathOffset.Length == 0 ? 0 : pathOffset[pathOffset.Length - 1];
+                    target = paths[((pi + shift) % paths.Count + paths.Count) % paths.Count];
+                }
+                var from = tree.get_Branch(path); var to = tree.get_Branch(target);
+                for (int i = 0; i < from.Count; i++)
+                {
+                    int j = i + itemOffset;
+                    if (j < 0 || j >= to.Count) { if (!wrapItems || to.Count == 0) continue; j = (j % to.Count + to.Count) % to.Count; }
+                    a.Add(from[i]?.ScriptVariable(), path);
+                    b.Add(to[j]?.ScriptVariable(), path);
+                }
+            }
+            DA.SetDataTree(0, a);
+            DA.SetDataTree(1, b);
+        }
+    }
 }

@@ -78,10 +78,10 @@ namespace Grasshopper.Kernel.Data
         public string TopologyDescription => DataTreeText.Topology(_data.Select(kv => new KeyValuePair<GH_Path, int>(kv.Key, kv.Value.Count)));
         public GH_Structure<T> Duplicate() => new GH_Structure<T>(this, false);
 
-        /// <summary>Removes the leading path elements that every branch shares.</summary>
+        /// <summary>Removes the leading path elements that every branch shares (a single branch keeps its last).</summary>
         public void Simplify(GH_SimplificationMode mode)
         {
-            if (_data.Count < 2) return;
+            if (_data.Count == 0) return;
             var paths = Paths;
             int common = 0;
             int min = paths.Min(p => p.Length);
@@ -181,6 +181,19 @@ namespace Grasshopper
             foreach (var kv in old)
                 for (int i = 0; i < kv.Value.Count; i++) _data[kv.Key.AppendElement(i)] = new List<T> { kv.Value[i] };
         }
+        /// <summary>Removes the leading path elements that every branch shares.</summary>
+        public void SimplifyPaths()
+        {
+            var paths = Paths.ToList();
+            if (paths.Count == 0) return;
+            int common = 0, min = paths.Min(p => p.Length);
+            while (common < min - 1 && paths.All(p => p[common] == paths[0][common])) common++;
+            if (common == 0) return;
+            var old = _data.ToList();
+            _data.Clear();
+            foreach (var kv in old) _data[new GH_Path(kv.Key.Indices.Skip(common).ToArray())] = kv.Value;
+        }
+
         /// <summary>Numbers the branches {0}, {1}, ... in their present order.</summary>
         public void RenumberPaths()
         {

@@ -160,6 +160,9 @@ namespace Grasshopper.Kernel
         }
         internal virtual void ClearExpired() { }
         public virtual void ExpirePreview(bool redraw) { }
+        public event EventHandler DisplayExpired;
+        /// <summary>Tells the display that this object's preview is out of date.</summary>
+        public void OnDisplayExpired(bool redraw) => DisplayExpired?.Invoke(this, EventArgs.Empty);
         public virtual void RecordUndoEvent(string name) => OnPingDocument()?.UndoRecords.Add(name);
         public virtual bool Write(GH_IWriter writer)
         {

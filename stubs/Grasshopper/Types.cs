@@ -76,6 +76,15 @@ namespace Grasshopper.Kernel.Types
     public class GH_Boolean : GH_Goo<bool> { public GH_Boolean() { } public GH_Boolean(bool v) : base(v) { } }
     public class GH_String : GH_Goo<string> { public GH_String() { } public GH_String(string v) : base(v) { } }
     public class GH_Interval : GH_Goo<Interval> { public GH_Interval() { } public GH_Interval(Interval v) : base(v) { } }
+    /// <summary>A pair of intervals: a domain in two directions.</summary>
+    public struct UVInterval
+    {
+        public UVInterval(Interval u, Interval v) { U = u; V = v; }
+        public Interval U { get; set; }
+        public Interval V { get; set; }
+        public override string ToString() => $"{GH_Convert.ToText(U)} x {GH_Convert.ToText(V)}";
+    }
+
     public class GH_Interval2D : GH_Goo<UVInterval> { public GH_Interval2D() { } public GH_Interval2D(UVInterval v) : base(v) { } }
     public class GH_Colour : GH_Goo<Color> { public GH_Colour() { } public GH_Colour(Color v) : base(v) { } }
     public class GH_Point : GH_GeometricGoo<Point3d>
@@ -348,7 +357,7 @@ namespace Grasshopper.Kernel
                 case bool b: return new GH_Boolean(b);
                 case string s: return new GH_String(s);
                 case Interval iv: return new GH_Interval(iv);
-                case UVInterval uv: return new GH_Interval2D(uv);
+                case Types.UVInterval uv: return new GH_Interval2D(uv);
                 case Color c: return new GH_Colour(c);
                 case Point3d p: return new GH_Point(p);
                 case Vector3d vec: return new GH_Vector(vec);

@@ -80,7 +80,7 @@ namespace Rhino.Geometry
                     var boxA = new BoundingBox(new[] { pa[i], pa[i + 1] }); boxA.Inflate(tol + segA.Length);
                     for (int j = 0; j + 1 < pb.Length; j++)
                     {
-                        if (!boxA.Contains(pb[j]) && !boxA.Contains(pb[j + 1])) continue;
+                        if (!BoundingBox.Intersection(boxA, new BoundingBox(new[] { pb[j], pb[j + 1] })).IsValid) continue;
                         var segB = new Line(pb[j], pb[j + 1]);
                         if (!Intersection.LineLine(segA, segB, out double a, out double b, tol, true)) continue;
                         if (segA.PointAt(a).DistanceTo(segB.PointAt(b)) > tol + 0.5 * (segA.Length + segB.Length)) continue;

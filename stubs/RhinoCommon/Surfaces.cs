@@ -4,14 +4,6 @@ using System.Linq;
 
 namespace Rhino.Geometry
 {
-    /// <summary>A pair of intervals: a rectangle in a surface's parameter space.</summary>
-    public struct UVInterval
-    {
-        public UVInterval(Interval u, Interval v) { U = u; V = v; }
-        public Interval U { get; set; }
-        public Interval V { get; set; }
-    }
-
     /// <summary>Area and area centroid, integrated over a grid of the surface's parameter space.</summary>
     public class AreaMassProperties
     {

@@ -261,5 +261,56 @@ namespace Flexibility.Tests
             Assert.True(curves.Count > 1);
             Assert.Equal(2, curves[0].GetLength(), 6);
         }
+
+        [Fact]
+        public void Line_sdl_2side_runs_both_ways_from_the_start()
+        {
+            var line = (Curve)Run.Component("Line_SDL2side", "st={0,0,0}", "D={1,0,0}", "S-1=2", "S-2=3").Values(0).Single();
+            Assert.Equal(5, line.GetLength(), 9);
+        }
+
+        [Fact]
+        public void Make_periodic_curve_turns_a_closed_curve_periodic()
+        {
+            var c = (Curve)Run.Component("Make_periodic_Curve", "Crv=polyline({0,0,0},{2,0,0},{2,2,0},{0,2,0},{0,0,0})", "s?=true").Values(0).Single();
+            Assert.True(c.IsPeriodic);
+        }
+
+        [Fact]
+        public void Polyine_edge_turns_by_the_angles_between_edges()
+        {
+            var c = Run.Component("PolyineEdge", "Edge?=2|2|2", "indx=0|1|2", "Angle?=90|90|90");
+            Assert.Equal(6, ((Curve)c.Values(0).Single()).GetLength(), 9);
+        }
+
+        [Fact]
+        public void Spiral_variable_climbs_the_pitch_each_turn()
+        {
+            var spiral = (Curve)Run.Component("Spiral_Variable", "Pt={0,0,0}", "axisdir={0,0,1}", "RadiiPt={1,0,0}", "pitch=1", "turnCount=2", "r0=1", "r1=2").Values(0).Single();
+            Assert.Equal(2, spiral.PointAtEnd.Z, 6);
+            Assert.Equal(new Point3d(1, 0, 0), spiral.PointAtStart);
+        }
+
+        [Fact]
+        public void Split_self_curve_splits_where_the_curve_crosses_itself()
+        {
+            var c = Run.Component("Split_Self_Curve", "Crv=polyline({0,0,0},{2,2,0},{2,0,0},{0,2,0})");
+            Assert.Equal(3, c.Values(0).Count);
+            Assert.Equal("{1, 1, 0}", c.Texts(2).First());
+        }
+
+        [Fact]
+        public void Trim_curve_by_curve_cuts_the_curve_at_the_cutters()
+        {
+            var c = Run.Component("TrimCurveByCurve", "Crv=line({0,0,0},{4,0,0})", "C?=line({1,-1,0},{1,1,0})|line({3,-1,0},{3,1,0})");
+            Assert.Equal(new[] { 1.0, 2, 1 }, c.Values(0).Cast<Curve>().Select(k => Math.Round(k.GetLength(), 9)));
+        }
+
+        [Fact]
+        public void UCut_curves_extends_the_curve_to_the_geometry()
+        {
+            var c = Run.Component("UCut_Curves", "C=line({1,0,0},{2,0,0})", "Geo=line({0,-1,0},{0,1,0})|line({4,-1,0},{4,1,0})");
+            Assert.Contains(c.Values(0).Cast<Curve>(), k => Math.Abs(k.GetLength() - 2) < 1e-6);
+        }
     }
 }

@@ -115,5 +115,13 @@ namespace Flexibility.Tests
             Assert.Equal(4, ((Mesh)c.Values(0).Single()).Faces.Count);
             Assert.Single(c.Values(1));
         }
+
+        [Fact]
+        public void Mesh_colors_blends_the_colours_at_the_range()
+        {
+            var colours = Run.Component("Mesh_Colors", "Colors=255,0,0|0,0,255", "Range=0|0.5|1", "m=true").Values(0).Cast<System.Drawing.Color>().ToList();
+            Assert.Equal(128, colours[1].R);
+            Assert.Equal(128, colours[1].B);
+        }
     }
 }

@@ -121,5 +121,51 @@ namespace Flexibility.Tests
             var box = (Box)c.Values(0).Single();
             Assert.Equal(27, box.Volume, 6);
         }
+
+        [Fact]
+        public void Bounding_box_plus_boxes_the_union_of_the_geometry()
+        {
+            var box = (Box)Run.Component("BondingBox_", "G=box({0,0,0},{1,1,1})|box({2,2,2},{3,3,3})", "Pl={0,0,0}", "un =true", "St=1", "min=false").Values(0).Single();
+            Assert.Equal(27, box.Volume, 6);
+        }
+
+        [Fact]
+        public void Directional_morpher_moves_the_geometry_onto_the_base_along_the_direction()
+        {
+            var moved = (Curve)Run.Component("Directional_Morpher", "Geo=line({0,0,0},{1,0,1})", "Base=surface({0,0,0},{4,0,0},{4,4,0},{0,4,0})", "D={0,0,1}").Values(0).Single();
+            Assert.Equal(Math.Sqrt(2), moved.GetLength(), 6);
+        }
+
+        [Fact]
+        public void Fabric_curves_weave_over_the_surface()
+        {
+            Assert.NotEmpty(Run.Component("Fabric_Curves", "Srf=surface({0,0,0},{4,0,0},{4,4,0},{0,4,0})", "Crves=line({0,0,0},{4,4,0})", "Count=3", "w=0.5", "dir=true", "degree=3").Values(0));
+        }
+
+        [Fact]
+        public void Maelstrom_points_twirl_only_the_points_inside_the_field()
+        {
+            var pts = Run.Component("MaelstromPoints", "Points={1,0,0}|{2,0,0}|{9,0,0}", "attrP={0,0,0}", "Field=5", "Force=1", "Axis={0,0,1}").Values(0).Cast<Point3d>().ToList();
+            Assert.Equal(1, pts[0].DistanceTo(Point3d.Origin), 6);
+            Assert.NotEqual(new Point3d(1, 0, 0), pts[0]);
+            Assert.Equal(new Point3d(9, 0, 0), pts[2]);
+        }
+
+        [Fact]
+        public void Pull_point_finds_the_nearest_point_and_distance()
+        {
+            var c = Run.Component("MyComponent1", "Pts={1,1,5}", "Geo=surface({0,0,0},{4,0,0},{4,4,0},{0,4,0})", "Clo?=true");
+            Assert.Equal("{1, 1, 0}", c.Texts(0).Single());
+            Assert.Equal(new[] { 5.0 }, c.Numbers(1));
+        }
+
+        [Fact]
+        public void Triangle_curve_pairs_points_across_branches()
+        {
+            var tree = Run.Tree((new Grasshopper.Kernel.Data.GH_Path(0), new object[] { new Point3d(0, 0, 0), new Point3d(1, 0, 0) }), (new Grasshopper.Kernel.Data.GH_Path(1), new object[] { new Point3d(0, 1, 0), new Point3d(1, 1, 0) }));
+            var c = Run.WithTree("Triangle_Curve", 0, tree, "Wrappaths=false", "Wrapitems=false", "degree=1", "close=true");
+            Assert.NotEmpty(c.Values(0));
+            Assert.NotEmpty(c.Values(1));
+        }
     }
 }

@@ -116,5 +116,26 @@ namespace Flexibility.Tests
             Assert.Equal(4, ((Mesh)c.Values(0).Single()).Faces.Count);
             Assert.Equal("Mesh Output", c.Message);
         }
+
+        [Fact]
+        public void Nurbs_to_subd_takes_the_surface_control_net()
+        {
+            Assert.Single(Made("NurbsToSubD", "Srf=surface({0,0,0},{4,0,0},{4,4,0},{0,4,0})").Faces);
+        }
+
+        [Fact]
+        public void Subds_join_puts_touching_subds_into_one()
+        {
+            var joined = Run.Component("SubDsJoin", "s=box({0,0,0},{1,1,1})|box({1,0,0},{2,1,1})", "tol=0.01").Values(0).Cast<SubD>().Single();
+            Assert.Equal(12, joined.Faces.Count);
+        }
+
+        [Fact]
+        public void Subd_mesh_bridge_joins_two_subds_through_the_chosen_faces()
+        {
+            var bridged = Made("SubD_mesh_Bridge_OBSOLETE", "subdA=box({0,0,0},{1,1,1})", "subdB=box({3,0,0},{4,1,1})", "Ix-A=1", "Ix-B=3", "Param=0.5");
+            Assert.True(bridged.Faces.Count > 12);
+            Assert.Equal(4, bridged.GetBoundingBox(true).Diagonal.X, 6);
+        }
     }
 }

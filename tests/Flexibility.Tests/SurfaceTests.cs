@@ -81,5 +81,20 @@ namespace Flexibility.Tests
             Assert.Equal(6, ((Rhino.Geometry.Brep)c.Values(0).Single()).GetBoundingBox(true).Diagonal.X * 3, 6);
             Assert.Equal(9, ((Rhino.Geometry.Mesh)c.Values(1).Single()).Faces.Count);
         }
+
+        [Fact]
+        public void Brep_domain_gives_the_face_and_edge_domains()
+        {
+            var c = Run.Component("Brep_Domain", "B=box({0,0,0},{1,1,1})");
+            Assert.Equal("0 To 1 x 0 To 1", c.Texts(0).Single());
+            Assert.Equal("0 To 1", c.Texts(1).Single());
+        }
+
+        [Fact]
+        public void Surface_from_point_uv_obsolete_flattens_the_points_into_one_grid()
+        {
+            var c = Run.Component("Surface_From_Point_u_v__OBSOLETE", "Points={0,0,0}|{1,0,0}|{2,0,0}|{0,1,1}|{1,1,1}|{2,1,1}|{0,2,0}|{1,2,0}|{2,2,0}", "U=2", "V=2", "Udegree=2", "mode=2");
+            Assert.IsType<Rhino.Geometry.Brep>(c.Values(0).Single());
+        }
     }
 }

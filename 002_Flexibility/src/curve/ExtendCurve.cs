@@ -96,7 +96,7 @@ namespace Flexibility.curve
                         geo.Add(o.Value);
                         break;
                     case GH_Point o:
-                        geo.Add(new Point(o.Value));
+                        geo.Add(new Rhino.Geometry.Point(o.Value));
                         break;
                     case GH_Curve o:
                         geo.Add(o.Value);

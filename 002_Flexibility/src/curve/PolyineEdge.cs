@@ -5,6 +5,7 @@ using System.Linq;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
 using Rhino.Geometry.Intersect;
+using Rhino;
 
 namespace Flexibility.curve
 {

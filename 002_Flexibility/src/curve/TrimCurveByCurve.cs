@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using Grasshopper.Kernel;
+using Grasshopper;
 using Grasshopper.Kernel.Types;
 using Flexibility.Properties;
 using GH_IO.Serialization;

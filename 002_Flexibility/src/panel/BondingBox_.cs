@@ -1235,7 +1235,7 @@ namespace Flexibility.Panel
             GH_Point ghPoint = item as GH_Point;
             if (ghPoint != null)
             {
-                result.Add(new Point(ghPoint.Value));
+                result.Add(new Rhino.Geometry.Point(ghPoint.Value));
                 return;
             }
 
@@ -1285,7 +1285,7 @@ namespace Flexibility.Panel
             if (item is Point3d)
             {
                 Point3d p = (Point3d)item;
-                result.Add(new Point(p));
+                result.Add(new Rhino.Geometry.Point(p));
                 return;
             }
 

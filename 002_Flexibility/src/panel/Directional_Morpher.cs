@@ -65,7 +65,7 @@ namespace Flexibility.Panel
             case GH_Surface surface:
                 baseGeom = surface.Value;break;
             case GH_Point point:
-                baseGeom = new Point(point.Value);break;;
+                baseGeom = new Rhino.Geometry.Point(point.Value);break;;
             case GH_Curve curve:
                 baseGeom = curve.Value;break;
             case GH_Mesh mesh:

@@ -82,7 +82,7 @@ namespace Flexibility.surface
                         break;
                     // Point3d is also a struct; wrapping it in Point gives it a geometry object.
                     case GH_Point g:
-                        geo.Add(new Point(g.Value));
+                        geo.Add(new Rhino.Geometry.Point(g.Value));
                         break;
                     case GH_Curve g:
                         geo.Add(g.Value);

@@ -34,7 +34,7 @@ namespace Flexibility.surface
             pManager.AddIntegerParameter("V", "V", "V Count Of Points", GH_ParamAccess.item);
             pManager.AddIntegerParameter("Udegree ", "Udeg ", " U degree ", GH_ParamAccess.item, 5);
             pManager.AddIntegerParameter("Vdegree ", "Udeg ", " V degree ", GH_ParamAccess.item, 5);
-            pManager[0].DataMapping = GH_DataMapping.Graft;
+            pManager[0].DataMapping = GH_DataMapping.Flatten;
             pManager.AddIntegerParameter("mode", "mode", "0=mesh/ 1= Surface Panel/2= Surface", GH_ParamAccess.item, 2);
             // Index 5 is the mode input, since five parameters are registered before it; adding
             // inputs ahead of it shifts this index.

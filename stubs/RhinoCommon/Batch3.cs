@@ -1,0 +1,218 @@
+// Stand-in for further RhinoCommon members that Rhino3dm lacks: curve segments and rebuilding,
+// spirals and periodic curves, self and line intersections, point-in-mesh tests, brep closest
+// points and planar caps, mesh offsets, and SubD joins, offsets and SubD from surfaces (through
+// control nets and SubD from a mesh).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Rhino.Geometry.Intersect;
+
+namespace Rhino.Geometry
+{
+    public static class Batch3
+    {
+        extension(Curve curve)
+        {
+            /// <summary>The segments of a polycurve or polyline; the curve itself otherwise.</summary>
+            public Curve[] DuplicateSegments()
+            {
+                if (curve is PolyCurve pc) return pc.Explode();
+                if (curve is PolylineCurve pl) return Enumerable.Range(0, pl.PointCount - 1).Select(i => (Curve)new LineCurve(pl.Point(i), pl.Point(i + 1))).ToArray();
+                if (curve.TryGetPolyline(out Polyline p)) return p.GetSegments().Select(l => (Curve)new LineCurve(l)).ToArray();
+                return new[] { curve.DuplicateCurve() };
+            }
+
+            public bool IsShort(double tolerance) => curve.GetLength() < tolerance;
+
+            /// <summary>Closes the curve: its end moved to its start when the gap is within the tolerance.</summary>
+            public bool MakeClosed(double tolerance)
+            {
+                if (curve.IsClosed) return true;
+                if (curve.PointAtStart.DistanceTo(curve.PointAtEnd) > tolerance) return false;
+                return curve.SetEndPoint(curve.PointAtStart);
+            }
+
+            /// <summary>
+            /// A curve of the degree with the point count (at least one more than the degree):
+            /// control points at equal lengths along this one.
+            /// </summary>
+            public NurbsCurve Rebuild(int pointCount, int degree, bool preserveTangents)
+            {
+                if (degree < 1) return null;
+                pointCount = Math.Max(pointCount, degree + 1);
+                var ts = curve.DivideByCount(pointCount - 1, true);
+                if (curve.IsClosed) ts = ts.Concat(new[] { curve.Domain.T1 }).ToArray();
+                return NurbsCurve.Create(false, Math.Min(degree, pointCount - 1), ts.Select(curve.PointAt));
+            }
+
+            /// <summary>The curve made longer straight on, until it meets the geometry.</summary>
+            public Curve ExtendByLine(CurveEnd side, IEnumerable<GeometryBase> geometry) => curve.Extend(side, CurveExtensionStyle.Line, geometry);
+
+            /// <summary>A closed curve made periodic: its control points (without the repeat) on a periodic curve of its degree.</summary>
+            public static Curve CreatePeriodicCurve(Curve curve0, bool smooth)
+            {
+                if (curve0 == null || !curve0.IsClosed) return null;
+                var nc = curve0.ToNurbsCurve();
+                var pts = Enumerable.Range(0, nc.Points.Count).Select(i => nc.Points[i].Location).ToList();
+                if (pts.Count > 1 && pts[0].DistanceTo(pts[pts.Count - 1]) < 1e-9) pts.RemoveAt(pts.Count - 1);
+                return NurbsCurve.Create(true, Math.Max(smooth ? 3 : nc.Degree, 1), pts);
+            }
+        }
+
+        extension(PolyCurve polycurve)
+        {
+            public Curve[] GetSubCurves() => polycurve.Explode();
+        }
+
+        extension(NurbsCurve)
+        {
+            /// <summary>
+            /// A spiral round the axis: the given turns at the pitch, the radius going from the first
+            /// to the second, starting toward the radius point; interpolated through 16 points a turn.
+            /// </summary>
+            public static NurbsCurve CreateSpiral(Point3d axisStart, Vector3d axisDir, Point3d radiusPoint, double pitch, double turnCount, double radius0, double radius1)
+            {
+                var z = axisDir; z.Unitize();
+                var x = radiusPoint - axisStart; x -= z * (x * z); if (!x.Unitize()) return null;
+                var y = Vector3d.CrossProduct(z, x);
+                int n = Math.Max(8, (int)Math.Ceiling(16 * Math.Abs(turnCount)));
+                var pts = Enumerable.Range(0, n + 1).Select(i =>
+                {
+                    double s = (double)i / n, a = 2 * Math.PI * turnCount * s, r = radius0 + (radius1 - radius0) * s;
+                    return axisStart + r * (Math.Cos(a) * x + Math.Sin(a) * y) + z * pitch * turnCount * s;
+                });
+                return (NurbsCurve)Curve.CreateInterpolatedCurve(pts, 3);
+            }
+        }
+
+        extension(Intersection)
+        {
+            public static CurveIntersections CurveLine(Curve curve, Line line, double tolerance, double overlapTolerance) =>
+                Intersection.CurveCurve(curve, new LineCurve(line), tolerance, overlapTolerance);
+
+            /// <summary>Where the curve crosses itself: its pieces between kinks and samples, each against the others.</summary>
+            public static CurveIntersections CurveSelf(Curve curve, double tolerance)
+            {
+                var ts = CurveStandIn.Samples(curve);
+                var pieces = Enumerable.Range(0, ts.Length / 16).Select(i => (t0: ts[i * 16], t1: ts[Math.Min(ts.Length - 1, i * 16 + 16)])).Where(p => p.t1 > p.t0).ToList();
+                var events = new List<IntersectionEvent>();
+                for (int i = 0; i < pieces.Count; i++)
+                    for (int j = i + 2; j < pieces.Count; j++)
+                    {
+                        if (curve.IsClosed && i == 0 && j == pieces.Count - 1) continue;
+                        var a = curve.Trim(pieces[i].t0, pieces[i].t1); var b = curve.Trim(pieces[j].t0, pieces[j].t1);
+                        if (a == null || b == null) continue;
+                        foreach (var e in Intersection.CurveCurve(a, b, tolerance, tolerance))
+                            if (!events.Any(x => x.PointA.DistanceTo(e.PointA) <= Math.Max(tolerance, 1e-9)))
+                            {
+                                curve.ClosestPoint(e.PointA, out double ta); curve.ClosestPoint(e.PointB, out double tb);
+                                events.Add(IntersectStandIn.Event(e.PointA, e.PointB, pieces[i].t0 + (e.ParameterA - a.Domain.T0), pieces[j].t0 + (e.ParameterB - b.Domain.T0)));
+                            }
+                    }
+                return new CurveIntersections(events);
+            }
+        }
+
+        extension(Mesh mesh)
+        {
+            /// <summary>Inside a closed mesh when a ray from the point crosses it an odd number of times.</summary>
+            public bool IsPointInside(Point3d point, double tolerance, bool strictlyIn)
+            {
+                if (!mesh.IsClosed) return false;
+                if (mesh.ClosestPoint(point).DistanceTo(point) <= tolerance) return !strictlyIn;
+                var box = mesh.GetBoundingBox(true);
+                var dir = new Vector3d(0.5773, 0.5774, 0.5775);
+                var hits = Intersection.MeshLine(mesh, new Line(point, point + dir * (box.Diagonal.Length + point.DistanceTo(box.Center) + 1)));
+                return hits.Count(h => h.DistanceTo(point) > 1e-12) % 2 == 1;
+            }
+
+            public Mesh Offset(double distance) => mesh.Offset(distance, false);
+
+            /// <summary>Each vertex moved along its normal; a solid joins the copy to the original, reversed, with walls at the open edges.</summary>
+            public Mesh Offset(double distance, bool solidify)
+            {
+                var copy = mesh.DuplicateMesh();
+                copy.Normals.ComputeNormals();
+                for (int i = 0; i < copy.Vertices.Count; i++) copy.Vertices.SetVertex(i, new Point3d(copy.Vertices[i]) + new Vector3d(copy.Normals[i]) * distance);
+                if (!solidify) { copy.RebuildNormals(); return copy; }
+                var back = mesh.DuplicateMesh(); back.Flip(true, true, true);
+                var result = new Mesh(); result.Append(copy); result.Append(back);
+                var naked = mesh.GetNakedEdges();
+                if (naked != null)
+                    foreach (var pl in naked)
+                        for (int i = 0; i + 1 < pl.Count; i++)
+                        {
+                            var a = pl[i]; var b = pl[i + 1];
+                            var na = VertexNormalNear(mesh, a) * distance; var nb = VertexNormalNear(mesh, b) * distance;
+                            int k = result.Vertices.Count;
+                            result.Vertices.Add(a); result.Vertices.Add(b); result.Vertices.Add(b + nb); result.Vertices.Add(a + na);
+                            result.Faces.AddFace(k, k + 1, k + 2, k + 3);
+                        }
+                result.Vertices.CombineIdentical(true, true);
+                result.UnifyNormals();
+                result.RebuildNormals();
+                return result;
+            }
+        }
+
+        private static Vector3d VertexNormalNear(Mesh m, Point3d p)
+        {
+            m.Normals.ComputeNormals();
+            int best = 0; double d = double.MaxValue;
+            for (int i = 0; i < m.Vertices.Count; i++) { double e = new Point3d(m.Vertices[i]).DistanceTo(p); if (e < d) { d = e; best = i; } }
+            return new Vector3d(m.Normals[best]);
+        }
+
+        extension(Brep brep)
+        {
+            /// <summary>The brep point nearest the given one, over its faces' surfaces.</summary>
+            public Point3d ClosestPoint(Point3d testPoint) =>
+                brep.Faces.Select(f => { var s = f.UnderlyingSurface(); s.ClosestPoint(testPoint, out double u, out double v); return s.PointAt(u, v); }).OrderBy(q => q.DistanceTo(testPoint)).First();
+
+            /// <summary>The brep with a planar face over each planar loop of its naked edges.</summary>
+            public Brep CapPlanarHoles(double tolerance)
+            {
+                var loops = Curve.JoinCurves(brep.DuplicateNakedEdgeCurves(true, true), Math.Max(tolerance, 1e-6)).Where(c => c.IsClosed && c.IsPlanar(tolerance)).ToList();
+                if (loops.Count == 0) return null;
+                var caps = Brep.CreatePlanarBreps(loops, tolerance);
+                if (caps == null) return null;
+                var result = brep.DuplicateBrep();
+                foreach (var cap in caps) result.Append(cap);
+                return result;
+            }
+        }
+
+        extension(SubD)
+        {
+            /// <summary>The SubDs' control nets put together, shared vertices joined, and made one SubD.</summary>
+            public static SubD[] JoinSubDs(IEnumerable<SubD> subdsToJoin, double tolerance, bool joinedEdgesAreCreases)
+            {
+                var net = new Mesh();
+                foreach (var s in subdsToJoin.Where(s => s != null)) net.Append(Mesh.CreateFromSubDControlNet(s));
+                if (net.Faces.Count == 0) return new SubD[0];
+                net.Vertices.CombineIdentical(true, true);
+                var joined = SubD.CreateFromMesh(net, joinedEdgesAreCreases ? SubDCreationOptions.ConvexCornersAndInteriorCreases : SubDCreationOptions.Smooth);
+                return joined == null ? new SubD[0] : new[] { joined };
+            }
+
+            /// <summary>A SubD whose control net is the surface's NURBS control points.</summary>
+            public static SubD CreateFromSurface(Surface surface, SubDFromSurfaceMethods method, bool corners)
+            {
+                var net = Mesh.CreateFromSurfaceControlNet(surface.ToNurbsSurface());
+                return net == null ? null : SubD.CreateFromMesh(net, corners ? SubDCreationOptions.ConvexCornersAndInteriorCreases : SubDCreationOptions.Smooth);
+            }
+
+            public static SubD CreateFromSurface(Surface surface) => SubD.CreateFromSurface(surface, SubDFromSurfaceMethods.FromNurbsControlNet, false);
+        }
+
+        extension(SubD subd)
+        {
+            /// <summary>The SubD with its control net offset along the normals (a solid when asked).</summary>
+            public SubD Offset(double distance, bool solidify)
+            {
+                var net = Mesh.CreateFromSubDControlNet(subd);
+                return net == null ? null : SubD.CreateFromMesh(net.Offset(distance, solidify));
+            }
+        }
+    }
+}
