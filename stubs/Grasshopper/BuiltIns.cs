@@ -249,4 +249,36 @@ namespace Grasshopper.Kernel.Components
             DA.SetDataTree(1, b);
         }
     }
+
+    /// <summary>For each object, whether it touches any other: curves by their crossings, other shapes by their meshes.</summary>
+    public class CollisionManyMany : GH_BuiltIn
+    {
+        public CollisionManyMany() : base("Collision Many|Many", "ColMM", "4b7d9e1f-3a5c-4f2e-8d6b-0c1e3a5f7d92") { }
+        protected override void RegisterInputParams(GH_InputParamManager p) { p.AddGeometryParameter("Colliders", "C", "", GH_ParamAccess.list); }
+        protected override void RegisterOutputParams(GH_OutputParamManager p) { p.AddBooleanParameter("Collision", "C", "", GH_ParamAccess.list); }
+        protected override void SolveInstance(IGH_DataAccess DA)
+        {
+            var g = new List<GeometryBase>();
+            if (!DA.GetDataList(0, g)) return;
+            DA.SetDataList(0, g.Select((a, i) => g.Where((b, j) => j != i).Any(b => Touch(a, b))).ToList());
+        }
+
+        private static bool Touch(GeometryBase a, GeometryBase b)
+        {
+            if (!BoundingBox.Intersection(a.GetBoundingBox(true), b.GetBoundingBox(true)).IsValid) return false;
+            double tol = DocumentTolerance();
+            if (a is Curve ca && b is Curve cb) return Rhino.Geometry.Intersect.Intersection.CurveCurve(ca, cb, tol, tol).Count > 0;
+            var ma = GH_Convert.ToMesh(a); var mb = GH_Convert.ToMesh(b);
+            if (ma != null && mb != null) return Rhino.Geometry.Intersect.Intersection.MeshMeshFast(ma, mb).Length > 0;
+            var c = a as Curve ?? b as Curve; var m = ma ?? mb;
+            return c != null && m != null && CurveStandInHits(c, m);
+        }
+
+        private static bool CurveStandInHits(Curve c, Mesh m)
+        {
+            var pts = c.DivideByCount(64, true).Select(c.PointAt).ToList();
+            for (int i = 0; i + 1 < pts.Count; i++) if (Rhino.Geometry.Intersect.Intersection.MeshLine(m, new Line(pts[i], pts[i + 1])).Length > 0) return true;
+            return false;
+        }
+    }
 }

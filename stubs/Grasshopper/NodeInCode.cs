@@ -25,7 +25,8 @@ namespace Rhino.NodeInCode
             bool library = fullName.Contains(".");
             string name = library ? fullName.Substring(fullName.LastIndexOf('.') + 1) : fullName;
             bool Match(IGH_ObjectProxy p) => Same(p.Desc.Name, name) || Same(p.Desc.NickName, name) || Same(p.Type.Name, name);
-            var builtIn = library ? null : typeof(Components).Assembly.GetTypes().FirstOrDefault(t => t.Namespace == "Grasshopper.Kernel.Components" && t.Name == name);
+            var builtIn = library ? null : typeof(Components).Assembly.GetTypes().FirstOrDefault(t => t.Namespace == "Grasshopper.Kernel.Components" && !t.IsAbstract
+                && (t.Name == name || Same(((GH_Component)Activator.CreateInstance(t)).Name, name)));
             if (builtIn != null) return new ComponentFunctionInfo(builtIn, name);
             var proxy = Instances.ComponentServer.ObjectProxies.Where(p => !p.Obsolete).FirstOrDefault(Match)
                 ?? Instances.ComponentServer.ObjectProxies.FirstOrDefault(Match);

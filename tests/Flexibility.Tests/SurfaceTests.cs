@@ -96,5 +96,42 @@ namespace Flexibility.Tests
             var c = Run.Component("Surface_From_Point_u_v__OBSOLETE", "Points={0,0,0}|{1,0,0}|{2,0,0}|{0,1,1}|{1,1,1}|{2,1,1}|{0,2,0}|{1,2,0}|{2,2,0}", "U=2", "V=2", "Udegree=2", "mode=2");
             Assert.IsType<Rhino.Geometry.Brep>(c.Values(0).Single());
         }
+
+        private static Rhino.Geometry.BoundingBox BoxOf(Grasshopper.Kernel.GH_Component c) => Rhino.Geometry.BoundingBox.Union(Rhino.Geometry.BoundingBox.Empty, ((Rhino.Geometry.GeometryBase)c.Values(0).Single()).GetBoundingBox(true));
+
+        [Fact]
+        public void Loft_points_lofts_through_the_sections()
+        {
+            var c = Run.Component("LoftPoints", "Crv=line({0,0,0},{4,0,0})|line({0,2,1},{4,2,1})|line({0,4,0},{4,4,0})", "C?=false", "Spltf?=false", "LType=0", "AlignP=false");
+            var box = BoxOf(c);
+            Assert.Equal(4, box.Diagonal.X, 6);
+            Assert.Equal(4, box.Diagonal.Y, 6);
+        }
+
+        [Fact]
+        public void Sweep_1_2_sweeps_the_shape_along_the_rail()
+        {
+            var c = Run.Component("Sweep1_2", "R1=line({0,0,0},{0,0,5})", "S=circle({0,0,0},1)", "c?=false", "SpF?=false");
+            Assert.Equal(5, BoxOf(c).Diagonal.Z, 6);
+            Assert.Equal("Sweep1", c.Message);
+        }
+
+        [Fact]
+        public void Rail_revolve_turns_the_profile_round_the_axis_along_the_rail()
+        {
+            var c = Run.Component("RailRevolve", "Profile=line({2,0,0},{2,0,2})", "Rail=circle({0,0,0},2)", "Axis=line({0,0,0},{0,0,1})", "h=false", "SplitF?=false");
+            var box = BoxOf(c);
+            Assert.Equal(2, box.Diagonal.Z, 6);
+            Assert.True(box.Diagonal.X > 3);
+        }
+
+        [Fact]
+        public void Created_solide_and_periodic_surface_keep_the_shape()
+        {
+            Assert.Equal(6, ((Rhino.Geometry.Brep)Run.Component("CreatedSolide", "Br=box({0,0,0},{1,1,1})").Values(0).Single()).Faces.Count);
+            var periodic = Run.Component("Make_periodic_Surface", "Srf=surface({0,0,0},{4,0,0},{4,4,0},{0,4,0})", "direction=0", "smooth=true", "Cap?=false");
+            Assert.Equal("U direction", periodic.Message);
+            Assert.Single(periodic.Values(0));
+        }
     }
 }

@@ -1,0 +1,128 @@
+// Stand-in for RhinoCommon's lofts, sweeps, rail revolves, periodic surfaces and brep joins,
+// which Rhino3dm lacks: surfaces through sections carried along the rails (sampled, then a
+// degree-3 surface on the grid of points: the simplified form), and joins that append.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Rhino.Geometry
+{
+    public static class Sweeps
+    {
+        private const int Across = 24, Along = 24;
+
+        /// <summary>A degree-3 surface whose control grid is the rows of points.</summary>
+        private static Brep Surface(List<List<Point3d>> rows) =>
+            NurbsSurface.CreateFromPoints(rows.SelectMany(r => r), rows.Count, rows[0].Count, 3, 3)?.ToBrep();
+
+        private static List<Point3d> Section(Curve c) => c.DivideByCount(Across - 1, true).Concat(c.IsClosed ? new[] { c.Domain.T1 } : new double[0]).Select(c.PointAt).ToList();
+
+        /// <summary>The section, placed in the rail's frame at its start, carried to the frame at each step.</summary>
+        private static List<List<Point3d>> AlongRail(Curve rail, Curve shape)
+        {
+            var ts = rail.DivideByCount(Along - 1, true);
+            rail.PerpendicularFrameAt(ts[0], out Plane first);
+            var pts = Section(shape);
+            return ts.Select(t =>
+            {
+                rail.PerpendicularFrameAt(t, out Plane f);
+                return pts.Select(p => { first.RemapToPlaneSpace(p, out Point3d local); return f.PointAt(local.X, local.Y, local.Z); }).ToList();
+            }).ToList();
+        }
+
+        /// <summary>The section's ends kept on the two rails: turned and scaled with the span between them.</summary>
+        private static List<List<Point3d>> BetweenRails(Curve rail1, Curve rail2, Curve shape)
+        {
+            var t1 = rail1.DivideByCount(Along - 1, true); var t2 = rail2.DivideByCount(Along - 1, true);
+            Point3d a0 = rail1.PointAtStart, b0 = rail2.PointAtStart;
+            var pts = Section(shape);
+            return t1.Select((t, i) =>
+            {
+                Point3d a = rail1.PointAt(t), b = rail2.PointAt(t2[i]);
+                var rot = Transform.Rotation(b0 - a0, b - a, a0);
+                double scale = (b - a).Length / Math.Max(1e-12, (b0 - a0).Length);
+                var xf = Transform.Translation(a - a0) * Transform.Scale(a0, scale) * rot;
+                return pts.Select(p => { var q = p; q.Transform(xf); return q; }).ToList();
+            }).ToList();
+        }
+
+        extension(Brep)
+        {
+            /// <summary>A surface through the section curves, each sampled at the same shares of its length.</summary>
+            public static Brep[] CreateFromLoft(IEnumerable<Curve> curves, Point3d start, Point3d end, LoftType loftType, bool closed)
+            {
+                var rows = curves.Where(c => c != null).Select(Section).ToList();
+                if (rows.Count < 2) return new Brep[0];
+                if (closed) rows.Add(rows[0]);
+                var b = Surface(rows);
+                return b == null ? new Brep[0] : new[] { b };
+            }
+
+            public static Brep[] CreateFromSweep(Curve rail, Curve shape, bool closed, double tolerance)
+            {
+                var b = Surface(AlongRail(rail, shape));
+                return b == null ? new Brep[0] : new[] { b };
+            }
+
+            public static Brep[] CreateFromSweep(Curve rail, IEnumerable<Curve> shapes, bool closed, double tolerance) => Brep.CreateFromSweep(rail, shapes.First(), closed, tolerance);
+
+            public static Brep[] CreateFromSweep(Curve rail1, Curve rail2, Curve shape, bool closed, double tolerance)
+            {
+                var b = Surface(BetweenRails(rail1, rail2, shape));
+                return b == null ? new Brep[0] : new[] { b };
+            }
+
+            public static Brep[] CreateFromSweep(Curve rail1, Curve rail2, IEnumerable<Curve> shapes, bool closed, double tolerance) => Brep.CreateFromSweep(rail1, rail2, shapes.First(), closed, tolerance);
+
+            /// <summary>The breps put together as one (their edges are not merged: the simplified form).</summary>
+            public static Brep[] CreateSolid(IEnumerable<Brep> breps, double tolerance) => Brep.JoinBreps(breps, tolerance) ?? new Brep[0];
+
+            public static Brep MergeSurfaces(Brep brep0, Brep brep1, double tolerance, double angleToleranceRadians) => Brep.JoinBreps(new[] { brep0, brep1 }, tolerance)?.FirstOrDefault();
+        }
+
+        extension(NurbsSurface)
+        {
+            /// <summary>
+            /// The profile turned round the axis to each point of the rail, scaled by the rail's
+            /// distance from the axis against the profile's (and in height too when asked).
+            /// </summary>
+            public static NurbsSurface CreateRailRevolvedSurface(Curve profile, Curve rail, Line axis, bool scaleHeight)
+            {
+                var pts = Section(profile);
+                Func<Point3d, double> radius = p => axis.ClosestPoint(p, false).DistanceTo(p);
+                var start = rail.PointAtStart; double r0 = Math.Max(1e-12, radius(start));
+                var dir = axis.Direction; dir.Unitize();
+                Func<Point3d, Vector3d> radial = p => { var v = p - axis.ClosestPoint(p, false); v.Unitize(); return v; };
+                var rows = rail.DivideByCount(Along - 1, true).Select(t =>
+                {
+                    var q = rail.PointAt(t);
+                    double angle = Vector3d.VectorAngle(radial(start), radial(q), new Plane(axis.From, dir));
+                    double s = radius(q) / r0;
+                    return pts.Select(p =>
+                    {
+                        var foot = axis.ClosestPoint(p, false);
+                        var moved = foot + (p - foot) * s;
+                        if (scaleHeight) moved = axis.From + (moved - axis.From) * s;
+                        moved.Transform(Transform.Rotation(angle, dir, axis.From));
+                        return moved;
+                    }).ToList();
+                }).ToList();
+                return NurbsSurface.CreateFromPoints(rows.SelectMany(r => r), rows.Count, rows[0].Count, 3, 3);
+            }
+        }
+
+        extension(Surface)
+        {
+            /// <summary>The surface made periodic in the direction: its control rows without the repeat, wrapped.</summary>
+            public static Surface CreatePeriodicSurface(Surface surface, int direction, bool bSmooth)
+            {
+                var ns = surface.ToNurbsSurface();
+                int cu = ns.Points.CountU, cv = ns.Points.CountV;
+                var grid = Enumerable.Range(0, cu).Select(i => Enumerable.Range(0, cv).Select(j => ns.Points.GetControlPoint(i, j).Location).ToList()).ToList();
+                if (direction == 0) grid = grid.Take(cu - 1).ToList(); else grid = grid.Select(r => r.Take(cv - 1).ToList()).ToList();
+                if (direction == 0) grid.AddRange(grid.Take(3).ToList()); else grid = grid.Select(r => r.Concat(r.Take(3)).ToList()).ToList();
+                return NurbsSurface.CreateFromPoints(grid.SelectMany(r => r), grid.Count, grid[0].Count, 3, 3);
+            }
+        }
+    }
+}
