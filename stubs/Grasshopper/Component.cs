@@ -213,6 +213,7 @@ namespace Grasshopper.Kernel
         public int AddMeshParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Mesh(), name, nickname, description, access, null);
         public int AddSubDParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_SubD(), name, nickname, description, access, null);
         public int AddGeometryParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Geometry(), name, nickname, description, access, null);
+        public int AddMeshFaceParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_MeshFace(), name, nickname, description, access, null);
         public int AddInterval2DParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Interval2D(), name, nickname, description, access, null);
         public int AddGenericParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_GenericObject(), name, nickname, description, access, null);
     }

@@ -112,6 +112,7 @@ namespace Grasshopper.Kernel.Types
         public GH_Material(Color colour) : base(new Rhino.Display.DisplayMaterial(colour)) { }
         public GH_Material(Rhino.Render.RenderMaterial material) : base(material == null ? null : new Rhino.Display.DisplayMaterial(material.Material.DiffuseColor, material.Material.Transparency)) { }
     }
+    public class GH_MeshFace : GH_Goo<MeshFace> { public GH_MeshFace() { } public GH_MeshFace(MeshFace v) : base(v) { } public override string ToString() => m_value.IsQuad ? $"Q({m_value.A},{m_value.B},{m_value.C},{m_value.D})" : $"T({m_value.A},{m_value.B},{m_value.C})"; }
     public class GH_Extrusion : GH_GeometricGoo<Extrusion> { public GH_Extrusion() { } public GH_Extrusion(Extrusion v) : base(v) { } }
     public class GH_Mesh : GH_GeometricGoo<Mesh> { public GH_Mesh() { } public GH_Mesh(Mesh v) : base(v) { } }
     public class GH_SubD : GH_GeometricGoo<SubD> { public GH_SubD() { } public GH_SubD(SubD v) : base(v) { } }
@@ -218,6 +219,7 @@ namespace Grasshopper.Kernel
             if (t == typeof(Point3d))
             {
                 if (s is Point pt) return pt.Location;
+                if (s is Point3f pf) return new Point3d(pf);
                 if (s is Vector3d v) return new Point3d(v);
                 if (s is string str && TryParseTriple(str, out var x, out var y, out var z)) return new Point3d(x, y, z);
                 return null;
@@ -357,9 +359,12 @@ namespace Grasshopper.Kernel
                 case bool b: return new GH_Boolean(b);
                 case string s: return new GH_String(s);
                 case Interval iv: return new GH_Interval(iv);
+                case MeshFace mf: return new GH_MeshFace(mf);
                 case Types.UVInterval uv: return new GH_Interval2D(uv);
                 case Color c: return new GH_Colour(c);
                 case Point3d p: return new GH_Point(p);
+                case Point3f pf: return new GH_Point(new Point3d(pf));
+                case Vector3f vf: return new GH_Vector(new Vector3d(vf));
                 case Vector3d vec: return new GH_Vector(vec);
                 case Plane pl: return new GH_Plane(pl);
                 case Line l: return new GH_Line(l);

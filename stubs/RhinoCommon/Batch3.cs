@@ -24,6 +24,25 @@ namespace Rhino.Geometry
 
             public bool IsShort(double tolerance) => curve.GetLength() < tolerance;
 
+            /// <summary>The curve's point nearest any of the geometry, the geometry's point, and which one it is.</summary>
+            public bool ClosestPoints(IEnumerable<GeometryBase> geometry, out Point3d pointOnCurve, out Point3d pointOnObject, out int whichGeometry)
+            {
+                pointOnCurve = pointOnObject = Point3d.Unset; whichGeometry = -1;
+                double best = double.MaxValue; int i = 0;
+                foreach (var g in geometry)
+                {
+                    Point3d a, b;
+                    if (g is Curve c) curve.ClosestPoints(c, out a, out b);
+                    else if (g is Point pt) { curve.ClosestPoint(pt.Location, out double t); a = curve.PointAt(t); b = pt.Location; }
+                    else if (g is Brep br) { a = curve.PointAtStart; b = br.ClosestPoint(a); for (int k = 0; k < 5; k++) { curve.ClosestPoint(b, out double t); a = curve.PointAt(t); b = br.ClosestPoint(a); } }
+                    else if (g is Mesh m) { a = curve.PointAtStart; b = m.ClosestPoint(a); for (int k = 0; k < 5; k++) { curve.ClosestPoint(b, out double t); a = curve.PointAt(t); b = m.ClosestPoint(a); } }
+                    else { i++; continue; }
+                    if (a.DistanceTo(b) < best) { best = a.DistanceTo(b); pointOnCurve = a; pointOnObject = b; whichGeometry = i; }
+                    i++;
+                }
+                return whichGeometry >= 0;
+            }
+
             /// <summary>Closes the curve: its end moved to its start when the gap is within the tolerance.</summary>
             public bool MakeClosed(double tolerance)
             {
@@ -128,6 +147,31 @@ namespace Rhino.Geometry
 
             public Mesh Offset(double distance) => mesh.Offset(distance, false);
 
+            /// <summary>As the offset along the normals, but every vertex moved along the one direction.</summary>
+            public Mesh Offset(double distance, bool solidify, Vector3d direction)
+            {
+                var d = direction; if (!d.Unitize()) return mesh.Offset(distance, solidify);
+                var copy = mesh.DuplicateMesh();
+                for (int i = 0; i < copy.Vertices.Count; i++) copy.Vertices.SetVertex(i, new Point3d(copy.Vertices[i]) + d * distance);
+                copy.RebuildNormals();
+                if (!solidify) return copy;
+                var back = mesh.DuplicateMesh(); back.Flip(true, true, true);
+                var result = new Mesh(); result.Append(copy); result.Append(back);
+                var naked = mesh.GetNakedEdges();
+                if (naked != null)
+                    foreach (var pl in naked)
+                        for (int i = 0; i + 1 < pl.Count; i++)
+                        {
+                            int k = result.Vertices.Count;
+                            result.Vertices.Add(pl[i]); result.Vertices.Add(pl[i + 1]); result.Vertices.Add(pl[i + 1] + d * distance); result.Vertices.Add(pl[i] + d * distance);
+                            result.Faces.AddFace(k, k + 1, k + 2, k + 3);
+                        }
+                result.Vertices.CombineIdentical(true, true);
+                result.UnifyNormals();
+                result.RebuildNormals();
+                return result;
+            }
+
             /// <summary>Each vertex moved along its normal; a solid joins the copy to the original, reversed, with walls at the open edges.</summary>
             public Mesh Offset(double distance, bool solidify)
             {
@@ -179,6 +223,55 @@ namespace Rhino.Geometry
                 var result = brep.DuplicateBrep();
                 foreach (var cap in caps) result.Append(cap);
                 return result;
+            }
+        }
+
+        extension(Brep)
+        {
+            /// <summary>
+            /// A surface spanning two to four edge curves (a Coons patch on a sampled grid): two give
+            /// a ruled surface, three close the fourth side to a point.
+            /// </summary>
+            public static Brep CreateEdgeSurface(IEnumerable<Curve> curves)
+            {
+                var c = curves.Where(x => x != null).ToList();
+                if (c.Count < 2 || c.Count > 4) return null;
+                if (c.Count == 2) return NurbsSurface.CreateRuledSurface(c[0], c[1])?.ToBrep();
+                // Chain the edges head to tail: bottom, right, top (reversed), left (reversed).
+                var chain = new List<Curve> { c[0].DuplicateCurve() };
+                var rest = c.Skip(1).Select(x => x.DuplicateCurve()).ToList();
+                while (rest.Count > 0)
+                {
+                    var end = chain[chain.Count - 1].PointAtEnd;
+                    var next = rest.OrderBy(x => Math.Min(x.PointAtStart.DistanceTo(end), x.PointAtEnd.DistanceTo(end))).First();
+                    if (next.PointAtEnd.DistanceTo(end) < next.PointAtStart.DistanceTo(end)) next.Reverse();
+                    chain.Add(next); rest.Remove(next);
+                }
+                if (chain.Count == 3) chain.Add(new LineCurve(chain[2].PointAtEnd, chain[0].PointAtStart));
+                Curve bottom = chain[0], right = chain[1], top = chain[2].DuplicateCurve(), left = chain[3].DuplicateCurve();
+                top.Reverse(); left.Reverse();
+                const int n = 12;
+                Func<Curve, double, Point3d> at = (k, s) => k.PointAt(k.Domain.ParameterAt(s));
+                var pts = new List<Point3d>();
+                for (int i = 0; i <= n; i++)
+                    for (int j = 0; j <= n; j++)
+                    {
+                        double u = (double)i / n, v = (double)j / n;
+                        var p = (1 - v) * new Vector3d(at(bottom, u)) + v * new Vector3d(at(top, u)) + (1 - u) * new Vector3d(at(left, v)) + u * new Vector3d(at(right, v))
+                            - ((1 - u) * (1 - v) * new Vector3d(bottom.PointAtStart) + u * (1 - v) * new Vector3d(bottom.PointAtEnd) + (1 - u) * v * new Vector3d(top.PointAtStart) + u * v * new Vector3d(top.PointAtEnd));
+                        pts.Add(new Point3d(p));
+                    }
+                return NurbsSurface.CreateFromPoints(pts, n + 1, n + 1, 3, 3)?.ToBrep();
+            }
+        }
+
+        extension(Surface)
+        {
+            /// <summary>The profile drawn straight to the apex point (a cone-like ruled surface).</summary>
+            public static Surface CreateExtrusionToPoint(Curve profile, Point3d apexPoint)
+            {
+                var apex = NurbsCurve.Create(false, 1, new[] { apexPoint, apexPoint });
+                return NurbsSurface.CreateRuledSurface(profile, apex);
             }
         }
 

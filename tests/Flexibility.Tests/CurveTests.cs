@@ -312,5 +312,14 @@ namespace Flexibility.Tests
             var c = Run.Component("UCut_Curves", "C=line({1,0,0},{2,0,0})", "Geo=line({0,-1,0},{0,1,0})|line({4,-1,0},{4,1,0})");
             Assert.Contains(c.Values(0).Cast<Curve>(), k => Math.Abs(k.GetLength() - 2) < 1e-6);
         }
+
+        [Fact]
+        public void Extend_curve_lengthens_the_curve_at_the_side()
+        {
+            var c = Run.Component("ExtendCurve", "Crv=line({1,0,0},{2,0,0})", "lenght=1", "side=1", "style=0", "mode=0");
+            var k = (Curve)c.Values(0).Single();
+            Assert.Equal(2, k.GetLength(), 6);
+            Assert.Equal(new Point3d(0, 0, 0), k.PointAtStart);
+        }
     }
 }

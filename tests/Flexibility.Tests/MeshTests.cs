@@ -123,5 +123,21 @@ namespace Flexibility.Tests
             Assert.Equal(128, colours[1].R);
             Assert.Equal(128, colours[1].B);
         }
+
+        [Fact]
+        public void Mesh_explode_lists_vertices_faces_and_edges()
+        {
+            var c = Run.Component("Meshexplode", "Mesh=" + Box, "Vmode=false");
+            Assert.Equal(8, c.Values(0).Count);
+            Assert.Equal(6, c.Values(1).Count);
+        }
+
+        [Fact]
+        public void Offset_mesh_moves_the_mesh_along_the_vector_and_closes_it_as_a_solid()
+        {
+            var mesh = (Mesh)Run.Component("Offset_Mesh", "M=surface({0,0,0},{1,0,0},{1,1,0},{0,1,0})", "D=1", "V={0,0,1}", "S=true", "B=false").Values(0).Single();
+            Assert.Equal(6, mesh.Faces.Count);
+            Assert.Equal(1, mesh.GetBoundingBox(true).Diagonal.Z, 6);
+        }
     }
 }

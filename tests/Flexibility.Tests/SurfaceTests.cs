@@ -133,5 +133,23 @@ namespace Flexibility.Tests
             Assert.Equal("U direction", periodic.Message);
             Assert.Single(periodic.Values(0));
         }
+
+        [Fact]
+        public void Edge_surface_spans_the_four_edges()
+        {
+            var c = Run.Component("EdgeSurface", "Crv=line({0,0,0},{4,0,0})|line({4,0,0},{4,4,1})|line({4,4,1},{0,4,0})|line({0,4,0},{0,0,0})", "SplitF?=false");
+            var box = BoxOf(c);
+            Assert.Equal(4, box.Diagonal.X, 6);
+            Assert.Equal(1, box.Diagonal.Z, 6);
+        }
+
+        [Fact]
+        public void Extrude_2_side_extrudes_both_ways_and_caps()
+        {
+            var c = Run.Component("Extrude2Side", "Base=rectangle({0,0,0},2,2)", "dir={0,0,1}", "B?=true", "Splt?=false", "bak?=false", "cap?=true");
+            Assert.Equal(2, BoxOf(c).Diagonal.Z, 6);
+            Assert.StartsWith("Bothside", c.Message);
+            Assert.EndsWith("Cap on", c.Message);
+        }
     }
 }
