@@ -321,5 +321,19 @@ namespace Flexibility.Tests
             Assert.Equal(2, k.GetLength(), 6);
             Assert.Equal(new Point3d(0, 0, 0), k.PointAtStart);
         }
+
+        [Fact]
+        public void Curve_region_finds_the_overlap_and_both_remainders_of_two_squares()
+        {
+            var c = Run.Component("CurveRegion", "Crvs=rectangle({0,0,0},4,4)|rectangle({2,2,0},4,4)", "combineRg=false");
+            Assert.Equal(new[] { 8.0, 16, 16 }, c.Values(0).Cast<Curve>().Select(k => Math.Round(k.GetLength(), 6)).OrderBy(v => v));
+        }
+
+        [Fact]
+        public void Curve_region_2_keeps_the_regions_holding_the_points()
+        {
+            var c = Run.Component("CurveRegion_", "Crvs=rectangle({0,0,0},4,4)|rectangle({2,2,0},4,4)", "Pl={0,0,0}", "Pts={3,3,0}|{1,1,0}", "comb?=false");
+            Assert.Equal(new[] { 8.0, 16 }, c.Values(0).Cast<Curve>().Select(k => Math.Round(k.GetLength(), 6)).OrderBy(v => v));
+        }
     }
 }
