@@ -40,7 +40,7 @@ namespace Flexibility
         public static List<Rhino.Geometry.Curve> removedup(List<Rhino.Geometry.Curve> curve)
         {
             // This works on a copy so the loop over the input is not affected by the removals.
-            dynamic newCurve = curve.ToList();
+            var newCurve = curve.ToList();
             for (int i = 0; i < curve.Count; i++)
             {
                 List<int> index = new List<int> { };
@@ -71,7 +71,7 @@ namespace Flexibility
             // The document tolerance is used here, not the tolerance passed to overkill.
             double tol = Rhino.RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
             curve = removedup(curve); 
-        dynamic newCurve = curve.ToList();
+        var newCurve = curve.ToList();
             var tree = new Grasshopper.DataTree<Rhino.Geometry.Curve>();
             for (int i = 0; i < curve.Count; i++)
             {

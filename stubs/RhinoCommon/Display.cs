@@ -68,6 +68,23 @@ namespace Rhino.Display
             var axis = leftRight ? CameraUp : Vector3d.CrossProduct(CameraDirection, CameraUp);
             return Rotate(angleRadians, axis, CameraTarget);
         }
+
+        /// <summary>The far clipping plane, 1000 units past the camera, facing it.</summary>
+        public bool GetFrustumFarPlane(out Plane farPlane)
+        {
+            var dir = CameraDirection; dir.Unitize();
+            farPlane = new Plane(CameraLocation + dir * 1000, Vector3d.CrossProduct(dir, CameraUp), CameraUp);
+            return true;
+        }
+
+        /// <summary>Pixels per unit at the point for a 600 pixel high view with a 40 degree field.</summary>
+        public bool GetWorldToScreenScale(Point3d pointInFrustum, out double pixelsPerUnit)
+        {
+            var dir = CameraDirection; dir.Unitize();
+            double depth = (pointInFrustum - CameraLocation) * dir;
+            pixelsPerUnit = depth > 0 ? 600 / (2 * depth * System.Math.Tan(System.Math.PI / 9)) : 0;
+            return depth > 0;
+        }
     }
 
     /// <summary>A view of the document: its name and its one viewport.</summary>

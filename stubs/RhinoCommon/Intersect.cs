@@ -96,6 +96,30 @@ namespace Rhino.Geometry
                         events.Add(Event(A, B, u, v));
                     }
                 }
+                // Runs of samples lying on the other curve are overlaps; crossings inside them go.
+                double otol = Math.Max(overlapTolerance, tol);
+                Func<double, bool> on = t => { curveB.ClosestPoint(curveA.PointAt(t), out double w); return curveA.PointAt(t).DistanceTo(curveB.PointAt(w)) <= otol; };
+                Func<double, double, double> edge = (inside, outside) => { for (int k = 0; k < 50; k++) { double m = 0.5 * (inside + outside); if (on(m)) inside = m; else outside = m; } return inside; };
+                var inRun = ta.Select(on).ToArray();
+                for (int i = 0; i < ta.Length; i++)
+                {
+                    if (!inRun[i]) continue;
+                    int j = i; while (j + 1 < ta.Length && inRun[j + 1]) j++;
+                    double t0 = i > 0 ? edge(ta[i], ta[i - 1]) : ta[i], t1 = j + 1 < ta.Length ? edge(ta[j], ta[j + 1]) : ta[j];
+                    if (j > i && curveA.PointAt(t0).DistanceTo(curveA.PointAt(t1)) > tol)
+                    {
+                        events.RemoveAll(e => e.ParameterA >= t0 - 1e-9 && e.ParameterA <= t1 + 1e-9);
+                        curveB.ClosestPoint(curveA.PointAt(t0), out double v0); curveB.ClosestPoint(curveA.PointAt(t1), out double v1);
+                        var o = Event(curveA.PointAt(t0), curveB.PointAt(v0), t0, v0);
+                        var t = typeof(IntersectionEvent);
+                        const System.Reflection.BindingFlags F = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+                        t.GetField("m_type", F).SetValue(o, 2);
+                        t.GetField("m_A1", F).SetValue(o, curveA.PointAt(t1)); t.GetField("m_B1", F).SetValue(o, curveB.PointAt(v1));
+                        t.GetField("m_a1", F).SetValue(o, t1); t.GetField("m_b1", F).SetValue(o, v1);
+                        events.Add(o);
+                    }
+                    i = j;
+                }
                 events.Sort((x, y) => x.ParameterA.CompareTo(y.ParameterA));
                 return new CurveIntersections(events);
             }

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using FlexibilityHost;
 using Grasshopper.Kernel;
+using Rhino.Geometry;
 using Xunit;
 
 namespace Flexibility.Tests
@@ -180,6 +181,21 @@ namespace Flexibility.Tests
         public void Bottom_adds_its_buttons_to_the_toolbar()
         {
             Assert.StartsWith("Add or remove bottom to Canvas Toolbar", Run.Component("bottom").Texts(0).Single());
+        }
+
+        [Fact]
+        public void Overkill_drops_duplicates_then_keeps_the_shortest_or_longest_of_overlaps()
+        {
+            const string curves = "Crvs=line({0,0,0},{5,0,0})|line({0,0,0},{5,0,0})|line({2,0,0},{8,0,0})|line({0,3,0},{1,3,0})";
+            Assert.Equal(new[] { 5.0, 1.0 }, Run.Component("OverKill", curves, "Union?=false").Values(0).Cast<Curve>().Select(k => Math.Round(k.GetLength(), 6)));
+            Assert.Equal(new[] { 6.0, 1.0 }, Run.Component("OverKill", curves, "Union?=false", "min=false").Values(0).Cast<Curve>().Select(k => Math.Round(k.GetLength(), 6)));
+        }
+
+        [Fact]
+        public void Bonding_box_outlines_the_union_of_the_geometry()
+        {
+            var c = Run.Component("BondingBox+", "G=circle({0,0,0},2)|line({0,0,0},{6,1,0})");
+            Assert.Equal(24, ((Curve)c.Values(1).Single()).GetLength(), 6);
         }
     }
 }

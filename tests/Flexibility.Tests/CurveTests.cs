@@ -335,5 +335,13 @@ namespace Flexibility.Tests
             var c = Run.Component("CurveRegion_", "Crvs=rectangle({0,0,0},4,4)|rectangle({2,2,0},4,4)", "Pl={0,0,0}", "Pts={3,3,0}|{1,1,0}", "comb?=false");
             Assert.Equal(new[] { 8.0, 16 }, c.Values(0).Cast<Curve>().Select(k => Math.Round(k.GetLength(), 6)).OrderBy(v => v));
         }
+
+        [Fact]
+        public void Extremes_finds_the_highest_and_lowest_points_along_the_vector()
+        {
+            var c = Run.Component("Extremes+", "Curve=polyline({0,0,0},{2,0,4},{4,0,-1},{6,0,0})", "Vector={0,0,1}");
+            Assert.Equal(new Point3d(2, 0, 4), (Point3d)c.Values(0).Single());
+            Assert.Equal(new Point3d(4, 0, -1), (Point3d)c.Values(1).Single());
+        }
     }
 }

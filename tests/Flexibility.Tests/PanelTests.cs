@@ -117,7 +117,7 @@ namespace Flexibility.Tests
         [Fact]
         public void Bounding_box_obsolete_boxes_the_union_of_the_geometry()
         {
-            var c = Run.Component("BondingBox__OBSOLETE", "G=box({0,0,0},{1,1,1})|box({2,2,2},{3,3,3})", "Pl={0,0,0}", "un =true", "ix=0", "St=1");
+            var c = Run.Component("A958F2FF-8E8B-4C2F-B446-D5AAF3815382", "G=box({0,0,0},{1,1,1})|box({2,2,2},{3,3,3})", "Pl={0,0,0}", "un =true", "ix=0", "St=1");
             var box = (Box)c.Values(0).Single();
             Assert.Equal(27, box.Volume, 6);
         }

@@ -137,5 +137,16 @@ namespace Flexibility.Tests
             Assert.True(bridged.Faces.Count > 12);
             Assert.Equal(4, bridged.GetBoundingBox(true).Diagonal.X, 6);
         }
+
+        [Fact]
+        public void Subd_revolve_and_rail_revolve_give_the_divisions_as_faces()
+        {
+            const string profile = "Prof=line({3,0,0},{4,0,5})", axis = "Ax=line({0,0,0},{0,0,1})";
+            Assert.Equal(11 * 12, ((SubD)Run.Component("SubD Revolve", profile, axis).Values(0).Single()).Faces.Count);
+            var mesh = (Mesh)Run.Component("SubD Revolve", profile, axis, "Subd?=false", "Domin=0 To 90").Values(0).Single();
+            Assert.Equal(12 * 13, mesh.Vertices.Count);
+            Assert.Equal(4, mesh.GetBoundingBox(true).Max.Y, 1);
+            Assert.Equal(11 * 12, ((SubD)Run.Component("SubDRailRevolve", profile, axis, "Rail=circle({0,0,0},3)").Values(0).Single()).Faces.Count);
+        }
     }
 }

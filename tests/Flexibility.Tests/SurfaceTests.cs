@@ -151,5 +151,13 @@ namespace Flexibility.Tests
             Assert.StartsWith("Bothside", c.Message);
             Assert.EndsWith("Cap on", c.Message);
         }
+
+        [Fact]
+        public void Ramp_lofts_its_sample_rails_through_the_sections()
+        {
+            var c = Run.Component("Ramp", "d=5");
+            Assert.IsType<Rhino.Geometry.Brep>(c.Values(0).Single());
+            Assert.Equal(6, c.Values(1).Count);
+        }
     }
 }

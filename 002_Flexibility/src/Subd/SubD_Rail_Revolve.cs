@@ -7,6 +7,7 @@ using Grasshopper.Kernel.Parameters;
 
 using Rhino.Geometry;
 using Rhino.Collections;
+using rb = grasshopper.rebuildBrep.SubDNetworkSrfForMesh.Rebuild;
 
 namespace Flexibility.Subd
 {

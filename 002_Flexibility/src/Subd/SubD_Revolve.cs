@@ -8,6 +8,7 @@ using Grasshopper.Kernel.Parameters;
 
 using Rhino.Geometry;
 using Rhino.Collections;
+using rb = grasshopper.rebuildBrep.SubDNetworkSrfForMesh.Rebuild;
 
 namespace Flexibility.Subd
 {
