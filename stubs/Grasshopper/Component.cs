@@ -86,7 +86,7 @@ namespace Grasshopper.Kernel
             catch (Exception ex)
             {
                 if (ex is System.Reflection.TargetInvocationException && ex.InnerException != null) ex = ex.InnerException;
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Solution exception:" + ex.Message);
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Solution exception:" + ex.Message); if (Environment.GetEnvironmentVariable("GH_TRACE") != null) Console.Error.WriteLine(ex);
                 Phase = GH_SolutionPhase.Failed;
             }
         }
@@ -190,6 +190,7 @@ namespace Grasshopper.Kernel
         public int AddTextParameter(string name, string nickname, string description, GH_ParamAccess access, IEnumerable<string> @default) => Add(new Param_String(), name, nickname, description, access, Many(@default));
         public int AddIntervalParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Interval(), name, nickname, description, access, null);
         public int AddIntervalParameter(string name, string nickname, string description, GH_ParamAccess access, Interval @default) => Add(new Param_Interval(), name, nickname, description, access, One(@default));
+        public int AddIntervalParameter(string name, string nickname, string description, GH_ParamAccess access, IEnumerable<Interval> @default) => Add(new Param_Interval(), name, nickname, description, access, Many(@default));
         public int AddPointParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Point(), name, nickname, description, access, null);
         public int AddPointParameter(string name, string nickname, string description, GH_ParamAccess access, Point3d @default) => Add(new Param_Point(), name, nickname, description, access, One(@default));
         public int AddPointParameter(string name, string nickname, string description, GH_ParamAccess access, IEnumerable<Point3d> @default) => Add(new Param_Point(), name, nickname, description, access, Many(@default));

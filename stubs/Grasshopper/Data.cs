@@ -157,6 +157,7 @@ namespace Grasshopper
         public List<T> Branch(GH_Path path) => _data.TryGetValue(path, out var l) ? l : null;
         public List<T> Branch(params int[] path) => Branch(new GH_Path(path));
         public List<T> Branch(int index) => Branches[index];
+        public T this[GH_Path path, int index] { get => _data[path][index]; set => _data[path][index] = value; }
         public GH_Path Path(int index) => Paths[index];
         public bool PathExists(GH_Path path) => _data.ContainsKey(path);
         private GH_Path LastPath => BranchCount == 0 ? new GH_Path(0) : _data.Keys.Last();

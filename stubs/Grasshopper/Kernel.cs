@@ -65,6 +65,8 @@ namespace Grasshopper.Kernel
         void CreateAttributes();
         GH_Document OnPingDocument();
         void ExpireSolution(bool recompute);
+        void ExpirePreview(bool redraw);
+        event EventHandler PreviewExpired;
         bool Write(GH_IWriter writer);
         bool Read(GH_IReader reader);
         bool AppendMenuItems(ToolStripDropDown menu);
@@ -159,7 +161,8 @@ namespace Grasshopper.Kernel
             if (recompute) doc?.NewSolution(false);
         }
         internal virtual void ClearExpired() { }
-        public virtual void ExpirePreview(bool redraw) { }
+        public virtual void ExpirePreview(bool redraw) => PreviewExpired?.Invoke(this, EventArgs.Empty);
+        public event EventHandler PreviewExpired;
         public event EventHandler DisplayExpired;
         /// <summary>Tells the display that this object's preview is out of date.</summary>
         public void OnDisplayExpired(bool redraw) => DisplayExpired?.Invoke(this, EventArgs.Empty);

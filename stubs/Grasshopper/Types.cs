@@ -102,7 +102,7 @@ namespace Grasshopper.Kernel.Types
     public class GH_Transform : GH_Goo<Transform> { public GH_Transform() { } public GH_Transform(Transform v) : base(v) { } }
     public class GH_Guid : GH_Goo<Guid> { public GH_Guid() { } public GH_Guid(Guid v) : base(v) { } }
     public class GH_Curve : GH_GeometricGoo<Curve> { public GH_Curve() { } public GH_Curve(Curve v) : base(v) { } }
-    public class GH_Surface : GH_GeometricGoo<Brep> { public GH_Surface() { } public GH_Surface(Brep v) : base(v) { } public GH_Surface(Surface v) : base(v?.ToBrep()) { } }
+    public class GH_Surface : GH_GeometricGoo<Brep> { public GH_Surface() { } public GH_Surface(Brep v) : base(v) { } public GH_Surface(Surface v) : base(v?.ToBrep()) { } public GH_Surface(GH_Surface other) : base((Brep)other?.Value?.Duplicate()) { ReferenceID = other?.ReferenceID ?? Guid.Empty; } }
     public class GH_Brep : GH_GeometricGoo<Brep> { public GH_Brep() { } public GH_Brep(Brep v) : base(v) { } }
     /// <summary>A preview material, made from a colour or from a render material's basic colours.</summary>
     public class GH_Material : GH_Goo<Rhino.Display.DisplayMaterial>

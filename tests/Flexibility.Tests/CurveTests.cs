@@ -343,5 +343,29 @@ namespace Flexibility.Tests
             Assert.Equal(new Point3d(2, 0, 4), (Point3d)c.Values(0).Single());
             Assert.Equal(new Point3d(4, 0, -1), (Point3d)c.Values(1).Single());
         }
+
+        [Fact]
+        public void Curve_from_cross_sections_joins_the_matching_division_points_of_the_profiles()
+        {
+            var c = Run.Component("Curve cross sec2", "Crv=line({0,0,0},{4,0,0})|line({0,2,1},{4,2,1})|line({0,4,0},{4,4,0})", "C?=4", "Cl?=false", "D=2");
+            Assert.Equal(5, c.Values(0).Count);
+            Assert.Equal(new[] { new Point3d(1, 0, 0), new Point3d(1, 2, 1), new Point3d(1, 4, 0) }, c.Values(1).Skip(3).Take(3).Cast<Point3d>());
+        }
+
+        [Fact]
+        public void Lotfollah_draws_one_curve_per_number()
+        {
+            Assert.Equal(5, Run.Component("lotfollah", "N=5").Values(0).Count);
+            Assert.Equal(3, Run.Component("lotfollah", "N=3").Values(0).Count);
+        }
+
+        [Fact]
+        public void Force_point_pulls_the_points_inside_the_attractor_out_and_curves_each_row()
+        {
+            var rows = Enumerable.Range(0, 3).Select(r => (new Grasshopper.Kernel.Data.GH_Path(r), Enumerable.Range(0, 5).Select(x => (object)new Point3d(x, r, 0)).ToArray())).ToArray();
+            var c = Run.WithTree("forcePoint", 0, Run.Tree(rows), "Attr=circle({2,1,0},0.5)", "Amp=0");
+            Assert.Equal(3, c.Values(1).Count);
+            Assert.DoesNotContain(new Point3d(2, 1, 0), c.Values(0).Cast<Point3d>());
+        }
     }
 }

@@ -167,5 +167,14 @@ namespace Flexibility.Tests
             Assert.NotEmpty(c.Values(0));
             Assert.NotEmpty(c.Values(1));
         }
+
+        [Fact]
+        public void Isotrim_by_geometry_list_splits_near_the_geometry_into_patches_that_cover_it()
+        {
+            var c = Run.Component("Isotrim by Geometry List+", "Srf=surface({0,0,0},{10,0,0},{10,10,0},{0,10,0})", "Geo={2,2,0}", "n=1");
+            var patches = c.Values(0).Cast<Brep>().ToList();
+            Assert.True(patches.Count > 5 * 6);
+            Assert.Equal(100, patches.Sum(b => { var box = b.GetBoundingBox(true); return box.Diagonal.X * box.Diagonal.Y; }), 6);
+        }
     }
 }
