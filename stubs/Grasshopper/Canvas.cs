@@ -42,10 +42,13 @@ namespace Grasshopper.Kernel.Attributes
     public class GH_ComponentAttributes : GH_Attributes<IGH_Component>
     {
         public GH_ComponentAttributes(IGH_Component owner) : base(owner) { }
+        /// <summary>The component's own box, without the parameter grips either side.</summary>
+        protected RectangleF m_innerBounds;
         protected override void Layout()
         {
             int rows = Math.Max(Owner.Params.Input.Count, Owner.Params.Output.Count);
             Bounds = new RectangleF(Pivot.X, Pivot.Y, 120, Math.Max(40, rows * 20));
+            m_innerBounds = RectangleF.Inflate(Bounds, -20, 0);
         }
         /// <summary>Draws the component's box, its nickname and message.</summary>
         protected override void Render(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel)

@@ -86,7 +86,7 @@ namespace Grasshopper.Kernel
             catch (Exception ex)
             {
                 if (ex is System.Reflection.TargetInvocationException && ex.InnerException != null) ex = ex.InnerException;
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Solution exception:" + ex.Message); if (Environment.GetEnvironmentVariable("GH_TRACE") != null) Console.Error.WriteLine(ex);
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Solution exception:" + ex.Message);
                 Phase = GH_SolutionPhase.Failed;
             }
         }

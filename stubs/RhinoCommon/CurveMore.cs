@@ -1,5 +1,5 @@
 // Stand-in for more RhinoCommon curve, mesh and surface members that Rhino3dm lacks: equidistant
-// division, extremes, simplification, fillets and blends, planar unions, projections and pulls,
+// division, extremes, smoothing, simplification, fillets and blends, planar unions, projections and pulls,
 // extrusions and point-grid surfaces, computed from Rhino3dm's geometry (simplified forms where
 // noted).
 using System;
@@ -9,8 +9,37 @@ using Rhino.Geometry.Intersect;
 
 namespace Rhino.Geometry
 {
+    public enum SmoothingCoordinateSystem { World = 0, CPlane = 1, Object = 2 }
+
     public static class CurveMore
     {
+        extension(Curve curve)
+        {
+            /// <summary>
+            /// Each control point moves by the factor towards the mean of its neighbours, only along
+            /// the chosen axes of the world, the given plane or the curve's own plane (world for a 3D curve).
+            /// </summary>
+            public Curve Smooth(double smoothFactor, bool bXSmooth, bool bYSmooth, bool bZSmooth, bool bFixBoundaries, SmoothingCoordinateSystem coordinateSystem, Plane plane)
+            {
+                var nc = curve.ToNurbsCurve();
+                int n = nc.Points.Count;
+                var pts = Enumerable.Range(0, n).Select(i => nc.Points[i].Location).ToList();
+                var frame = coordinateSystem == SmoothingCoordinateSystem.World ? Plane.WorldXY : plane;
+                if (coordinateSystem == SmoothingCoordinateSystem.Object && !curve.TryGetPlane(out frame)) frame = Plane.WorldXY;
+                bool closed = nc.IsClosed;
+                for (int i = 0; i < n; i++)
+                {
+                    bool end = i == 0 || i == n - 1;
+                    if (end && (bFixBoundaries || !closed)) continue;
+                    var prev = pts[i == 0 ? n - 2 : i - 1]; var next = pts[i == n - 1 ? 1 : i + 1];
+                    var move = smoothFactor * (0.5 * (prev + next) - pts[i]);
+                    var p = pts[i] + (bXSmooth ? (move * frame.XAxis) * frame.XAxis : Vector3d.Zero) + (bYSmooth ? (move * frame.YAxis) * frame.YAxis : Vector3d.Zero) + (bZSmooth ? (move * frame.ZAxis) * frame.ZAxis : Vector3d.Zero);
+                    nc.Points.SetPoint(i, p, nc.Points[i].Weight);
+                }
+                return nc;
+            }
+        }
+
         extension(Curve curve)
         {
             /// <summary>Points along the curve, each the given straight distance from the one before.</summary>

@@ -1,10 +1,13 @@
 // Stand-in for RhinoCommon's mesh primitives (boxes, planes, spheres, cylinders, cones, tori),
 // which Rhino3dm lacks: quad grids over each shape's parameters, triangles at poles and apexes.
+// Pipes are rings round the curve's frames.
 using System;
 using System.Linq;
 
 namespace Rhino.Geometry
 {
+    public enum MeshPipeCapStyle { None = 0, Flat = 1, Box = 2, Dome = 3 }
+
     public static class MeshPrimitives
     {
         /// <summary>A grid of (nu+1) x (nv+1) points of f, quads between; wrapU joins the last column to the first.</summary>
@@ -42,6 +45,32 @@ namespace Rhino.Geometry
 
         extension(Mesh)
         {
+            /// <summary>
+            /// Rings of the given segments round the curve's perpendicular frames, accuracy rings
+            /// along each interval (the whole curve when none); caps fan to the end centres, a dome
+            /// cap to a point one radius past the end.
+            /// </summary>
+            public static Mesh CreateFromCurvePipe(Curve curve, double radius, int segments, int accuracy, MeshPipeCapStyle capType, bool faceted, System.Collections.Generic.IEnumerable<Interval> intervals)
+            {
+                if (curve == null || radius <= 0 || segments < 3) return null;
+                var pieces = intervals?.ToList() ?? new System.Collections.Generic.List<Interval>();
+                if (pieces.Count == 0) pieces.Add(curve.Domain);
+                int along = Math.Max(2, accuracy);
+                var m = new Mesh();
+                foreach (var piece in pieces)
+                {
+                    Func<double, Plane> frame = v => { curve.PerpendicularFrameAt(piece.ParameterAt(v), out Plane f); return f; };
+                    Func<Plane, double, Point3d> ring = (f, u) => f.Origin + radius * (Math.Cos(2 * Math.PI * u) * f.XAxis + Math.Sin(2 * Math.PI * u) * f.YAxis);
+                    m.Append(Grid((u, v) => ring(frame(v), u), segments, along, true));
+                    if (capType == MeshPipeCapStyle.None || curve.IsClosed) continue;
+                    double bulge = capType == MeshPipeCapStyle.Dome ? radius : 0;
+                    Plane f0 = frame(0), f1 = frame(1);
+                    m.Append(Fan(f0.Origin - bulge * f0.ZAxis, u => ring(f0, u), segments, true));
+                    m.Append(Fan(f1.Origin + bulge * f1.ZAxis, u => ring(f1, u), segments, false));
+                }
+                return Done(m);
+            }
+
             public static Mesh CreateFromPlane(Plane plane, Interval xInterval, Interval yInterval, int xCount, int yCount)
             {
                 if (xCount < 1 || yCount < 1) return null;

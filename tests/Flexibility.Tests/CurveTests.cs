@@ -367,5 +367,13 @@ namespace Flexibility.Tests
             Assert.Equal(3, c.Values(1).Count);
             Assert.DoesNotContain(new Point3d(2, 1, 0), c.Values(0).Cast<Point3d>());
         }
+
+        [Fact]
+        public void Smooth_curve_moves_the_inner_points_towards_their_neighbours_on_the_chosen_axes()
+        {
+            const string zigzag = "Crv=polyline({0,0,0},{1,2,0},{2,0,0},{3,2,0},{4,0,0})";
+            Assert.Equal(2 + 2 * Math.Sqrt(5), ((Curve)Run.Component("SmoothCurve", zigzag, "f=1").Values(0).Single()).GetLength(), 6);
+            Assert.Equal(4 * Math.Sqrt(5), ((Curve)Run.Component("SmoothCurve", zigzag, "f=1", "Y=false").Values(0).Single()).GetLength(), 6);
+        }
     }
 }

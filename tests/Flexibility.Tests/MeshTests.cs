@@ -139,5 +139,15 @@ namespace Flexibility.Tests
             Assert.Equal(6, mesh.Faces.Count);
             Assert.Equal(1, mesh.GetBoundingBox(true).Diagonal.Z, 6);
         }
+
+        [Fact]
+        public void Mesh_pipe_rings_the_curve_and_caps_its_ends()
+        {
+            var capped = (Mesh)Run.Component("Mesh Pipe", "crv=line({0,0,0},{0,0,10})", "R=1", "Ac=10", "Seg=8").Values(0).Single();
+            Assert.Equal(8 * 10 + 2 * 8, capped.Faces.Count);
+            Assert.Equal(2, capped.GetBoundingBox(true).Diagonal.X, 6);
+            var open = (Mesh)Run.Component("Mesh Pipe", "crv=line({0,0,0},{0,0,10})", "R=1", "Ac=10", "Seg=8", "C?=0", "Lseg=2").Values(0).Single();
+            Assert.Equal(2 * 8 * 10, open.Faces.Count);
+        }
     }
 }

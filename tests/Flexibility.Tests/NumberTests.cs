@@ -108,5 +108,20 @@ namespace Flexibility.Tests
             Assert.Equal(new double[] { 0, 1, 6, 7, 12, 13, 18, 19 }, Run.Component("Series_varible", "D=0 To 20", "S=1|5", "C=8").Numbers(0));
             Assert.Equal(new double[] { 0, 1, 6, 7, 12, 13, 18, 19, 20 }, Run.Component("Series_varible", "D=0 To 20", "S=1|5", "C=12", "E?=true").Numbers(0));
         }
+
+        [Fact]
+        public void Gene_pool_takes_the_value_dragged_on_a_slider_row()
+        {
+            var c = Run.Component("Gene Pool");
+            var attributes = (Grasshopper.Kernel.Attributes.GH_ComponentAttributes)c.Attributes;
+            attributes.PerformLayout();
+            var sliders = (System.Collections.Generic.List<System.Drawing.RectangleF>)attributes.GetType().GetField("_sliderBounds", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(attributes);
+            var slider = sliders[2];
+            attributes.RespondToMouseDown(new Grasshopper.GUI.Canvas.GH_Canvas(), new Grasshopper.GUI.Canvas.GH_CanvasMouseEvent(System.Windows.Forms.MouseButtons.Left, new System.Drawing.PointF(slider.Right, slider.Top + 1), 1));
+            c.ExpireSolution(true);
+            var values = c.Numbers(0);
+            Assert.Equal(values.Max(), values[2]);
+            Assert.True(values[2] > values[0]);
+        }
     }
 }
