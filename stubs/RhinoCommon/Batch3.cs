@@ -1,4 +1,4 @@
-// Stand-in for further RhinoCommon members that Rhino3dm lacks: curve segments and rebuilding,
+// Stand-in for further RhinoCommon members that Rhino3dm lacks: curve segments, rebuilding, fitting and soft edits,
 // spirals and periodic curves, self and line intersections, point-in-mesh tests, brep closest
 // points and planar caps, mesh offsets, and SubD joins, offsets and SubD from surfaces (through
 // control nets and SubD from a mesh).
@@ -78,9 +78,51 @@ namespace Rhino.Geometry
             }
         }
 
-        extension(PolyCurve polycurve)
+        extension(Curve curve)
         {
-            public Curve[] GetSubCurves() => polycurve.Explode();
+            /// <summary>A polycurve's sub-curves; the segments of any other curve.</summary>
+            public Curve[] GetSubCurves() => curve is PolyCurve polycurve ? polycurve.Explode() : curve.DuplicateSegments();
+
+            /// <summary>The fewest-point rebuild of the degree whose samples all lie within the tolerance of the curve.</summary>
+            public Curve Fit(int degree, double fitTolerance, double angleTolerance)
+            {
+                var samples = CurveStandIn.Samples(curve).Select(curve.PointAt).ToList();
+                for (int count = degree + 1; count <= Math.Min(200, samples.Count); count++)
+                {
+                    var fit = curve.Rebuild(count, degree, true);
+                    if (samples.All(p => { fit.ClosestPoint(p, out double t); return fit.PointAt(t).DistanceTo(p) <= fitTolerance; })) return fit;
+                }
+                return null;
+            }
+
+            /// <summary>
+            /// The curve with the point at t moved by delta: control points within the arc length
+            /// of it follow with a cosine falloff, scaled so the point at t moves the whole delta.
+            /// </summary>
+            public static Curve CreateSoftEditCurve(Curve curveToEdit, double t, Vector3d delta, double length, bool fixEnds)
+            {
+                var nc = curveToEdit.ToNurbsCurve();
+                // Enough control points to bend: degree 3 and a knot every twentieth of the domain.
+                if (nc.Degree < 3) nc.IncreaseDegree(3);
+                for (int k = 1; k < 20; k++) { double x = nc.Domain.ParameterAt(k / 20.0); if (!nc.Knots.Any(v => Math.Abs(v - x) < 1e-9)) nc.Knots.InsertKnot(x, 1); }
+                Func<double, double> at = x => x <= nc.Domain.T0 ? 0 : nc.Trim(nc.Domain.T0, x).GetLength();
+                double s = at(t);
+                var w = Enumerable.Range(0, nc.Points.Count).Select(i =>
+                {
+                    if (fixEnds && !nc.IsClosed && (i == 0 || i == nc.Points.Count - 1)) return 0.0;
+                    nc.ClosestPoint(nc.Points[i].Location, out double g);
+                    double d = Math.Abs(at(g) - s);
+                    return d >= length ? 0.0 : 0.5 * (1 + Math.Cos(Math.PI * d / length));
+                }).ToList();
+                Func<double, NurbsCurve> moved = k =>
+                {
+                    var c = (NurbsCurve)nc.Duplicate();
+                    for (int i = 0; i < w.Count; i++) c.Points.SetPoint(i, nc.Points[i].Location + delta * (w[i] * k), nc.Points[i].Weight);
+                    return c;
+                };
+                double reached = (moved(1).PointAt(t) - nc.PointAt(t)) * delta / delta.SquareLength;
+                return reached > 1e-12 ? moved(1 / reached) : null;
+            }
         }
 
         extension(NurbsCurve)

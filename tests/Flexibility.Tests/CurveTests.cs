@@ -375,5 +375,37 @@ namespace Flexibility.Tests
             Assert.Equal(2 + 2 * Math.Sqrt(5), ((Curve)Run.Component("SmoothCurve", zigzag, "f=1").Values(0).Single()).GetLength(), 6);
             Assert.Equal(4 * Math.Sqrt(5), ((Curve)Run.Component("SmoothCurve", zigzag, "f=1", "Y=false").Values(0).Single()).GetLength(), 6);
         }
+
+        private static double Distance(Curve curve, Point3d point)
+        {
+            curve.ClosestPoint(point, out double t);
+            return curve.PointAt(t).DistanceTo(point);
+        }
+
+        [Fact]
+        public void Soft_edit_curve_moves_the_point_at_t_by_delta_and_leaves_the_far_part()
+        {
+            var edited = (Curve)Run.Component("Soft Edit Curve", "Crv=line({0,0,0},{10,0,0})", "d={0,2,0}", "len=3").Values(0).Single();
+            Assert.Equal(0, Distance(edited, new Point3d(5, 2, 0)), 6);
+            Assert.Equal(0, Distance(edited, new Point3d(1, 0, 0)), 6);
+        }
+
+        [Fact]
+        public void Curve_fit_uses_fewer_points_for_a_looser_tolerance_and_stays_within_it()
+        {
+            const string zigzag = "Crv=polyline({0,0,0},{1,2,0},{2,0,0},{3,2,0},{4,0,0})";
+            var tight = ((Curve)Run.Component("Curve Fit", zigzag, "d=3", "fTol=0.05").Values(0).Single()).ToNurbsCurve();
+            var loose = ((Curve)Run.Component("Curve Fit", zigzag, "d=3", "fTol=0.5").Values(0).Single()).ToNurbsCurve();
+            Assert.True(loose.Points.Count < tight.Points.Count);
+            Assert.True(Distance(tight, new Point3d(1, 2, 0)) <= 0.05);
+        }
+
+        [Fact]
+        public void Rebuild_curve_split_at_kinks_keeps_the_corner()
+        {
+            var rebuilt = (Curve)Run.Component("RebuildCurve+", "Crv=polyline({0,0,0},{4,0,0},{4,4,0})", "N=6").Values(0).Single();
+            Assert.Equal(0, Distance(rebuilt, new Point3d(4, 0, 0)), 6);
+            Assert.Equal(8, rebuilt.GetLength(), 6);
+        }
     }
 }
