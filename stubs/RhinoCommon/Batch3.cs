@@ -1,6 +1,6 @@
 // Stand-in for further RhinoCommon members that Rhino3dm lacks: curve segments, rebuilding, fitting and soft edits,
 // spirals and periodic curves, self and line intersections, point-in-mesh tests, brep closest
-// points and planar caps, mesh offsets, and SubD joins, offsets and SubD from surfaces (through
+// points, normals and planar caps, mesh offsets, and SubD joins, offsets and SubD from surfaces (through
 // control nets and SubD from a mesh).
 using System;
 using System.Collections.Generic;
@@ -254,6 +254,21 @@ namespace Rhino.Geometry
             /// <summary>The brep point nearest the given one, over its faces' surfaces.</summary>
             public Point3d ClosestPoint(Point3d testPoint) =>
                 brep.Faces.Select(f => { var s = f.UnderlyingSurface(); s.ClosestPoint(testPoint, out double u, out double v); return s.PointAt(u, v); }).OrderBy(q => q.DistanceTo(testPoint)).First();
+
+            /// <summary>As above, with the face, its surface parameters and normal; false past maximumDistance (when above 0).</summary>
+            public bool ClosestPoint(Point3d testPoint, out Point3d closestPoint, out ComponentIndex ci, out double s, out double t, double maximumDistance, out Vector3d normal)
+            {
+                closestPoint = Point3d.Unset; ci = ComponentIndex.Unset; s = t = 0; normal = Vector3d.Unset;
+                for (int i = 0; i < brep.Faces.Count; i++)
+                {
+                    var face = brep.Faces[i];
+                    face.ClosestPoint(testPoint, out double u, out double v);
+                    var q = face.PointAt(u, v);
+                    if (closestPoint.IsValid && q.DistanceTo(testPoint) >= closestPoint.DistanceTo(testPoint)) continue;
+                    closestPoint = q; ci = new ComponentIndex(ComponentIndexType.BrepFace, i); s = u; t = v; normal = face.NormalAt(u, v);
+                }
+                return closestPoint.IsValid && (maximumDistance <= 0 || closestPoint.DistanceTo(testPoint) <= maximumDistance);
+            }
 
             /// <summary>The brep with a planar face over each planar loop of its naked edges.</summary>
             public Brep CapPlanarHoles(double tolerance)

@@ -10,6 +10,23 @@ namespace Rhino.Geometry
     {
         private static MeshFace Reversed(MeshFace f) => f.IsQuad ? new MeshFace(f.A, f.D, f.C, f.B) : new MeshFace(f.A, f.C, f.B);
         /// <summary>The nearest point of a triangle: inside it, else on the nearest edge.</summary>
+        /// <summary>The mesh point nearest the given one, over all its triangles, and its face.</summary>
+        private static Point3d Nearest(Mesh mesh, Point3d testPoint, out int face)
+        {
+            var best = Point3d.Unset; face = -1;
+            for (int i = 0; i < mesh.Faces.Count; i++)
+            {
+                var f = mesh.Faces[i];
+                var tris = f.IsQuad ? new[] { new[] { f.A, f.B, f.C }, new[] { f.A, f.C, f.D } } : new[] { new[] { f.A, f.B, f.C } };
+                foreach (var t in tris)
+                {
+                    var q = TriangleClosest(testPoint, mesh.Vertices[t[0]], mesh.Vertices[t[1]], mesh.Vertices[t[2]]);
+                    if (!best.IsValid || q.DistanceTo(testPoint) < best.DistanceTo(testPoint)) { best = q; face = i; }
+                }
+            }
+            return best;
+        }
+
         private static Point3d TriangleClosest(Point3d p, Point3d a, Point3d b, Point3d c)
         {
             var plane = new Plane(a, b, c);
@@ -98,20 +115,18 @@ namespace Rhino.Geometry
 
         extension(Mesh mesh)
         {
-            /// <summary>The mesh point nearest the given one, over all its triangles.</summary>
-            public Point3d ClosestPoint(Point3d testPoint)
+            public Point3d ClosestPoint(Point3d testPoint) => Nearest(mesh, testPoint, out _);
+
+            /// <summary>The nearest point as Rhino3dm's MeshPoint with its face; null past maximumDistance (when above 0).</summary>
+            public MeshPoint ClosestMeshPoint(Point3d testPoint, double maximumDistance)
             {
-                var best = Point3d.Unset;
-                foreach (var f in mesh.Faces)
-                {
-                    var tris = f.IsQuad ? new[] { new[] { f.A, f.B, f.C }, new[] { f.A, f.C, f.D } } : new[] { new[] { f.A, f.B, f.C } };
-                    foreach (var t in tris)
-                    {
-                        var q = TriangleClosest(testPoint, mesh.Vertices[t[0]], mesh.Vertices[t[1]], mesh.Vertices[t[2]]);
-                        if (!best.IsValid || q.DistanceTo(testPoint) < best.DistanceTo(testPoint)) best = q;
-                    }
-                }
-                return best;
+                var p = Nearest(mesh, testPoint, out int face);
+                if (!p.IsValid || (maximumDistance > 0 && p.DistanceTo(testPoint) > maximumDistance)) return null;
+                const System.Reflection.BindingFlags F = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public;
+                var data = Activator.CreateInstance(typeof(MeshPoint).Assembly.GetType("Rhino.Runtime.InteropWrappers.MeshPointDataStruct"));
+                foreach (var (name, value) in new (string, object)[] { ("m_Px", p.X), ("m_Py", p.Y), ("m_Pz", p.Z), ("m_face_index", face), ("m_edge_index", -1), ("m_ci_index", face) })
+                    data.GetType().GetField(name, F).SetValue(data, value);
+                return (MeshPoint)typeof(MeshPoint).GetConstructors(F)[0].Invoke(new[] { mesh, data });
             }
 
             /// <summary>Face and vertex normals computed anew from the faces.</summary>

@@ -149,5 +149,13 @@ namespace Flexibility.Tests
             var open = (Mesh)Run.Component("Mesh Pipe", "crv=line({0,0,0},{0,0,10})", "R=1", "Ac=10", "Seg=8", "C?=0", "Lseg=2").Values(0).Single();
             Assert.Equal(2 * 8 * 10, open.Faces.Count);
         }
+
+        [Fact]
+        public void Populate_mesh_relaxed_points_stay_on_the_mesh()
+        {
+            var points = Run.Component("Populate Mesh", "M=box({0,0,0},{4,4,2})", "N=10", "Method=3").Values(0).Cast<Point3d>().ToList();
+            Assert.Equal(10, points.Count);
+            Assert.All(points, p => Assert.True(new[] { p.X, 4 - p.X, p.Y, 4 - p.Y, p.Z, 2 - p.Z }.Min() < 1e-6));
+        }
     }
 }

@@ -176,5 +176,15 @@ namespace Flexibility.Tests
             Assert.True(patches.Count > 5 * 6);
             Assert.Equal(100, patches.Sum(b => { var box = b.GetBoundingBox(true); return box.Diagonal.X * box.Diagonal.Y; }), 6);
         }
+
+        [Fact]
+        public void Directional_morpher_snaps_the_lowest_point_onto_the_base_by_projection_or_closest_point()
+        {
+            foreach (var method in new[] { "M=0", "M=1" })
+            {
+                var result = (Curve)Run.Component("Directional Morpher+", "G=line({1,1,5},{3,3,6})", "B=box({0,0,0},{4,4,2})", method).Values(0).Single();
+                Assert.Equal(new Point3d(1, 1, 2), result.PointAtStart);
+            }
+        }
     }
 }
