@@ -1,6 +1,6 @@
 // Stand-in for more RhinoCommon curve, mesh and surface members that Rhino3dm lacks: equidistant
-// division, extremes, smoothing, simplification, fillets and blends, planar unions, projections and pulls,
-// extrusions and point-grid surfaces, computed from Rhino3dm's geometry (simplified forms where
+// division, extremes, smoothing, simplification, fillets (points and rounded corners) and blends,
+// planar unions, projections and pulls, extrusions and point-grid surfaces, computed from Rhino3dm's geometry (simplified forms where
 // noted).
 using System;
 using System.Collections.Generic;
@@ -108,6 +108,55 @@ namespace Rhino.Geometry
             {
                 var hits = CurveStandIn.Samples(curveToProject).Select(t => MeshRay(mesh, curveToProject.PointAt(t), direction)).Where(p => p.IsValid).ToList();
                 return hits.Count < 2 ? new Curve[0] : new Curve[] { new PolylineCurve(hits) };
+            }
+
+            /// <summary>
+            /// Where a fillet of the radius touches two curves meeting in a corner: from the hints,
+            /// the centre is met by the tangent lines offset inwards, then both touch points move
+            /// to the centre's closest points, until they settle.
+            /// </summary>
+            public static bool GetFilletPoints(Curve curve0, Curve curve1, double radius, double t0Base, double t1Base, out double t0, out double t1, out Plane filletPlane)
+            {
+                t0 = t0Base; t1 = t1Base; filletPlane = Plane.Unset;
+                var centre = Point3d.Unset;
+                for (int k = 0; k < 50; k++)
+                {
+                    Vector3d d0 = curve0.TangentAt(t0), d1 = curve1.TangentAt(t1);
+                    if (Vector3d.CrossProduct(d0, d1).Length < 1e-9) return false;
+                    var n0 = d1 - (d1 * d0) * d0; n0.Unitize();
+                    var n1 = (d0 * d1) * d1 - d0; n1.Unitize();
+                    var l0 = new Line(curve0.PointAt(t0) + radius * n0, d0); var l1 = new Line(curve1.PointAt(t1) + radius * n1, d1);
+                    if (!Intersection.LineLine(l0, l1, out double a, out double b, 0, false)) return false;
+                    centre = l0.PointAt(a);
+                    curve0.ClosestPoint(centre, out t0); curve1.ClosestPoint(centre, out t1);
+                }
+                filletPlane = new Plane(centre, curve0.PointAt(t0) - centre, curve1.PointAt(t1) - centre);
+                return Math.Abs(curve0.PointAt(t0).DistanceTo(centre) - radius) < 1e-6 && Math.Abs(curve1.PointAt(t1).DistanceTo(centre) - radius) < 1e-6;
+            }
+
+            /// <summary>The curve's segments with every corner between them rounded by an arc of the radius; null when one does not fit.</summary>
+            public static Curve CreateFilletCornersCurve(Curve curveToFillet, double radius, double tolerance, double angleTolerance)
+            {
+                var segs = curveToFillet.DuplicateSegments();
+                int corners = curveToFillet.IsClosed ? segs.Length : segs.Length - 1;
+                if (corners < 1) return null;
+                var starts = segs.Select(c => c.Domain.T0).ToArray(); var ends = segs.Select(c => c.Domain.T1).ToArray();
+                var arcs = new Arc[corners];
+                for (int k = 0; k < corners; k++)
+                {
+                    Curve a = segs[k], b = segs[(k + 1) % segs.Length];
+                    if (!GetFilletPoints(a, b, radius, a.Domain.T1, b.Domain.T0, out double ta, out double tb, out _)) return null;
+                    ends[k] = ta; starts[(k + 1) % segs.Length] = tb;
+                    arcs[k] = new Arc(a.PointAt(ta), a.TangentAt(ta), b.PointAt(tb));
+                }
+                var result = new PolyCurve();
+                for (int k = 0; k < segs.Length; k++)
+                {
+                    if (ends[k] <= starts[k]) return null;
+                    result.Append(segs[k].Trim(starts[k], ends[k]));
+                    if (k < corners) result.Append(arcs[k]);
+                }
+                return result;
             }
 
             /// <summary>A blend from the end of one curve to the start of the other: a cubic leaving and arriving along their tangents.</summary>

@@ -407,5 +407,14 @@ namespace Flexibility.Tests
             Assert.Equal(0, Distance(rebuilt, new Point3d(4, 0, 0)), 6);
             Assert.Equal(8, rebuilt.GetLength(), 6);
         }
+
+        [Fact]
+        public void Fillet_poly_curve_rounds_or_chamfers_the_corner()
+        {
+            const string corner = "Crv=polyline({0,0,0},{10,0,0},{10,10,0})";
+            foreach (var force in new[] { "frc?=true", "frc?=false" })
+                Assert.Equal(16 + Math.PI, ((Curve)Run.Component("FilletPolyCurve", corner, "R=2", force).Values(0).Single()).GetLength(), 6);
+            Assert.Equal(16 + 2 * Math.Sqrt(2), ((Curve)Run.Component("FilletPolyCurve", corner, "R=2", "cha?=true").Values(0).Single()).GetLength(), 6);
+        }
     }
 }
