@@ -1,5 +1,5 @@
 // Stand-in for more RhinoCommon curve, mesh and surface members that Rhino3dm lacks: equidistant
-// division, extremes, smoothing, simplification, fillets (points and rounded corners) and blends,
+// division, extremes, smoothing, simplification, fillets (points and rounded corners), blends and arc-line-arc blends,
 // planar unions, projections and pulls, extrusions and point-grid surfaces, computed from Rhino3dm's geometry (simplified forms where
 // noted).
 using System;
@@ -157,6 +157,42 @@ namespace Rhino.Geometry
                     if (k < corners) result.Append(arcs[k]);
                 }
                 return result;
+            }
+
+            /// <summary>
+            /// An arc of the radius leaving the start along its direction, turning towards the end,
+            /// the line tangent to it and to the arc arriving at the end along the end direction.
+            /// </summary>
+            public static Curve CreateArcLineArcBlend(Point3d startPt, Vector3d startDir, Point3d endPt, Vector3d endDir, double radius)
+            {
+                var normal = Vector3d.CrossProduct(startDir, endPt - startPt);
+                if (normal.Length < 1e-12) normal = Vector3d.CrossProduct(startDir, endDir);
+                if (normal.Length < 1e-12 || radius <= 0) return null;
+                var plane = new Plane(startPt, startDir, Vector3d.CrossProduct(normal, startDir));
+                Func<Vector3d, Vector3d> left = v => Vector3d.CrossProduct(plane.ZAxis, v);
+                Func<Vector3d, Vector3d> flat = v => { var f = v - (v * plane.ZAxis) * plane.ZAxis; f.Unitize(); return f; };
+                Vector3d d0 = flat(startDir), d1 = flat(endDir);
+                double turn0 = Math.Sign(left(d0) * (endPt - startPt)) >= 0 ? 1 : -1, turn1 = Math.Sign(left(-d1) * (startPt - endPt)) >= 0 ? -1 : 1;
+                Point3d c0 = startPt + radius * turn0 * left(d0), c1 = endPt - radius * turn1 * left(-d1);
+                var D = c1 - c0; double L = D.Length; D.Unitize();
+                double sin = -radius * (turn1 - turn0) / L;
+                if (Math.Abs(sin) > 1) return null;
+                var u = Math.Sqrt(1 - sin * sin) * D + sin * left(D);
+                Point3d t0 = c0 - radius * turn0 * left(u), t1 = c1 - radius * turn1 * left(u);
+                var result = new PolyCurve();
+                if (t0.DistanceTo(startPt) > 1e-9) result.Append(new Arc(startPt, d0, t0));
+                if (t1.DistanceTo(t0) > 1e-9) result.Append(new Line(t0, t1));
+                if (endPt.DistanceTo(t1) > 1e-9) result.Append(new Arc(t1, u, endPt));
+                return result;
+            }
+
+            /// <summary>A cubic blend from the point at tA to the point at tB, leaving and arriving along the curves' tangents (turned when reversed).</summary>
+            public static Curve CreateBlendCurve(Curve curveA, double tA, bool reverseA, BlendContinuity continuityA, Curve curveB, double tB, bool reverseB, BlendContinuity continuityB)
+            {
+                Point3d p0 = curveA.PointAt(tA), p3 = curveB.PointAt(tB);
+                double d = p0.DistanceTo(p3) / 3;
+                var cps = new[] { p0, p0 + curveA.TangentAt(tA) * (reverseA ? -d : d), p3 - curveB.TangentAt(tB) * (reverseB ? -d : d), p3 };
+                return NurbsCurve.Create(false, 3, cps);
             }
 
             /// <summary>A blend from the end of one curve to the start of the other: a cubic leaving and arriving along their tangents.</summary>

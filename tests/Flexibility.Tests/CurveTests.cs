@@ -416,5 +416,29 @@ namespace Flexibility.Tests
                 Assert.Equal(16 + Math.PI, ((Curve)Run.Component("FilletPolyCurve", corner, "R=2", force).Values(0).Single()).GetLength(), 6);
             Assert.Equal(16 + 2 * Math.Sqrt(2), ((Curve)Run.Component("FilletPolyCurve", corner, "R=2", "cha?=true").Values(0).Single()).GetLength(), 6);
         }
+
+        [Fact]
+        public void Blend_arc_line_turns_by_arcs_of_the_radius_joined_by_a_tangent_line()
+        {
+            var blend = (Curve)Run.Component("Blend Arc Line", "PtA={0,0,0}", "VectA={1,0,0}", "PtB={0,10,0}", "VectB={-1,0,0}", "Radius=2").Values(0).Single();
+            Assert.Equal(6 + 2 * Math.PI, blend.GetLength(), 6);
+            Assert.Equal(0, Distance(blend, new Point3d(2, 5, 0)), 6);
+        }
+
+        [Fact]
+        public void Close_curve_with_a_blend_arc_closes_the_curve()
+        {
+            var closed = (Curve)Run.Component("Close Curve", "Crv=polyline({0,0,0},{10,0,0},{10,10,0})", "st=3", "R=1").Values(0).Single();
+            Assert.True(closed.IsClosed);
+        }
+
+        [Fact]
+        public void Blend_curve_runs_from_curve_a_to_curve_b()
+        {
+            var c = Run.Component("Blend Curve", "CrvA=line({0,0,0},{5,0,0})", "CrvB=line({10,5,0},{10,10,0})", "flA=false", "flB=false", "RevA=false", "RevB=false", "revAB=false", "revBB=false");
+            var blend = (Curve)c.Values(1).Single();
+            Assert.Equal(0, blend.PointAtStart.Y, 6);
+            Assert.Equal(10, blend.PointAtEnd.X, 6);
+        }
     }
 }
