@@ -197,5 +197,14 @@ namespace Flexibility.Tests
             var c = Run.Component("BondingBox+", "G=circle({0,0,0},2)|line({0,0,0},{6,1,0})");
             Assert.Equal(24, ((Curve)c.Values(1).Single()).GetLength(), 6);
         }
+
+        [Fact]
+        public void Text_outlines_reshape_persian_letters_into_visual_order_and_outline_them()
+        {
+            var c = Run.Component("70B0A06F-5EED-4A40-A2C0-F06225083EE7", "text=\u0633\u0644\u0627\u0645", "font=DejaVu Sans");
+            Assert.Equal("\uFEE1\uFEFC\uFEB3", c.Texts(1).Single());
+            Assert.NotEmpty(c.Values(0));
+            Assert.Equal("Hi", Run.Component("70B0A06F-5EED-4A40-A2C0-F06225083EE7", "text=Hi", "font=DejaVu Sans").Texts(1).Single());
+        }
     }
 }
