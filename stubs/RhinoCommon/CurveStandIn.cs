@@ -1,6 +1,6 @@
 // Stand-in for RhinoCommon curve members that Rhino3dm lacks, computed through Rhino3dm's
 // geometry: lengths and frames by sampling, interpolation by solving for control points, and text
-// outlines from the system's fonts.
+// outlines from the system's fonts (for text entities too, with their surfaces and extrusions).
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -267,6 +267,40 @@ namespace Rhino.Geometry
                     Close(loop, result, closeLoops);
                 }
                 return result.ToArray();
+            }
+        }
+
+        extension(Rhino.Geometry.TextEntity entity)
+        {
+            /// <summary>The text's outlines in its font and height on its plane, its justification point at the plane's origin.</summary>
+            public Curve[] Explode()
+            {
+                var curves = Curve.CreateTextOutlines(entity.PlainText, entity.Font?.FaceName, entity.TextHeight, 0, true, Plane.WorldXY, 1, 0.001);
+                var box = BoundingBox.Empty;
+                foreach (var c in curves) box.Union(c.GetBoundingBox(true));
+                var j = entity.Justification;
+                double x = (j & TextJustification.Center) != 0 ? box.Center.X : (j & TextJustification.Right) != 0 ? box.Max.X : box.Min.X;
+                double y = (j & TextJustification.Middle) != 0 ? box.Center.Y : (j & TextJustification.Top) != 0 ? box.Max.Y : box.Min.Y;
+                var xform = Transform.PlaneToPlane(new Plane(new Point3d(x, y, 0), Vector3d.ZAxis), entity.Plane);
+                foreach (var c in curves) c.Transform(xform);
+                return curves;
+            }
+
+            /// <summary>A planar surface inside each outline, its holes cut out.</summary>
+            public Brep[] CreateSurfaces(Rhino.DocObjects.DimensionStyle dimStyle, double smallCapsScale, double spacing) =>
+                Brep.CreatePlanarBreps(entity.Explode(), 0.001) ?? new Brep[0];
+
+            /// <summary>The surfaces above, each with its outlines extruded by the height and a copy on top.</summary>
+            public Brep[] CreatePolySurfaces(Rhino.DocObjects.DimensionStyle dimStyle, double height, double smallCapsScale, double spacing)
+            {
+                var direction = entity.Plane.ZAxis * height;
+                return entity.CreateSurfaces(dimStyle, smallCapsScale, spacing).Select(face =>
+                {
+                    var solid = face.DuplicateBrep();
+                    foreach (var edge in face.DuplicateNakedEdgeCurves(true, true)) solid.Append(Surface.CreateExtrusion(edge, direction).ToBrep());
+                    var top = face.DuplicateBrep(); top.Translate(direction); solid.Append(top);
+                    return solid;
+                }).ToArray();
             }
         }
 

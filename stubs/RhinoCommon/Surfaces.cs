@@ -77,16 +77,18 @@ namespace Rhino.Geometry
     {
         extension(Brep)
         {
-            /// <summary>A trimmed plane for each closed planar curve; curves inside another become its holes.</summary>
+            /// <summary>A trimmed plane for each closed planar curve inside an even number of others; the curves just inside it become its holes.</summary>
             public static Brep[] CreatePlanarBreps(System.Collections.Generic.IEnumerable<Curve> inputLoops, double tolerance)
             {
                 var loops = inputLoops.Where(c => c != null && c.IsClosed && c.IsPlanar(tolerance)).ToList();
                 var result = new System.Collections.Generic.List<Brep>();
+                Func<Curve, int> depth = c => loops.Count(o => o != c && o.TryGetPlane(out Plane p2, tolerance) && o.Contains(c.PointAtStart, p2, tolerance) == PointContainment.Inside);
                 foreach (var outer in loops)
                 {
                     if (!outer.TryGetPlane(out Plane plane, tolerance)) continue;
-                    if (loops.Any(o => o != outer && o.TryGetPlane(out Plane p2, tolerance) && outer.Contains(outer.PointAtStart, p2, tolerance) != PointContainment.Coincident && o.Contains(outer.PointAtStart, p2, tolerance) == PointContainment.Inside)) continue;
-                    var holes = loops.Where(h => h != outer && outer.Contains(h.PointAtStart, plane, tolerance) == PointContainment.Inside);
+                    int level = depth(outer);
+                    if (level % 2 == 1) continue;
+                    var holes = loops.Where(h => h != outer && outer.Contains(h.PointAtStart, plane, tolerance) == PointContainment.Inside && depth(h) == level + 1);
                     var brep = Brep.CreateTrimmedPlane(plane, new[] { outer }.Concat(holes));
                     if (brep != null) result.Add(brep);
                 }

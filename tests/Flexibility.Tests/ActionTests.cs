@@ -206,5 +206,16 @@ namespace Flexibility.Tests
             Assert.NotEmpty(c.Values(0));
             Assert.Equal("Hi", Run.Component("70B0A06F-5EED-4A40-A2C0-F06225083EE7", "text=Hi", "font=DejaVu Sans").Texts(1).Single());
         }
+
+        [Fact]
+        public void Text_outlines_plus_fills_each_glyph_around_its_hole_and_extrudes_it_by_the_height()
+        {
+            const string outlinesPlus = "CB1186ED-694D-71F7-A9F2-06815C20956D";
+            var flat = Run.Component(outlinesPlus, "font=DejaVu Sans", "txt=o", "h?=0");
+            Assert.Equal(2, flat.Values(0).Count);
+            Assert.Single(flat.Values(2));
+            var solid = (Brep)Run.Component(outlinesPlus, "font=DejaVu Sans", "txt=o", "h?=2").Values(2).Single();
+            Assert.Equal(2, solid.GetBoundingBox(true).Diagonal.Z, 6);
+        }
     }
 }
