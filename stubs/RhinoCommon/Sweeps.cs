@@ -1,5 +1,5 @@
 // Stand-in for RhinoCommon's lofts, sweeps, rail revolves, periodic surfaces and brep joins,
-// which Rhino3dm lacks: surfaces through sections carried along the rails (sampled, then a
+// which Rhino3dm lacks: surfaces through sections carried along the rails (freeform or roadlike frames; sampled, then a
 // degree-3 surface on the grid of points: the simplified form), and joins that append.
 using System;
 using System.Collections.Generic;
@@ -18,14 +18,24 @@ namespace Rhino.Geometry
         private static List<Point3d> Section(Curve c) => c.DivideByCount(Across - 1, true).Concat(c.IsClosed ? new[] { c.Domain.T1 } : new double[0]).Select(c.PointAt).ToList();
 
         /// <summary>The section, placed in the rail's frame at its start, carried to the frame at each step.</summary>
-        private static List<List<Point3d>> AlongRail(Curve rail, Curve shape)
+        private static List<List<Point3d>> AlongRail(Curve rail, Curve shape) => AlongRail(rail, shape, Vector3d.Unset);
+
+        /// <summary>As above; with an up direction the frames are roadlike, keeping their y axis nearest it.</summary>
+        internal static List<List<Point3d>> AlongRail(Curve rail, Curve shape, Vector3d up)
         {
             var ts = rail.DivideByCount(Along - 1, true);
-            rail.PerpendicularFrameAt(ts[0], out Plane first);
+            Func<double, Plane> frame = t =>
+            {
+                rail.PerpendicularFrameAt(t, out Plane f);
+                if (!up.IsValid) return f;
+                var y = up - (up * f.ZAxis) * f.ZAxis;
+                return new Plane(f.Origin, Vector3d.CrossProduct(y, f.ZAxis), y);
+            };
+            var first = frame(ts[0]);
             var pts = Section(shape);
             return ts.Select(t =>
             {
-                rail.PerpendicularFrameAt(t, out Plane f);
+                var f = frame(t);
                 return pts.Select(p => { first.RemapToPlaneSpace(p, out Point3d local); return f.PointAt(local.X, local.Y, local.Z); }).ToList();
             }).ToList();
         }
@@ -66,6 +76,14 @@ namespace Rhino.Geometry
 
             public static Brep[] CreateFromSweep(Curve rail, IEnumerable<Curve> shapes, bool closed, double tolerance) => Brep.CreateFromSweep(rail, shapes.First(), closed, tolerance);
 
+            public static Brep[] CreateFromSweep(Curve rail, IEnumerable<Curve> shapes, Point3d startPoint, Point3d endPoint, SweepFrame frameType, Vector3d roadlikeNormal, bool closed, SweepBlend blendType, SweepMiter miterType, double tolerance, SweepRebuild rebuildType, int rebuildPointCount, double refitTolerance)
+            {
+                var b = Surface(AlongRail(rail, shapes.First(), frameType == SweepFrame.Roadlike ? roadlikeNormal : Vector3d.Unset));
+                return b == null ? new Brep[0] : new[] { b };
+            }
+
+            public static Brep[] CreateFromSweepSegmented(Curve rail, IEnumerable<Curve> shapes, bool closed, double tolerance) => Brep.CreateFromSweep(rail, shapes, closed, tolerance);
+
             public static Brep[] CreateFromSweep(Curve rail1, Curve rail2, Curve shape, bool closed, double tolerance)
             {
                 var b = Surface(BetweenRails(rail1, rail2, shape));
@@ -73,6 +91,9 @@ namespace Rhino.Geometry
             }
 
             public static Brep[] CreateFromSweep(Curve rail1, Curve rail2, IEnumerable<Curve> shapes, bool closed, double tolerance) => Brep.CreateFromSweep(rail1, rail2, shapes.First(), closed, tolerance);
+
+            public static Brep[] CreateFromSweep(Curve rail1, Curve rail2, IEnumerable<Curve> shapes, Point3d start, Point3d end, bool closed, double tolerance, SweepRebuild rebuild, int rebuildPointCount, double refitTolerance, bool preserveHeight, bool autoAdjust) =>
+                Brep.CreateFromSweep(rail1, rail2, shapes.First(), closed, tolerance);
 
             /// <summary>The breps put together as one (their edges are not merged: the simplified form).</summary>
             public static Brep[] CreateSolid(IEnumerable<Brep> breps, double tolerance) => Brep.JoinBreps(breps, tolerance) ?? new Brep[0];
@@ -124,5 +145,21 @@ namespace Rhino.Geometry
                 return NurbsSurface.CreateFromPoints(grid.SelectMany(r => r), grid.Count, grid[0].Count, 3, 3);
             }
         }
+    }
+
+    /// <summary>A one-rail sweep with its settings; roadlike settings keep the sections upright to a view's up direction.</summary>
+    public class SweepOneRail
+    {
+        private Vector3d _up = Vector3d.Unset;
+        public int MiterType { get; set; }
+        public double AngleToleranceRadians { get; set; }
+        public bool GlobalShapeBlending { get; set; }
+        public void SetToRoadlikeTop() => _up = Vector3d.ZAxis;
+        public void SetToRoadlikeFront() => _up = Vector3d.YAxis;
+        public void SetRoadlikeUpDirection(Vector3d up) => _up = up;
+        public Brep[] PerformSweepRebuild(Curve rail, IEnumerable<Curve> crossSections, int rebuildCount) => PerformSweep(rail, crossSections);
+        public Brep[] PerformSweepRefit(Curve rail, IEnumerable<Curve> crossSections, double refitTolerance) => PerformSweep(rail, crossSections);
+        public Brep[] PerformSweep(Curve rail, IEnumerable<Curve> crossSections) =>
+            Brep.CreateFromSweep(rail, crossSections, rail.PointAtStart, rail.PointAtEnd, _up.IsValid ? SweepFrame.Roadlike : SweepFrame.Freeform, _up, false, SweepBlend.Global, (SweepMiter)MiterType, 0.01, SweepRebuild.None, 0, 0);
     }
 }

@@ -159,5 +159,31 @@ namespace Flexibility.Tests
             Assert.IsType<Rhino.Geometry.Brep>(c.Values(0).Single());
             Assert.Equal(6, c.Values(1).Count);
         }
+
+        [Fact]
+        public void Sweep_2point_sweeps_the_sections_along_one_or_two_rails()
+        {
+            const string sections = "sec=line({0,0,0},{4,0,2})|line({0,10,0},{4,10,2})";
+            var two = (Rhino.Geometry.Brep)Run.Component("Sweep 2point", "r1=line({0,0,0},{0,10,0})", "r2=line({4,0,0},{4,10,0})", sections).Values(0).Single();
+            var one = (Rhino.Geometry.Brep)Run.Component("Sweep 2point", "r1=line({0,0,0},{0,10,0})", sections).Values(0).Single();
+            foreach (var brep in new[] { two, one })
+                Assert.Equal(new Rhino.Geometry.Vector3d(4, 10, 2), brep.GetBoundingBox(true).Diagonal);
+        }
+
+        [Fact]
+        public void Sweep_segmented_sweeps_the_shape_along_the_rail()
+        {
+            var brep = (Rhino.Geometry.Brep)Run.Component("Sweep Segmented", "r=line({0,0,0},{0,0,10})", "sh?=circle({0,0,0},1)").Values(0).Single();
+            Assert.Equal(10, brep.GetBoundingBox(true).Diagonal.Z, 6);
+        }
+
+        [Fact]
+        public void Sweep1_roadlike_top_keeps_the_section_level_as_the_rail_climbs()
+        {
+            var brep = (Rhino.Geometry.Brep)Run.Component("Sweep1Roadlike", "R=polyline({0,0,0},{0,10,5})", "S=line({-1,0,0},{1,0,0})", "RM=1").Values(0).Single();
+            var box = brep.GetBoundingBox(true);
+            Assert.Equal(5, box.Diagonal.Z, 6);
+            Assert.Equal(2, box.Diagonal.X, 6);
+        }
     }
 }

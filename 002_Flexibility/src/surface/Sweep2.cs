@@ -126,7 +126,7 @@ namespace Flexibility.surface
                 // The one-rail path ignores the rebuild, refit and preserve-height inputs and
                 // always uses a freeform frame, a global blend and trim miters.
                 brep = Brep.CreateFromSweep(rail1, sections, ptS, ptE, SweepFrame.Freeform, Vector3d.Unset,
-            isClosed, SweepBlend.Global, SweepMiter.Trim, DocumentTolerance(), SweepRebuild.None, 0, 0);
+            isClosed, SweepBlend.Global, SweepMiter.Trimmed, DocumentTolerance(), SweepRebuild.None, 0, 0);
             }
 
             if (split) brep[0].Faces.SplitKinkyFaces();
