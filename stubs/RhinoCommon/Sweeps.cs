@@ -1,4 +1,4 @@
-// Stand-in for RhinoCommon's lofts, sweeps, rail revolves, periodic surfaces and brep joins,
+// Stand-in for RhinoCommon's lofts, sweeps, network surfaces, rail revolves, periodic surfaces and brep joins,
 // which Rhino3dm lacks: surfaces through sections carried along the rails (freeform or roadlike frames; sampled, then a
 // degree-3 surface on the grid of points: the simplified form), and joins that append.
 using System;
@@ -101,8 +101,71 @@ namespace Rhino.Geometry
             public static Brep MergeSurfaces(Brep brep0, Brep brep1, double tolerance, double angleToleranceRadians) => Brep.JoinBreps(new[] { brep0, brep1 }, tolerance)?.FirstOrDefault();
         }
 
+        /// <summary>The piecewise-linear value at x through the points (xs, ys), held level past the ends.</summary>
+        private static double Piecewise(double x, IList<double> xs, IList<double> ys)
+        {
+            if (x <= xs[0]) return ys[0];
+            for (int k = 1; k < xs.Count; k++)
+                if (x <= xs[k]) return ys[k - 1] + (ys[k] - ys[k - 1]) * (x - xs[k - 1]) / Math.Max(1e-12, xs[k] - xs[k - 1]);
+            return ys[xs.Count - 1];
+        }
+
         extension(NurbsSurface)
         {
+            /// <summary>
+            /// A Gordon surface on the network: the curves crossing the first one are the v family,
+            /// the rest the u family; each family ordered along the other and turned to run one way.
+            /// The lofts of either family (linear between curves, each curve reparameterised so its
+            /// crossings line up), less the bilinear patch of the crossings, are sampled; error 1
+            /// when a family has fewer than two curves or two curves do not cross.
+            /// </summary>
+            public static NurbsSurface CreateNetworkSurface(IEnumerable<Curve> curves, int continuity, double edgeTolerance, double interiorTolerance, double angleTolerance, out int error)
+            {
+                error = 1;
+                var all = curves.Where(c => c != null).Select(c => c.DuplicateCurve()).ToList();
+                if (all.Count < 4) return null;
+                double tol = Math.Max(edgeTolerance, 1e-6);
+                Func<Curve, Curve, double[]> meet = (a, b) => { var x = Intersect.Intersection.CurveCurve(a, b, tol, tol); return x.Count == 0 ? null : new[] { x[0].ParameterA, x[0].ParameterB }; };
+                var us = all.Where(c => c == all[0] || meet(all[0], c) == null).ToList();
+                var vs = all.Except(us).ToList();
+                if (us.Count < 2 || vs.Count < 2 || us.Any(u => vs.Any(v => meet(u, v) == null))) return null;
+                vs = vs.OrderBy(v => meet(us[0], v)[0]).ToList();
+                us = us.OrderBy(u => meet(vs[0], u)[0]).ToList();
+                foreach (var u in us) if (meet(u, vs[0])[0] > meet(u, vs[vs.Count - 1])[0]) u.Reverse();
+                foreach (var v in vs) if (meet(v, us[0])[0] > meet(v, us[us.Count - 1])[0]) v.Reverse();
+                int nu = us.Count, nv = vs.Count;
+                var sn = new double[nu][]; var tn = new double[nv][]; var P = new Point3d[nu, nv];
+                for (int i = 0; i < nu; i++) sn[i] = new double[nv];
+                for (int j = 0; j < nv; j++) tn[j] = new double[nu];
+                for (int i = 0; i < nu; i++)
+                    for (int j = 0; j < nv; j++)
+                    {
+                        var m = meet(us[i], vs[j]);
+                        sn[i][j] = us[i].Domain.NormalizedParameterAt(m[0]); tn[j][i] = vs[j].Domain.NormalizedParameterAt(m[1]);
+                        P[i, j] = us[i].PointAt(m[0]);
+                    }
+                var ubar = Enumerable.Range(0, nv).Select(j => sn.Average(r => r[j])).ToList();
+                var vbar = Enumerable.Range(0, nu).Select(i => tn.Average(r => r[i])).ToList();
+                Func<List<double>, double[], (List<double>, List<double>)> ends = (xs, ys) =>
+                    (new[] { 0.0 }.Concat(xs).Concat(new[] { 1.0 }).ToList(), new[] { 0.0 }.Concat(ys).Concat(new[] { 1.0 }).ToList());
+                Func<double, double, Point3d> at = (u, v) =>
+                {
+                    var lu = us.Select((c, i) => { var (xs, ys) = ends(ubar, sn[i]); return new Vector3d(c.PointAt(c.Domain.ParameterAt(Piecewise(u, xs, ys)))); }).ToList();
+                    var lv = vs.Select((c, j) => { var (xs, ys) = ends(vbar, tn[j]); return new Vector3d(c.PointAt(c.Domain.ParameterAt(Piecewise(v, xs, ys)))); }).ToList();
+                    var idx = Enumerable.Range(0, nu).Select(i => (double)i).ToList(); var jdx = Enumerable.Range(0, nv).Select(j => (double)j).ToList();
+                    double fi = Piecewise(v, vbar, idx), fj = Piecewise(u, ubar, jdx);
+                    int i0 = Math.Min((int)fi, nu - 2), j0 = Math.Min((int)fj, nv - 2); double a = fi - i0, b = fj - j0;
+                    Func<List<Vector3d>, int, double, Vector3d> mix = (l, k, w) => l[k] * (1 - w) + l[k + 1] * w;
+                    var t = (1 - a) * ((1 - b) * new Vector3d(P[i0, j0]) + b * new Vector3d(P[i0, j0 + 1])) + a * ((1 - b) * new Vector3d(P[i0 + 1, j0]) + b * new Vector3d(P[i0 + 1, j0 + 1]));
+                    return new Point3d(mix(lu, i0, a) + mix(lv, j0, b) - t);
+                };
+                int cu = (nv - 1) * 4 + 1, cv = (nu - 1) * 4 + 1;
+                var pts = new List<Point3d>();
+                for (int x = 0; x < cu; x++) for (int y = 0; y < cv; y++) pts.Add(at(x / (cu - 1.0), y / (cv - 1.0)));
+                error = 0;
+                return NurbsSurface.CreateFromPoints(pts, cu, cv, 3, 3);
+            }
+
             /// <summary>
             /// The profile turned round the axis to each point of the rail, scaled by the rail's
             /// distance from the axis against the profile's (and in height too when asked).

@@ -1,4 +1,5 @@
 using System.Linq;
+using Rhino.Geometry;
 using Xunit;
 
 namespace Flexibility.Tests
@@ -184,6 +185,27 @@ namespace Flexibility.Tests
             var box = brep.GetBoundingBox(true);
             Assert.Equal(5, box.Diagonal.Z, 6);
             Assert.Equal(2, box.Diagonal.X, 6);
+        }
+
+        private const string Network = "Crv=line({0,0,0},{10,0,0})|line({0,10,0},{10,10,0})|line({0,5,3},{10,5,3})|polyline({0,0,0},{0,5,3},{0,10,0})|polyline({10,0,0},{10,5,3},{10,10,0})";
+
+        [Fact]
+        public void Network_surface_spans_the_curve_network()
+        {
+            var c = Run.Component("NetworkCrv", Network);
+            Assert.Equal(0, c.Numbers(1).Single());
+            var brep = (Rhino.Geometry.Brep)c.Values(0).Single();
+            var box = brep.GetBoundingBox(true);
+            Assert.Equal(new Rhino.Geometry.Point3d(0, 0, 0), box.Min);
+            Assert.Equal(3, box.Max.Z, 0);
+            Assert.True(brep.ClosestPoint(new Rhino.Geometry.Point3d(5, 5, 3)).DistanceTo(new Rhino.Geometry.Point3d(5, 5, 3)) < 0.3);
+        }
+
+        [Fact]
+        public void Subd_network_rebuilds_the_network_surface_into_divisions()
+        {
+            var subd = (Rhino.Geometry.SubD)Run.Component("SubDNetwork", Network.Replace("Crv=", "Crvs=")).Values(0).Single();
+            Assert.Equal(12 * 12, subd.Faces.Count);
         }
     }
 }
