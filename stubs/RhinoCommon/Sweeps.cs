@@ -99,6 +99,9 @@ namespace Rhino.Geometry
             public static Brep[] CreateSolid(IEnumerable<Brep> breps, double tolerance) => Brep.JoinBreps(breps, tolerance) ?? new Brep[0];
 
             public static Brep MergeSurfaces(Brep brep0, Brep brep1, double tolerance, double angleToleranceRadians) => Brep.JoinBreps(new[] { brep0, brep1 }, tolerance)?.FirstOrDefault();
+
+            public static Brep MergeSurfaces(Brep brep0, Brep brep1, double tolerance, double angleToleranceRadians, Point2d point0, Point2d point1, double roundness, bool smooth) =>
+                Brep.MergeSurfaces(brep0, brep1, tolerance, angleToleranceRadians);
         }
 
         /// <summary>The piecewise-linear value at x through the points (xs, ys), held level past the ends.</summary>

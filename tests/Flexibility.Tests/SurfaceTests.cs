@@ -207,5 +207,12 @@ namespace Flexibility.Tests
             var subd = (Rhino.Geometry.SubD)Run.Component("SubDNetwork", Network.Replace("Crv=", "Crvs=")).Values(0).Single();
             Assert.Equal(12 * 12, subd.Faces.Count);
         }
+
+        [Fact]
+        public void Surface_merge_merges_the_breps_pairwise_into_one()
+        {
+            var merged = (Brep)Run.Component("Surface Merge", "B=surface({0,0,0},{5,0,0},{5,5,0},{0,5,0})|surface({5,0,0},{10,0,0},{10,5,0},{5,5,0})").Values(0).Single();
+            Assert.Equal(new Vector3d(10, 5, 0), merged.GetBoundingBox(true).Diagonal);
+        }
     }
 }
