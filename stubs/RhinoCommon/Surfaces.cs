@@ -1,4 +1,5 @@
-// Stand-in for RhinoCommon surface types and members that Rhino3dm lacks, computed by sampling.
+// Stand-in for RhinoCommon surface types and members that Rhino3dm lacks (area properties, planar
+// breps, patches), computed by sampling.
 using System;
 using System.Linq;
 
@@ -77,6 +78,59 @@ namespace Rhino.Geometry
     {
         extension(Brep)
         {
+            /// <summary>
+            /// A surface of the spans over the geometry's points (curves divided at the point
+            /// spacing, brep and mesh vertices): on the starting surface's plane at its centre, else
+            /// the points' best-fit plane, each grid point lifted by the inverse-distance mean of the
+            /// points' heights (flexibility the power); untrimmed: the simplified form.
+            /// </summary>
+            public static Brep CreatePatch(System.Collections.Generic.IEnumerable<GeometryBase> geometry, Surface startingSurface, int uSpans, int vSpans, bool trim, bool tangency, double pointSpacing, double flexibility, double surfacePull, bool[] fixEdges, double tolerance)
+            {
+                var pts = new System.Collections.Generic.List<Point3d>();
+                foreach (var g in geometry)
+                {
+                    if (g is Point p) pts.Add(p.Location);
+                    else if (g is Curve c) pts.AddRange(c.DivideByCount(Math.Max(2, (int)Math.Ceiling(c.GetLength() / Math.Max(pointSpacing, 1e-6))), true).Select(c.PointAt));
+                    else if (g is Brep b) pts.AddRange(b.Vertices.Select(v => v.Location));
+                    else if (g is Mesh m) pts.AddRange(m.Vertices.ToPoint3dArray());
+                }
+                if (pts.Count < 3 || uSpans < 1 || vSpans < 1) return null;
+                var centre = new Point3d(pts.Average(q => q.X), pts.Average(q => q.Y), pts.Average(q => q.Z));
+                Plane plane;
+                if (startingSurface != null) startingSurface.FrameAt(startingSurface.Domain(0).Mid, startingSurface.Domain(1).Mid, out plane);
+                else
+                {
+                    // The normal is the least-spread direction: power iteration on (trace - covariance).
+                    var cov = new double[3, 3];
+                    foreach (var q in pts) { var d = new[] { q.X - centre.X, q.Y - centre.Y, q.Z - centre.Z }; for (int a = 0; a < 3; a++) for (int b2 = 0; b2 < 3; b2++) cov[a, b2] += d[a] * d[b2]; }
+                    double trace = cov[0, 0] + cov[1, 1] + cov[2, 2];
+                    var n = new Vector3d(0.3, 0.5, 1);
+                    for (int k = 0; k < 200; k++)
+                    {
+                        var v = new[] { n.X, n.Y, n.Z };
+                        n = new Vector3d(trace * v[0] - (cov[0, 0] * v[0] + cov[0, 1] * v[1] + cov[0, 2] * v[2]), trace * v[1] - (cov[1, 0] * v[0] + cov[1, 1] * v[1] + cov[1, 2] * v[2]), trace * v[2] - (cov[2, 0] * v[0] + cov[2, 1] * v[1] + cov[2, 2] * v[2]));
+                        n.Unitize();
+                    }
+                    plane = new Plane(centre, n);
+                }
+                var local = pts.Select(q => { plane.RemapToPlaneSpace(q, out Point3d l); return l; }).ToList();
+                Interval x = new Interval(local.Min(q => q.X), local.Max(q => q.X)), y = new Interval(local.Min(q => q.Y), local.Max(q => q.Y));
+                var grid = new System.Collections.Generic.List<Point3d>();
+                for (int i = 0; i <= uSpans; i++)
+                    for (int j = 0; j <= vSpans; j++)
+                    {
+                        double gx = x.ParameterAt((double)i / uSpans), gy = y.ParameterAt((double)j / vSpans), sw = 0, sz = 0;
+                        foreach (var q in local)
+                        {
+                            double d = Math.Sqrt((q.X - gx) * (q.X - gx) + (q.Y - gy) * (q.Y - gy));
+                            if (d < 1e-9) { sw = 1; sz = q.Z; break; }
+                            double w = Math.Pow(d, -Math.Max(1, flexibility)); sw += w; sz += w * q.Z;
+                        }
+                        grid.Add(plane.PointAt(gx, gy, sz / sw));
+                    }
+                return NurbsSurface.CreateFromPoints(grid, uSpans + 1, vSpans + 1, 3, 3)?.ToBrep();
+            }
+
             /// <summary>A trimmed plane for each closed planar curve inside an even number of others; the curves just inside it become its holes.</summary>
             public static Brep[] CreatePlanarBreps(System.Collections.Generic.IEnumerable<Curve> inputLoops, double tolerance)
             {

@@ -214,5 +214,16 @@ namespace Flexibility.Tests
             var merged = (Brep)Run.Component("Surface Merge", "B=surface({0,0,0},{5,0,0},{5,5,0},{0,5,0})|surface({5,0,0},{10,0,0},{10,5,0},{5,5,0})").Values(0).Single();
             Assert.Equal(new Vector3d(10, 5, 0), merged.GetBoundingBox(true).Diagonal);
         }
+
+        [Fact]
+        public void Patch_spans_the_boundary_and_rises_towards_the_point()
+        {
+            var patch = (Brep)Run.Component("Patch", "Geo=rectangle({0,0,0},10,10)|{5,5,3}").Values(0).Single();
+            var box = patch.GetBoundingBox(true);
+            Assert.Equal(10, box.Diagonal.X, 6);
+            Assert.Equal(10, box.Diagonal.Y, 6);
+            Assert.True(box.Max.Z > 1 && box.Max.Z <= 3);
+            Assert.Equal(0, box.Min.Z, 6);
+        }
     }
 }
