@@ -92,6 +92,7 @@ namespace Rhino.DocObjects.Tables
         public Guid AddPoint(Point3d point, ObjectAttributes attributes) => Add(new Point(point), attributes);
         public Guid AddText(TextEntity text, ObjectAttributes attributes) => Add(text, attributes);
         public Guid AddLeader(Leader leader, ObjectAttributes attributes) => Add(leader, attributes);
+        public Guid AddLeader(Leader leader) => Add(leader);
 
         public RhinoObject FindId(Guid id) => Find(id);
 
@@ -239,18 +240,11 @@ namespace Rhino.DocObjects.Tables
     {
         private readonly RhinoDoc _doc;
         internal DimStyleTable(RhinoDoc doc) { _doc = doc; }
-        public int Count => _doc.Model.AllDimStyles.Count;
-        public DimensionStyle this[int index] => _doc.Model.AllDimStyles.FindIndex(index);
+        /// <summary>As in Rhino, a document always has a style: a default one is made when there is none.</summary>
+        public int Count { get { if (_doc.Model.AllDimStyles.Count == 0) _doc.Model.AllDimStyles.Add(new DimensionStyle { Name = "Default" }); return _doc.Model.AllDimStyles.Count; } }
+        public DimensionStyle this[int index] => Count > index ? _doc.Model.AllDimStyles.FindIndex(index) : null;
 
-        /// <summary>The style in use; a default one is made when there is none.</summary>
-        public DimensionStyle Current
-        {
-            get
-            {
-                if (Count == 0) _doc.Model.AllDimStyles.Add(new DimensionStyle { Name = "Default" });
-                return this[0];
-            }
-        }
+        public DimensionStyle Current => this[0];
         public int Add(DimensionStyle dimstyle, bool reference) { _doc.Model.AllDimStyles.Add(dimstyle); return Count - 1; }
         public bool Modify(DimensionStyle newSettings, int dimstyleIndex, bool quiet)
         {

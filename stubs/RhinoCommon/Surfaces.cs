@@ -1,5 +1,5 @@
 // Stand-in for RhinoCommon surface types and members that Rhino3dm lacks (area properties, planar
-// breps, patches), computed by sampling.
+// breps, patches, curves pushed up from parameter space), computed by sampling.
 using System;
 using System.Linq;
 
@@ -165,6 +165,14 @@ namespace Rhino.Geometry
     {
         extension(Surface surface)
         {
+            /// <summary>The surface curve whose u and v are the 2D curve's x and y: its samples mapped and interpolated.</summary>
+            public Curve Pushup(Curve curve2d, double tolerance)
+            {
+                var ts = CurveStandIn.Samples(curve2d);
+                var pts = ts.Where((t, k) => k % 4 == 0 || k == ts.Length - 1).Select(t => { var p = curve2d.PointAt(t); return surface.PointAt(p.X, p.Y); });
+                return Curve.CreateInterpolatedCurve(pts, 3);
+            }
+
             /// <summary>The parameters of the surface point nearest the given one: the best of a grid, then Newton steps.</summary>
             public bool ClosestPoint(Point3d testPoint, out double u, out double v)
             {

@@ -440,5 +440,13 @@ namespace Flexibility.Tests
             Assert.Equal(0, blend.PointAtStart.Y, 6);
             Assert.Equal(10, blend.PointAtEnd.X, 6);
         }
+
+        [Fact]
+        public void Apply_uv_curves_stretches_the_curve_over_the_surface_domain()
+        {
+            var mapped = (Curve)Run.Component("Apply UV Curves", "Crv=circle({0,0,0},1)", "Srf=surface({0,0,0},{10,0,0},{10,10,5},{0,10,5})").Values(0).Single();
+            Assert.True(Distance(mapped, new Point3d(5, 0, 0)) < 1e-3);
+            Assert.True(Distance(mapped, new Point3d(10, 5, 2.5)) < 1e-3);
+        }
     }
 }

@@ -151,5 +151,17 @@ namespace Flexibility.Tests
             Assert.Equal(((Mesh)c.Values(0).Single()).Vertices.Count, ((Mesh)c.Values(0).Single()).TextureCoordinates.Count);
             Assert.Equal(255, ((Rhino.Display.DisplayMaterial)c.Values(1).Single()).Diffuse.R);
         }
+
+        [Fact]
+        public void Leader_bakes_a_leader_with_its_text_when_asked()
+        {
+            var doc = RhinoDoc.ActiveDoc;
+            int before = doc.Objects.Count;
+            Assert.Empty(Run.Component("leader").Values(0));
+            var c = Run.Component("leader", "bake=true", "text=note");
+            var baked = doc.Objects.Skip(before).Single();
+            Assert.Equal(baked.Id.ToString(), c.Texts(0).Single());
+            Assert.Equal("note", ((Leader)baked.Geometry).PlainText);
+        }
     }
 }

@@ -84,7 +84,7 @@ namespace Flexibility.Mat
             get
             {
                 // Reads the leader built by the last solve.
-                return leaderr.GetBoundingBox(grow: true);
+                return leaderr.GetBoundingBox(true);
             }
         }
 
