@@ -57,6 +57,13 @@ namespace Rhino.DocObjects
         public GeometryBase Geometry => Source.Geometry;
         public ObjectAttributes Attributes => Source.Attributes;
         public bool IsLocked => Attributes.Mode == ObjectMode.Locked;
+        /// <summary>The object as the kind its geometry makes it.</summary>
+        internal static RhinoObject Of(File3dmObject o) => o.Geometry is Hatch ? new HatchObject(o) : new RhinoObject(o);
+    }
+
+    public class HatchObject : RhinoObject
+    {
+        internal HatchObject(File3dmObject o) : base(o) { }
     }
 }
 
@@ -78,6 +85,7 @@ namespace Rhino.DocObjects.Tables
             {
                 case null: return Guid.Empty;
                 case Leader l: return Table.AddLeader(l.PlainText, l.Plane, l.Points2D, Defaults(attributes));
+                case Hatch h: return Table.AddHatch(h, Defaults(attributes));
                 case TextEntity t: return Table.AddText(t.PlainText, t.Plane, t.TextHeight, t.Font?.FamilyName ?? "Arial", false, false, t.Justification, Defaults(attributes));
                 default: return Table.Add(geometry, Defaults(attributes));
             }
@@ -108,7 +116,7 @@ namespace Rhino.DocObjects.Tables
         public RhinoObject Find(Guid objectId)
         {
             var o = Table.FindId(objectId);
-            return o == null ? null : new RhinoObject(o);
+            return o == null ? null : RhinoObject.Of(o);
         }
 
         /// <summary>Puts new geometry in place of the object's, keeping its id and attributes.</summary>
@@ -165,7 +173,7 @@ namespace Rhino.DocObjects.Tables
             return Table.Add(g, a);
         }
 
-        public IEnumerator<RhinoObject> GetEnumerator() => Table.Select(o => new RhinoObject(o)).GetEnumerator();
+        public IEnumerator<RhinoObject> GetEnumerator() => Table.Select(RhinoObject.Of).GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 

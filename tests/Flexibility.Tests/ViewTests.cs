@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using Rhino.Geometry;
 using Xunit;
 
 namespace Flexibility.Tests
@@ -52,6 +53,17 @@ namespace Flexibility.Tests
         {
             Run.Component("Save_Named_Views", "VName=Mine", "SView=true");
             Assert.Contains(Rhino.RhinoDoc.ActiveDoc.NamedViews, v => v.Name == "Mine");
+        }
+
+        [Fact]
+        public void Hatch_boundary_gives_the_outer_and_inner_loops_of_each_hatch()
+        {
+            var outer = new Rhino.Geometry.Rectangle3d(Rhino.Geometry.Plane.WorldXY, 10, 10).ToNurbsCurve();
+            var hole = new Rhino.Geometry.ArcCurve(new Rhino.Geometry.Circle(new Rhino.Geometry.Point3d(5, 5, 0), 2));
+            var id = Rhino.RhinoDoc.ActiveDoc.Objects.Add(Rhino.Geometry.Hatch.Create(Rhino.Geometry.Plane.WorldXY, outer, new[] { hole }, 0, 0, 1));
+            var c = Run.Component("hatch boundary", "guid=" + id + "|" + System.Guid.NewGuid());
+            Assert.Equal(40, ((Rhino.Geometry.Curve)c.Values(0).Single()).GetLength(), 6);
+            Assert.Equal(4 * System.Math.PI, ((Rhino.Geometry.Curve)c.Values(1).Single()).GetLength(), 3);
         }
     }
 }
