@@ -65,6 +65,17 @@ namespace Rhino.DocObjects
     {
         internal HatchObject(File3dmObject o) : base(o) { }
     }
+
+    /// <summary>A reference to a document object by its id.</summary>
+    public class ObjRef
+    {
+        private readonly RhinoDoc _doc;
+        public ObjRef(RhinoDoc doc, Guid id) { _doc = doc; ObjectId = id; }
+        public Guid ObjectId { get; }
+        public RhinoObject Object() => _doc.Objects.FindId(ObjectId);
+        public GeometryBase Geometry() => Object()?.Geometry;
+        public ClippingPlaneSurface ClippingPlaneSurface() => Geometry() as ClippingPlaneSurface;
+    }
 }
 
 namespace Rhino.DocObjects.Tables
@@ -86,6 +97,7 @@ namespace Rhino.DocObjects.Tables
                 case null: return Guid.Empty;
                 case Leader l: return Table.AddLeader(l.PlainText, l.Plane, l.Points2D, Defaults(attributes));
                 case Hatch h: return Table.AddHatch(h, Defaults(attributes));
+                case ClippingPlaneSurface c: return Table.AddClippingPlane(c.Plane, c.Domain(0).Length, c.Domain(1).Length, _doc.Views.GetViewList(true, false).Select(v => v.ActiveViewportID), Defaults(attributes));
                 case TextEntity t: return Table.AddText(t.PlainText, t.Plane, t.TextHeight, t.Font?.FamilyName ?? "Arial", false, false, t.Justification, Defaults(attributes));
                 default: return Table.Add(geometry, Defaults(attributes));
             }
@@ -170,7 +182,7 @@ namespace Rhino.DocObjects.Tables
             g.Transform(xform);
             var a = o.Attributes.Duplicate();
             if (deleteOriginal) { Table.Delete(objectId); a.ObjectId = objectId; } else a.ObjectId = Guid.Empty;
-            return Table.Add(g, a);
+            return Add(g, a);
         }
 
         public IEnumerator<RhinoObject> GetEnumerator() => Table.Select(RhinoObject.Of).GetEnumerator();

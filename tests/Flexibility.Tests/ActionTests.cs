@@ -217,5 +217,15 @@ namespace Flexibility.Tests
             var solid = (Brep)Run.Component(outlinesPlus, "font=DejaVu Sans", "txt=o", "h?=2").Values(2).Single();
             Assert.Equal(2, solid.GetBoundingBox(true).Diagonal.Z, 6);
         }
+
+        [Fact]
+        public void Clipping_planes_are_read_flipped_and_moved_onto_a_plane()
+        {
+            var doc = Rhino.RhinoDoc.ActiveDoc;
+            var id = doc.Objects.Add(new ClippingPlaneSurface(new Plane(new Point3d(0, 0, 2), Vector3d.ZAxis)));
+            Assert.Equal(-Vector3d.ZAxis, ((Plane)Run.Component("Clipping Plan+", "clip=" + id, "F?=true").Values(0).Single()).ZAxis);
+            Run.Component("Clipping Plan", "clip=" + id, "plan={0,0,5}");
+            Assert.Equal(5, ((ClippingPlaneSurface)doc.Objects.FindId(id).Geometry).Plane.OriginZ, 6);
+        }
     }
 }
