@@ -7,7 +7,7 @@ using System.Linq;
 using Grasshopper.GUI.Canvas;
 using Grasshopper.Kernel;
 
-namespace Grasshopper.Kernel.Attributes
+namespace Grasshopper.Kernel
 {
     public interface IGH_Attributes
     {
@@ -18,7 +18,14 @@ namespace Grasshopper.Kernel.Attributes
         void ExpireLayout();
         void PerformLayout();
         void RenderToCanvas(GH_Canvas canvas, GH_CanvasChannel channel);
+        /// <summary>The attributes this one belongs to: a component's, for its parameters.</summary>
+        IGH_Attributes Parent { get; set; }
+        IGH_Attributes GetTopLevel { get; }
     }
+}
+
+namespace Grasshopper.Kernel.Attributes
+{
 
     public abstract class GH_Attributes<T> : IGH_Attributes where T : IGH_DocumentObject
     {
@@ -28,6 +35,8 @@ namespace Grasshopper.Kernel.Attributes
         public RectangleF Bounds { get; set; }
         public PointF Pivot { get; set; }
         public bool Selected { get; set; }
+        public IGH_Attributes Parent { get; set; }
+        public IGH_Attributes GetTopLevel => Parent == null ? this : Parent.GetTopLevel;
         public virtual void ExpireLayout() { }
         public void PerformLayout() => Layout();
         protected virtual void Layout() => Bounds = new RectangleF(Pivot.X, Pivot.Y, 120, 60);
@@ -41,7 +50,10 @@ namespace Grasshopper.Kernel.Attributes
 
     public class GH_ComponentAttributes : GH_Attributes<IGH_Component>
     {
-        public GH_ComponentAttributes(IGH_Component owner) : base(owner) { }
+        public GH_ComponentAttributes(IGH_Component owner) : base(owner)
+        {
+            foreach (var p in owner.Params.Input.Concat(owner.Params.Output)) p.Attributes.Parent = this;
+        }
         /// <summary>The component's own box, without the parameter grips either side.</summary>
         protected RectangleF m_innerBounds;
         protected override void Layout()

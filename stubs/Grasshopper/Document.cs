@@ -26,6 +26,8 @@ namespace Grasshopper.Kernel
         {
             if (obj is GH_DocumentObject d) d.Document = this;
             if (obj is GH_Component c) foreach (var p in c.Params) ((GH_DocumentObject)p).Document = this;
+            // As in Grasshopper, an object has its attributes once it is in a document.
+            _ = obj.Attributes;
             if (index < 0 || index > Objects.Count) Objects.Add(obj); else Objects.Insert(index, obj);
             if (update) NewSolution(false);
             return true;

@@ -123,5 +123,23 @@ namespace Flexibility.Tests
             Assert.Equal(values.Max(), values[2]);
             Assert.True(values[2] > values[0]);
         }
+
+        [Fact]
+        public void Gene_pool_settings_write_the_values_into_the_wired_gene_pool()
+        {
+            var doc = new Grasshopper.Kernel.GH_Document();
+            var pool = (Grasshopper.Kernel.GH_Component)FlexibilityHost.Host.Find("Gene Pool").CreateInstance();
+            var settings = (Grasshopper.Kernel.GH_Component)FlexibilityHost.Host.Find("Gene Pool Settings").CreateInstance();
+            doc.AddObject(pool, false);
+            doc.AddObject(settings, false);
+            settings.Params.Input[0].AddSource(pool.Params.Output[0]);
+            var values = new Param_Number();
+            values.SetPersistentData(new object[] { 0.25, 0.5, 0.75 });
+            doc.AddObject(values, false);
+            settings.Params.Input[1].AddSource(values);
+            doc.NewSolution(true);
+            Assert.Equal(new[] { 0.25, 0.5, 0.75 }, settings.Numbers(0).Take(3));
+            Assert.Equal(new[] { 0.25, 0.5, 0.75 }, pool.Numbers(0));
+        }
     }
 }
