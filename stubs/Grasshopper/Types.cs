@@ -1,5 +1,5 @@
-// Stand-in for the Grasshopper SDK: the Goo types that wrap values in parameters, and the casts
-// between them (GH_Convert).
+// Stand-in for the Grasshopper SDK: the Goo types that wrap values in parameters, the casts
+// between them (GH_Convert), and the previews geometric goo draws of itself.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,7 +20,7 @@ namespace Grasshopper.Kernel.Types
         object ScriptVariable();
     }
 
-    public interface IGH_GeometricGoo : IGH_Goo
+    public interface IGH_GeometricGoo : IGH_Goo, IGH_PreviewData
     {
         BoundingBox Boundingbox { get; }
         /// <summary>The id of the Rhino object the value was referenced from, or empty.</summary>
@@ -55,6 +55,27 @@ namespace Grasshopper.Kernel.Types
         public Guid ReferenceID { get; set; }
         public bool IsReferencedGeometry => ReferenceID != Guid.Empty;
         public virtual BoundingBox Boundingbox => (m_value as GeometryBase ?? GH_Convert.ToGeometry(m_value))?.GetBoundingBox(true) ?? BoundingBox.Empty;
+        public BoundingBox ClippingBox => Boundingbox;
+
+        /// <summary>Points, curves and the wires of breps, meshes and SubDs, in the colour and thickness given.</summary>
+        public virtual void DrawViewportWires(GH_PreviewWireArgs args)
+        {
+            var v = ScriptVariable();
+            if (v is Point3d pt) args.Pipeline.DrawPoint(pt, args.Color);
+            else if (v is Brep brep) args.Pipeline.DrawBrepWires(brep, args.Color, 1);
+            else if (v is Mesh mesh) args.Pipeline.DrawMeshWires(mesh, args.Color, args.Thickness);
+            else if (v is SubD subd) args.Pipeline.DrawSubDWires(subd, args.Color, args.Thickness);
+            else if (GH_Convert.ToCurve(v) is Curve c) args.Pipeline.DrawCurve(c, args.Color, args.Thickness);
+        }
+
+        /// <summary>Breps, meshes and SubDs shaded in the material given.</summary>
+        public virtual void DrawViewportMeshes(GH_PreviewMeshArgs args)
+        {
+            var v = ScriptVariable();
+            if (v is Brep brep) args.Pipeline.DrawBrepShaded(brep, args.Material);
+            else if (v is Mesh mesh) args.Pipeline.DrawMeshShaded(mesh, args.Material);
+            else if (v is SubD subd) args.Pipeline.DrawSubDShaded(subd, args.Material);
+        }
 
         /// <summary>Adds a copy of the geometry to the document with the attributes.</summary>
         public virtual bool BakeGeometry(Rhino.RhinoDoc doc, Rhino.DocObjects.ObjectAttributes att, ref Guid obj_guid)
@@ -135,6 +156,9 @@ namespace Grasshopper.Kernel.Types
         public bool CastTo<Q>(out Q target) { target = default; return false; }
         public object ScriptVariable() => this;
         public override string ToString() => $"Group ({Count} objects)";
+        public BoundingBox ClippingBox => Boundingbox;
+        public void DrawViewportWires(GH_PreviewWireArgs args) { foreach (var o in Objects) o.DrawViewportWires(args); }
+        public void DrawViewportMeshes(GH_PreviewMeshArgs args) { foreach (var o in Objects) o.DrawViewportMeshes(args); }
     }
 
     /// <summary>Wraps any value that has no goo of its own.</summary>
@@ -416,5 +440,43 @@ namespace Grasshopper.Kernel
                 default: return v.ToString();
             }
         }
+    }
+}
+
+namespace Grasshopper.Kernel
+{
+    /// <summary>Geometry that draws its own preview.</summary>
+    public interface IGH_PreviewData
+    {
+        BoundingBox ClippingBox { get; }
+        void DrawViewportWires(GH_PreviewWireArgs args);
+        void DrawViewportMeshes(GH_PreviewMeshArgs args);
+    }
+
+    public class GH_PreviewWireArgs
+    {
+        public GH_PreviewWireArgs(Rhino.Display.RhinoViewport viewport, Rhino.Display.DisplayPipeline pipeline, Color color, int thickness) { Viewport = viewport; Pipeline = pipeline; Color = color; Thickness = thickness; }
+        public Rhino.Display.RhinoViewport Viewport { get; }
+        public Rhino.Display.DisplayPipeline Pipeline { get; }
+        public Color Color { get; }
+        public int Thickness { get; }
+    }
+
+    public class GH_PreviewMeshArgs
+    {
+        public GH_PreviewMeshArgs(Rhino.Display.RhinoViewport viewport, Rhino.Display.DisplayPipeline pipeline, Rhino.Display.DisplayMaterial material, MeshingParameters meshingParameters) { Viewport = viewport; Pipeline = pipeline; Material = material; MeshingParameters = meshingParameters; }
+        public Rhino.Display.RhinoViewport Viewport { get; }
+        public Rhino.Display.DisplayPipeline Pipeline { get; }
+        public Rhino.Display.DisplayMaterial Material { get; }
+        public MeshingParameters MeshingParameters { get; }
+    }
+}
+
+namespace Grasshopper
+{
+    /// <summary>Grasshopper's display settings.</summary>
+    public static class CentralSettings
+    {
+        public static bool PreviewMeshEdges { get; set; } = true;
     }
 }

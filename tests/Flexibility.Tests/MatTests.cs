@@ -163,5 +163,13 @@ namespace Flexibility.Tests
             Assert.Equal(baked.Id.ToString(), c.Texts(0).Single());
             Assert.Equal("note", ((Leader)baked.Geometry).PlainText);
         }
+
+        [Fact]
+        public void Custom_preview_draws_each_geometry_in_its_own_colour()
+        {
+            var drawn = Preview(Run.Component("Custom Preview", "G=line({0,0,0},{1,0,0})|box({0,0,0},{1,1,1})", "C=255,0,0|0,0,255"));
+            Assert.Contains(drawn, d => d.Kind == "Curve" && d.Colour.R == 255);
+            Assert.Contains(drawn, d => d.Kind == "Brep" && d.Colour.B == 255);
+        }
     }
 }
