@@ -227,5 +227,20 @@ namespace Flexibility.Tests
             Run.Component("Clipping Plan", "clip=" + id, "plan={0,0,5}");
             Assert.Equal(5, ((ClippingPlaneSurface)doc.Objects.FindId(id).Geometry).Plane.OriginZ, 6);
         }
+
+        [Fact]
+        public void Save_r8_queues_the_save_command_for_rhinos_next_idle()
+        {
+            var doc = Rhino.RhinoDoc.ActiveDoc;
+            string path = doc.Path;
+            doc.Path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "saved.3dm");
+            try
+            {
+                Assert.StartsWith("Saving", Run.Component("Save R8", "S=true", "V=7").Texts(0).Single());
+                Rhino.RhinoApp.RaiseIdle();
+                Assert.StartsWith("! _-Save _Version=7", Rhino.RhinoApp.Scripts.Last());
+            }
+            finally { doc.Path = path; }
+        }
     }
 }

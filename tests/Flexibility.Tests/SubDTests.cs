@@ -148,5 +148,12 @@ namespace Flexibility.Tests
             Assert.Equal(4, mesh.GetBoundingBox(true).Max.Y, 1);
             Assert.Equal(11 * 12, ((SubD)Run.Component("SubDRailRevolve", profile, axis, "Rail=circle({0,0,0},3)").Values(0).Single()).Faces.Count);
         }
+
+        [Fact]
+        public void Subd_mesh_bridge_joins_the_chosen_faces_of_two_meshes_by_a_bridge()
+        {
+            var bridged = (SubD)Run.Component("SubDMeshBridge", "S-A=box({0,0,0},{2,2,2})", "S-B=box({0,0,5},{2,2,7})", "Indx-A=1", "Indx-B=0").Values(0).Single();
+            Assert.Equal(6 + 6 - 2 + 4, bridged.Faces.Count);
+        }
     }
 }

@@ -3,7 +3,6 @@ using System.Drawing;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
 using Rhino;
-using Rhino.Commands;
 using System.Linq;
 using System.IO;
 

@@ -24,7 +24,6 @@ using Grasshopper.GUI;
 using GH_IO;
 using GH_IO.Serialization;
 using Grasshopper.GUI.Canvas;
-using Position = Grasshopper.GUI.Canvas.Position;
 
 namespace Flexibility.Subd
 {
@@ -208,7 +207,7 @@ namespace Flexibility.Subd
                             }
                             else
                             {
-                                crvss = AdjustSeamLoft.AdjustSeam(crv);
+                                crvss = Flexibility.surface.seam.seams(crv, 0);
                                 // With seam adjustment on, the balance step runs only when the
                                 // first Param entry is nonzero, even if later bridges have nonzero
                                 // values; otherwise the aligned curves are lofted as they are.
@@ -316,7 +315,7 @@ namespace Flexibility.Subd
                             {
                                 loft[0].Reverse();
                             }
-                            if (adjustSeamS) loft = AdjustSeamLoft.AdjustSeam(loft);
+                            if (adjustSeamS) loft = Flexibility.surface.seam.seams(loft, 0);
                             // Flip reverses A after any seam adjustment, so it always overrides
                             // the matched direction.
                             if (flip[add])
