@@ -196,22 +196,7 @@ namespace Rhino.Geometry
                 var copy = mesh.DuplicateMesh();
                 for (int i = 0; i < copy.Vertices.Count; i++) copy.Vertices.SetVertex(i, new Point3d(copy.Vertices[i]) + d * distance);
                 copy.RebuildNormals();
-                if (!solidify) return copy;
-                var back = mesh.DuplicateMesh(); back.Flip(true, true, true);
-                var result = new Mesh(); result.Append(copy); result.Append(back);
-                var naked = mesh.GetNakedEdges();
-                if (naked != null)
-                    foreach (var pl in naked)
-                        for (int i = 0; i + 1 < pl.Count; i++)
-                        {
-                            int k = result.Vertices.Count;
-                            result.Vertices.Add(pl[i]); result.Vertices.Add(pl[i + 1]); result.Vertices.Add(pl[i + 1] + d * distance); result.Vertices.Add(pl[i] + d * distance);
-                            result.Faces.AddFace(k, k + 1, k + 2, k + 3);
-                        }
-                result.Vertices.CombineIdentical(true, true);
-                result.UnifyNormals();
-                result.RebuildNormals();
-                return result;
+                return solidify ? Solid(mesh, copy, p => d * distance) : copy;
             }
 
             /// <summary>Each vertex moved along its normal; a solid joins the copy to the original, reversed, with walls at the open edges.</summary>
@@ -221,24 +206,29 @@ namespace Rhino.Geometry
                 copy.Normals.ComputeNormals();
                 for (int i = 0; i < copy.Vertices.Count; i++) copy.Vertices.SetVertex(i, new Point3d(copy.Vertices[i]) + new Vector3d(copy.Normals[i]) * distance);
                 if (!solidify) { copy.RebuildNormals(); return copy; }
-                var back = mesh.DuplicateMesh(); back.Flip(true, true, true);
-                var result = new Mesh(); result.Append(copy); result.Append(back);
-                var naked = mesh.GetNakedEdges();
-                if (naked != null)
-                    foreach (var pl in naked)
-                        for (int i = 0; i + 1 < pl.Count; i++)
-                        {
-                            var a = pl[i]; var b = pl[i + 1];
-                            var na = VertexNormalNear(mesh, a) * distance; var nb = VertexNormalNear(mesh, b) * distance;
-                            int k = result.Vertices.Count;
-                            result.Vertices.Add(a); result.Vertices.Add(b); result.Vertices.Add(b + nb); result.Vertices.Add(a + na);
-                            result.Faces.AddFace(k, k + 1, k + 2, k + 3);
-                        }
-                result.Vertices.CombineIdentical(true, true);
-                result.UnifyNormals();
-                result.RebuildNormals();
-                return result;
+                return Solid(mesh, copy, p => VertexNormalNear(mesh, p) * distance);
             }
+        }
+
+        /// <summary>The offset copy joined to the original, reversed, with a wall along each open edge out to where shift moves its ends.</summary>
+        private static Mesh Solid(Mesh mesh, Mesh copy, Func<Point3d, Vector3d> shift)
+        {
+            var back = mesh.DuplicateMesh(); back.Flip(true, true, true);
+            var result = new Mesh(); result.Append(copy); result.Append(back);
+            var naked = mesh.GetNakedEdges();
+            if (naked != null)
+                foreach (var pl in naked)
+                    for (int i = 0; i + 1 < pl.Count; i++)
+                    {
+                        var a = pl[i]; var b = pl[i + 1];
+                        int k = result.Vertices.Count;
+                        result.Vertices.Add(a); result.Vertices.Add(b); result.Vertices.Add(b + shift(b)); result.Vertices.Add(a + shift(a));
+                        result.Faces.AddFace(k, k + 1, k + 2, k + 3);
+                    }
+            result.Vertices.CombineIdentical(true, true);
+            result.UnifyNormals();
+            result.RebuildNormals();
+            return result;
         }
 
         private static Vector3d VertexNormalNear(Mesh m, Point3d p)
@@ -251,9 +241,12 @@ namespace Rhino.Geometry
 
         extension(Brep brep)
         {
-            /// <summary>The brep point nearest the given one, over its faces' surfaces.</summary>
-            public Point3d ClosestPoint(Point3d testPoint) =>
-                brep.Faces.Select(f => { var s = f.UnderlyingSurface(); s.ClosestPoint(testPoint, out double u, out double v); return s.PointAt(u, v); }).OrderBy(q => q.DistanceTo(testPoint)).First();
+            /// <summary>The brep point nearest the given one, over its faces.</summary>
+            public Point3d ClosestPoint(Point3d testPoint)
+            {
+                brep.ClosestPoint(testPoint, out Point3d closest, out _, out _, out _, 0, out _);
+                return closest;
+            }
 
             /// <summary>As above, with the face, its surface parameters and normal; false past maximumDistance (when above 0).</summary>
             public bool ClosestPoint(Point3d testPoint, out Point3d closestPoint, out ComponentIndex ci, out double s, out double t, double maximumDistance, out Vector3d normal)

@@ -189,19 +189,13 @@ namespace Rhino.Geometry
             /// <summary>A cubic blend from the point at tA to the point at tB, leaving and arriving along the curves' tangents (turned when reversed).</summary>
             public static Curve CreateBlendCurve(Curve curveA, double tA, bool reverseA, BlendContinuity continuityA, Curve curveB, double tB, bool reverseB, BlendContinuity continuityB)
             {
-                Point3d p0 = curveA.PointAt(tA), p3 = curveB.PointAt(tB);
-                double d = p0.DistanceTo(p3) / 3;
-                var cps = new[] { p0, p0 + curveA.TangentAt(tA) * (reverseA ? -d : d), p3 - curveB.TangentAt(tB) * (reverseB ? -d : d), p3 };
-                return NurbsCurve.Create(false, 3, cps);
+                return CubicBlend(curveA.PointAt(tA), curveA.TangentAt(tA) * (reverseA ? -1 : 1), curveB.PointAt(tB), curveB.TangentAt(tB) * (reverseB ? -1 : 1));
             }
 
             /// <summary>A blend from the end of one curve to the start of the other: a cubic leaving and arriving along their tangents.</summary>
             public static Curve CreateBlendCurve(Curve curveA, Curve curveB, BlendContinuity continuity, double bulgeA, double bulgeB)
             {
-                Point3d p0 = curveA.PointAtEnd, p3 = curveB.PointAtStart;
-                double d = p0.DistanceTo(p3) / 3;
-                var cps = new[] { p0, p0 + curveA.TangentAtEnd * d * bulgeA, p3 - curveB.TangentAtStart * d * bulgeB, p3 };
-                return NurbsCurve.Create(false, 3, cps);
+                return CubicBlend(curveA.PointAtEnd, curveA.TangentAtEnd * bulgeA, curveB.PointAtStart, curveB.TangentAtStart * bulgeB);
             }
 
             /// <summary>
@@ -391,6 +385,13 @@ namespace Rhino.Geometry
                 s.KnotsU.CreateUniformKnots(1.0 / (uCount - du)); s.KnotsV.CreateUniformKnots(1.0 / (vCount - dv));
                 return s;
             }
+        }
+
+        /// <summary>The cubic from p0 to p3 whose inner control points lie a third of the span along leave and back along arrive.</summary>
+        private static Curve CubicBlend(Point3d p0, Vector3d leave, Point3d p3, Vector3d arrive)
+        {
+            double d = p0.DistanceTo(p3) / 3;
+            return NurbsCurve.Create(false, 3, new[] { p0, p0 + leave * d, p3 - arrive * d, p3 });
         }
 
         extension(GeometryBase)

@@ -25,16 +25,19 @@ namespace Rhino.Geometry
     public static class IntersectStandIn
     {
         /// <summary>A point event of Rhino3dm's own type, its fields set as Rhino sets them.</summary>
-        internal static IntersectionEvent Event(Point3d a, Point3d b, double ta, double tb)
+        internal static IntersectionEvent Event(Point3d a, Point3d b, double ta, double tb) => Event(1, a, a, b, b, ta, ta, tb, tb);
+
+        /// <summary>An event of the type (1 point, 2 overlap) from its start and end on either curve.</summary>
+        private static IntersectionEvent Event(int type, Point3d a0, Point3d a1, Point3d b0, Point3d b1, double ta0, double ta1, double tb0, double tb1)
         {
             var e = new IntersectionEvent();
             var t = typeof(IntersectionEvent);
             const System.Reflection.BindingFlags F = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
-            t.GetField("m_type", F).SetValue(e, 1);
-            t.GetField("m_A0", F).SetValue(e, a); t.GetField("m_A1", F).SetValue(e, a);
-            t.GetField("m_B0", F).SetValue(e, b); t.GetField("m_B1", F).SetValue(e, b);
-            t.GetField("m_a0", F).SetValue(e, ta); t.GetField("m_a1", F).SetValue(e, ta);
-            t.GetField("m_b0", F).SetValue(e, tb); t.GetField("m_b1", F).SetValue(e, tb);
+            t.GetField("m_type", F).SetValue(e, type);
+            t.GetField("m_A0", F).SetValue(e, a0); t.GetField("m_A1", F).SetValue(e, a1);
+            t.GetField("m_B0", F).SetValue(e, b0); t.GetField("m_B1", F).SetValue(e, b1);
+            t.GetField("m_a0", F).SetValue(e, ta0); t.GetField("m_a1", F).SetValue(e, ta1);
+            t.GetField("m_b0", F).SetValue(e, tb0); t.GetField("m_b1", F).SetValue(e, tb1);
             return e;
         }
 
@@ -110,13 +113,7 @@ namespace Rhino.Geometry
                     {
                         events.RemoveAll(e => e.ParameterA >= t0 - 1e-9 && e.ParameterA <= t1 + 1e-9);
                         curveB.ClosestPoint(curveA.PointAt(t0), out double v0); curveB.ClosestPoint(curveA.PointAt(t1), out double v1);
-                        var o = Event(curveA.PointAt(t0), curveB.PointAt(v0), t0, v0);
-                        var t = typeof(IntersectionEvent);
-                        const System.Reflection.BindingFlags F = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
-                        t.GetField("m_type", F).SetValue(o, 2);
-                        t.GetField("m_A1", F).SetValue(o, curveA.PointAt(t1)); t.GetField("m_B1", F).SetValue(o, curveB.PointAt(v1));
-                        t.GetField("m_a1", F).SetValue(o, t1); t.GetField("m_b1", F).SetValue(o, v1);
-                        events.Add(o);
+                        events.Add(Event(2, curveA.PointAt(t0), curveA.PointAt(t1), curveB.PointAt(v0), curveB.PointAt(v1), t0, t1, v0, v1));
                     }
                     i = j;
                 }

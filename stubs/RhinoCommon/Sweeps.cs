@@ -149,13 +149,15 @@ namespace Rhino.Geometry
                     }
                 var ubar = Enumerable.Range(0, nv).Select(j => sn.Average(r => r[j])).ToList();
                 var vbar = Enumerable.Range(0, nu).Select(i => tn.Average(r => r[i])).ToList();
-                Func<List<double>, double[], (List<double>, List<double>)> ends = (xs, ys) =>
-                    (new[] { 0.0 }.Concat(xs).Concat(new[] { 1.0 }).ToList(), new[] { 0.0 }.Concat(ys).Concat(new[] { 1.0 }).ToList());
+                // Each curve's map from the shared parameter to its own, through its crossings, with the ends held.
+                Func<IEnumerable<double>, List<double>> ends = xs => new[] { 0.0 }.Concat(xs).Concat(new[] { 1.0 }).ToList();
+                List<double> uKnots = ends(ubar), vKnots = ends(vbar);
+                var uMaps = sn.Select(ends).ToList(); var vMaps = tn.Select(ends).ToList();
+                var idx = Enumerable.Range(0, nu).Select(i => (double)i).ToList(); var jdx = Enumerable.Range(0, nv).Select(j => (double)j).ToList();
                 Func<double, double, Point3d> at = (u, v) =>
                 {
-                    var lu = us.Select((c, i) => { var (xs, ys) = ends(ubar, sn[i]); return new Vector3d(c.PointAt(c.Domain.ParameterAt(Piecewise(u, xs, ys)))); }).ToList();
-                    var lv = vs.Select((c, j) => { var (xs, ys) = ends(vbar, tn[j]); return new Vector3d(c.PointAt(c.Domain.ParameterAt(Piecewise(v, xs, ys)))); }).ToList();
-                    var idx = Enumerable.Range(0, nu).Select(i => (double)i).ToList(); var jdx = Enumerable.Range(0, nv).Select(j => (double)j).ToList();
+                    var lu = us.Select((c, i) => new Vector3d(c.PointAt(c.Domain.ParameterAt(Piecewise(u, uKnots, uMaps[i]))))).ToList();
+                    var lv = vs.Select((c, j) => new Vector3d(c.PointAt(c.Domain.ParameterAt(Piecewise(v, vKnots, vMaps[j]))))).ToList();
                     double fi = Piecewise(v, vbar, idx), fj = Piecewise(u, ubar, jdx);
                     int i0 = Math.Min((int)fi, nu - 2), j0 = Math.Min((int)fj, nv - 2); double a = fi - i0, b = fj - j0;
                     Func<List<Vector3d>, int, double, Vector3d> mix = (l, k, w) => l[k] * (1 - w) + l[k + 1] * w;
