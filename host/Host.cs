@@ -61,6 +61,7 @@ namespace FlexibilityHost
         {
             var component = (GH_Component)Find(key).CreateInstance();
             var doc = new GH_Document();
+            Grasshopper.Instances.ActiveCanvas.Document = doc;
             doc.AddObject(component, false);
             foreach (var a in assignments)
             {

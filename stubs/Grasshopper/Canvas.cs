@@ -200,5 +200,14 @@ namespace Grasshopper.Kernel.Special
         public override Guid ComponentGuid => new Guid("1f5e4b6a-2c51-4f6b-9d3e-6a1c1e0c7a44");
         public string UserText { get; set; } = "";
         public void SetUserText(string text) { UserText = text; SetPersistentData(text); }
+        public GH_PanelProperties Properties { get; } = new GH_PanelProperties();
+    }
+
+    /// <summary>How a panel shows its text.</summary>
+    public class GH_PanelProperties
+    {
+        public Color Colour { get; set; } = Color.FromArgb(255, 255, 250, 90);
+        public Font Font { get; set; }
+        public bool Multiline { get; set; } = true;
     }
 }

@@ -176,6 +176,8 @@ namespace Grasshopper.Kernel
         private static IEnumerable<object> One(object v) => new[] { v };
         private static IEnumerable<object> Many<T>(IEnumerable<T> v) => v?.Cast<object>();
 
+        /// <summary>A number input for an angle in radians.</summary>
+        public int AddAngleParameter(string name, string nickname, string description, GH_ParamAccess access) => AddNumberParameter(name, nickname, description, access);
         public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access) => Add(new Param_Number(), name, nickname, description, access, null);
         public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access, double @default) => Add(new Param_Number(), name, nickname, description, access, One(@default));
         public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access, IEnumerable<double> @default) => Add(new Param_Number(), name, nickname, description, access, Many(@default));

@@ -68,7 +68,7 @@ namespace Grasshopper.Kernel
             try
             {
                 if (expireAllObjects) foreach (var o in Objects.OfType<IGH_ActiveObject>()) o.ClearData();
-                foreach (var o in Objects.OfType<IGH_ActiveObject>()) Solve(o);
+                foreach (var o in Objects.OfType<IGH_ActiveObject>().ToList()) Solve(o);
                 SolutionCount++;
             }
             finally { _solving = false; }
@@ -178,6 +178,8 @@ namespace Grasshopper.Kernel
             }
             return true;
         }
+        /// <summary>The loaded library whose assembly defines the object.</summary>
+        public GH_AssemblyInfo FindAssemblyByObject(IGH_DocumentObject obj) => Libraries.FirstOrDefault(l => l.GetType().Assembly == obj?.GetType().Assembly);
         public IGH_ObjectProxy FindObjectProxy(Guid id) => ObjectProxies.FirstOrDefault(p => p.Guid == id);
         public IGH_DocumentObject EmitObject(Guid id) => FindObjectProxy(id)?.CreateInstance();
         public IGH_ObjectProxy FindObjectByName(string name, bool ignoreCase, bool searchObsolete) =>

@@ -37,6 +37,8 @@ namespace Grasshopper.Kernel
         public virtual string AuthorContact => "";
         public virtual string Version => AssemblyVersion;
         public virtual string AssemblyVersion => GetType().Assembly.GetName().Version.ToString();
+        /// <summary>Whether the library is one of Grasshopper's own.</summary>
+        public bool IsCoreLibrary => GetType().Assembly == typeof(GH_AssemblyInfo).Assembly;
     }
 
     /// <summary>Runs when the plug-in loads, before its components are listed.</summary>

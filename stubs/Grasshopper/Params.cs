@@ -185,6 +185,9 @@ namespace Grasshopper.Kernel.Parameters
     public class Param_Brep : GH_StandInParam<GH_Brep> { public Param_Brep() : base("Brep", "Brep", "802e883c-2749-4e16-8d94-85b89ad4f81f") { } }
     public class Param_Mesh : GH_StandInParam<GH_Mesh> { public Param_Mesh() : base("Mesh", "Mesh", "6eee6a55-1118-43e3-b07a-076bf023ecad") { } }
     public class Param_SubD : GH_StandInParam<GH_SubD> { public Param_SubD() : base("SubD", "SubD", "70293db5-8ec3-4e10-b2a3-5f72522d71aa") { } }
+    public class Param_Extrusion : GH_StandInParam<GH_Extrusion> { public Param_Extrusion() : base("Extrusion", "Ext", "8a7c0c1f-2b6e-4d9a-9c3e-5f1d2a4b6c80") { } }
+    public class Param_Hatch : GH_StandInParam<GH_Hatch> { public Param_Hatch() : base("Hatch", "Hatch", "3b9d5e7f-4c2a-4e1b-8d6f-0a2c4e6b8d91") { } }
+    public class Param_TextEntity : GH_StandInParam<GH_GeometryGoo> { public Param_TextEntity() : base("Text Entity", "Text", "6e1f3a5c-7b9d-4f2e-a4c6-1d3f5b7e9a02") { } }
     public class Param_MeshFace : GH_StandInParam<GH_MeshFace> { public Param_MeshFace() : base("Mesh Face", "Face", "5c1b7e3a-9d2f-4b6e-8a0c-3e5f7a9b1d24") { } }
     public class Param_Guid : GH_StandInParam<GH_Guid> { public Param_Guid() : base("Guid", "ID", "9d4e1c2a-6f8b-4a3e-b5d7-2c1f0e9a8b64") { } }
     public class Param_Interval2D : GH_StandInParam<GH_Interval2D> { public Param_Interval2D() : base("Domain\u00b2", "Dom\u00b2", "7b2f4d6e-1a3c-4e5f-8b9d-0c2e4f6a8b13") { } }

@@ -26,6 +26,9 @@ namespace Grasshopper.Kernel.Types
         /// <summary>The id of the Rhino object the value was referenced from, or empty.</summary>
         Guid ReferenceID { get; set; }
         bool IsReferencedGeometry { get; }
+        IGH_GeometricGoo DuplicateGeometry();
+        /// <summary>The value morphed, or null for a kind the morph can't move.</summary>
+        IGH_GeometricGoo Morph(SpaceMorph xmorph);
     }
 
     public abstract class GH_Goo<T> : IGH_Goo
@@ -54,6 +57,18 @@ namespace Grasshopper.Kernel.Types
         protected GH_GeometricGoo(T value) : base(value) { }
         public Guid ReferenceID { get; set; }
         public bool IsReferencedGeometry => ReferenceID != Guid.Empty;
+        public virtual IGH_GeometricGoo DuplicateGeometry()
+        {
+            var copy = (GH_GeometricGoo<T>)MemberwiseClone();
+            if (m_value is GeometryBase g) copy.m_value = (T)(object)g.Duplicate();
+            return copy;
+        }
+        public virtual IGH_GeometricGoo Morph(SpaceMorph xmorph)
+        {
+            var g = GH_Convert.ToGeometry(m_value);
+            if (g == null || !xmorph.Morph(g)) return null;
+            return g == (object)m_value ? this : GH_Convert.ToGeometricGoo(g is Point p ? (object)p.Location : g);
+        }
         public virtual BoundingBox Boundingbox => (m_value as GeometryBase ?? GH_Convert.ToGeometry(m_value))?.GetBoundingBox(true) ?? BoundingBox.Empty;
         public BoundingBox ClippingBox => Boundingbox;
 
@@ -135,6 +150,7 @@ namespace Grasshopper.Kernel.Types
     }
     public class GH_MeshFace : GH_Goo<MeshFace> { public GH_MeshFace() { } public GH_MeshFace(MeshFace v) : base(v) { } public override string ToString() => m_value.IsQuad ? $"Q({m_value.A},{m_value.B},{m_value.C},{m_value.D})" : $"T({m_value.A},{m_value.B},{m_value.C})"; }
     public class GH_Extrusion : GH_GeometricGoo<Extrusion> { public GH_Extrusion() { } public GH_Extrusion(Extrusion v) : base(v) { } }
+    public class GH_Hatch : GH_GeometricGoo<Hatch> { public GH_Hatch() { } public GH_Hatch(Hatch v) : base(v) { } }
     public class GH_Mesh : GH_GeometricGoo<Mesh> { public GH_Mesh() { } public GH_Mesh(Mesh v) : base(v) { } }
     public class GH_SubD : GH_GeometricGoo<SubD> { public GH_SubD() { } public GH_SubD(SubD v) : base(v) { } }
     public class GH_PointCloud : GH_GeometricGoo<PointCloud> { public GH_PointCloud() { } public GH_PointCloud(PointCloud v) : base(v) { } }
@@ -151,7 +167,13 @@ namespace Grasshopper.Kernel.Types
         public Guid ReferenceID { get; set; }
         public bool IsReferencedGeometry => false;
         public BoundingBox Boundingbox => Objects.Aggregate(BoundingBox.Empty, (b, o) => BoundingBox.Union(b, o.Boundingbox));
-        public IGH_Goo Duplicate() { var g = new GH_GeometryGroup(); g.Objects.AddRange(Objects.Select(o => (IGH_GeometricGoo)o.Duplicate())); return g; }
+        public IGH_Goo Duplicate() => DuplicateGeometry();
+        public IGH_GeometricGoo DuplicateGeometry() { var g = new GH_GeometryGroup(); g.Objects.AddRange(Objects.Select(o => o.DuplicateGeometry())); return g; }
+        public IGH_GeometricGoo Morph(SpaceMorph xmorph)
+        {
+            for (int i = 0; i < Objects.Count; i++) if ((Objects[i] = Objects[i].Morph(xmorph)) == null) return null;
+            return this;
+        }
         public bool CastFrom(object source) => false;
         public bool CastTo<Q>(out Q target) { target = default; return false; }
         public object ScriptVariable() => this;
@@ -404,6 +426,7 @@ namespace Grasshopper.Kernel
                 case Brep br: return new GH_Brep(br);
                 case Mesh m: return new GH_Mesh(m);
                 case SubD sd: return new GH_SubD(sd);
+                case Hatch h: return new GH_Hatch(h);
                 case PointCloud pc: return new GH_PointCloud(pc);
                 case Point pt: return new GH_Point(pt.Location);
                 case GeometryBase gb: return new GH_GeometryGoo(gb);

@@ -85,6 +85,52 @@ namespace Rhino.Display
             pixelsPerUnit = depth > 0 ? 600 / (2 * depth * System.Math.Tan(System.Math.PI / 9)) : 0;
             return depth > 0;
         }
+
+        public bool IsParallelProjection { get; private set; }
+        public double Camera35mmLensLength { get; set; } = 50;
+        public System.Drawing.Size Size { get; } = new System.Drawing.Size(800, 600);
+        public bool ChangeToParallelProjection(bool symmetricFrustum) { IsParallelProjection = true; return true; }
+        public bool ChangeToPerspectiveProjection(bool symmetricFrustum, double lensLength) { IsParallelProjection = false; Camera35mmLensLength = lensLength; return true; }
+
+        /// <summary>Pixels per unit on the target's plane: a 24 mm high frame behind the lens fills the view's height.</summary>
+        private double TargetScale => Size.Height / (CameraDirection.Length * 24 / Camera35mmLensLength);
+
+        /// <summary>Aims the camera at the box's centre from as far back as fits its sphere in the view's height.</summary>
+        public bool ZoomBoundingBox(BoundingBox box)
+        {
+            if (!box.IsValid) return false;
+            var dir = CameraDirection; dir.Unitize();
+            double radius = System.Math.Max(box.Diagonal.Length / 2, 1e-6);
+            CameraTarget = box.Center;
+            CameraLocation = box.Center - dir * (radius * 2 * Camera35mmLensLength / 24);
+            return true;
+        }
+
+        /// <summary>The point's pixel position, the target at the centre and y down.</summary>
+        public Point2d WorldToClient(Point3d worldPoint)
+        {
+            var dir = CameraDirection; dir.Unitize();
+            var right = Vector3d.CrossProduct(dir, CameraUp); right.Unitize();
+            var up = Vector3d.CrossProduct(right, dir);
+            var v = worldPoint - CameraTarget;
+            double scale = TargetScale;
+            if (!IsParallelProjection) scale *= CameraDirection.Length / System.Math.Max((worldPoint - CameraLocation) * dir, 1e-9);
+            return new Point2d(Size.Width / 2.0 + v * right * scale, Size.Height / 2.0 - v * up * scale);
+        }
+
+        /// <summary>Scales the view by the factor about the world point under the screen point, which stays in place.</summary>
+        public bool Magnify(double magnificationFactor, bool mode, System.Drawing.Point fixedScreenPoint)
+        {
+            if (magnificationFactor <= 0) return false;
+            var dir = CameraDirection; dir.Unitize();
+            var right = Vector3d.CrossProduct(dir, CameraUp); right.Unitize();
+            var up = Vector3d.CrossProduct(right, dir);
+            double scale = TargetScale;
+            var fixedPoint = CameraTarget + right * ((fixedScreenPoint.X - Size.Width / 2.0) / scale) - up * ((fixedScreenPoint.Y - Size.Height / 2.0) / scale);
+            CameraLocation = fixedPoint + (CameraLocation - fixedPoint) / magnificationFactor;
+            CameraTarget = fixedPoint + (CameraTarget - fixedPoint) / magnificationFactor;
+            return true;
+        }
     }
 
     /// <summary>A view of the document: its name and its one viewport.</summary>

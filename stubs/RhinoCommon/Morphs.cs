@@ -71,4 +71,28 @@ namespace Rhino.Geometry.Morphs
             return f1.PointAt(x, y);
         }
     }
+
+    /// <summary>
+    /// Swirls space about the plane's normal through its origin: a point within radius0 of the
+    /// axis turns by the whole angle, one past radius1 stays, and the turn falls off linearly
+    /// between the two.
+    /// </summary>
+    public class MaelstromSpaceMorph : SpaceMorph
+    {
+        private readonly Plane _plane;
+        private readonly double _radius0, _radius1, _angle;
+        public MaelstromSpaceMorph(Plane plane, double radius0, double radius1, double angle)
+        {
+            _plane = plane; _radius0 = radius0; _radius1 = radius1; _angle = angle;
+        }
+
+        public override Point3d MorphPoint(Point3d point)
+        {
+            _plane.ClosestParameter(point, out double u, out double v);
+            double r = Math.Sqrt(u * u + v * v);
+            double t = _radius1 == _radius0 ? (r <= _radius0 ? 0 : 1) : Math.Max(0, Math.Min(1, (r - _radius0) / (_radius1 - _radius0)));
+            point.Transform(Transform.Rotation(_angle * (1 - t), _plane.ZAxis, _plane.Origin));
+            return point;
+        }
+    }
 }

@@ -57,6 +57,7 @@ namespace Rhino.DocObjects
         public GeometryBase Geometry => Source.Geometry;
         public ObjectAttributes Attributes => Source.Attributes;
         public bool IsLocked => Attributes.Mode == ObjectMode.Locked;
+        public string Name => Attributes.Name;
         /// <summary>The object as the kind its geometry makes it.</summary>
         internal static RhinoObject Of(File3dmObject o) => o.Geometry is Hatch ? new HatchObject(o) : new RhinoObject(o);
     }
@@ -117,13 +118,7 @@ namespace Rhino.DocObjects.Tables
         public RhinoObject FindId(Guid id) => Find(id);
 
         /// <summary>Hidden objects keep their place in the document with their mode set to hidden.</summary>
-        public bool Hide(Guid objectId, bool ignoreLayerMode)
-        {
-            var o = Table.FindId(objectId);
-            if (o == null) return false;
-            o.Attributes.Mode = ObjectMode.Hidden;
-            return true;
-        }
+        public bool Hide(Guid objectId, bool ignoreLayerMode) => SetMode(objectId, ObjectMode.Hidden);
 
         public RhinoObject Find(Guid objectId)
         {
@@ -165,11 +160,15 @@ namespace Rhino.DocObjects.Tables
             return true;
         }
 
-        public bool Unlock(Guid objectId, bool ignoreLayerMode)
+        /// <summary>Unlock acts on locked objects only, Show on hidden ones only.</summary>
+        public bool Unlock(Guid objectId, bool ignoreLayerMode) => SetMode(objectId, ObjectMode.Normal, ObjectMode.Locked);
+        public bool Show(Guid objectId, bool ignoreLayerMode) => SetMode(objectId, ObjectMode.Normal, ObjectMode.Hidden);
+        public bool Lock(Guid objectId, bool ignoreLayerMode) => SetMode(objectId, ObjectMode.Locked);
+        private bool SetMode(Guid objectId, ObjectMode mode, ObjectMode? from = null)
         {
             var o = Table.FindId(objectId);
-            if (o == null) return false;
-            o.Attributes.Mode = ObjectMode.Normal;
+            if (o == null || (from != null && o.Attributes.Mode != from)) return false;
+            o.Attributes.Mode = mode;
             return true;
         }
 

@@ -242,5 +242,15 @@ namespace Flexibility.Tests
             }
             finally { doc.Path = path; }
         }
+
+        [Fact]
+        public void Plugin_list_fills_panels_with_the_components_and_plugins_used()
+        {
+            string Panel(GH_Component c, string name) => c.OnPingDocument().Objects.OfType<Grasshopper.Kernel.Special.GH_Panel>().Single(p => p.NickName == name).UserText;
+            var c = Run.Component("PluginList", "Run=true", "Expect=false");
+            Assert.Contains("Flexibility.Action.PluginList - 1", Panel(c, "All Components Used"));
+            Assert.StartsWith("Flexibility ", Panel(c, "PlugIns Used"));
+            Assert.Equal("", Panel(Run.Component("PluginList", "Run=true"), "PlugIns Used"));
+        }
     }
 }

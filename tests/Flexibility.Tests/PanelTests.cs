@@ -186,5 +186,14 @@ namespace Flexibility.Tests
                 Assert.Equal(new Point3d(1, 1, 2), result.PointAtStart);
             }
         }
+
+        [Fact]
+        public void Maelstrom_turns_points_by_the_whole_angle_inside_the_first_radius_and_less_out_to_the_second()
+        {
+            var points = Run.Component("Maelstrom", "G={1,0,0}|{3,0,0}|{5,0,0}", "R1=2", "R2=4", "Ang=" + System.Math.PI / 2).Values(0).Cast<Rhino.Geometry.Point3d>().ToList();
+            Assert.Equal(0, points[0].DistanceTo(new Rhino.Geometry.Point3d(0, 1, 0)), 6);
+            Assert.Equal(0, points[1].DistanceTo(new Rhino.Geometry.Point3d(3 * System.Math.Sqrt(0.5), 3 * System.Math.Sqrt(0.5), 0)), 6);
+            Assert.Equal(new Rhino.Geometry.Point3d(5, 0, 0), points[2]);
+        }
     }
 }

@@ -65,5 +65,36 @@ namespace Flexibility.Tests
             Assert.Equal(40, ((Rhino.Geometry.Curve)c.Values(0).Single()).GetLength(), 6);
             Assert.Equal(4 * System.Math.PI, ((Rhino.Geometry.Curve)c.Values(1).Single()).GetLength(), 3);
         }
+
+        [Fact]
+        public void Modify_input_hides_and_colours_the_referenced_objects_then_restores_them()
+        {
+            var doc = Rhino.RhinoDoc.ActiveDoc;
+            var id = doc.Objects.AddPoint(new Rhino.Geometry.Point3d(1, 2, 3));
+            var c = Run.Component("Modify Input Persistent", "Hide?=true", "SetColor=true", "Color=255,0,0");
+            var source = new Grasshopper.Kernel.Parameters.Param_Point();
+            source.SetPersistentData(new Grasshopper.Kernel.Types.GH_Point(new Rhino.Geometry.Point3d(1, 2, 3)) { ReferenceID = id });
+            c.OnPingDocument().AddObject(source, false, 0);
+            foreach (int input in new[] { 1, 3, 6 }) c.Params.Input[input].AddSource(source);
+            c.ExpireSolution(true);
+            Assert.Equal(Rhino.DocObjects.ObjectMode.Hidden, doc.Objects.Find(id).Attributes.Mode);
+            Assert.Equal(System.Drawing.Color.FromArgb(255, 0, 0).ToArgb(), doc.Objects.Find(id).Attributes.ObjectColor.ToArgb());
+            Assert.Equal("Hide / Unlock / Color", c.Message);
+            foreach (int input in new[] { 0, 5 }) c.Params.Input[input].RemoveAllSources();
+            c.ExpireSolution(true);
+            Assert.Equal(Rhino.DocObjects.ObjectMode.Normal, doc.Objects.Find(id).Attributes.Mode);
+            Assert.NotEqual(System.Drawing.Color.FromArgb(255, 0, 0).ToArgb(), doc.Objects.Find(id).Attributes.ObjectColor.ToArgb());
+        }
+
+        [Fact]
+        public void Zoom_select_fits_the_named_view_to_the_geometry_then_magnifies_about_its_centre()
+        {
+            Run.Component("ZoomSelect", "Geo=box({10,0,0},{12,2,2})", "Reset=true", "Zoom=2", "ViewNames=Top", "Lens=24");
+            var viewport = Rhino.RhinoDoc.ActiveDoc.Views.Find("Top", true).ActiveViewport;
+            Assert.Equal(new Rhino.Geometry.Point3d(11, 1, 1), viewport.CameraTarget);
+            Assert.Equal(System.Math.Sqrt(3), viewport.CameraDirection.Length, 6);
+            Assert.False(viewport.IsParallelProjection);
+            Assert.Equal("Top", viewport.Name);
+        }
     }
 }
