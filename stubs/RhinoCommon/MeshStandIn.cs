@@ -244,6 +244,77 @@ namespace Rhino.Geometry
                 return result;
             }
 
+            /// <summary>
+            /// The faces a network of lines bounds: line ends within the tolerance are one vertex; round
+            /// each vertex the lines are ordered in the plane of its neighbours, each face is walked
+            /// turning the same way at every vertex, and faces of up to maxFaceValence sides are kept
+            /// (triangles and quads as they are, larger ones filled), the outer boundary walked the other way left out.
+            /// </summary>
+            public static Mesh CreateFromLines(Curve[] lines, int maxFaceValence, double tolerance)
+            {
+                var nodes = new List<Point3d>();
+                int Node(Point3d p)
+                {
+                    int i = nodes.FindIndex(q => q.DistanceTo(p) <= tolerance);
+                    if (i < 0) { nodes.Add(p); i = nodes.Count - 1; }
+                    return i;
+                }
+                var links = new List<HashSet<int>>();
+                foreach (var c in lines.Where(c => c != null))
+                {
+                    int a = Node(c.PointAtStart), b = Node(c.PointAtEnd);
+                    while (links.Count < nodes.Count) links.Add(new HashSet<int>());
+                    if (a != b) { links[a].Add(b); links[b].Add(a); }
+                }
+                if (nodes.Count < 3) return null;
+                var centre = new Point3d(nodes.Aggregate(Vector3d.Zero, (acc, q) => acc + (Vector3d)q) / nodes.Count);
+                var spread = nodes.Select(q => q - centre).OrderByDescending(d => d.Length).First();
+                var across = nodes.Select(q => Vector3d.CrossProduct(spread, q - centre)).OrderByDescending(d => d.Length).First();
+                var all = new Plane(centre, across.IsTiny() ? Vector3d.ZAxis : across);
+                var normals = nodes.Select((p, i) =>
+                {
+                    var n = Vector3d.Zero; var around = links[i].Select(j => nodes[j] - p).ToList();
+                    for (int k = 0; k < around.Count; k++) for (int m = k + 1; m < around.Count; m++) { var x = Vector3d.CrossProduct(around[k], around[m]); n += x * all.ZAxis < 0 ? -x : x; }
+                    return n.IsTiny() ? all.ZAxis : n / n.Length;
+                }).ToArray();
+                var order = nodes.Select((p, i) =>
+                {
+                    var frame = new Plane(p, normals[i]);
+                    return links[i].OrderBy(j => { frame.ClosestParameter(nodes[j], out double u, out double v); return Math.Atan2(v, u); }).ToList();
+                }).ToArray();
+                var used = new HashSet<(int, int)>();
+                var result = new Mesh();
+                foreach (var p in nodes) result.Vertices.Add(p);
+                for (int s = 0; s < nodes.Count; s++)
+                    foreach (int t in links[s])
+                    {
+                        if (used.Contains((s, t))) continue;
+                        var face = new List<int> { s };
+                        int u = s, v = t;
+                        while (used.Add((u, v)) && v != s && face.Count <= maxFaceValence)
+                        {
+                            face.Add(v);
+                            var round = order[v]; int w = round[(round.IndexOf(u) + round.Count - 1) % round.Count];
+                            u = v; v = w;
+                        }
+                        if (v != s || face.Count < 3 || face.Count > maxFaceValence || face.Distinct().Count() != face.Count) continue;
+                        var area = Vector3d.Zero; var normal = Vector3d.Zero;
+                        for (int k = 0; k < face.Count; k++) { area += Vector3d.CrossProduct((Vector3d)nodes[face[k]], (Vector3d)nodes[face[(k + 1) % face.Count]]); normal += normals[face[k]]; }
+                        if (area * normal <= 0) continue;
+                        if (face.Count == 3) result.Faces.AddFace(face[0], face[1], face[2]);
+                        else if (face.Count == 4) result.Faces.AddFace(face[0], face[1], face[2], face[3]);
+                        else
+                        {
+                            var fill = Mesh.CreateFromClosedPolyline(new Polyline(face.Concat(new[] { face[0] }).Select(k => nodes[k])));
+                            if (fill == null) continue;
+                            foreach (var f in fill.Faces) result.Faces.AddFace(face[f.A], face[f.B], face[f.C]);
+                        }
+                    }
+                if (result.Faces.Count == 0) return null;
+                result.RebuildNormals();
+                return result;
+            }
+
             /// <summary>One mesh per face: a grid of quads over the face's surface.</summary>
             public static Mesh[] CreateFromBrep(Brep brep, MeshingParameters meshingParameters)
             {
@@ -269,6 +340,108 @@ namespace Rhino.Geometry
                     result.Add(m);
                 }
                 return result.ToArray();
+            }
+        }
+    
+        extension(Mesh mesh)
+        {
+            /// <summary>
+            /// Smooths the mesh the given number of times: each vertex moves by the factor towards the
+            /// mean of the vertices it shares an edge with, along the chosen axes of the world or the
+            /// given plane; naked vertices stay when boundaries are fixed.
+            /// </summary>
+            public bool Smooth(double smoothFactor, int numSteps, bool bXSmooth, bool bYSmooth, bool bZSmooth, bool bFixBoundaries, SmoothingCoordinateSystem coordinateSystem, Plane plane)
+            {
+                var tv = mesh.TopologyVertices; var topo = mesh.TopologyEdges;
+                var frame = coordinateSystem == SmoothingCoordinateSystem.World ? Plane.WorldXY : plane;
+                var neighbours = Enumerable.Range(0, tv.Count).Select(_ => new List<int>()).ToArray();
+                var naked = new bool[tv.Count];
+                for (int e = 0; e < topo.Count; e++)
+                {
+                    var ends = topo.GetTopologyVertices(e);
+                    neighbours[ends.I].Add(ends.J); neighbours[ends.J].Add(ends.I);
+                    if (topo.GetConnectedFaces(e).Length < 2) naked[ends.I] = naked[ends.J] = true;
+                }
+                for (int step = 0; step < Math.Max(1, numSteps); step++)
+                {
+                    var pts = Enumerable.Range(0, tv.Count).Select(t => new Point3d(tv[t])).ToArray();
+                    for (int t = 0; t < pts.Length; t++)
+                    {
+                        if ((bFixBoundaries && naked[t]) || neighbours[t].Count == 0) continue;
+                        var mean = new Point3d(neighbours[t].Aggregate(Vector3d.Zero, (a, n) => a + (Vector3d)pts[n]) / neighbours[t].Count);
+                        var move = smoothFactor * (mean - pts[t]);
+                        var p = pts[t] + (bXSmooth ? (move * frame.XAxis) * frame.XAxis : Vector3d.Zero) + (bYSmooth ? (move * frame.YAxis) * frame.YAxis : Vector3d.Zero) + (bZSmooth ? (move * frame.ZAxis) * frame.ZAxis : Vector3d.Zero);
+                        foreach (int v in tv.MeshVertexIndices(t)) mesh.Vertices.SetVertex(v, p);
+                    }
+                }
+                mesh.Normals.ComputeNormals();
+                return true;
+            }
+
+            /// <summary>
+            /// Triangulates the mesh, then collapses its shortest edge until no more than the desired
+            /// number of triangles is left: the two ends meet at the middle, or at a naked end, which
+            /// stays put; an inner edge between two naked vertices is kept (the simplified form: the
+            /// accuracy and the other options are not used).
+            /// </summary>
+            public bool Reduce(int desiredPolygonCount, bool allowDistortion, int accuracy, bool normalizeSize)
+            {
+                mesh.Faces.ConvertQuadsToTriangles();
+                var tv = mesh.TopologyVertices;
+                var pts = Enumerable.Range(0, tv.Count).Select(t => new Point3d(tv[t])).ToList();
+                var tris = mesh.Faces.Select(f => new[] { tv.TopologyVertexIndex(f.A), tv.TopologyVertexIndex(f.B), tv.TopologyVertexIndex(f.C) }).Where(t => t.Distinct().Count() == 3).ToList();
+                int before = tris.Count;
+                while (tris.Count > Math.Max(desiredPolygonCount, 1))
+                {
+                    var uses = new Dictionary<(int, int), int>();
+                    foreach (var t in tris) for (int k = 0; k < 3; k++) { var e = (Math.Min(t[k], t[(k + 1) % 3]), Math.Max(t[k], t[(k + 1) % 3])); uses[e] = uses.TryGetValue(e, out int u) ? u + 1 : 1; }
+                    var naked = new HashSet<int>(uses.Where(e => e.Value == 1).SelectMany(e => new[] { e.Key.Item1, e.Key.Item2 }));
+                    var candidates = uses.Keys.Where(e => uses[e] == 1 || !(naked.Contains(e.Item1) && naked.Contains(e.Item2)));
+                    if (!candidates.Any()) break;
+                    var (a, b) = candidates.OrderBy(e => pts[e.Item1].DistanceTo(pts[e.Item2])).First();
+                    pts[a] = naked.Contains(a) && !naked.Contains(b) ? pts[a] : naked.Contains(b) && !naked.Contains(a) ? pts[b] : 0.5 * (pts[a] + pts[b]);
+                    foreach (var t in tris) for (int k = 0; k < 3; k++) if (t[k] == b) t[k] = a;
+                    tris.RemoveAll(t => t.Distinct().Count() < 3);
+                }
+                mesh.Faces.Clear(); mesh.Vertices.Clear(); mesh.Normals.Clear();
+                foreach (var p in pts) mesh.Vertices.Add(p);
+                foreach (var t in tris) mesh.Faces.AddFace(t[0], t[1], t[2]);
+                mesh.Compact();
+                mesh.Normals.ComputeNormals();
+                return tris.Count < before;
+            }
+
+            /// <summary>Splits each face into four: at the edge midpoints, and at the centre of a quad.</summary>
+            public void Subdivide()
+            {
+                var faces = Enumerable.Range(0, mesh.Faces.Count).Select(i => mesh.Faces[i]).ToList();
+                var points = Enumerable.Range(0, mesh.Vertices.Count).Select(i => (Point3d)mesh.Vertices[i]).ToList();
+                var mids = new Dictionary<(int, int), int>();
+                int Mid(int a, int b)
+                {
+                    var key = (Math.Min(a, b), Math.Max(a, b));
+                    if (!mids.TryGetValue(key, out int id)) { id = points.Count; points.Add(0.5 * (points[a] + points[b])); mids[key] = id; }
+                    return id;
+                }
+                var rebuilt = new List<MeshFace>();
+                foreach (var f in faces)
+                {
+                    if (f.IsQuad)
+                    {
+                        int c = points.Count; points.Add(0.25 * (points[f.A] + points[f.B] + points[f.C] + points[f.D]));
+                        int ab = Mid(f.A, f.B), bc = Mid(f.B, f.C), cd = Mid(f.C, f.D), da = Mid(f.D, f.A);
+                        rebuilt.AddRange(new[] { new MeshFace(f.A, ab, c, da), new MeshFace(ab, f.B, bc, c), new MeshFace(c, bc, f.C, cd), new MeshFace(da, c, cd, f.D) });
+                    }
+                    else
+                    {
+                        int ab = Mid(f.A, f.B), bc = Mid(f.B, f.C), ca = Mid(f.C, f.A);
+                        rebuilt.AddRange(new[] { new MeshFace(f.A, ab, ca), new MeshFace(ab, f.B, bc), new MeshFace(ca, bc, f.C), new MeshFace(ab, bc, ca) });
+                    }
+                }
+                mesh.Faces.Clear(); mesh.Vertices.Clear(); mesh.Normals.Clear();
+                foreach (var p in points) mesh.Vertices.Add(p);
+                foreach (var f in rebuilt) mesh.Faces.AddFace(f);
+                mesh.Normals.ComputeNormals();
             }
         }
     }

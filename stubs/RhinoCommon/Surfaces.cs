@@ -1,6 +1,7 @@
 // Stand-in for RhinoCommon surface types and members that Rhino3dm lacks (area properties, planar
 // breps, patches, curves pushed up from parameter space), computed by sampling.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace Rhino.Geometry
@@ -157,6 +158,61 @@ namespace Rhino.Geometry
                 var all = new Brep();
                 foreach (var b in brepsToJoin) if (b != null) all.Append(b);
                 return all.Faces.Count == 0 ? null : new[] { all };
+            }
+        }
+    }
+
+    public static class BrepMergeStandIn
+    {
+        extension(Brep brep)
+        {
+            public bool MergeCoplanarFaces(double tolerance) => brep.MergeCoplanarFaces(tolerance, RhinoMath.ToRadians(1));
+
+            /// <summary>
+            /// Planar faces in one plane that share an edge become one trimmed plane, bounded by the
+            /// edges they don't share; true when any did. The new faces are appended unjoined (the simplified form).
+            /// </summary>
+            public bool MergeCoplanarFaces(double tolerance, double angleTolerance)
+            {
+                int n = brep.Faces.Count;
+                var planes = new Plane[n]; var planar = new bool[n];
+                var edges = new List<Curve>[n];
+                for (int i = 0; i < n; i++)
+                {
+                    var face = brep.Faces[i];
+                    planar[i] = face.TryGetPlane(out planes[i], tolerance);
+                    if (planar[i] && face.OrientationIsReversed) planes[i].Flip();
+                    edges[i] = face.DuplicateFace(false).DuplicateEdgeCurves().ToList();
+                }
+                bool Same(Curve a, Curve b) =>
+                    a.PointAt(a.Domain.Mid).DistanceTo(b.PointAt(b.Domain.Mid)) <= tolerance &&
+                    ((a.PointAtStart.DistanceTo(b.PointAtStart) <= tolerance && a.PointAtEnd.DistanceTo(b.PointAtEnd) <= tolerance) ||
+                     (a.PointAtStart.DistanceTo(b.PointAtEnd) <= tolerance && a.PointAtEnd.DistanceTo(b.PointAtStart) <= tolerance));
+                var group = Enumerable.Range(0, n).ToArray();
+                int Root(int i) => group[i] == i ? i : group[i] = Root(group[i]);
+                for (int i = 0; i < n; i++)
+                    for (int j = i + 1; j < n; j++)
+                        if (planar[i] && planar[j] && planes[i].ZAxis.IsParallelTo(planes[j].ZAxis, angleTolerance) == 1 &&
+                            Math.Abs(planes[i].DistanceTo(planes[j].Origin)) <= tolerance && edges[i].Any(a => edges[j].Any(b => Same(a, b))))
+                            group[Root(j)] = Root(i);
+                var removed = new List<int>();
+                foreach (var members in Enumerable.Range(0, n).GroupBy(Root).Where(g => g.Count() > 1))
+                {
+                    var all = members.SelectMany(i => edges[i].Select(c => (i, c))).ToList();
+                    var outline = all.Where(e => !all.Any(o => o.i != e.i && Same(o.c, e.c))).Select(e => e.c);
+                    var loops = Curve.JoinCurves(outline, tolerance);
+                    var merged = Brep.CreatePlanarBreps(loops, tolerance);
+                    if (merged == null) continue;
+                    foreach (var m in merged)
+                    {
+                        if (m.Faces[0].NormalAt(m.Faces[0].Domain(0).Mid, m.Faces[0].Domain(1).Mid) * planes[members.Key].ZAxis < 0) m.Flip();
+                        brep.Append(m);
+                    }
+                    removed.AddRange(members);
+                }
+                foreach (int i in removed.OrderByDescending(i => i)) brep.Faces.RemoveAt(i);
+                brep.Compact();
+                return removed.Count > 0;
             }
         }
     }

@@ -157,5 +157,55 @@ namespace Flexibility.Tests
             Assert.Equal(10, points.Count);
             Assert.All(points, p => Assert.True(new[] { p.X, 4 - p.X, p.Y, 4 - p.Y, p.Z, 2 - p.Z }.Min() < 1e-6));
         }
+
+        [Fact]
+        public void Subdivide_mesh_splits_each_quad_in_four_once_more_than_asked()
+        {
+            var mesh = (Mesh)Run.Component("Subdivide Mesh", "M=box({0,0,0},{2,2,2})", "N=1").Values(0).Single();
+            Assert.Equal(6 * 16, mesh.Faces.Count);
+            Assert.Equal(new BoundingBox(new Point3d(0, 0, 0), new Point3d(2, 2, 2)), mesh.GetBoundingBox(true));
+        }
+
+        [Fact]
+        public void Smooth_mesh_moves_vertices_only_along_the_chosen_axes()
+        {
+            var box = ((Mesh)Run.Component("SmoothMesh", "M=box({0,0,0},{2,2,2})", "fact=0.5", "X=false", "Y=false", "Z=true", "FixEdge=false", "cSys=0", "pln={0,0,0}", "Step=1", "loop=0", "SubDiv=0").Values(0).Single()).GetBoundingBox(true);
+            Assert.Equal(2, box.Max.X - box.Min.X, 9);
+            Assert.True(box.Max.Z - box.Min.Z < 1.9);
+        }
+
+        [Fact]
+        public void Mesh_to_nurbs_merges_the_faces_of_a_flat_mesh_into_one_unless_told_not_to()
+        {
+            var grid = new Mesh();
+            for (int y = 0; y <= 2; y++) for (int x = 0; x <= 2; x++) grid.Vertices.Add(2 * x, 2 * y, 0);
+            for (int y = 0; y < 2; y++) for (int x = 0; x < 2; x++) grid.Faces.AddFace(3 * y + x, 3 * y + x + 1, 3 * y + x + 4, 3 * y + x + 3);
+            Brep Nurbs(bool merge) => (Brep)Run.WithTree("MeshToNurbs", 0, Run.Tree((new Grasshopper.Kernel.Data.GH_Path(0), new object[] { grid.DuplicateMesh() })), "MergeF?=" + merge).Values(0).Single();
+            Assert.Equal(4, Nurbs(false).Faces.Count);
+            var merged = Nurbs(true);
+            Assert.Equal(1, merged.Faces.Count);
+            Assert.Equal(new BoundingBox(0, 0, 0, 4, 4, 0), merged.GetBoundingBox(true));
+        }
+
+        [Fact]
+        public void Mesh_from_lines_finds_the_faces_the_lines_bound_and_its_brep_merges_them()
+        {
+            const string lines = "lines=line({0,0,0},{2,0,0})|line({2,0,0},{4,0,0})|line({0,2,0},{2,2,0})|line({2,2,0},{4,2,0})|line({0,0,0},{0,2,0})|line({2,0,0},{2,2,0})|line({4,0,0},{4,2,0})|line({2,2,0},{3,3,0})|line({3,3,0},{4,2,0})";
+            var c = Run.Component("Mesh_from_polyLine", lines, "mode=0", "MToB?=true", "merge?=3");
+            var mesh = (Mesh)c.Values(0).Single();
+            Assert.Equal(new[] { 3, 4, 4 }, mesh.Faces.Select(f => f.IsQuad ? 4 : 3).OrderBy(n => n));
+            Assert.Equal(3, ((Brep)c.Values(1).Single()).Faces.Count);
+            var merged = (Brep)Run.Component("Mesh_from_polyLine", lines, "mode=0", "MToB?=true", "merge?=1").Values(1).Single();
+            Assert.Equal(1, merged.Faces.Count);
+            Assert.Equal(7, merged.Edges.Count);
+        }
+
+        [Fact]
+        public void Reduce_mesh_collapses_edges_down_to_the_polygon_count_keeping_the_shape()
+        {
+            var mesh = (Mesh)Run.Component("Reduce_Mesh", "M=sphere({0,0,0},5)", "Count=100", "Unw??=false").Values(0).Single();
+            Assert.InRange(mesh.Faces.Count, 90, 100);
+            Assert.All(mesh.Vertices.Select(v => ((Point3d)v).DistanceTo(Point3d.Origin)), d => Assert.InRange(d, 4, 5.001));
+        }
     }
 }
