@@ -368,6 +368,8 @@ namespace Grasshopper.Kernel
                 case Box bx: return bx.ToBrep();
                 case BoundingBox bb: return bb.ToBrep();
                 case Sphere sp: return sp.ToBrep();
+                // A closed planar curve casts to the plane it bounds.
+                case Curve c when c.IsClosed && c.IsPlanar(): return Brep.CreatePlanarBreps(c, 1e-6)?.FirstOrDefault();
                 default: return null;
             }
         }

@@ -144,8 +144,11 @@ namespace Rhino.Geometry
                     int level = depth(outer);
                     if (level % 2 == 1) continue;
                     var holes = loops.Where(h => h != outer && outer.Contains(h.PointAtStart, plane, tolerance) == PointContainment.Inside && depth(h) == level + 1);
-                    var brep = Brep.CreateTrimmedPlane(plane, new[] { outer }.Concat(holes));
-                    if (brep != null) result.Add(brep);
+                    // Rhino3dm's trimmed plane takes its curves as one loop; each hole is its own inner loop.
+                    var brep = Brep.CreateTrimmedPlane(plane, outer);
+                    if (brep == null) continue;
+                    foreach (var h in holes) brep.Loops.AddPlanarFaceLoop(0, BrepLoopType.Inner, new[] { h });
+                    result.Add(brep);
                 }
                 return result.Count == 0 ? null : result.ToArray();
             }
@@ -217,6 +220,100 @@ namespace Rhino.Geometry
         }
     }
 
+    public static class BrepTrimStandIn
+    {
+        /// <summary>A one-face brep on the surface, bounded by loops of curves in its parameter space.</summary>
+        private static Brep Trimmed(Surface surface, IEnumerable<(BrepLoopType type, List<Curve> curves)> loops, double tolerance)
+        {
+            var brep = new Brep();
+            var face = brep.Faces.Add(brep.AddSurface(surface));
+            var vertices = new List<BrepVertex>();
+            BrepVertex Vertex(Point3d p)
+            {
+                var v = vertices.FirstOrDefault(x => x.Location.DistanceTo(p) <= tolerance);
+                if (v == null) vertices.Add(v = brep.Vertices.Add(p, tolerance));
+                return v;
+            }
+            foreach (var (type, curves) in loops)
+            {
+                var loop = brep.Loops.Add(type, face);
+                foreach (var c2 in curves)
+                {
+                    var c3 = surface.Pushup(c2, tolerance);
+                    if (c3 == null || c3.GetLength() <= tolerance) continue;
+                    var edge = brep.Edges.Add(Vertex(c3.PointAtStart), Vertex(c3.PointAtEnd), brep.AddEdgeCurve(c3), tolerance);
+                    brep.Trims.Add(edge, false, loop, brep.AddTrimCurve(c2)).SetTolerances(tolerance, tolerance);
+                }
+            }
+            brep.SetTolerancesBoxesAndFlags(false, true, false, true, true, true, true, true);
+            foreach (var edge in brep.Edges) edge.Tolerance = tolerance;
+            return brep;
+        }
+
+        /// <summary>Each loop of the face, each trim as points along its edge (in the trim's direction) mapped to 2D by the given function.</summary>
+        private static IEnumerable<(BrepLoopType, List<Curve>)> Loops(BrepFace face, Func<Point3d, Point3d> toUV) => face.Loops.Select(l => (l.LoopType, l.Trims.Where(t => t.Edge != null).Select(t =>
+        {
+            var edge = t.Edge.DuplicateCurve();
+            if (t.IsReversed()) edge.Reverse();
+            if (edge.TryGetPolyline(out Polyline corners)) return new PolylineCurve(corners.Select(toUV));
+            var uv = CurveStandIn.Samples(edge).Where((x, k) => k % 4 == 0).Concat(new[] { edge.Domain.T1 }).Distinct().Select(x => toUV(edge.PointAt(x)));
+            return Curve.CreateInterpolatedCurve(uv, 3);
+        }).ToList()));
+
+        extension(Brep)
+        {
+            /// <summary>The face's trims carried onto the surface in parameter space: the face's domain scaled onto the surface's.</summary>
+            public static Brep CopyTrimCurves(BrepFace trimSource, Surface surfaceSource, double tolerance)
+            {
+                if (trimSource == null || surfaceSource == null) return null;
+                Interval su = trimSource.Domain(0), sv = trimSource.Domain(1), tu = surfaceSource.Domain(0), tv = surfaceSource.Domain(1);
+                return Trimmed(surfaceSource, Loops(trimSource, p =>
+                {
+                    trimSource.ClosestPoint(p, out double u, out double v);
+                    return new Point3d(tu.ParameterAt(su.NormalizedParameterAt(u)), tv.ParameterAt(sv.NormalizedParameterAt(v)), 0);
+                }), tolerance);
+            }
+
+            /// <summary>The face's trims pulled from its 3D edges onto the surface by closest point.</summary>
+            public static Brep CreateTrimmedSurface(BrepFace trimSource, Surface surfaceSource, double tolerance)
+            {
+                if (trimSource == null || surfaceSource == null) return null;
+                return Trimmed(surfaceSource, Loops(trimSource, p =>
+                {
+                    surfaceSource.ClosestPoint(p, out double u, out double v);
+                    return new Point3d(u, v, 0);
+                }), tolerance);
+            }
+        }
+    }
+
+    public static class NurbsSurfaceStandIn
+    {
+        extension(Surface surface)
+        {
+            /// <summary>The longest of the iso-curves at the start, middle and end of each direction: the width along u, the height along v.</summary>
+            public bool GetSurfaceSize(out double width, out double height)
+            {
+                Interval du = surface.Domain(0), dv = surface.Domain(1);
+                width = new[] { dv.T0, dv.Mid, dv.T1 }.Max(v => surface.IsoCurve(0, v)?.GetLength() ?? 0);
+                height = new[] { du.T0, du.Mid, du.T1 }.Max(u => surface.IsoCurve(1, u)?.GetLength() ?? 0);
+                return width > 0 && height > 0;
+            }
+        }
+
+        extension(NurbsSurface surface)
+        {
+            /// <summary>A surface of the given degrees whose control points are an even grid of the surface's points (the simplified form of a fit).</summary>
+            public NurbsSurface Rebuild(int uDegree, int vDegree, int uPointCount, int vPointCount)
+            {
+                Interval du = surface.Domain(0), dv = surface.Domain(1);
+                var points = Enumerable.Range(0, uPointCount).SelectMany(i => Enumerable.Range(0, vPointCount).Select(j =>
+                    surface.PointAt(du.ParameterAt(i / (uPointCount - 1.0)), dv.ParameterAt(j / (vPointCount - 1.0)))));
+                return NurbsSurface.CreateFromPoints(points, uPointCount, vPointCount, uDegree, vDegree);
+            }
+        }
+    }
+
     public static class SurfaceStandIn
     {
         extension(Surface surface)
@@ -224,6 +321,9 @@ namespace Rhino.Geometry
             /// <summary>The surface curve whose u and v are the 2D curve's x and y: its samples mapped and interpolated.</summary>
             public Curve Pushup(Curve curve2d, double tolerance)
             {
+                // A polyline goes up segment by segment, so its corners stay corners.
+                if (curve2d.TryGetPolyline(out Polyline corners) && corners.SegmentCount > 1)
+                    return Curve.JoinCurves(corners.GetSegments().Select(l => surface.Pushup(new LineCurve(l), tolerance)), tolerance).FirstOrDefault();
                 var ts = CurveStandIn.Samples(curve2d);
                 var pts = ts.Where((t, k) => k % 4 == 0 || k == ts.Length - 1).Select(t => { var p = curve2d.PointAt(t); return surface.PointAt(p.X, p.Y); });
                 return Curve.CreateInterpolatedCurve(pts, 3);

@@ -195,5 +195,15 @@ namespace Flexibility.Tests
             Assert.Equal(0, points[1].DistanceTo(new Rhino.Geometry.Point3d(3 * System.Math.Sqrt(0.5), 3 * System.Math.Sqrt(0.5), 0)), 6);
             Assert.Equal(new Rhino.Geometry.Point3d(5, 0, 0), points[2]);
         }
+
+        [Fact]
+        public void Inset_panel_trims_the_middle_of_the_surface_and_frames_it()
+        {
+            var c = Run.Component("insetPanel", "Srf=surface({0,0,0},{8,0,0},{8,4,0},{0,4,0})", "P=0.5", "F?=true");
+            Assert.Equal(new BoundingBox(2, 1, 0, 6, 3, 0), ((Brep)c.Values(0).Single()).GetBoundingBox(true));
+            var frame = (Brep)c.Values(1).Single();
+            Assert.True(frame.IsValid);
+            Assert.Equal(new[] { "0,0,0 - 8,4,0", "2,1,0 - 6,3,0" }, frame.Edges.Select(e => e.GetBoundingBox(true).ToString()));
+        }
     }
 }

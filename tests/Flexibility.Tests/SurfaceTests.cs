@@ -225,5 +225,28 @@ namespace Flexibility.Tests
             Assert.True(box.Max.Z > 1 && box.Max.Z <= 3);
             Assert.Equal(0, box.Min.Z, 6);
         }
+
+        [Fact]
+        public void Retrim_pulls_the_trims_onto_the_target_or_copies_them_across_its_domain()
+        {
+            var c = Run.Component("Retrim", "S=circle({2,2,0},1)", "T=surface({0,0,0},{4,0,0},{4,4,1},{0,4,1})");
+            var pulled = (Brep)c.Values(0).Single();
+            var copied = (Brep)c.Values(1).Single();
+            Assert.True(pulled.IsValid && copied.IsValid);
+            var box = pulled.Edges.Single().GetBoundingBox(true);
+            Assert.Equal(1, box.Min.X, 2); Assert.Equal(3, box.Max.X, 2); Assert.InRange(box.Min.Y, 0.8, 1); Assert.InRange(box.Max.Y, 2.8, 3);
+            box = copied.Edges.Single().GetBoundingBox(true);
+            Assert.Equal(0, box.Min.X, 2); Assert.Equal(4, box.Max.X, 2); Assert.Equal(0, box.Min.Y, 2); Assert.Equal(4, box.Max.Y, 2);
+        }
+
+        [Fact]
+        public void Rebuild_surface_gives_the_point_counts_asked_or_square_spans_in_quad_mode()
+        {
+            NurbsSurface Rebuilt(params string[] more) => (NurbsSurface)((Brep)Run.Component("RebuildSurface", new[] { "Srf=surface({0,0,0},{8,0,0},{8,4,0},{0,4,0})", "uDeg=3", "vDeg=3", "uCount=6", "vCount=5", "t=0.01" }.Concat(more).ToArray()).Values(0).Single()).Surfaces[0];
+            var plain = Rebuilt("Quad=false", "met?=true");
+            Assert.Equal((6, 5), (plain.Points.CountU, plain.Points.CountV));
+            var quad = Rebuilt("Quad=true", "met?=false");
+            Assert.Equal((10, 5), (quad.Points.CountU, quad.Points.CountV));
+        }
     }
 }
