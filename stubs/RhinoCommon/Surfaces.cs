@@ -301,6 +301,64 @@ namespace Rhino.Geometry
             }
         }
 
+        extension(Surface)
+        {
+            /// <summary>
+            /// The surface refined to degree 3 with a knot every tenth, then its control points moved
+            /// by delta, each by a raised cosine of its distance from the point at uv (along u and v,
+            /// scaled from the surface's size) over the lengths; scaled so the point at uv moves by delta.
+            /// </summary>
+            public static Surface CreateSoftEditSurface(Surface surface, Point2d uv, Vector3d delta, double uLength, double vLength, double tolerance, bool fixEnds)
+            {
+                var ns = surface?.ToNurbsSurface();
+                if (ns == null || delta.IsTiny() || uLength <= 0 || vLength <= 0) return null;
+                if (ns.Degree(0) < 3) ns.IncreaseDegreeU(3);
+                if (ns.Degree(1) < 3) ns.IncreaseDegreeV(3);
+                for (int k = 1; k < 10; k++)
+                {
+                    double x = ns.Domain(0).ParameterAt(k / 10.0), y = ns.Domain(1).ParameterAt(k / 10.0);
+                    if (!ns.KnotsU.Any(v => Math.Abs(v - x) < 1e-9)) ns.KnotsU.InsertKnot(x, 1);
+                    if (!ns.KnotsV.Any(v => Math.Abs(v - y) < 1e-9)) ns.KnotsV.InsertKnot(y, 1);
+                }
+                ns.GetSurfaceSize(out double width, out double height);
+                Interval du = ns.Domain(0), dv = ns.Domain(1);
+                double Fall(double d, double length) => d >= length ? 0 : 0.5 * (1 + Math.Cos(Math.PI * d / length));
+                int cu = ns.Points.CountU, cv = ns.Points.CountV;
+                var original = new Point3d[cu, cv]; var w = new double[cu, cv];
+                for (int i = 0; i < cu; i++)
+                    for (int j = 0; j < cv; j++)
+                    {
+                        ns.Points.GetPoint(i, j, out original[i, j]);
+                        bool end = i == 0 || j == 0 || i == cu - 1 || j == cv - 1;
+                        ns.ClosestPoint(original[i, j], out double u, out double v);
+                        w[i, j] = fixEnds && end ? 0 : Fall(Math.Abs(du.NormalizedParameterAt(u) - du.NormalizedParameterAt(uv.X)) * width, uLength) * Fall(Math.Abs(dv.NormalizedParameterAt(v) - dv.NormalizedParameterAt(uv.Y)) * height, vLength);
+                    }
+                NurbsSurface Moved(double k)
+                {
+                    var m = (NurbsSurface)ns.Duplicate();
+                    for (int i = 0; i < cu; i++) for (int j = 0; j < cv; j++) m.Points.SetPoint(i, j, original[i, j] + delta * (w[i, j] * k));
+                    return m;
+                }
+                double reached = (Moved(1).PointAt(uv.X, uv.Y) - ns.PointAt(uv.X, uv.Y)) * delta / delta.SquareLength;
+                return reached > 1e-12 ? Moved(1 / reached) : null;
+            }
+        }
+
+        extension(Brep brep)
+        {
+            /// <summary>The edges, and density + 1 iso-curves each way across every untrimmed face (a trimmed face shows its edges only).</summary>
+            public Curve[] GetWireframe(int density)
+            {
+                var curves = brep.DuplicateEdgeCurves().ToList();
+                int n = Math.Max(density, 0) + 1;
+                foreach (var face in brep.Faces.Where(f => f.IsSurface))
+                    for (int dir = 0; dir < 2; dir++)
+                        for (int k = 1; k <= n; k++)
+                            curves.Add(face.IsoCurve(dir, face.Domain(1 - dir).ParameterAt(k / (n + 1.0))));
+                return curves.Where(c => c != null).ToArray();
+            }
+        }
+
         extension(NurbsSurface surface)
         {
             /// <summary>A surface of the given degrees whose control points are an even grid of the surface's points (the simplified form of a fit).</summary>

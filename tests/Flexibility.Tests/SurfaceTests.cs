@@ -248,5 +248,15 @@ namespace Flexibility.Tests
             var quad = Rebuilt("Quad=true", "met?=false");
             Assert.Equal((10, 5), (quad.Points.CountU, quad.Points.CountV));
         }
+
+        [Fact]
+        public void Soft_edit_surface_lifts_the_point_by_the_vector_and_leaves_the_far_corners()
+        {
+            var c = Run.Component("SoftEditSurface", "Srf=surface({0,0,0},{20,0,0},{20,20,0},{0,20,0})", "uvpt={0.5,0.5,0}", "D-Vec={0,0,5}", "uLen=8", "vLen=8");
+            var edited = ((Brep)c.Values(0).Single()).Surfaces[0];
+            Assert.Equal(0, edited.PointAt(0.5, 0.5).DistanceTo(new Point3d(10, 10, 5)), 6);
+            Assert.Equal(0, edited.PointAt(0, 0).DistanceTo(Point3d.Origin), 6);
+            Assert.True(((Brep)c.Values(1).Single()).IsValid);
+        }
     }
 }

@@ -123,7 +123,7 @@ namespace Flexibility.surface
             }
 
             // Both trim calls need a BrepFace, so the deformed surface is wrapped as a Brep here.
-            dynamic methodBrep = Rhino.Geometry.Brep.TryConvertBrep(method); // for trim usage
+            Brep methodBrep = Rhino.Geometry.Brep.TryConvertBrep(method); // for trim usage
 
 
             if (meth)
