@@ -251,7 +251,7 @@ namespace Rhino.Geometry
         }
 
         /// <summary>Each loop of the face, each trim as points along its edge (in the trim's direction) mapped to 2D by the given function.</summary>
-        private static IEnumerable<(BrepLoopType, List<Curve>)> Loops(BrepFace face, Func<Point3d, Point3d> toUV) => face.Loops.Select(l => (l.LoopType, l.Trims.Where(t => t.Edge != null).Select(t =>
+        private static IEnumerable<(BrepLoopType, List<Curve>)> Loops(BrepFace face, Func<Point3d, Point3d> toUV, Func<BrepLoop, bool> keep = null) => face.Loops.Where(l => keep == null || keep(l)).Select(l => (l.LoopType, l.Trims.Where(t => t.Edge != null).Select(t =>
         {
             var edge = t.Edge.DuplicateCurve();
             if (t.IsReversed()) edge.Reverse();
@@ -260,7 +260,7 @@ namespace Rhino.Geometry
             return Curve.CreateInterpolatedCurve(uv, 3);
         }).ToList()));
 
-        extension(Brep)
+        extension(Brep brep)
         {
             /// <summary>The face's trims carried onto the surface in parameter space: the face's domain scaled onto the surface's.</summary>
             public static Brep CopyTrimCurves(BrepFace trimSource, Surface surfaceSource, double tolerance)
@@ -274,6 +274,30 @@ namespace Rhino.Geometry
                 }), tolerance);
             }
 
+            /// <summary>Each face rebuilt without the given inner loops (the faces come back unjoined: the simplified form).</summary>
+            public Brep RemoveHoles(IEnumerable<ComponentIndex> loops, double tolerance)
+            {
+                var gone = new HashSet<int>(loops.Where(c => c.ComponentIndexType == ComponentIndexType.BrepLoop).Select(c => c.Index));
+                var result = new Brep();
+                foreach (var face in brep.Faces)
+                {
+                    var piece = Trimmed(face.UnderlyingSurface(), Loops(face, p =>
+                    {
+                        face.ClosestPoint(p, out double u, out double v);
+                        return new Point3d(u, v, 0);
+                    }, l => l.LoopType != BrepLoopType.Inner || !gone.Contains(l.LoopIndex)), tolerance);
+                    if (face.OrientationIsReversed) piece.Flip();
+                    result.Append(piece);
+                }
+                return result;
+            }
+
+            public Brep RemoveHoles(double tolerance) =>
+                brep.RemoveHoles(brep.Loops.Where(l => l.LoopType == BrepLoopType.Inner).Select(l => new ComponentIndex(ComponentIndexType.BrepLoop, l.LoopIndex)), tolerance);
+        }
+
+        extension(Brep)
+        {
             /// <summary>The face's trims pulled from its 3D edges onto the surface by closest point.</summary>
             public static Brep CreateTrimmedSurface(BrepFace trimSource, Surface surfaceSource, double tolerance)
             {

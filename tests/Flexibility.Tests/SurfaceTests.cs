@@ -258,5 +258,20 @@ namespace Flexibility.Tests
             Assert.Equal(0, edited.PointAt(0, 0).DistanceTo(Point3d.Origin), 6);
             Assert.True(((Brep)c.Values(1).Single()).IsValid);
         }
+
+        [Fact]
+        public void Remove_holes_lists_the_holes_and_fills_all_or_the_chosen_ones()
+        {
+            var outer = new Rectangle3d(Plane.WorldXY, 10, 10).ToNurbsCurve();
+            var holes = new Curve[] { new ArcCurve(new Circle(new Point3d(3, 3, 0), 1)), new ArcCurve(new Circle(new Point3d(7, 7, 0), 1)) };
+            var plate = Brep.CreatePlanarBreps(new[] { outer }.Concat(holes), 0.001).Single();
+            var tree = Run.Tree((new Grasshopper.Kernel.Data.GH_Path(0), new object[] { plate }));
+            var all = Run.WithTree("RemoveHoles", 0, tree);
+            Assert.Equal(2, all.Values(1).Count);
+            Assert.Equal(1, ((Brep)all.Values(0).Single()).Loops.Count);
+            var one = (Brep)Run.WithTree("RemoveHoles", 0, tree, "ixs=1").Values(0).Single();
+            Assert.True(one.IsValid);
+            Assert.Equal(0, one.Loops.Single(l => l.LoopType == BrepLoopType.Inner).To3dCurve().GetBoundingBox(true).Min.DistanceTo(new Point3d(2, 2, 0)), 3);
+        }
     }
 }

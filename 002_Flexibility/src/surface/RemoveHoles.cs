@@ -61,7 +61,7 @@ namespace Flexibility.surface
 
                 for (var i = 0; i < loops.Count; i++)
                 {
-                    if (loops[i].LoopType == BrepLoopType.Hole)
+                    if (loops[i].LoopType == BrepLoopType.Inner)
                         indexBrepTypeHoles.Add(i);
                 }
                 List<ComponentIndex> indexBrepTypeHoles_Holes = new List<ComponentIndex>();
@@ -94,7 +94,7 @@ namespace Flexibility.surface
             List<int> indexBrepTypeHoles = new List<int>();
             for (int i = 0; i < loops.Count; i++)
             {
-                if (loops[i].LoopType == BrepLoopType.Hole)
+                if (loops[i].LoopType == BrepLoopType.Inner)
                 {
                     indexBrepTypeHoles.Add(i);
                 }
