@@ -44,8 +44,7 @@ namespace Grasshopper.Kernel.Components
             if (!DA.GetData(0, ref c) || !DA.GetDataList(1, regions)) return;
             DA.GetData(2, ref plane);
             double tol = DocumentTolerance();
-            var ts = regions.SelectMany(r => Rhino.Geometry.Intersect.Intersection.CurveCurve(c, r, tol, tol).Select(e => e.ParameterA)).OrderBy(t => t).ToList();
-            var pieces = ts.Count == 0 ? new[] { c } : c.Split(ts);
+            var pieces = CurveMore.SplitAtCrossings(c, regions, tol);
             var inside = new List<Curve>(); var outside = new List<Curve>();
             foreach (var piece in pieces)
             {

@@ -13,6 +13,44 @@ namespace Rhino.Geometry
 
     public static class CurveMore
     {
+        /// <summary>
+        /// The curve's pieces between the others' crossings and overlap ends, each with a point just
+        /// inside and one just outside the curve beside its middle, and whether its middle lies on
+        /// one of the curves given as earlier (a shared edge is then kept once).
+        /// </summary>
+        private static IEnumerable<(Curve piece, Point3d inner, Point3d outer, bool onEarlier)> Pieces(Curve curve, IEnumerable<Curve> others, IEnumerable<Curve> earlier, Plane plane, double tolerance)
+        {
+            double eps = Math.Max(10 * tolerance, 1e-6);
+            foreach (var piece in SplitAtCrossings(curve, others, tolerance))
+            {
+                double t = piece.Domain.Mid; var mid = piece.PointAt(t);
+                var side = Vector3d.CrossProduct(plane.ZAxis, piece.TangentAt(t)); side.Unitize();
+                Point3d a = mid + side * eps, b = mid - side * eps;
+                bool aInside = curve.Contains(a, plane, eps / 10) == PointContainment.Inside;
+                yield return (piece, aInside ? a : b, aInside ? b : a, earlier.Any(c => c.Contains(mid, plane, tolerance) == PointContainment.Coincident));
+            }
+        }
+
+        /// <summary>
+        /// The curve split where the others cross it and where their overlaps start and end. Each
+        /// crossing end is set on the middle of the two curves' crossing points, the same point
+        /// whichever curve is split, so pieces of both join exactly.
+        /// </summary>
+        public static Curve[] SplitAtCrossings(Curve curve, IEnumerable<Curve> others, double tolerance)
+        {
+            var events = others.SelectMany(c => Intersection.CurveCurve(curve, c, tolerance, tolerance)).OrderBy(e => e.ParameterA).ToList();
+            if (events.Count == 0) return new[] { curve };
+            var pieces = curve.Split(events.SelectMany(e => e.IsOverlap ? new[] { e.OverlapA.T0, e.OverlapA.T1 } : new[] { e.ParameterA }).OrderBy(t => t));
+            foreach (var piece in pieces)
+                foreach (var e in events.Where(e => !e.IsOverlap))
+                {
+                    var mid = 0.5 * (e.PointA + e.PointB);
+                    if (piece.PointAtStart.DistanceTo(e.PointA) <= tolerance) piece.SetStartPoint(mid);
+                    if (piece.PointAtEnd.DistanceTo(e.PointA) <= tolerance) piece.SetEndPoint(mid);
+                }
+            return pieces;
+        }
+
         extension(Curve curve)
         {
             /// <summary>
@@ -206,14 +244,35 @@ namespace Rhino.Geometry
             {
                 var list = curves.Where(c => c != null && c.IsClosed).ToList();
                 if (list.Count == 0 || !list[0].TryGetPlane(out Plane plane, Math.Max(tolerance, 1e-6))) return new Curve[0];
-                var keep = new List<Curve>();
-                for (int i = 0; i < list.Count; i++)
-                {
-                    var ts = list.Where((c, j) => j != i).SelectMany(c => Intersection.CurveCurve(list[i], c, tolerance, tolerance).Select(e => e.ParameterA)).OrderBy(t => t).ToList();
-                    var pieces = ts.Count == 0 ? new[] { list[i] } : list[i].Split(ts);
-                    keep.AddRange(pieces.Where(p => list.Where((c, j) => j != i).All(c => c.Contains(p.PointAt(p.Domain.Mid), plane, tolerance) == PointContainment.Outside)));
-                }
-                return Curve.JoinCurves(keep, Math.Max(tolerance, 1e-6));
+                bool InAny(IEnumerable<Curve> cs, Point3d p) => cs.Any(o => o.Contains(p, plane, tolerance) == PointContainment.Inside);
+                var keep = list.SelectMany((c, i) => Pieces(c, list.Where(o => o != c), list.Take(i), plane, tolerance)
+                    .Where(x => !x.onEarlier && !InAny(list.Where(o => o != c), x.outer)).Select(x => x.piece));
+                return Curve.JoinCurves(keep.ToList(), Math.Max(tolerance, 1e-6));
+            }
+
+            /// <summary>
+            /// The first closed planar curve less the others: its pieces outside them all, and their
+            /// pieces inside it and outside each other, joined.
+            /// </summary>
+            public static Curve[] CreateBooleanDifference(Curve curveA, IEnumerable<Curve> subtractors, double tolerance)
+            {
+                var subs = subtractors.Where(c => c != null && c.IsClosed).ToList();
+                if (curveA == null || !curveA.TryGetPlane(out Plane plane, Math.Max(tolerance, 1e-6))) return new Curve[0];
+                bool In(Curve c, Point3d p) => c.Contains(p, plane, tolerance) == PointContainment.Inside;
+                var keep = Pieces(curveA, subs, new Curve[0], plane, tolerance).Where(x => !subs.Any(s => In(s, x.inner))).Select(x => x.piece)
+                    .Concat(subs.SelectMany((s, i) => Pieces(s, subs.Where(o => o != s).Concat(new[] { curveA }), new[] { curveA }.Concat(subs.Take(i)), plane, tolerance)
+                        .Where(x => !x.onEarlier && In(curveA, x.outer) && !subs.Any(o => o != s && In(o, x.outer))).Select(x => x.piece)));
+                return Curve.JoinCurves(keep.ToList(), Math.Max(tolerance, 1e-6));
+            }
+            public static Curve[] CreateBooleanDifference(Curve curveA, Curve curveB, double tolerance) => Curve.CreateBooleanDifference(curveA, new[] { curveB }, tolerance);
+
+            /// <summary>The part two closed planar curves share: the pieces of each inside the other, joined.</summary>
+            public static Curve[] CreateBooleanIntersection(Curve curveA, Curve curveB, double tolerance)
+            {
+                if (curveA == null || curveB == null || !curveA.TryGetPlane(out Plane plane, Math.Max(tolerance, 1e-6))) return new Curve[0];
+                var keep = Pieces(curveA, new[] { curveB }, new Curve[0], plane, tolerance).Where(x => curveB.Contains(x.inner, plane, tolerance) == PointContainment.Inside).Select(x => x.piece)
+                    .Concat(Pieces(curveB, new[] { curveA }, new[] { curveA }, plane, tolerance).Where(x => !x.onEarlier && curveA.Contains(x.inner, plane, tolerance) == PointContainment.Inside).Select(x => x.piece));
+                return Curve.JoinCurves(keep.ToList(), Math.Max(tolerance, 1e-6));
             }
 
             /// <summary>

@@ -101,9 +101,16 @@ namespace Rhino.Geometry
                 }
                 // Runs of samples lying on the other curve are overlaps; crossings inside them go.
                 double otol = Math.Max(overlapTolerance, tol);
-                Func<double, bool> on = t => { curveB.ClosestPoint(curveA.PointAt(t), out double w); return curveA.PointAt(t).DistanceTo(curveB.PointAt(w)) <= otol; };
-                Func<double, double, double> edge = (inside, outside) => { for (int k = 0; k < 50; k++) { double m = 0.5 * (inside + outside); if (on(m)) inside = m; else outside = m; } return inside; };
-                var inRun = ta.Select(on).ToArray();
+                Func<double, double, bool> within = (t, d) => { curveB.ClosestPoint(curveA.PointAt(t), out double w); return curveA.PointAt(t).DistanceTo(curveB.PointAt(w)) <= d; };
+                // An overlap ends where the curves part: for curves that meet exactly, where they
+                // are more than 1e-9 apart (a shared corner), else where they pass the tolerance.
+                Func<double, double, double> edge = (inside, outside) =>
+                {
+                    double d = within(inside, 1e-9) ? 1e-9 : otol;
+                    for (int k = 0; k < 50; k++) { double m = 0.5 * (inside + outside); if (within(m, d)) inside = m; else outside = m; }
+                    return inside;
+                };
+                var inRun = ta.Select(t => within(t, otol)).ToArray();
                 for (int i = 0; i < ta.Length; i++)
                 {
                     if (!inRun[i]) continue;

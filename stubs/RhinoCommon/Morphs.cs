@@ -57,6 +57,14 @@ namespace Rhino.Geometry.Morphs
         {
             _from = curve0; _to = curve1; _preventStretching = preventStretching;
         }
+        /// <summary>The same flow with either curve taken in the reverse direction.</summary>
+        public FlowSpaceMorph(Curve curve0, Curve curve1, bool reverseCurve0, bool reverseCurve1, bool preventStretching)
+            : this(Reversed(curve0, reverseCurve0), Reversed(curve1, reverseCurve1), preventStretching) { }
+        private static Curve Reversed(Curve c, bool reverse)
+        {
+            if (!reverse) return c;
+            c = c.DuplicateCurve(); c.Reverse(); return c;
+        }
 
         public override Point3d MorphPoint(Point3d point)
         {

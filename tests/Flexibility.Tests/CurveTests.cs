@@ -448,5 +448,18 @@ namespace Flexibility.Tests
             Assert.True(Distance(mapped, new Point3d(5, 0, 0)) < 1e-3);
             Assert.True(Distance(mapped, new Point3d(10, 5, 2.5)) < 1e-3);
         }
+
+        [Fact]
+        public void Divide_area_slides_the_splitter_to_cut_equal_parcels_by_either_boolean_path()
+        {
+            var c = Run.Component("Divide_Area", "Curve=rectangle({0,0,0},20,10)", "Spilter=line({-5,12,0},{25,12,0})", "div=4", "m?=0", "t=0.01");
+            for (int pass = 0; pass < 2; pass++)
+            {
+                var parcels = c.Values(0).Cast<Curve>().ToList();
+                Assert.Equal(4, parcels.Count);
+                Assert.All(parcels, p => Assert.InRange(AreaMassProperties.Compute(p).Area, 49.8, 50.2));
+                c.Click(" FastItem");
+            }
+        }
     }
 }
