@@ -251,6 +251,33 @@ namespace Rhino.Geometry
             }
 
             /// <summary>
+            /// Where the two curves swept along their vectors meet: for points along the first, the
+            /// point on its sweep line that the second's sweep passes through, interpolated.
+            /// </summary>
+            public static Curve[] CreateCurve2View(Curve curveA, Curve curveB, Vector3d vectorA, Vector3d vectorB, double tolerance, double angleTolerance)
+            {
+                if (curveA == null || curveB == null) return new Curve[0];
+                var pb = CurveStandIn.Samples(curveB).Select(curveB.PointAt).ToArray();
+                var pts = new List<Point3d>();
+                foreach (var t in CurveStandIn.Samples(curveA).Where((x, k) => k % 4 == 0))
+                {
+                    var p = curveA.PointAt(t);
+                    for (int j = 0; j + 1 < pb.Length; j++)
+                    {
+                        // p + s·vectorA = b0 + w·(b1 - b0) + u·vectorB, by Cramer's rule.
+                        Vector3d c2 = pb[j] - pb[j + 1], c3 = -vectorB, d = pb[j] - p;
+                        double det = vectorA * Vector3d.CrossProduct(c2, c3);
+                        if (Math.Abs(det) < 1e-12) continue;
+                        double w = vectorA * Vector3d.CrossProduct(d, c3) / det;
+                        if (w < -1e-9 || w > 1 + 1e-9) continue;
+                        pts.Add(p + vectorA * (d * Vector3d.CrossProduct(c2, c3) / det));
+                        break;
+                    }
+                }
+                return pts.Count < 2 ? new Curve[0] : new[] { Curve.CreateInterpolatedCurve(pts, 3) };
+            }
+
+            /// <summary>
             /// The first closed planar curve less the others: its pieces outside them all, and their
             /// pieces inside it and outside each other, joined.
             /// </summary>

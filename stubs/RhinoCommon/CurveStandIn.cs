@@ -361,6 +361,8 @@ namespace Rhino.Geometry
         /// <summary>Steps between parameters grow as the chord length to the given power (0 even, 1 chord).</summary>
         private static Curve Interpolate(List<Point3d> pts, int degree, double power)
         {
+            // A point repeating the one before adds nothing to pass through.
+            pts = pts.Where((q, i) => i == 0 || q.DistanceTo(pts[i - 1]) > 1e-12).ToList();
             if (pts.Count < 2) return null;
             int n = pts.Count, p = Math.Min(degree, n - 1);
             var u = new double[n];

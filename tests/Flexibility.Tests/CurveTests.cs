@@ -461,5 +461,13 @@ namespace Flexibility.Tests
                 c.Click(" FastItem");
             }
         }
+
+        [Fact]
+        public void Curve_from_2_views_meets_the_top_and_front_sweeps()
+        {
+            var curve = (Curve)Run.Component("Curve_from_2_views", "v-A={0,0,1}", "v-B={0,1,0}", "crvA =line({0,0,0},{10,10,0})", "crvB =line({0,0,0},{10,0,5})").Values(0).Single();
+            Assert.True(curve.PointAtStart.DistanceTo(Point3d.Origin) < 1e-6 && curve.PointAtEnd.DistanceTo(new Point3d(10, 10, 5)) < 1e-6);
+            Assert.Equal(15, curve.GetLength(), 6);
+        }
     }
 }
