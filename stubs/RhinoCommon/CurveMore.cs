@@ -54,6 +54,30 @@ namespace Rhino.Geometry
         extension(Curve curve)
         {
             /// <summary>
+            /// The curve offset to the side of the direction point, with a line across the ribbon
+            /// at each vertex (each end for a smooth curve) and a ruled strip between each two (the
+            /// blend radius is not used: the simplified form).
+            /// </summary>
+            public Curve RibbonOffset(double distance, double blendRadius, Point3d directionPoint, Vector3d pathNormal, double tolerance, out Curve[] crossSections, out Surface[] ruledSurfaces)
+            {
+                crossSections = new Curve[0]; ruledSurfaces = new Surface[0];
+                var offset = curve.Offset(directionPoint, pathNormal, distance, tolerance, CurveOffsetCornerStyle.Sharp)?.FirstOrDefault();
+                if (offset == null) return null;
+                var near = curve.TryGetPolyline(out Polyline pl) && offset.TryGetPolyline(out Polyline opl) && pl.Count == opl.Count ? pl.Zip(opl, (a, b) => (a, b)).ToList()
+                    : new List<(Point3d, Point3d)> { (curve.PointAtStart, offset.PointAtStart), (curve.PointAtEnd, offset.PointAtEnd) };
+                crossSections = near.Select(x => (Curve)new LineCurve(x.Item1, x.Item2)).ToArray();
+                ruledSurfaces = near.Zip(near.Skip(1), (a, b) =>
+                {
+                    curve.ClosestPoint(a.Item1, out double t0); curve.ClosestPoint(b.Item1, out double t1);
+                    offset.ClosestPoint(a.Item2, out double s0); offset.ClosestPoint(b.Item2, out double s1);
+                    if (curve.IsClosed && t1 <= t0) t1 = curve.Domain.T1;
+                    if (offset.IsClosed && s1 <= s0) s1 = offset.Domain.T1;
+                    return (Surface)NurbsSurface.CreateRuledSurface(curve.Trim(t0, t1), offset.Trim(s0, s1));
+                }).Where(x => x != null).ToArray();
+                return offset;
+            }
+
+            /// <summary>
             /// Each control point moves by the factor towards the mean of its neighbours, only along
             /// the chosen axes of the world, the given plane or the curve's own plane (world for a 3D curve).
             /// </summary>

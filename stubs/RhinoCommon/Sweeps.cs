@@ -98,6 +98,7 @@ namespace Rhino.Geometry
             /// <summary>The breps put together as one (their edges are not merged: the simplified form).</summary>
             public static Brep[] CreateSolid(IEnumerable<Brep> breps, double tolerance) => Brep.JoinBreps(breps, tolerance) ?? new Brep[0];
 
+            public static Brep MergeSurfaces(Surface surface0, Surface surface1, double tolerance, double angleToleranceRadians) => Brep.MergeSurfaces(surface0?.ToBrep(), surface1?.ToBrep(), tolerance, angleToleranceRadians);
             public static Brep MergeSurfaces(Brep brep0, Brep brep1, double tolerance, double angleToleranceRadians) => Brep.JoinBreps(new[] { brep0, brep1 }, tolerance)?.FirstOrDefault();
 
             public static Brep MergeSurfaces(Brep brep0, Brep brep1, double tolerance, double angleToleranceRadians, Point2d point0, Point2d point1, double roundness, bool smooth) =>

@@ -469,5 +469,14 @@ namespace Flexibility.Tests
             Assert.True(curve.PointAtStart.DistanceTo(Point3d.Origin) < 1e-6 && curve.PointAtEnd.DistanceTo(new Point3d(10, 10, 5)) < 1e-6);
             Assert.Equal(15, curve.GetLength(), 6);
         }
+
+        [Fact]
+        public void Ribbon_offset_gives_the_offset_its_cross_sections_and_the_strips_between()
+        {
+            var c = Run.Component("RibbonOffset", "Crv=polyline({0,0,0},{10,0,0},{10,10,0})", "d=2", "dPoint={5,5,0}", "norm={0,0,1}", "B?=false", "t=0.001");
+            Assert.Equal(16, ((Curve)c.Values(0).Single()).GetLength(), 6);
+            Assert.Equal(new[] { 2, 2.828427, 2 }, c.Values(1).Cast<Curve>().Select(x => System.Math.Round(x.GetLength(), 6)));
+            Assert.Equal(2, c.Values(2).Count);
+        }
     }
 }
