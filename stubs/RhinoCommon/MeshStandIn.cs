@@ -411,6 +411,28 @@ namespace Rhino.Geometry
                 return tris.Count < before;
             }
 
+            /// <summary>
+            /// The outline of the mesh seen along the plane's normal, on the plane: the rim of the
+            /// faces turned towards it (or, with none, of all faces) projected and joined (the
+            /// simplified form: a fold hidden behind nearer faces still shows).
+            /// </summary>
+            public Polyline[] GetOutlines(Plane plane)
+            {
+                var tv = mesh.TopologyVertices; var te = mesh.TopologyEdges;
+                mesh.FaceNormals.ComputeFaceNormals();
+                var facing = Enumerable.Range(0, mesh.Faces.Count).Where(f => (Vector3d)mesh.FaceNormals[f] * plane.ZAxis > 1e-9).ToList();
+                var set = new HashSet<int>(facing.Count > 0 ? facing : Enumerable.Range(0, mesh.Faces.Count));
+                var rim = Enumerable.Range(0, te.Count).Where(e => te.GetConnectedFaces(e).Count(set.Contains) == 1).Select(e =>
+                {
+                    var ends = te.GetTopologyVertices(e);
+                    return (Curve)new LineCurve(plane.ClosestPoint(tv[ends.I]), plane.ClosestPoint(tv[ends.J]));
+                }).ToList();
+                return Curve.JoinCurves(rim, 1e-9).Select(c => { c.TryGetPolyline(out Polyline pl); return pl; }).Where(pl => pl != null).ToArray();
+            }
+
+            /// <summary>The outline seen in the viewport, on the plane through its target facing the camera.</summary>
+            public Polyline[] GetOutlines(Rhino.Display.RhinoViewport viewport) => mesh.GetOutlines(new Plane(viewport.CameraTarget, -viewport.CameraDirection));
+
             /// <summary>Splits each face into four: at the edge midpoints, and at the centre of a quad.</summary>
             public void Subdivide()
             {

@@ -207,5 +207,16 @@ namespace Flexibility.Tests
             Assert.InRange(mesh.Faces.Count, 90, 100);
             Assert.All(mesh.Vertices.Select(v => ((Point3d)v).DistanceTo(Point3d.Origin)), d => Assert.InRange(d, 4, 5.001));
         }
+
+        [Fact]
+        public void Mesh_outlines_trace_the_mesh_seen_along_the_plane_or_the_view()
+        {
+            var top = (Curve)Run.Component("MeshOutlines", "M=box({0,0,0},{4,2,1})", "P={0,0,0}").Values(0).Single();
+            Assert.Equal(12, top.GetLength(), 6);
+            Assert.True(top.IsClosed);
+            var seen = (Curve)Run.Component("MeshOutlines", "M=sphere({0,0,0},5)").Values(0).Single();
+            Assert.True(seen.IsClosed);
+            Assert.InRange(seen.GetBoundingBox(true).Diagonal.Length, 12, 16);
+        }
     }
 }
