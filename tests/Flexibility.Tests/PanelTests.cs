@@ -205,5 +205,16 @@ namespace Flexibility.Tests
             Assert.True(frame.IsValid);
             Assert.Equal(new[] { "0,0,0 - 8,4,0", "2,1,0 - 6,3,0" }, frame.Edges.Select(e => e.GetBoundingBox(true).ToString()));
         }
+
+        [Fact]
+        public void Twisted_boxes_take_their_corners_from_the_brep_vertices_or_the_points_in_the_plugins_order()
+        {
+            var fromPoints = (Point3d[])Run.Component("Points_TwistedBox", "Points={0,0,0}|{1,0,0}|{1,1,0}|{0,1,0}|{0,0,1}|{1,0,1}|{1,1,1}|{0,1,1}").Values(0).Single();
+            Assert.Equal(new[] { new Point3d(0, 0, 0), new Point3d(1, 0, 0), new Point3d(0, 0, 1), new Point3d(1, 1, 1), new Point3d(0, 1, 0), new Point3d(1, 1, 0), new Point3d(1, 0, 1), new Point3d(0, 1, 1) }, fromPoints);
+            var box = Brep.CreateFromBox(new BoundingBox(0, 0, 0, 2, 3, 4));
+            var v = box.DuplicateVertices();
+            var fromBrep = (Point3d[])Run.WithTree("Brep_twisted_Box", 0, Run.Tree((new Grasshopper.Kernel.Data.GH_Path(0), new object[] { box }))).Values(0).Single();
+            Assert.Equal(new[] { v[0], v[1], v[4], v[6], v[3], v[2], v[5], v[7] }, fromBrep);
+        }
     }
 }
