@@ -214,6 +214,8 @@ namespace Flexibility.Tests
             var top = (Curve)Run.Component("MeshOutlines", "M=box({0,0,0},{4,2,1})", "P={0,0,0}").Values(0).Single();
             Assert.Equal(12, top.GetLength(), 6);
             Assert.True(top.IsClosed);
+            var viewport = Rhino.RhinoDoc.ActiveDoc.Views.ActiveView.ActiveViewport;
+            viewport.CameraLocation = new Point3d(0, 0, 50); viewport.CameraTarget = Point3d.Origin; viewport.CameraUp = Vector3d.YAxis;
             var seen = (Curve)Run.Component("MeshOutlines", "M=sphere({0,0,0},5)").Values(0).Single();
             Assert.True(seen.IsClosed);
             Assert.InRange(seen.GetBoundingBox(true).Diagonal.Length, 12, 16);
