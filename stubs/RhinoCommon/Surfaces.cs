@@ -260,6 +260,33 @@ namespace Rhino.Geometry
             return Curve.CreateInterpolatedCurve(uv, 3);
         }).ToList()));
 
+        extension(BrepFace face)
+        {
+            /// <summary>
+            /// The brep with the face cut along the curves: its outer loop and the curves, pulled to
+            /// its parameters by closest point, make the regions of the new faces (appended unjoined,
+            /// inner loops not kept: the simplified form). Nothing cut gives the brep unchanged.
+            /// </summary>
+            public Brep Split(IEnumerable<Curve> curves, double tolerance)
+            {
+                Point3d UV(Point3d p) { face.ClosestPoint(p, out double u, out double v); return new Point3d(u, v, 0); }
+                var outer = Loops(face, UV, l => l.LoopType == BrepLoopType.Outer).SelectMany(l => l.Item2);
+                var cutters = curves.Where(c => c != null).Select(c => c.TryGetPolyline(out Polyline pl) ? new PolylineCurve(pl.Select(UV))
+                    : Curve.CreateInterpolatedCurve(CurveStandIn.Samples(c).Where((t, k) => k % 4 == 0).Concat(new[] { c.Domain.T1 }).Distinct().Select(t => UV(c.PointAt(t))), 3));
+                var regions = Curve.CreateBooleanRegions(Curve.JoinCurves(outer, tolerance).Concat(cutters), Plane.WorldXY, false, tolerance);
+                if (regions.RegionCount < 2) return face.Brep.DuplicateBrep();
+                var others = Enumerable.Range(0, face.Brep.Faces.Count).Where(i => i != face.FaceIndex).ToList();
+                var result = others.Count == 0 ? new Brep() : face.Brep.DuplicateSubBrep(others);
+                for (int i = 0; i < regions.RegionCount; i++)
+                {
+                    var piece = Trimmed(face.UnderlyingSurface(), new[] { (BrepLoopType.Outer, regions.RegionCurves(i).ToList()) }, tolerance);
+                    if (face.OrientationIsReversed) piece.Flip();
+                    result.Append(piece);
+                }
+                return result;
+            }
+        }
+
         extension(Brep brep)
         {
             /// <summary>The face's trims carried onto the surface in parameter space: the face's domain scaled onto the surface's.</summary>

@@ -273,5 +273,16 @@ namespace Flexibility.Tests
             Assert.True(one.IsValid);
             Assert.Equal(0, one.Loops.Single(l => l.LoopType == BrepLoopType.Inner).To3dCurve().GetBoundingBox(true).Min.DistanceTo(new Point3d(2, 2, 0)), 3);
         }
+
+        [Fact]
+        public void Brep_split_face_cuts_the_chosen_face_along_the_curves()
+        {
+            var split = (Brep)Run.Component("BrepSplitFace", "B=surface({0,0,0},{10,0,0},{10,10,2},{0,10,2})", "I=0", "C=line({5,-1,1},{5,11,1})|line({-1,5,1},{11,5,1})").Values(0).Single();
+            Assert.True(split.IsValid);
+            Assert.Equal(4, split.Faces.Count);
+            var boxes = split.Faces.Select(f => f.DuplicateFace(false).Edges.Single().GetBoundingBox(true)).ToList();
+            Assert.All(boxes, b => Assert.Equal(5, b.Max.X - b.Min.X, 3));
+            Assert.Contains(boxes, b => b.Min.X < 1e-3 && b.Min.Y < 1e-3);
+        }
     }
 }
