@@ -152,6 +152,8 @@ namespace Grasshopper.Kernel.Parameters
         private readonly Guid _id;
         protected GH_StandInParam(string name, string nick, string id) : base(name, nick, name, "Params", "Primitive") { _id = new Guid(id); }
         public override Guid ComponentGuid => _id;
+        /// <summary>Whether the parameter's own preview is switched off.</summary>
+        public bool Hidden { get; set; }
     }
 
     public class Param_Number : GH_StandInParam<GH_Number>

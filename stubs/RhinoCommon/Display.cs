@@ -13,6 +13,9 @@ namespace Rhino.Display
         public override string ToString() => $"{Kind} {Geometry} {Colour.R},{Colour.G},{Colour.B} w{Thickness}";
     }
 
+    /// <summary>The marker a point is drawn with.</summary>
+    public enum PointStyle { Simple, ControlPoint, ActivePoint, X, RoundSimple, RoundControlPoint, RoundActivePoint, Square, Circle, Triangle, Heart, Chevron, Clover, Tag, Asterisk, Pin, ArrowTail, ArrowTip }
+
     public class DisplayPipeline
     {
         public List<DrawnItem> Drawn { get; } = new List<DrawnItem>();
@@ -21,6 +24,8 @@ namespace Rhino.Display
         public void DrawCurve(Curve curve, Color color, int thickness) => Add("Curve", curve, color, thickness);
         public void DrawCurve(Curve curve, Color color) => Add("Curve", curve, color, 1);
         public void DrawPoint(Point3d point, Color color) => Add("Point", point, color, 1);
+        public void DrawPoint(Point3d point, PointStyle style, float radius, Color color) => Add("Point " + style, point, color, (int)radius);
+        public void DrawArrowHead(Point3d tip, Vector3d direction, Color color, double screenSize, double worldSize) => Add("ArrowHead", new Line(tip, -direction * worldSize), color, 1);
         public void DrawLine(Line line, Color color, int thickness) => Add("Line", line, color, thickness);
         public void DrawMeshShaded(Mesh mesh, DisplayMaterial material) => Add("Mesh", mesh, material.Diffuse, 0);
         public void DrawMeshWires(Mesh mesh, Color color) => Add("MeshWires", mesh, color, 1);

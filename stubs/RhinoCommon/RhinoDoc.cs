@@ -276,8 +276,10 @@ namespace Rhino.DocObjects.Tables
         public DimensionStyle FindName(string name) => _doc.Model.AllDimStyles.FindName(name);
     }
 
-    public class LinetypeTable
+    public class LinetypeTable : IEnumerable<Linetype>
     {
+        public IEnumerator<Linetype> GetEnumerator() => Enumerable.Range(0, Count).Select(FindIndex).GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
         private readonly RhinoDoc _doc;
         internal LinetypeTable(RhinoDoc doc) { _doc = doc; }
         public int Count => _doc.Model.AllLinetypes.Count;

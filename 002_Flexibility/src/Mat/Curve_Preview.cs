@@ -193,7 +193,7 @@ namespace Flexibility.Mat
         /// pattern 1 0.5 on a length-3 curve this gives solids 0–1 and 1.5–2.5, then a final solid
         /// from 3 to 3 that is clipped to the end.
         /// </summary>
-        IEnumerable<Curve> ApplyDashPattern(Curve curve, double[] pattern)
+        internal static IEnumerable<Curve> ApplyDashPattern(Curve curve, double[] pattern)
         {
             // No pattern draws the curve whole.
             if (pattern == null || pattern.Length == 0) return new[] { curve }; else

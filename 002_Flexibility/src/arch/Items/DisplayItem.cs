@@ -1,0 +1,83 @@
+using System.Drawing;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Types;
+using Rhino;
+using Rhino.Display;
+using Rhino.DocObjects;
+using Rhino.Geometry;
+
+namespace Flexibility.arch.Items
+{
+    /// <summary>Something a display item component draws: its geometry, how, and at what priority.</summary>
+    public abstract class DisplayItem : GH_Goo<GeometryBase>
+    {
+        protected DisplayItem(GeometryBase geometry, int priority) : base(geometry) { Priority = priority; }
+        public int Priority { get; }
+        public BoundingBox Boundingbox => m_value?.GetBoundingBox(true) ?? BoundingBox.Empty;
+        public abstract void Draw(DisplayPipeline display);
+        public override string TypeName => GetType().Name;
+    }
+
+    /// <summary>A point drawn with a marker of a style, radius and colour.</summary>
+    public class PointDisplayItem : DisplayItem
+    {
+        private readonly Color _colour;
+        private readonly PointStyle _style;
+        private readonly float _radius;
+
+        public PointDisplayItem(IGH_Component owner, GH_Point point, Color colour, PointStyle style, float radius, int priority)
+          : base(new Rhino.Geometry.Point(point.Value), priority)
+        {
+            _colour = colour; _style = style; _radius = radius;
+        }
+
+        public override void Draw(DisplayPipeline display) => display.DrawPoint(((Rhino.Geometry.Point)m_value).Location, _style, _radius, _colour);
+    }
+
+    /// <summary>How a curve is drawn: colour, width, linetype and whether above the scene (1) or not (0).</summary>
+    public class CurveDisplayAttribute
+    {
+        public CurveDisplayAttribute(Color colour, float width, Linetype linetype, int top)
+        {
+            Colour = colour; Width = width; Linetype = linetype; Top = top;
+        }
+        public Color Colour { get; }
+        public float Width { get; }
+        public Linetype Linetype { get; }
+        public int Top { get; }
+    }
+
+    /// <summary>A curve drawn in its attribute's dashes, with an arrow head at either end whose size is above zero.</summary>
+    public class ArrowCurveDisplayItem : DisplayItem
+    {
+        private readonly CurveDisplayAttribute _attribute;
+        private readonly double _startArrow, _endArrow;
+
+        public ArrowCurveDisplayItem(IGH_Component owner, GH_Curve curve, CurveDisplayAttribute attribute, double startArrowSize, double endArrowSize)
+          : base(curve.Value, attribute.Top)
+        {
+            _attribute = attribute; _startArrow = startArrowSize; _endArrow = endArrowSize;
+        }
+
+        public override void Draw(DisplayPipeline display)
+        {
+            var curve = (Curve)m_value;
+            var linetype = _attribute.Linetype;
+            double scale = RhinoDoc.ActiveDoc.Linetypes.LinetypeScale;
+            double[] pattern = null;
+            if (linetype != null && linetype.SegmentCount > 1)
+            {
+                pattern = new double[linetype.SegmentCount];
+                for (int i = 0; i < pattern.Length; i++)
+                {
+                    linetype.GetSegment(i, out double length, out bool _);
+                    pattern[i] = length * scale;
+                }
+            }
+            foreach (var dash in Flexibility.Mat.Curve_Preview.ApplyDashPattern(curve, pattern))
+                display.DrawCurve(dash, _attribute.Colour, (int)_attribute.Width);
+            if (_startArrow > 0) display.DrawArrowHead(curve.PointAtStart, -curve.TangentAtStart, _attribute.Colour, 0, _startArrow);
+            if (_endArrow > 0) display.DrawArrowHead(curve.PointAtEnd, curve.TangentAtEnd, _attribute.Colour, 0, _endArrow);
+        }
+    }
+}
