@@ -12,6 +12,8 @@ namespace Grasshopper.Kernel
     /// <summary>A definition: its objects, solved in order, sources before recipients.</summary>
     public class GH_Document
     {
+        /// <summary>The Rhino document this one works in: the active one.</summary>
+        public Rhino.RhinoDoc RhinoDocument => Rhino.RhinoDoc.ActiveDoc;
         private readonly Queue<GH_ScheduleDelegate> _scheduled = new Queue<GH_ScheduleDelegate>();
         private bool _solving;
         public delegate void GH_ScheduleDelegate(GH_Document doc);

@@ -147,7 +147,8 @@ namespace Grasshopper.Kernel
         public abstract Guid ComponentGuid { get; }
         public virtual GH_Exposure Exposure => GH_Exposure.primary;
         public virtual bool Obsolete => GetType().Name.ToUpperInvariant().Contains("OBSOLETE");
-        protected virtual Bitmap Icon => null;
+        protected virtual Bitmap Icon => Internal_Icon_24x24;
+        protected virtual Bitmap Internal_Icon_24x24 => null;
         public Bitmap Icon_24x24 => Icon;
         public IGH_Attributes Attributes
         {

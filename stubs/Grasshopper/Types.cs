@@ -46,9 +46,18 @@ namespace Grasshopper.Kernel.Types
             if (GH_Convert.TryConvert(source, out T value)) { m_value = value; return true; }
             return false;
         }
-        public virtual bool CastTo<Q>(out Q target) => GH_Convert.TryConvert(m_value, out target);
+        /// <summary>Goo is cast through the interface's out form; types override this ref form.</summary>
+        public virtual bool CastTo<Q>(ref Q target)
+        {
+            if (!GH_Convert.TryConvert(m_value, out Q value)) return false;
+            target = value; return true;
+        }
+        bool IGH_Goo.CastTo<Q>(out Q target) { target = default; return CastTo(ref target); }
         public virtual object ScriptVariable() => m_value;
         public override string ToString() => GH_Convert.ToText(m_value);
+        /// <summary>Stores the value in a file (this form keeps nothing) and reads it back.</summary>
+        public virtual bool Write(GH_IO.Serialization.GH_IWriter writer) => true;
+        public virtual bool Read(GH_IO.Serialization.GH_IReader reader) => true;
     }
 
     public abstract class GH_GeometricGoo<T> : GH_Goo<T>, IGH_GeometricGoo, IGH_BakeAwareData

@@ -16,6 +16,22 @@ namespace Rhino.Display
     /// <summary>The marker a point is drawn with.</summary>
     public enum PointStyle { Simple, ControlPoint, ActivePoint, X, RoundSimple, RoundControlPoint, RoundActivePoint, Square, Circle, Triangle, Heart, Chevron, Clover, Tag, Asterisk, Pin, ArrowTail, ArrowTip }
 
+    /// <summary>How a curve is drawn: colour, thickness and its dash pattern (lengths, solid first).</summary>
+    public class DisplayPen
+    {
+        public Color Color { get; set; }
+        public float Thickness { get; set; } = 1;
+        public double[] Pattern { get; set; } = new double[0];
+
+        /// <summary>A pen in the colour that dashes like the linetype, its lengths scaled.</summary>
+        public static DisplayPen FromLinetype(Rhino.DocObjects.Linetype linetype, Color color, double patternScale)
+        {
+            var pattern = new double[linetype?.SegmentCount ?? 0];
+            for (int i = 0; i < pattern.Length; i++) { linetype.GetSegment(i, out double length, out bool _); pattern[i] = length * patternScale; }
+            return new DisplayPen { Color = color, Pattern = pattern };
+        }
+    }
+
     public class DisplayPipeline
     {
         public List<DrawnItem> Drawn { get; } = new List<DrawnItem>();
@@ -23,6 +39,7 @@ namespace Rhino.Display
         private void Add(string kind, object g, Color c, int t) => Drawn.Add(new DrawnItem { Kind = kind, Geometry = g, Colour = c, Thickness = t });
         public void DrawCurve(Curve curve, Color color, int thickness) => Add("Curve", curve, color, thickness);
         public void DrawCurve(Curve curve, Color color) => Add("Curve", curve, color, 1);
+        public void DrawCurve(Curve curve, DisplayPen pen) => Add(pen.Pattern.Length > 0 ? "Curve " + string.Join(" ", pen.Pattern) : "Curve", curve, pen.Color, (int)pen.Thickness);
         public void DrawPoint(Point3d point, Color color) => Add("Point", point, color, 1);
         public void DrawPoint(Point3d point, PointStyle style, float radius, Color color) => Add("Point " + style, point, color, (int)radius);
         public void DrawArrowHead(Point3d tip, Vector3d direction, Color color, double screenSize, double worldSize) => Add("ArrowHead", new Line(tip, -direction * worldSize), color, 1);
@@ -52,6 +69,7 @@ namespace Rhino.Display
     public class RhinoViewport
     {
         public string Name { get; set; } = "Perspective";
+        public RhinoView ParentView { get; internal set; }
         public System.Guid Id { get; } = System.Guid.NewGuid();
         public Point3d CameraLocation { get; set; } = new Point3d(-20, -20, 15);
         public Point3d CameraTarget { get; set; } = Point3d.Origin;
@@ -141,7 +159,8 @@ namespace Rhino.Display
     /// <summary>A view of the document: its name and its one viewport.</summary>
     public class RhinoView
     {
-        public RhinoView(string name) { MainViewport = new RhinoViewport { Name = name }; }
+        public RhinoView(string name) { MainViewport = new RhinoViewport { Name = name, ParentView = this }; }
+        public RhinoDoc Document => RhinoDoc.ActiveDoc;
         public RhinoViewport MainViewport { get; }
         public RhinoViewport ActiveViewport => MainViewport;
         public System.Guid ActiveViewportID => MainViewport.Id;

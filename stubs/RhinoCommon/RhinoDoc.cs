@@ -287,7 +287,7 @@ namespace Rhino.DocObjects.Tables
 
         /// <summary>The linetype at the index; -1 and any index past the end give the continuous one.</summary>
         public Linetype FindIndex(int index) => index >= 0 && index < Count ? _doc.Model.AllLinetypes.FindIndex(index) : Continuous;
-        public Linetype FindName(string name) => _doc.Model.AllLinetypes.FindName(name);
+        public Linetype FindName(string name) => _doc.Model.AllLinetypes.FindName(name) ?? (name == Continuous.Name ? Continuous : null);
         private static readonly Linetype Continuous = new Linetype { Name = "Continuous" };
     }
 

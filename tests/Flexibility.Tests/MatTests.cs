@@ -182,5 +182,18 @@ namespace Flexibility.Tests
             Assert.Equal(new Rhino.Geometry.Point3d(0, 0, 0), ((Rhino.Geometry.Line)curve[1].Geometry).From);
             Assert.Equal(3, curve[0].Thickness);
         }
+
+        [Fact]
+        public void Custom_curve_preview_draws_with_the_named_linetype_pattern_and_skips_an_unknown_one()
+        {
+            var doc = Rhino.RhinoDoc.ActiveDoc;
+            var dashed = new Rhino.DocObjects.Linetype { Name = "Dashed Test" };
+            dashed.AppendSegment(2, true); dashed.AppendSegment(1, false);
+            doc.Model.AllLinetypes.Add(dashed);
+            doc.Linetypes.LinetypeScale = 0.5;
+            var drawn = Preview(Run.Component("Custom_Curve_Preview", "C=line({0,0,0},{10,0,0})", "L=Dashed Test", "Col=255,0,0", "Top=true")).Single();
+            Assert.Equal(("Curve 1 0.5", 255), (drawn.Kind, (int)drawn.Colour.R));
+            Assert.Empty(Preview(Run.Component("Custom_Curve_Preview", "C=line({0,0,0},{10,0,0})", "L=No Such Linetype")));
+        }
     }
 }
