@@ -156,6 +156,26 @@ namespace Rhino.Display
         }
     }
 
+    /// <summary>
+    /// Captures a view to a bitmap. The renderer is not rebuilt: the bitmap is the view's plain
+    /// background at the size asked, transparent when asked.
+    /// </summary>
+    public class ViewCapture
+    {
+        public int Width { get; set; }
+        public int Height { get; set; }
+        public bool ScaleScreenItems { get; set; }
+        public bool TransparentBackground { get; set; }
+
+        public Bitmap CaptureToBitmap(RhinoView sourceView)
+        {
+            if (sourceView == null || Width <= 0 || Height <= 0) return null;
+            var bitmap = new Bitmap(Width, Height);
+            using (var g = Graphics.FromImage(bitmap)) g.Clear(TransparentBackground ? Color.Transparent : Color.FromArgb(160, 160, 160));
+            return bitmap;
+        }
+    }
+
     /// <summary>A view of the document: its name and its one viewport.</summary>
     public class RhinoView
     {

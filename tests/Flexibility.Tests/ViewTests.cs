@@ -96,5 +96,20 @@ namespace Flexibility.Tests
             Assert.False(viewport.IsParallelProjection);
             Assert.Equal("Top", viewport.Name);
         }
+
+        [Fact]
+        public void Capture_saves_each_named_view_scaled_and_tinted_and_reports_missing_ones()
+        {
+            string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "capture-" + System.Guid.NewGuid());
+            var c = Run.Component("Capture", "R=true", "FP=" + folder, "F=1", "W=200", "H=100", "S=0.5", "VN=Top|Nope", "MC=255,0,0");
+            string file = System.IO.Path.Combine(folder, "Capture_Top.png");
+            Assert.Equal(file + "View 'Nope' not found", c.Texts(0).Single());
+            using (var image = new System.Drawing.Bitmap(file))
+            {
+                Assert.Equal((100, 50), (image.Width, image.Height));
+                var pixel = image.GetPixel(10, 10);
+                Assert.Equal((159, 0, 0), (pixel.R, pixel.G, pixel.B));
+            }
+        }
     }
 }
