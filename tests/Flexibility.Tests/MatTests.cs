@@ -195,5 +195,14 @@ namespace Flexibility.Tests
             Assert.Equal(("Curve 1 0.5", 255), (drawn.Kind, (int)drawn.Colour.R));
             Assert.Empty(Preview(Run.Component("Custom_Curve_Preview", "C=line({0,0,0},{10,0,0})", "L=No Such Linetype")));
         }
+
+        [Fact]
+        public void Wire_preview_draws_each_kind_with_its_edge_colour_and_the_curves_in_theirs()
+        {
+            var drawn = Preview(Run.Component("Wire_Preview", "Geo=box({0,0,0},{1,1,1})|cylinder({0,0,0},1,2)", "EdgeColor=0,255,0", "EdgeWMesh=2", "DensityBrep=1", "thicknessSudD =3", "thicknessCurve=4", "Curve=line({0,0,0},{1,0,0})", "colorCurve=255,0,0"));
+            Assert.Equal(new[] { "Brep", "BrepWires", "SubD", "SubDWires", "Curve" }, drawn.Select(d => d.Kind));
+            Assert.Equal((0, 255, 3), (drawn[3].Colour.R, drawn[3].Colour.G, drawn[3].Thickness));
+            Assert.Equal((255, 4), (drawn[4].Colour.R, drawn[4].Thickness));
+        }
     }
 }

@@ -11,9 +11,7 @@ using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Types;
 using Rhino.Geometry.Intersect;
 using Rhino.Geometry.Collections;
-using Kangaroo2.Engines.Meshing;
 using System.Drawing;
-using Rhino.UI.ApplicationSettings;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
