@@ -242,3 +242,43 @@ namespace Rhino.Geometry
         }
     }
 }
+
+namespace Rhino.Geometry
+{
+    public static class PlaneStandIn
+    {
+        extension(Plane)
+        {
+            /// <summary>
+            /// The least-squares plane of the points: through their centroid, its normal the
+            /// direction they spread least along (by Jacobi rotations of their covariance).
+            /// Inconclusive when the points lie along a line or on one point.
+            /// </summary>
+            public static PlaneFitResult FitPlaneToPoints(IEnumerable<Point3d> points, out Plane plane)
+            {
+                var pts = points.ToList();
+                plane = Plane.Unset;
+                if (pts.Count < 3) return PlaneFitResult.Failure;
+                var c = new Point3d(pts.Aggregate(Vector3d.Zero, (a, p) => a + (Vector3d)p) / pts.Count);
+                var m = new double[3, 3];
+                foreach (var p in pts) { var d = new[] { p.X - c.X, p.Y - c.Y, p.Z - c.Z }; for (int i = 0; i < 3; i++) for (int j = 0; j < 3; j++) m[i, j] += d[i] * d[j]; }
+                var v = new double[3, 3] { { 1, 0, 0 }, { 0, 1, 0 }, { 0, 0, 1 } };
+                for (int sweep = 0; sweep < 50; sweep++)
+                    for (int i = 0; i < 2; i++)
+                        for (int j = i + 1; j < 3; j++)
+                        {
+                            if (Math.Abs(m[i, j]) < 1e-15) continue;
+                            double theta = 0.5 * Math.Atan2(2 * m[i, j], m[j, j] - m[i, i]), cs = Math.Cos(theta), sn = Math.Sin(theta);
+                            for (int k = 0; k < 3; k++) { double a = m[k, i], b = m[k, j]; m[k, i] = cs * a - sn * b; m[k, j] = sn * a + cs * b; }
+                            for (int k = 0; k < 3; k++) { double a = m[i, k], b = m[j, k]; m[i, k] = cs * a - sn * b; m[j, k] = sn * a + cs * b; }
+                            for (int k = 0; k < 3; k++) { double a = v[k, i], b = v[k, j]; v[k, i] = cs * a - sn * b; v[k, j] = sn * a + cs * b; }
+                        }
+                var order = Enumerable.Range(0, 3).OrderBy(i => m[i, i]).ToArray();
+                var normal = new Vector3d(v[0, order[0]], v[1, order[0]], v[2, order[0]]);
+                var x = new Vector3d(v[0, order[2]], v[1, order[2]], v[2, order[2]]);
+                plane = new Plane(c, x, Vector3d.CrossProduct(normal, x));
+                return m[order[1], order[1]] <= 1e-12 * Math.Max(1, m[order[2], order[2]]) ? PlaneFitResult.Inconclusive : PlaneFitResult.Success;
+            }
+        }
+    }
+}

@@ -478,5 +478,21 @@ namespace Flexibility.Tests
             Assert.Equal(new[] { 2, 2.828427, 2 }, c.Values(1).Cast<Curve>().Select(x => System.Math.Round(x.GetLength(), 6)));
             Assert.Equal(2, c.Values(2).Count);
         }
+
+        [Fact]
+        public void Center_line_keeps_the_voronoi_edges_inside_the_outline_joined_along_its_middle()
+        {
+            var curves = Run.Component("CenterLine", "Crv=rectangle({0,0,0},20,4)", "L=1", "Tol=0.1", "R=32", "J?=true").Values(0).Cast<Curve>().ToList();
+            Assert.All(curves, c => Assert.True(new BoundingBox(0, 0, 0, 20, 4, 0).Contains(c.GetBoundingBox(true), false)));
+            var middle = curves.Where(c => c.GetBoundingBox(true).Min.Y > 1.99 && c.GetBoundingBox(true).Max.Y < 2.01);
+            Assert.True(middle.Sum(c => c.GetLength()) >= 12);
+        }
+
+        [Fact]
+        public void Evaluate_curve_adds_the_ends_and_mirrored_parameters_once_each_in_order()
+        {
+            var points = Run.Component("Evaluate_Curve", "C=line({0,0,0},{10,0,0})", "t=0.5|0.2|0.2", "Sym=true", "SE=true", "Sort=true", "Unique=true").Values(0).Cast<Point3d>();
+            Assert.Equal(new[] { 0.0, 2, 5, 8, 10 }, points.Select(p => System.Math.Round(p.X, 9)));
+        }
     }
 }

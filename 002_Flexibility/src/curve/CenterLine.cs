@@ -6,7 +6,6 @@ using System.Linq;
 using Rhino.Geometry.Intersect;
 using System;
 using Rhino.DocObjects;
-using Kangaroo.Goals;
 
 namespace Flexibility.curve
 {

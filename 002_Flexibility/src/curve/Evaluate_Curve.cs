@@ -1,6 +1,5 @@
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
-using Kangaroo.SolverComponents;
 using Rhino.Display;
 using Rhino.Geometry;
 using System;
