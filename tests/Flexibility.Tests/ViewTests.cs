@@ -111,5 +111,17 @@ namespace Flexibility.Tests
                 Assert.Equal((159, 0, 0), (pixel.R, pixel.G, pixel.B));
             }
         }
+
+        [Fact]
+        public void Make2d_splits_a_box_into_the_edges_seen_and_those_behind_it_flat_on_the_plane()
+        {
+            var viewport = Rhino.RhinoDoc.ActiveDoc.Views.ActiveView.ActiveViewport;
+            viewport.CameraLocation = new Rhino.Geometry.Point3d(-20, -20, 15); viewport.CameraTarget = new Rhino.Geometry.Point3d(1, 1, 1); viewport.CameraUp = Rhino.Geometry.Vector3d.ZAxis;
+            var c = Run.Component("Make2d_OBSOLETE", "Run?=true", "Geo=box({0,0,0},{2,2,2})", "TangentEdges=false", "TangentSeams=false", "Vcolor=0,0,0", "hcolor=200,200,200", "Scolor=255,0,0");
+            var visible = c.Values(0).Cast<Rhino.Geometry.Curve>().ToList();
+            Assert.Equal((9, 3), (visible.Count, c.Values(1).Count));
+            Assert.All(visible, v => Assert.Equal(0, v.PointAtStart.Z, 9));
+            Assert.All(c.Texts(2), t => Assert.Equal("Crease", t));
+        }
     }
 }

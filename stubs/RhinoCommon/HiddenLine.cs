@@ -1,0 +1,131 @@
+// Stand-in for RhinoCommon's hidden-line drawing (Rhino.Geometry.HiddenLineDrawing), which
+// Rhino3dm lacks. The curves, brep edges and mesh creases and rims are taken in the camera's frame
+// (x right, y up, z towards the camera); each is split where its visibility changes, found by
+// casting rays from samples along it towards the camera against the meshed geometry. Points on the
+// far side of a clipping plane are clipped. Silhouettes of smooth surfaces and section cuts are not
+// made (the simplified form).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Rhino.Geometry
+{
+    public enum SilhouetteType { None, Projecting, TangentProjects, Tangent, Crease, Boundary, SectionCut }
+
+    public class HiddenLineDrawingParameters
+    {
+        internal readonly List<GeometryBase> Geometry = new List<GeometryBase>();
+        internal readonly List<Plane> ClippingPlanes = new List<Plane>();
+        internal Point3d Camera; internal Vector3d Direction = -Vector3d.ZAxis, Up = Vector3d.YAxis; internal bool Parallel = true;
+        public double AbsoluteTolerance { get; set; } = 0.001;
+        public bool IncludeTangentEdges { get; set; }
+        public bool IncludeHiddenCurves { get; set; }
+        public bool IncludeTangentSeams { get; set; }
+
+        public bool SetViewport(Rhino.Display.RhinoViewport viewport)
+        {
+            Camera = viewport.CameraLocation; Direction = viewport.CameraDirection; Up = viewport.CameraUp; Parallel = viewport.IsParallelProjection;
+            return Direction.Unitize();
+        }
+        public bool SetViewport(Rhino.DocObjects.ViewportInfo viewport)
+        {
+            Camera = viewport.CameraLocation; Direction = viewport.CameraDirection; Up = viewport.CameraUp; Parallel = viewport.IsParallelProjection;
+            return Direction.Unitize();
+        }
+        public void AddClippingPlane(Plane plane) => ClippingPlanes.Add(plane);
+        public bool AddGeometry(GeometryBase geometry, object tag) { if (geometry == null) return false; Geometry.Add(geometry); return true; }
+    }
+
+    public class HiddenLineDrawingObjectCurve
+    {
+        internal HiddenLineDrawingObjectCurve(SilhouetteType type) { SilhouetteType = type; }
+        public SilhouetteType SilhouetteType { get; }
+    }
+
+    public class HiddenLineDrawingSegment
+    {
+        public enum Visibility { Unset, Visible, Hidden, Duplicate, Projecting, Clipped }
+        internal HiddenLineDrawingSegment(Curve curve, Visibility visibility, HiddenLineDrawingObjectCurve parent) { CurveGeometry = curve; SegmentVisibility = visibility; ParentCurve = parent; }
+        public Curve CurveGeometry { get; }
+        public Visibility SegmentVisibility { get; }
+        public HiddenLineDrawingObjectCurve ParentCurve { get; }
+    }
+
+    public class HiddenLineDrawing
+    {
+        private HiddenLineDrawing(List<HiddenLineDrawingSegment> segments) { Segments = segments; }
+        public IEnumerable<HiddenLineDrawingSegment> Segments { get; }
+
+        public static HiddenLineDrawing Compute(HiddenLineDrawingParameters parameters, bool multipleThreads)
+        {
+            double tol = Math.Max(parameters.AbsoluteTolerance, 1e-6);
+            var curves = new List<(Curve, SilhouetteType)>();
+            var blockers = new List<Mesh>();
+            foreach (var g in parameters.Geometry)
+                switch (g)
+                {
+                    case Curve c: curves.Add((c, SilhouetteType.None)); break;
+                    case Brep b:
+                        foreach (var e in b.Edges) curves.Add((e.DuplicateCurve(), e.Valence == EdgeAdjacency.Naked ? SilhouetteType.Boundary : SilhouetteType.Crease));
+                        blockers.AddRange(Mesh.CreateFromBrep(b, MeshingParameters.Default) ?? new Mesh[0]);
+                        break;
+                    case Mesh m:
+                        var te = m.TopologyEdges; m.FaceNormals.ComputeFaceNormals();
+                        for (int e = 0; e < te.Count; e++)
+                        {
+                            var faces = te.GetConnectedFaces(e);
+                            bool crease = faces.Length == 2 && ((Vector3d)m.FaceNormals[faces[0]]).IsParallelTo(m.FaceNormals[faces[1]], RhinoMath.ToRadians(1)) != 1;
+                            if (faces.Length == 1 || crease) curves.Add((new LineCurve(te.EdgeLine(e)), faces.Length == 1 ? SilhouetteType.Boundary : SilhouetteType.Crease));
+                        }
+                        blockers.Add(m);
+                        break;
+                }
+            var triangles = blockers.SelectMany(m => m.Faces.SelectMany(f => f.IsQuad
+                ? new[] { new Point3d[] { m.Vertices[f.A], m.Vertices[f.B], m.Vertices[f.C] }, new Point3d[] { m.Vertices[f.A], m.Vertices[f.C], m.Vertices[f.D] } }
+                : new[] { new Point3d[] { m.Vertices[f.A], m.Vertices[f.B], m.Vertices[f.C] } })).ToList();
+            var dir = parameters.Direction;
+            var right = Vector3d.CrossProduct(dir, parameters.Up); right.Unitize();
+            var view = new Plane(parameters.Camera, right, Vector3d.CrossProduct(right, dir));
+            var toView = Transform.ChangeBasis(Plane.WorldXY, view);
+
+            HiddenLineDrawingSegment.Visibility Seen(Point3d p)
+            {
+                if (parameters.ClippingPlanes.Any(c => c.DistanceTo(p) < -tol)) return HiddenLineDrawingSegment.Visibility.Clipped;
+                var ray = parameters.Parallel ? -dir : parameters.Camera - p;
+                double far = parameters.Parallel ? double.MaxValue : ray.Length;
+                ray.Unitize();
+                return triangles.Any(t => Hit(p + ray * (10 * tol), ray, t, far)) ? HiddenLineDrawingSegment.Visibility.Hidden : HiddenLineDrawingSegment.Visibility.Visible;
+            }
+
+            var segments = new List<HiddenLineDrawingSegment>();
+            foreach (var (curve, type) in curves)
+            {
+                var parent = new HiddenLineDrawingObjectCurve(type);
+                const int n = 48;
+                var ts = Enumerable.Range(0, n + 1).Select(k => curve.Domain.ParameterAt((double)k / n)).ToArray();
+                var states = Enumerable.Range(0, n).Select(k => Seen(curve.PointAt(0.5 * (ts[k] + ts[k + 1])))).ToArray();
+                for (int k = 0; k < n;)
+                {
+                    int j = k; while (j + 1 < n && states[j + 1] == states[k]) j++;
+                    var piece = curve.Trim(ts[k], ts[j + 1]) ?? curve.DuplicateCurve();
+                    piece.Transform(toView);
+                    if (states[k] != HiddenLineDrawingSegment.Visibility.Hidden || parameters.IncludeHiddenCurves) segments.Add(new HiddenLineDrawingSegment(piece, states[k], parent));
+                    k = j + 1;
+                }
+            }
+            return new HiddenLineDrawing(segments);
+        }
+
+        /// <summary>Whether the ray from the origin meets the triangle before the distance (Möller–Trumbore).</summary>
+        private static bool Hit(Point3d origin, Vector3d ray, Point3d[] t, double far)
+        {
+            var e1 = t[1] - t[0]; var e2 = t[2] - t[0];
+            var p = Vector3d.CrossProduct(ray, e2); double det = e1 * p;
+            if (Math.Abs(det) < 1e-14) return false;
+            var s = origin - t[0]; double u = s * p / det; if (u < 0 || u > 1) return false;
+            var q = Vector3d.CrossProduct(s, e1); double v = ray * q / det; if (v < 0 || u + v > 1) return false;
+            double d = e2 * q / det;
+            return d > 0 && d < far;
+        }
+    }
+}
