@@ -21,6 +21,7 @@ namespace Grasshopper.Kernel
         /// <summary>The attributes this one belongs to: a component's, for its parameters.</summary>
         IGH_Attributes Parent { get; set; }
         IGH_Attributes GetTopLevel { get; }
+        Grasshopper.GUI.Canvas.GH_ObjectResponse RespondToMouseDown(Grasshopper.GUI.Canvas.GH_Canvas sender, Grasshopper.GUI.Canvas.GH_CanvasMouseEvent e);
     }
 }
 

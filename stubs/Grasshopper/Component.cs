@@ -264,6 +264,7 @@ namespace Grasshopper.Kernel
         bool SetDataTree(int index, IGH_DataTree tree);
         bool SetDataTree(int index, IGH_Structure tree);
         void AbortComponentSolution();
+        void DisableGapLogic();
     }
 
     /// <summary>
@@ -407,5 +408,7 @@ namespace Grasshopper.Kernel
             return true;
         }
         public void AbortComponentSolution() => _aborted = true;
+        /// <summary>Outputs an iteration leaves unset are not filled with empty items here, so there is nothing to turn off.</summary>
+        public void DisableGapLogic() { }
     }
 }

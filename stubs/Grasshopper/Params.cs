@@ -42,7 +42,10 @@ namespace Grasshopper.Kernel
         private readonly List<IGH_Param> _recipients = new List<IGH_Param>();
         protected GH_Param(string name, string nickname, string description, string category, string subCategory, GH_ParamAccess access)
             : base(name, nickname, description, category, subCategory) { Access = access; }
-        protected GH_Param(GH_InstanceDescription tag) : this(tag.Name, tag.NickName, tag.Description, tag.Category, tag.SubCategory, GH_ParamAccess.item) { }
+        protected GH_Param(IGH_InstanceDescription tag) : this(tag, GH_ParamAccess.item) { }
+        /// <summary>The box round the geometry the parameter holds.</summary>
+        protected BoundingBox Preview_ComputeClippingBox() => VolatileData.AllData(true).OfType<IGH_GeometricGoo>().Aggregate(BoundingBox.Empty, (b, g) => BoundingBox.Union(b, g.Boundingbox));
+        protected GH_Param(IGH_InstanceDescription tag, GH_ParamAccess access) : this(tag.Name, tag.NickName, tag.Description, tag.Category, tag.SubCategory, access) { }
         public GH_ParamAccess Access { get; set; }
         public bool Optional { get; set; }
         public bool Simplify { get; set; }

@@ -44,6 +44,10 @@ namespace Rhino.Display
         public void DrawPoint(Point3d point, PointStyle style, float radius, Color color) => Add("Point " + style, point, color, (int)radius);
         public void DrawArrowHead(Point3d tip, Vector3d direction, Color color, double screenSize, double worldSize) => Add("ArrowHead", new Line(tip, -direction * worldSize), color, 1);
         public void DrawLine(Line line, Color color, int thickness) => Add("Line", line, color, thickness);
+        public void DrawLine(Point3d from, Point3d to, Color color, int thickness) => DrawLine(new Line(from, to), color, thickness);
+        public void DrawDottedLine(Point3d from, Point3d to, Color color) => Add("DottedLine", new Line(from, to), color, 1);
+        public void DrawPoints(IEnumerable<Point3d> points, PointStyle style, float radius, Color color) { foreach (var p in points) DrawPoint(p, style, radius, color); }
+        public void DrawArrow(Line line, Color color, double screenSize, double relativeSize) => DrawArrow(line, color);
         public void DrawMeshShaded(Mesh mesh, DisplayMaterial material) => Add("Mesh", mesh, material.Diffuse, 0);
         public void DrawMeshWires(Mesh mesh, Color color) => Add("MeshWires", mesh, color, 1);
         public void DrawMeshWires(Mesh mesh, Color color, int thickness) => Add("MeshWires", mesh, color, thickness);

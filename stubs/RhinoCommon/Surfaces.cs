@@ -319,12 +319,72 @@ namespace Rhino.Geometry
                 return result;
             }
 
+            /// <summary>Inside the closed mesh of the brep's faces (as its mesher makes them).</summary>
+            public bool IsPointInside(Point3d point, double tolerance, bool strictlyIn)
+            {
+                var mesh = new Mesh();
+                foreach (var m in Mesh.CreateFromBrep(brep, MeshingParameters.Default) ?? new Mesh[0]) mesh.Append(m);
+                mesh.Vertices.CombineIdentical(true, true);
+                return mesh.IsPointInside(point, tolerance, strictlyIn);
+            }
+
             public Brep RemoveHoles(double tolerance) =>
                 brep.RemoveHoles(brep.Loops.Where(l => l.LoopType == BrepLoopType.Inner).Select(l => new ComponentIndex(ComponentIndexType.BrepLoop, l.LoopIndex)), tolerance);
         }
 
         extension(Brep)
         {
+            public static Brep[] CreateOffsetBrep(Brep brep, double distance, bool solid, bool extend, double tolerance, out Brep[] outBlends, out Brep[] outWalls) =>
+                Brep.CreateOffsetBrep(brep, distance, solid, extend, false, tolerance, out outBlends, out outWalls);
+
+            /// <summary>
+            /// Each face moved along its normal by the distance: a planar face as it is, another as a
+            /// surface through its offset points (untrimmed); for a solid, joined with the original and
+            /// a ruled wall along each naked edge (extending and shrinking are not done: the simplified form).
+            /// </summary>
+            public static Brep[] CreateOffsetBrep(Brep brep, double distance, bool solid, bool extend, bool shrink, double tolerance, out Brep[] outBlends, out Brep[] outWalls)
+            {
+                outBlends = new Brep[0]; outWalls = new Brep[0];
+                if (brep == null) return new Brep[0];
+                Vector3d Normal(BrepFace f, Point3d p)
+                {
+                    f.ClosestPoint(p, out double u, out double v);
+                    var n = f.NormalAt(u, v); return f.OrientationIsReversed ? -n : n;
+                }
+                var offset = new Brep();
+                foreach (var face in brep.Faces)
+                {
+                    Brep piece;
+                    if (face.IsPlanar(tolerance))
+                    {
+                        piece = face.DuplicateFace(false);
+                        piece.Transform(Transform.Translation(Normal(face, face.PointAt(face.Domain(0).Mid, face.Domain(1).Mid)) * distance));
+                    }
+                    else
+                    {
+                        const int n = 12;
+                        var pts = Enumerable.Range(0, n + 1).SelectMany(i => Enumerable.Range(0, n + 1).Select(j =>
+                        {
+                            var p = face.PointAt(face.Domain(0).ParameterAt(i / (double)n), face.Domain(1).ParameterAt(j / (double)n));
+                            return p + Normal(face, p) * distance;
+                        }));
+                        piece = NurbsSurface.CreateFromPoints(pts, n + 1, n + 1, 3, 3)?.ToBrep();
+                    }
+                    if (piece != null) offset.Append(piece);
+                }
+                if (!solid) return new[] { offset };
+                outWalls = brep.Edges.Where(e => e.Valence == EdgeAdjacency.Naked).Select(e =>
+                {
+                    var face = brep.Faces[e.AdjacentFaces()[0]];
+                    var edge = e.DuplicateCurve();
+                    var moved = Curve.CreateInterpolatedCurve(CurveStandIn.Samples(edge).Select(t => edge.PointAt(t) + Normal(face, edge.PointAt(t)) * distance), 3);
+                    if (edge.TryGetPolyline(out Polyline pl)) moved = new PolylineCurve(pl.Select(p => p + Normal(face, p) * distance));
+                    return NurbsSurface.CreateRuledSurface(edge, moved)?.ToBrep();
+                }).Where(w => w != null).ToArray();
+                var original = brep.DuplicateBrep(); original.Flip();
+                return Brep.JoinBreps(new[] { original, offset }.Concat(outWalls), tolerance);
+            }
+
             /// <summary>The face's trims pulled from its 3D edges onto the surface by closest point.</summary>
             public static Brep CreateTrimmedSurface(BrepFace trimSource, Surface surfaceSource, double tolerance)
             {

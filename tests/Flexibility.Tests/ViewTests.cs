@@ -123,5 +123,21 @@ namespace Flexibility.Tests
             Assert.All(visible, v => Assert.Equal(0, v.PointAtStart.Z, 9));
             Assert.All(c.Texts(2), t => Assert.Equal("Crease", t));
         }
+
+        [Fact]
+        public void Make2d_waits_in_manual_mode_until_its_compute_button_is_clicked()
+        {
+            var viewport = Rhino.RhinoDoc.ActiveDoc.Views.ActiveView.ActiveViewport;
+            viewport.CameraLocation = new Rhino.Geometry.Point3d(-20, -20, 15); viewport.CameraTarget = new Rhino.Geometry.Point3d(1, 1, 1); viewport.CameraUp = Rhino.Geometry.Vector3d.ZAxis;
+            var c = (Flexibility.View.Make2dC)Run.Component("Make2dC", "Geo=box({0,0,0},{2,2,2})", "T-Edges=false", "T-Seams=false", "V-Cl=0,0,0", "h-Cl=200,200,200", "S-Cl=255,0,0", "Intersect=false", "thick=1", "ClipM=false");
+            Assert.Empty(c.Values(0));
+            c.ExpireSolution(true);
+            Assert.True(c.AwaitingTrigger);
+            c.Attributes.PerformLayout();
+            var button = new System.Drawing.PointF(c.Attributes.Bounds.X + 5, c.Attributes.Bounds.Bottom - 5);
+            Assert.Equal(Grasshopper.GUI.Canvas.GH_ObjectResponse.Handled, c.Attributes.RespondToMouseDown(null, new Grasshopper.GUI.Canvas.GH_CanvasMouseEvent(System.Windows.Forms.MouseButtons.Left, button, 1)));
+            Assert.Equal((9, 3), (c.Values(0).Count, c.Values(1).Count));
+            Assert.False(c.AwaitingTrigger);
+        }
     }
 }
