@@ -470,6 +470,38 @@ namespace Rhino.Geometry
             }
         }
 
+        extension(Surface surface)
+        {
+            /// <summary>
+            /// The surface grown past one side by the length: a grid of its points with rows carried
+            /// on along the tangent out of that side, laid as a surface's control points (straight
+            /// growth either way: the simplified form).
+            /// </summary>
+            public Surface Extend(IsoStatus edge, double extensionLength, bool smooth)
+            {
+                if (edge != IsoStatus.West && edge != IsoStatus.East && edge != IsoStatus.South && edge != IsoStatus.North) return null;
+                const int n = 12, grow = 3;
+                Interval du = surface.Domain(0), dv = surface.Domain(1);
+                bool alongU = edge == IsoStatus.West || edge == IsoStatus.East, atStart = edge == IsoStatus.West || edge == IsoStatus.South;
+                // rows[i][j]: i across the grown side (from the far side to the grown edge), j along it.
+                var rows = Enumerable.Range(0, n + 1).Select(i => Enumerable.Range(0, n + 1).Select(j =>
+                {
+                    double a = atStart ? 1 - i / (double)n : i / (double)n, b = j / (double)n;
+                    return alongU ? surface.PointAt(du.ParameterAt(a), dv.ParameterAt(b)) : surface.PointAt(du.ParameterAt(b), dv.ParameterAt(a));
+                }).ToList()).ToList();
+                for (int k = 1; k <= grow; k++)
+                    rows.Add(Enumerable.Range(0, n + 1).Select(j =>
+                    {
+                        var out_ = rows[n][j] - rows[n - 1][j]; out_.Unitize();
+                        return rows[n][j] + out_ * (extensionLength * k / grow);
+                    }).ToList());
+                if (atStart) rows.Reverse();
+                var pts = alongU ? rows.SelectMany(r => r) : Enumerable.Range(0, n + 1).SelectMany(j => rows.Select(r => r[j]));
+                int cu = alongU ? rows.Count : n + 1, cv = alongU ? n + 1 : rows.Count;
+                return NurbsSurface.CreateFromPoints(pts, cu, cv, 3, 3);
+            }
+        }
+
         extension(NurbsSurface surface)
         {
             /// <summary>A surface of the given degrees whose control points are an even grid of the surface's points (the simplified form of a fit).</summary>

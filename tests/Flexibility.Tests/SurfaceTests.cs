@@ -284,5 +284,14 @@ namespace Flexibility.Tests
             Assert.All(boxes, b => Assert.Equal(5, b.Max.X - b.Min.X, 3));
             Assert.Contains(boxes, b => b.Min.X < 1e-3 && b.Min.Y < 1e-3);
         }
+
+        [Fact]
+        public void Extend_surface_grows_the_surface_past_the_chosen_edge_by_the_distance()
+        {
+            var boxes = Enumerable.Range(0, 4).Select(ix => ((Brep)Run.Component("Extend_Surface", "Srf=surface({0,0,0},{10,0,0},{10,10,0},{0,10,0})", "Ix=" + ix, "Dist=5", "S=true").Values(0).Single()).GetBoundingBox(true)).ToList();
+            Assert.All(boxes, b => Assert.Equal(150, (b.Max.X - b.Min.X) * (b.Max.Y - b.Min.Y), 3));
+            var all = boxes.Aggregate(BoundingBox.Empty, BoundingBox.Union);
+            Assert.True(all.Min.DistanceTo(new Point3d(-5, -5, 0)) < 1e-6 && all.Max.DistanceTo(new Point3d(15, 15, 0)) < 1e-6);
+        }
     }
 }

@@ -10,7 +10,6 @@ using Rhino.DocObjects;
 using Rhino.Display;
 using Rhino;
 // extra
-using static Rhino.Display.DisplayModeDescription;
 using Grasshopper;
 using Rhino.Render;
 using static Flexibility.surface.Extend_Surface.ext;
