@@ -293,5 +293,17 @@ namespace Flexibility.Tests
             var all = boxes.Aggregate(BoundingBox.Empty, BoundingBox.Union);
             Assert.True(all.Min.DistanceTo(new Point3d(-5, -5, 0)) < 1e-6 && all.Max.DistanceTo(new Point3d(15, 15, 0)) < 1e-6);
         }
+
+        [Fact]
+        public void Unroller_lays_a_box_flat_with_its_faces_unfolded_about_shared_edges()
+        {
+            var pieces = Run.Component("Unroller", "B=box({0,0,0},{2,3,4})", "E=true").Values(0).Cast<Brep>().ToList();
+            Assert.Equal(6, pieces.Count);
+            var box = pieces.Aggregate(BoundingBox.Empty, (b, p) => BoundingBox.Union(b, p.GetBoundingBox(true)));
+            Assert.Equal(0, box.Max.Z - box.Min.Z, 6);
+            Assert.Equal(52, pieces.Sum(p => p.GetBoundingBox(true).Diagonal.X * p.GetBoundingBox(true).Diagonal.Y), 6);
+            var centres = pieces.Select(p => p.GetBoundingBox(true).Center).ToList();
+            Assert.Equal(6, centres.Distinct().Count());
+        }
     }
 }
