@@ -251,14 +251,102 @@ namespace Rhino.Geometry
         }
 
         /// <summary>Each loop of the face, each trim as points along its edge (in the trim's direction) mapped to 2D by the given function.</summary>
-        private static IEnumerable<(BrepLoopType, List<Curve>)> Loops(BrepFace face, Func<Point3d, Point3d> toUV, Func<BrepLoop, bool> keep = null) => face.Loops.Where(l => keep == null || keep(l)).Select(l => (l.LoopType, l.Trims.Where(t => t.Edge != null).Select(t =>
+        /// <summary>
+        /// Each loop of the face as its edges in the trims' direction (changed by the edit, when
+        /// given, which sees each with its edge index), mapped to 2D by the given function.
+        /// </summary>
+        private static IEnumerable<(BrepLoopType, List<Curve>)> Loops(BrepFace face, Func<Point3d, Point3d> toUV, Func<BrepLoop, bool> keep = null, Func<List<(Curve curve, int edge)>, List<Curve>> edit = null) =>
+            face.Loops.Where(l => keep == null || keep(l)).Select(l =>
+            {
+                var edges = l.Trims.Where(t => t.Edge != null).Select(t =>
+                {
+                    var edge = t.Edge.DuplicateCurve();
+                    if (t.IsReversed()) edge.Reverse();
+                    return (edge, t.Edge.EdgeIndex);
+                }).ToList();
+                var curves = edit == null ? edges.Select(x => x.edge).ToList() : edit(edges);
+                return (l.LoopType, curves.Select(edge =>
+                {
+                    if (edge.TryGetPolyline(out Polyline corners)) return new PolylineCurve(corners.Select(toUV));
+                    var uv = CurveStandIn.Samples(edge).Where((x, k) => k % 4 == 0).Concat(new[] { edge.Domain.T1 }).Distinct().Select(x => toUV(edge.PointAt(x)));
+                    return Curve.CreateInterpolatedCurve(uv, 3);
+                }).ToList());
+            });
+
+        /// <summary>Rebuilds every face of the brep, in place, from its loops as the edit leaves them (faces come back unjoined).</summary>
+        private static void Rebuild(Brep brep, Func<List<(Curve curve, int edge)>, List<Curve>> edit, double tolerance)
         {
-            var edge = t.Edge.DuplicateCurve();
-            if (t.IsReversed()) edge.Reverse();
-            if (edge.TryGetPolyline(out Polyline corners)) return new PolylineCurve(corners.Select(toUV));
-            var uv = CurveStandIn.Samples(edge).Where((x, k) => k % 4 == 0).Concat(new[] { edge.Domain.T1 }).Distinct().Select(x => toUV(edge.PointAt(x)));
-            return Curve.CreateInterpolatedCurve(uv, 3);
-        }).ToList()));
+            var faces = brep.Faces.Select(face =>
+            {
+                var piece = Trimmed(face.UnderlyingSurface(), Loops(face, p =>
+                {
+                    face.ClosestPoint(p, out double u, out double v);
+                    return new Point3d(u, v, 0);
+                }, null, edit).ToList(), tolerance);
+                if (face.OrientationIsReversed) piece.Flip();
+                return piece;
+            }).ToList();
+            for (int i = brep.Faces.Count - 1; i >= 0; i--) brep.Faces.RemoveAt(i);
+            brep.Compact();
+            foreach (var f in faces) brep.Append(f);
+        }
+
+        extension(Rhino.Geometry.Collections.BrepEdgeList edges)
+        {
+            /// <summary>Splits the edge at the parameters inside its domain; returns how many splits were made.</summary>
+            public int SplitEdgeAtParameters(int edgeIndex, IEnumerable<double> edgeParameters)
+            {
+                var brep = edges[edgeIndex].Brep;
+                var edge = edges[edgeIndex];
+                var at = edgeParameters.Where(t => edge.Domain.T0 < t && t < edge.Domain.T1).Select(t => edge.PointAt(t)).ToList();
+                if (at.Count == 0) return 0;
+                Rebuild(brep, loop => loop.SelectMany(x =>
+                {
+                    if (x.edge != edgeIndex) return new[] { x.curve };
+                    var ts = at.Select(p => { x.curve.ClosestPoint(p, out double t); return t; }).OrderBy(t => t);
+                    return x.curve.Split(ts);
+                }).ToList(), brep.Edges[edgeIndex].Tolerance > 0 ? brep.Edges[edgeIndex].Tolerance : 1e-6);
+                return at.Count;
+            }
+
+            /// <summary>Joins each edge with the next one round a loop where they meet tangent within the angle; returns how many were joined.</summary>
+            public int MergeAllEdges(double angleTolerance) => Merge(edges, -1, angleTolerance);
+
+            /// <summary>Joins the edge with a neighbour it meets tangent within the angle; returns how many were joined.</summary>
+            public int MergeEdge(int edgeIndex, double angleTolerance) => Merge(edges, edgeIndex, angleTolerance);
+        }
+
+        private static int Merge(Rhino.Geometry.Collections.BrepEdgeList edges, int only, double angleTolerance)
+        {
+            if (edges.Count == 0) return 0;
+            var brep = edges[0].Brep;
+            var joined = new HashSet<(int, int)>();
+            Rebuild(brep, loop =>
+            {
+                var run = loop.Select(x => (curve: x.curve, ids: new List<int> { x.edge })).ToList();
+                for (int i = 0; run.Count > 1 && i < run.Count; )
+                {
+                    int j = (i + 1) % run.Count;
+                    var (a, b) = (run[i], run[j]);
+                    bool wanted = only < 0 || a.ids.Contains(only) || b.ids.Contains(only);
+                    if (wanted && a.curve.TangentAtEnd.IsParallelTo(b.curve.TangentAtStart, angleTolerance) == 1)
+                    {
+                        var one = Curve.JoinCurves(new[] { a.curve, b.curve }, 1e-6);
+                        if (one.Length == 1)
+                        {
+                            joined.Add((Math.Min(a.ids.Last(), b.ids[0]), Math.Max(a.ids.Last(), b.ids[0])));
+                            run[i] = (one[0], a.ids.Concat(b.ids).ToList());
+                            run.RemoveAt(j);
+                            if (j < i) i--;
+                            continue;
+                        }
+                    }
+                    i++;
+                }
+                return run.Select(r => r.curve).ToList();
+            }, 1e-6);
+            return joined.Count;
+        }
 
         extension(BrepFace face)
         {
@@ -526,7 +614,10 @@ namespace Rhino.Geometry
                 if (curve2d.TryGetPolyline(out Polyline corners) && corners.SegmentCount > 1)
                     return Curve.JoinCurves(corners.GetSegments().Select(l => surface.Pushup(new LineCurve(l), tolerance)), tolerance).FirstOrDefault();
                 var ts = CurveStandIn.Samples(curve2d);
-                var pts = ts.Where((t, k) => k % 4 == 0 || k == ts.Length - 1).Select(t => { var p = curve2d.PointAt(t); return surface.PointAt(p.X, p.Y); });
+                var pts = ts.Where((t, k) => k % 4 == 0 || k == ts.Length - 1).Select(t => { var p = curve2d.PointAt(t); return surface.PointAt(p.X, p.Y); }).ToList();
+                // Points that lie on one line (a straight line on a plane) go up as that line.
+                var chord = new Line(pts[0], pts[pts.Count - 1]);
+                if (chord.Length > tolerance && pts.All(p => chord.DistanceTo(p, true) <= tolerance)) return new LineCurve(chord);
                 return Curve.CreateInterpolatedCurve(pts, 3);
             }
 

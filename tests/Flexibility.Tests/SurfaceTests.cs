@@ -305,5 +305,16 @@ namespace Flexibility.Tests
             var centres = pieces.Select(p => p.GetBoundingBox(true).Center).ToList();
             Assert.Equal(6, centres.Distinct().Count());
         }
+
+        [Fact]
+        public void Brep_edges_split_at_parameters_and_merge_back_where_they_run_on_straight()
+        {
+            var split = Run.Component("BrepSplitEdge", "Br=surface({0,0,0},{10,0,0},{10,10,0},{0,10,0})", "indx=0", "p=0.25|0.5|20", "T=1");
+            var cut = (Brep)split.Values(1).Single();
+            Assert.Equal((2, 6), ((int)split.Numbers(2).Single(), cut.Edges.Count));
+            Assert.True(cut.IsValid);
+            var merge = Run.WithTree("Brep_Merge_Edge", 0, Run.Tree((new Grasshopper.Kernel.Data.GH_Path(0), new object[] { cut })));
+            Assert.Equal((2, 4), ((int)merge.Numbers(0).Single(), ((Brep)merge.Values(1).Single()).Edges.Count));
+        }
     }
 }
