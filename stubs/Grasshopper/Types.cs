@@ -38,6 +38,7 @@ namespace Grasshopper.Kernel.Types
         protected GH_Goo(T value) { m_value = value; }
         public virtual T Value { get => m_value; set => m_value = value; }
         public virtual bool IsValid => m_value != null;
+        public virtual string IsValidWhyNot => IsValid ? string.Empty : "No value";
         public virtual string TypeName => typeof(T).Name;
         public virtual string TypeDescription => TypeName;
         public virtual IGH_Goo Duplicate() => (IGH_Goo)MemberwiseClone();
@@ -71,6 +72,14 @@ namespace Grasshopper.Kernel.Types
             var copy = (GH_GeometricGoo<T>)MemberwiseClone();
             if (m_value is GeometryBase g) copy.m_value = (T)(object)g.Duplicate();
             return copy;
+        }
+        /// <summary>The box of the value as the transform would move it.</summary>
+        public virtual BoundingBox GetBoundingBox(Rhino.Geometry.Transform xform) => GH_Convert.ToGeometry(m_value)?.GetBoundingBox(xform) ?? BoundingBox.Empty;
+        /// <summary>The value moved by the transform, or null for a kind that can't move.</summary>
+        public virtual IGH_GeometricGoo Transform(Rhino.Geometry.Transform xform)
+        {
+            var g = GH_Convert.ToGeometry(m_value)?.Duplicate();
+            return g != null && g.Transform(xform) ? GH_Convert.ToGeometricGoo(g is Point p ? (object)p.Location : g) : null;
         }
         public virtual IGH_GeometricGoo Morph(SpaceMorph xmorph)
         {
