@@ -494,5 +494,12 @@ namespace Flexibility.Tests
             var points = Run.Component("Evaluate_Curve", "C=line({0,0,0},{10,0,0})", "t=0.5|0.2|0.2", "Sym=true", "SE=true", "Sort=true", "Unique=true").Values(0).Cast<Point3d>();
             Assert.Equal(new[] { 0.0, 2, 5, 8, 10 }, points.Select(p => System.Math.Round(p.X, 9)));
         }
+
+        [Fact]
+        public void Point_in_curves_tells_inside_outside_and_on_the_curve()
+        {
+            string Side(string point) => Run.Component("Point_in_Curves_", "Point=" + point, "Curves=rectangle({0,0,0},10,10)", "Text Size=1", "Color=255,0,0").Texts(1).Single();
+            Assert.Equal(new[] { "Inside", "Outside", "Coincident" }, new[] { Side("{5,5,0}"), Side("{20,5,0}"), Side("{10,5,0}") });
+        }
     }
 }
