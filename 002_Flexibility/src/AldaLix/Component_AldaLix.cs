@@ -2,6 +2,7 @@ using System;
 using Flexibility.arch;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Parameters;
+using Grasshopper.Kernel.Types;
 
 namespace AldaLix
 {

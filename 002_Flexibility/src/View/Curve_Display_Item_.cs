@@ -8,6 +8,7 @@ using Grasshopper.Kernel.Types;
 using Rhino;
 using Flexibility.Properties;
 using Flexibility.arch.Items;
+using AldaLix;
 using Grasshopper.Kernel.Parameters;
 using System.Security.AccessControl;
 using Rhino.DocObjects;
@@ -93,7 +94,7 @@ namespace Flexibility.View
             var linetype = RhinoDoc.ActiveDoc.Linetypes.FindIndex(n);
             this.Message = linetype?.Name ?? "Default";
 
-            var displayAttr = new CurveDisplayAttribute(c, (float)w, linetype, _top);
+            var displayAttr = new CurveDisplayAttribute(c, (float)w, linetype, top);
             var cvItem = new ArrowCurveDisplayItem(this, crv, displayAttr, sa, ea);
 
             DA.SetData(0, cvItem);

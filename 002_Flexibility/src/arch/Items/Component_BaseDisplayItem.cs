@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using AldaLix;
 using Grasshopper.Kernel;
 using Rhino.Display;
 using Rhino.Geometry;
@@ -10,10 +11,10 @@ namespace Flexibility.arch.Items
     /// Base of the components whose one output is a display item: the items it holds are drawn in
     /// the viewport, those with a higher priority after the others and above the scene.
     /// </summary>
-    public abstract class Component_BaseDisplayItem : GH_Component
+    public abstract class Component_BaseDisplayItem : Component_AldaLix
     {
         protected Component_BaseDisplayItem(string name, string nickname, string description)
-          : base(name, nickname, description, "Flexibility", Subcategory.Mat.ToString())
+          : base(name, nickname, description, Subcategory.Mat)
         {
         }
 

@@ -4,6 +4,7 @@ using Grasshopper.Kernel.Types;
 using Rhino;
 using Rhino.Display;
 using Rhino.DocObjects;
+using AldaLix;
 using Rhino.Geometry;
 
 namespace Flexibility.arch.Items
@@ -34,19 +35,6 @@ namespace Flexibility.arch.Items
         public override void Draw(DisplayPipeline display) => display.DrawPoint(((Rhino.Geometry.Point)m_value).Location, _style, _radius, _colour);
     }
 
-    /// <summary>How a curve is drawn: colour, width, linetype and whether above the scene (1) or not (0).</summary>
-    public class CurveDisplayAttribute
-    {
-        public CurveDisplayAttribute(Color colour, float width, Linetype linetype, int top)
-        {
-            Colour = colour; Width = width; Linetype = linetype; Top = top;
-        }
-        public Color Colour { get; }
-        public float Width { get; }
-        public Linetype Linetype { get; }
-        public int Top { get; }
-    }
-
     /// <summary>A curve drawn in its attribute's dashes, with an arrow head at either end whose size is above zero.</summary>
     public class ArrowCurveDisplayItem : DisplayItem
     {
@@ -54,7 +42,7 @@ namespace Flexibility.arch.Items
         private readonly double _startArrow, _endArrow;
 
         public ArrowCurveDisplayItem(IGH_Component owner, GH_Curve curve, CurveDisplayAttribute attribute, double startArrowSize, double endArrowSize)
-          : base(curve.Value, attribute.Top)
+          : base(curve.Value, attribute.TopMost ? 1 : 0)
         {
             _attribute = attribute; _startArrow = startArrowSize; _endArrow = endArrowSize;
         }
@@ -62,7 +50,7 @@ namespace Flexibility.arch.Items
         public override void Draw(DisplayPipeline display)
         {
             var curve = (Curve)m_value;
-            var linetype = _attribute.Linetype;
+            var linetype = _attribute.LineType;
             double scale = RhinoDoc.ActiveDoc.Linetypes.LinetypeScale;
             double[] pattern = null;
             if (linetype != null && linetype.SegmentCount > 1)
@@ -75,7 +63,7 @@ namespace Flexibility.arch.Items
                 }
             }
             foreach (var dash in Flexibility.Mat.Curve_Preview.ApplyDashPattern(curve, pattern))
-                display.DrawCurve(dash, _attribute.Colour, (int)_attribute.Width);
+                display.DrawCurve(dash, _attribute.Colour, (int)_attribute.Thickness);
             if (_startArrow > 0) display.DrawArrowHead(curve.PointAtStart, -curve.TangentAtStart, _attribute.Colour, 0, _startArrow);
             if (_endArrow > 0) display.DrawArrowHead(curve.PointAtEnd, curve.TangentAtEnd, _attribute.Colour, 0, _endArrow);
         }
