@@ -407,6 +407,27 @@ namespace Rhino.Geometry
                 return result;
             }
 
+            /// <summary>
+            /// The pieces the curve cutters cut the faces into, each face cut alone along the curves
+            /// pulled onto it by closest point, the faces no curve cuts kept together (brep cutters
+            /// and the direction are not used: the simplified form); empty when nothing is cut.
+            /// </summary>
+            public Brep[] Split(IEnumerable<GeometryBase> cutters, Vector3d normal, bool planView, double tolerance)
+            {
+                var curves = cutters.OfType<Curve>().ToList();
+                var pieces = new List<Brep>();
+                var whole = new Brep();
+                foreach (var face in brep.Faces)
+                {
+                    var cut = face.DuplicateFace(false).Faces[0].Split(curves, tolerance);
+                    if (cut.Faces.Count > 1) pieces.AddRange(cut.Faces.Select(f => f.DuplicateFace(false)));
+                    else whole.Append(face.DuplicateFace(false));
+                }
+                if (pieces.Count == 0) return new Brep[0];
+                if (whole.Faces.Count > 0) pieces.Add(whole);
+                return pieces.ToArray();
+            }
+
             /// <summary>Inside the closed mesh of the brep's faces (as its mesher makes them).</summary>
             public bool IsPointInside(Point3d point, double tolerance, bool strictlyIn)
             {

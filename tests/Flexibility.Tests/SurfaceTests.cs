@@ -316,5 +316,15 @@ namespace Flexibility.Tests
             var merge = Run.WithTree("Brep_Merge_Edge", 0, Run.Tree((new Grasshopper.Kernel.Data.GH_Path(0), new object[] { cut })));
             Assert.Equal((2, 4), ((int)merge.Numbers(0).Single(), ((Brep)merge.Values(1).Single()).Edges.Count));
         }
+
+        [Fact]
+        public void Split_brep_cuts_into_pieces_along_curves_or_returns_the_brep_when_nothing_cuts()
+        {
+            var pieces = Run.Component("SplitBrep", "B=surface({0,0,0},{10,0,0},{10,10,0},{0,10,0})", "cutters=line({5,-1,0},{5,11,0})|line({-1,5,0},{11,5,0})").Values(0).Cast<Brep>().ToList();
+            Assert.Equal(4, pieces.Count);
+            Assert.All(pieces, p => Assert.Equal(5, p.Edges.Single().GetBoundingBox(true).Diagonal.X, 3));
+            var whole = (Brep)Run.Component("SplitBrep", "B=surface({0,0,0},{10,0,0},{10,10,0},{0,10,0})", "cutters=line({20,-1,0},{20,11,0})").Values(0).Single();
+            Assert.Equal(4, whole.Edges.Count);
+        }
     }
 }
