@@ -433,6 +433,35 @@ namespace Rhino.Geometry
             /// <summary>The outline seen in the viewport, on the plane through its target facing the camera.</summary>
             public Polyline[] GetOutlines(Rhino.Display.RhinoViewport viewport) => mesh.GetOutlines(new Plane(viewport.CameraTarget, -viewport.CameraDirection));
 
+            /// <summary>
+            /// An all-quad mesh of the same shape: each triangle split into three quads at its centre
+            /// and edge midpoints, then every quad split in four while that brings the count nearer
+            /// the target (no smoothing or re-laying of the quads: the simplified form).
+            /// </summary>
+            public Mesh QuadRemesh(QuadRemeshParameters parameters)
+            {
+                var result = new Mesh();
+                foreach (var v in mesh.Vertices) result.Vertices.Add(v);
+                var mids = new Dictionary<(int, int), int>();
+                int Mid(int a, int b)
+                {
+                    var key = (Math.Min(a, b), Math.Max(a, b));
+                    if (!mids.TryGetValue(key, out int id)) { id = result.Vertices.Count; result.Vertices.Add(0.5 * ((Point3d)mesh.Vertices[a] + mesh.Vertices[b])); mids[key] = id; }
+                    return id;
+                }
+                foreach (var f in mesh.Faces)
+                {
+                    if (f.IsQuad) { result.Faces.AddFace(f); continue; }
+                    int c = result.Vertices.Count; result.Vertices.Add(((Point3d)mesh.Vertices[f.A] + mesh.Vertices[f.B] + mesh.Vertices[f.C]) / 3);
+                    int ab = Mid(f.A, f.B), bc = Mid(f.B, f.C), ca = Mid(f.C, f.A);
+                    result.Faces.AddFace(f.A, ab, c, ca); result.Faces.AddFace(f.B, bc, c, ab); result.Faces.AddFace(f.C, ca, c, bc);
+                }
+                int target = parameters?.TargetQuadCount ?? 0;
+                while (target > 0 && Math.Abs(result.Faces.Count * 4 - target) < Math.Abs(result.Faces.Count - target)) result.Subdivide();
+                result.Normals.ComputeNormals();
+                return result;
+            }
+
             /// <summary>Splits each face into four: at the edge midpoints, and at the centre of a quad.</summary>
             public void Subdivide()
             {

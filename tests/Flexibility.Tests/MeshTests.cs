@@ -220,5 +220,14 @@ namespace Flexibility.Tests
             Assert.True(seen.IsClosed);
             Assert.InRange(seen.GetBoundingBox(true).Diagonal.Length, 12, 16);
         }
+
+        [Fact]
+        public void Quad_remesh_gives_all_quads_nearest_the_count_the_edge_length_asks()
+        {
+            var coarse = (Mesh)Run.Component("Quad_Remesh", "M=sphere({0,0,0},5)", "edgeL=1").Values(0).Single();
+            var fine = (Mesh)Run.Component("Quad_Remesh", "M=sphere({0,0,0},5)", "edgeL=0.5").Values(0).Single();
+            Assert.All(new[] { coarse, fine }, m => Assert.True(m.Faces.All(f => f.IsQuad)));
+            Assert.Equal(4 * coarse.Faces.Count, fine.Faces.Count);
+        }
     }
 }
