@@ -116,6 +116,8 @@ namespace Rhino.Geometry
             }
 
             public PolylineCurve ToPolyline() => curve.ToPolyline(0, 0, 0, 0);
+            public PolylineCurve ToPolyline(int mainSegmentCount, int subSegmentCount, double maxAngleRadians, double maxChordLengthRatio, double maxAspectRatio, double tolerance, double minEdgeLength, double maxEdgeLength, bool keepStartPoint) =>
+                curve.ToPolyline(tolerance, maxAngleRadians, minEdgeLength, maxEdgeLength);
 
             /// <summary>True when the two curves run the same way (their ends lie nearer start to start).</summary>
             public static bool DoDirectionsMatch(Curve curveA, Curve curveB)

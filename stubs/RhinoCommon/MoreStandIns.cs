@@ -129,6 +129,14 @@ namespace Rhino.Geometry
             }
         }
 
+        internal static IEnumerable<Point3d[]> FaceTriangles(Mesh m, int face) => Triangles(m, face);
+        private static IEnumerable<Point3d[]> Triangles(Mesh m, int face)
+        {
+            var f = m.Faces[face];
+            yield return new Point3d[] { m.Vertices[f.A], m.Vertices[f.B], m.Vertices[f.C] };
+            if (f.IsQuad) yield return new Point3d[] { m.Vertices[f.A], m.Vertices[f.C], m.Vertices[f.D] };
+        }
+        internal static bool Crosses(Point3d[] p, Point3d[] q, out Line line) => TriangleTriangle(p, q, out line);
         private static IEnumerable<Point3d[]> Triangles(Mesh m) => m.Faces.SelectMany(f => f.IsQuad
             ? new[] { new Point3d[] { m.Vertices[f.A], m.Vertices[f.B], m.Vertices[f.C] }, new Point3d[] { m.Vertices[f.A], m.Vertices[f.C], m.Vertices[f.D] } }
             : new[] { new Point3d[] { m.Vertices[f.A], m.Vertices[f.B], m.Vertices[f.C] } });
@@ -161,6 +169,26 @@ namespace Rhino.Geometry
             var far = hits.SelectMany(x => hits.Select(y => new Line(x, y))).OrderByDescending(l => l.Length).First();
             if (far.Length < 1e-12) return false;
             line = far; return true;
+        }
+
+        extension(Intersection)
+        {
+            /// <summary>Where the polyline's segments cross the mesh's faces, in the polyline's order, with the faces crossed.</summary>
+            public static Point3d[] MeshPolylineSorted(Mesh mesh, PolylineCurve curve, out int[] faceIds)
+            {
+                var hits = new List<(Point3d point, int face, double along)>();
+                var pl = curve.ToPolyline();
+                for (int i = 0; i + 1 < pl.Count; i++)
+                    for (int f = 0; f < mesh.Faces.Count; f++)
+                        foreach (var t in Triangles(mesh, f))
+                            if (SegmentTriangle(pl[i], pl[i + 1], t, out var hit) && !hits.Any(h => h.point.DistanceTo(hit) < 1e-9))
+                                hits.Add((hit, f, i + pl[i].DistanceTo(hit) / Math.Max(pl[i].DistanceTo(pl[i + 1]), 1e-300)));
+                hits = hits.OrderBy(h => h.along).ToList();
+                faceIds = hits.Select(h => h.face).ToArray();
+                return hits.Select(h => h.point).ToArray();
+            }
+
+            public static Point3d[] MeshPolyline(Mesh mesh, PolylineCurve curve, out int[] faceIds) => Intersection.MeshPolylineSorted(mesh, curve, out faceIds);
         }
 
         extension(Intersection)
@@ -279,6 +307,44 @@ namespace Rhino.Geometry
                 plane = new Plane(c, x, Vector3d.CrossProduct(normal, x));
                 return m[order[1], order[1]] <= 1e-12 * Math.Max(1, m[order[2], order[2]]) ? PlaneFitResult.Inconclusive : PlaneFitResult.Success;
             }
+        }
+    }
+}
+
+namespace Rhino.Geometry.Intersect
+{
+    /// <summary>Where two meshes come within a distance of each other.</summary>
+    public class MeshClash
+    {
+        public Mesh MeshA { get; private set; }
+        public Mesh MeshB { get; private set; }
+        public Point3d ClashPoint { get; private set; }
+        public double ClashRadius { get; private set; }
+
+        /// <summary>
+        /// Up to the count of places where the meshes' triangles cross, or a vertex of one lies
+        /// within the distance of the other.
+        /// </summary>
+        public static MeshClash[] Search(Mesh meshA, Mesh meshB, double distance, int maxEventCount)
+        {
+            var result = new List<MeshClash>();
+            void Add(Point3d p) { if (result.Count < maxEventCount) result.Add(new MeshClash { MeshA = meshA, MeshB = meshB, ClashPoint = p, ClashRadius = distance }); }
+            var boxB = meshB.GetBoundingBox(true); boxB.Inflate(distance);
+            for (int f = 0; f < meshA.Faces.Count && result.Count < maxEventCount; f++)
+                foreach (var p in MoreStandIns.FaceTriangles(meshA, f))
+                {
+                    if (!BoundingBox.Intersection(new BoundingBox(p), boxB).IsValid) continue;
+                    for (int g = 0; g < meshB.Faces.Count && result.Count < maxEventCount; g++)
+                        foreach (var q in MoreStandIns.FaceTriangles(meshB, g))
+                            if (MoreStandIns.Crosses(p, q, out Line line)) Add(line.PointAt(0.5));
+                }
+            if (distance > 0)
+                foreach (var v in meshA.Vertices.Select(v => (Point3d)v).Concat(meshB.Vertices.Select(v => (Point3d)v)))
+                {
+                    var other = meshA.Vertices.Any(w => ((Point3d)w).DistanceTo(v) < 1e-12) ? meshB : meshA;
+                    if (other.ClosestPoint(v).DistanceTo(v) <= distance) Add(v);
+                }
+            return result.ToArray();
         }
     }
 }

@@ -41,5 +41,26 @@ namespace Flexibility.Tests
             Assert.Equal(new object[] { true, true, false }, Run.Component("Collision_Many_Many_Curve_Custom", "Crv=line({0,0,0},{2,0,0})|line({1,-1,0},{1,1,0})|line({5,5,0},{6,5,0})").Values(2));
             Assert.Equal(new object[] { true, true, false }, Run.Component("Collision_Many_Many_Mesh_Custom", "M=" + Overlapping).Values(2));
         }
+
+        [Fact]
+        public void Collision_many_many_fast_flags_the_boxes_that_touch_and_the_curve_through_one()
+        {
+            var c = Run.Component("Collision_Many_Many_OBSOLETE", "G=box({0,0,0},{2,2,2})|box({1,1,1},{3,3,3})|box({10,0,0},{11,1,1})|line({-1,1,1},{0.5,1,1})", "cSe=2", "Mp=1");
+            Assert.Equal((3, 1), (c.Values(0).Count, c.Values(1).Count));
+            Assert.Equal(new Rhino.Geometry.Point3d(10, 0, 0), ((Rhino.Geometry.Brep)c.Values(1).Single()).GetBoundingBox(true).Min);
+        }
+
+        [Fact]
+        public void Solved_intersection_move_moves_boxes_apart_until_none_overlap()
+        {
+            var solved = Run.Component("SolvedIntersectionMove", "G=box({0,0,0},{2,2,2})|box({1,1,1},{3,3,3})|box({10,0,0},{11,1,1})").Values(3).Cast<Rhino.Geometry.Brep>().Select(b => b.GetBoundingBox(true)).ToList();
+            Assert.Equal(3, solved.Count);
+            for (int i = 0; i < solved.Count; i++)
+                for (int j = i + 1; j < solved.Count; j++)
+                {
+                    var overlap = Rhino.Geometry.BoundingBox.Intersection(solved[i], solved[j]);
+                    Assert.True(!overlap.IsValid || overlap.Diagonal.X < 1e-6 || overlap.Diagonal.Y < 1e-6 || overlap.Diagonal.Z < 1e-6);
+                }
+        }
     }
 }
