@@ -494,6 +494,32 @@ namespace Rhino.Geometry
                 return Brep.JoinBreps(new[] { original, offset }.Concat(outWalls), tolerance);
             }
 
+            /// <summary>
+            /// A sphere of two faces shaped like a baseball's covers: each a strip over three faces of
+            /// the cube round the centre (front, top, back; left, bottom, right), pushed out onto the
+            /// sphere, laid through a grid of its points.
+            /// </summary>
+            public static Brep CreateBaseballSphere(Point3d center, double radius, double tolerance)
+            {
+                if (radius <= 0) return null;
+                const int n = 8;
+                // Point on a strip: s runs 0..3 along the three cube faces, w -1..1 across them.
+                Point3d Strip(bool first, double s, double w)
+                {
+                    double a = s < 1 ? -1 : s < 2 ? 2 * (s - 1) - 1 : 1, b = s < 1 ? 2 * s - 1 : s < 2 ? 1 : 1 - 2 * (s - 2);
+                    var cube = first ? new Vector3d(w, a, b) : new Vector3d(a, w, -b);
+                    cube.Unitize();
+                    return center + cube * radius;
+                }
+                var brep = new Brep();
+                foreach (bool first in new[] { true, false })
+                {
+                    var pts = Enumerable.Range(0, 3 * n + 1).SelectMany(i => Enumerable.Range(0, n + 1).Select(j => Strip(first, i / (double)n, 2.0 * j / n - 1)));
+                    brep.Append(NurbsSurface.CreateFromPoints(pts, 3 * n + 1, n + 1, 3, 3).ToBrep());
+                }
+                return brep;
+            }
+
             /// <summary>The face's trims pulled from its 3D edges onto the surface by closest point.</summary>
             public static Brep CreateTrimmedSurface(BrepFace trimSource, Surface surfaceSource, double tolerance)
             {

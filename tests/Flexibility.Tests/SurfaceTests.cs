@@ -326,5 +326,18 @@ namespace Flexibility.Tests
             var whole = (Brep)Run.Component("SplitBrep", "B=surface({0,0,0},{10,0,0},{10,10,0},{0,10,0})", "cutters=line({20,-1,0},{20,11,0})").Values(0).Single();
             Assert.Equal(4, whole.Edges.Count);
         }
+
+        [Fact]
+        public void Baseball_gives_a_sphere_of_two_faces_round_the_point()
+        {
+            var ball = (Brep)Run.Component("Baseball", "Pt={1,2,3}", "R=5").Values(0).Single();
+            Assert.Equal(2, ball.Faces.Count);
+            foreach (var face in ball.Faces)
+                for (int i = 0; i <= 4; i++)
+                    for (int j = 0; j <= 4; j++)
+                        Assert.InRange(face.PointAt(face.Domain(0).ParameterAt(i / 4.0), face.Domain(1).ParameterAt(j / 4.0)).DistanceTo(new Point3d(1, 2, 3)), 4.6, 5.001);
+            var box = ball.GetBoundingBox(true);
+            Assert.InRange(box.Diagonal.X, 9.5, 10.001);
+        }
     }
 }
