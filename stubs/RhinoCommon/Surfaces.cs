@@ -520,6 +520,60 @@ namespace Rhino.Geometry
                 return brep;
             }
 
+            /// <summary>
+            /// A hollow of a solid of planar faces: the chosen faces taken away, each other face kept
+            /// with a copy moved inwards by the thickness (its corners where the moved planes meet,
+            /// at an opening the opening's own plane), and a rim round each opening (the faces come back
+            /// unjoined; a solid with a curved face gives nothing: the simplified form).
+            /// </summary>
+            public static Brep[] CreateShell(Brep brep, IEnumerable<int> facesToRemove, double distance, double tolerance)
+            {
+                var gone = new HashSet<int>(facesToRemove);
+                int n = brep.Faces.Count;
+                var planes = new Plane[n];
+                for (int f = 0; f < n; f++)
+                {
+                    if (!brep.Faces[f].TryGetPlane(out planes[f], tolerance)) return new Brep[0];
+                    if (brep.Faces[f].OrientationIsReversed) planes[f].Flip();
+                    if (brep.IsSolid && brep.SolidOrientation == BrepSolidOrientation.Inward) planes[f].Flip();
+                }
+                Plane Inner(int f) => gone.Contains(f) ? planes[f] : new Plane(planes[f].Origin - planes[f].ZAxis * distance, planes[f].ZAxis);
+                Point3d InnerVertex(int v)
+                {
+                    var faces = brep.Vertices[v].EdgeIndices().SelectMany(e => brep.Edges[e].AdjacentFaces()).Distinct().Select(Inner).ToList();
+                    foreach (var a in faces) foreach (var b in faces) foreach (var c in faces)
+                    {
+                        double det = a.ZAxis * Vector3d.CrossProduct(b.ZAxis, c.ZAxis);
+                        if (Math.Abs(det) < 1e-9) continue;
+                        double da = a.ZAxis * (Vector3d)a.Origin, db = b.ZAxis * (Vector3d)b.Origin, dc = c.ZAxis * (Vector3d)c.Origin;
+                        return new Point3d((Vector3d.CrossProduct(b.ZAxis, c.ZAxis) * da + Vector3d.CrossProduct(c.ZAxis, a.ZAxis) * db + Vector3d.CrossProduct(a.ZAxis, b.ZAxis) * dc) / det);
+                    }
+                    return brep.Vertices[v].Location;
+                }
+                var inner = Enumerable.Range(0, brep.Vertices.Count).Select(InnerVertex).ToArray();
+                List<int> Corners(BrepFace face) => face.OuterLoop.Trims.Select(t => t.StartVertex.VertexIndex).ToList();
+                Brep Flat(IEnumerable<Point3d> pts) => Brep.CreatePlanarBreps(new PolylineCurve(pts.Concat(pts.Take(1))), tolerance)?.FirstOrDefault();
+                var shell = new Brep();
+                foreach (var face in brep.Faces)
+                {
+                    var corners = Corners(face);
+                    if (gone.Contains(face.FaceIndex))
+                    {
+                        for (int k = 0; k < corners.Count; k++)
+                        {
+                            int a = corners[k], b = corners[(k + 1) % corners.Count];
+                            var rim = Flat(new[] { brep.Vertices[a].Location, brep.Vertices[b].Location, inner[b], inner[a] });
+                            if (rim != null) shell.Append(rim);
+                        }
+                        continue;
+                    }
+                    shell.Append(face.DuplicateFace(false));
+                    var back = Flat(corners.Select(v => inner[v]));
+                    if (back != null) { back.Flip(); shell.Append(back); }
+                }
+                return new[] { shell };
+            }
+
             /// <summary>The face's trims pulled from its 3D edges onto the surface by closest point.</summary>
             public static Brep CreateTrimmedSurface(BrepFace trimSource, Surface surfaceSource, double tolerance)
             {

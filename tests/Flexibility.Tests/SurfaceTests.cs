@@ -339,5 +339,15 @@ namespace Flexibility.Tests
             var box = ball.GetBoundingBox(true);
             Assert.InRange(box.Diagonal.X, 9.5, 10.001);
         }
+
+        [Fact]
+        public void Shell_hollows_a_box_leaving_walls_of_the_thickness_and_an_opening_where_a_face_was()
+        {
+            var shell = (Brep)Run.Component("Shell", "B=box({0,0,0},{10,10,10})", "index=0", "T=1").Values(0).Single();
+            Assert.Equal(5 + 5 + 4, shell.Faces.Count);
+            var boxes = shell.Faces.Select(f => f.DuplicateFace(false).GetBoundingBox(true)).ToList();
+            Assert.Equal(4, boxes.Count(b => b.Max.Y < 1e-9));
+            Assert.Contains(boxes, b => b.Min.DistanceTo(new Point3d(1, 9, 1)) < 1e-6 && b.Max.DistanceTo(new Point3d(9, 9, 9)) < 1e-6);
+        }
     }
 }
