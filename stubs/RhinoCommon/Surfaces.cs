@@ -291,6 +291,39 @@ namespace Rhino.Geometry
             foreach (var f in faces) brep.Append(f);
         }
 
+        /// <summary>
+        /// The axis where the tangent planes at the two picked points meet, spanning both faces,
+        /// and the unit directions in each plane from the axis towards its pick.
+        /// </summary>
+        private static bool Corner(BrepFace face0, Point2d uv0, BrepFace face1, Point2d uv1, out Line axis, out Vector3d side0, out Vector3d side1)
+        {
+            side0 = side1 = Vector3d.Unset;
+            Point3d p0 = face0.PointAt(uv0.X, uv0.Y), p1 = face1.PointAt(uv1.X, uv1.Y);
+            if (!Rhino.Geometry.Intersect.Intersection.PlanePlane(new Plane(p0, face0.NormalAt(uv0.X, uv0.Y)), new Plane(p1, face1.NormalAt(uv1.X, uv1.Y)), out axis)) return false;
+            side0 = p0 - axis.ClosestPoint(p0, false); side1 = p1 - axis.ClosestPoint(p1, false);
+            if (!side0.Unitize() || !side1.Unitize()) return false;
+            var line = axis;
+            var ts = new[] { face0, face1 }.SelectMany(f => f.DuplicateFace(false).DuplicateEdgeCurves()).SelectMany(c => new[] { c.PointAtStart, c.PointAtEnd }).Select(p => line.ClosestParameter(p)).ToList();
+            axis = new Line(line.PointAt(ts.Min()), line.PointAt(ts.Max()));
+            return axis.Length > 0;
+        }
+
+        /// <summary>The face less the strip between the axis and the line parallel to it at the distance towards the side.</summary>
+        private static Brep TrimBack(BrepFace face, Line axis, Vector3d side, double distance, double tolerance)
+        {
+            var along = axis.Direction; along.Unitize();
+            var cut = new LineCurve(axis.From + side * distance - along * axis.Length, axis.To + side * distance + along * axis.Length);
+            var split = face.DuplicateFace(false).Faces[0].Split(new Curve[] { cut }, tolerance);
+            var kept = new Brep();
+            foreach (var f in split.Faces)
+            {
+                var piece = f.DuplicateFace(false);
+                var centre = piece.Edges.Aggregate(BoundingBox.Empty, (b, e) => BoundingBox.Union(b, e.GetBoundingBox(true))).Center;
+                if ((centre - axis.From) * side > distance) kept.Append(piece);
+            }
+            return kept.Faces.Count > 0 ? kept : face.DuplicateFace(false);
+        }
+
         extension(Rhino.Geometry.Collections.BrepEdgeList edges)
         {
             /// <summary>Splits the edge at the parameters inside its domain; returns how many splits were made.</summary>
@@ -572,6 +605,39 @@ namespace Rhino.Geometry
                     if (back != null) { back.Flip(); shell.Append(back); }
                 }
                 return new[] { shell };
+            }
+
+            /// <summary>
+            /// A round between two faces: the tangent planes at the picked points meet along an axis;
+            /// an arc of the radius touching both planes on the picks' sides, run along the axis
+            /// over the faces' length; with trimming, each face less the strip between the axis and
+            /// where the arc touches it (the simplified form: the faces are taken as their tangent planes).
+            /// </summary>
+            public static Brep[] CreateFilletSurface(BrepFace face0, Point2d uv0, BrepFace face1, Point2d uv1, double radius, bool trim, bool extend, double tolerance, out Brep[] outBreps0, out Brep[] outBreps1)
+            {
+                outBreps0 = new Brep[0]; outBreps1 = new Brep[0];
+                if (!Corner(face0, uv0, face1, uv1, out Line axis, out Vector3d side0, out Vector3d side1)) return new Brep[0];
+                double half = Vector3d.VectorAngle(side0, side1) / 2;
+                if (half < 1e-6 || radius <= 0) return new Brep[0];
+                double d = radius / Math.Tan(half);
+                var bisector = side0 + side1; bisector.Unitize();
+                var centre = axis.From + bisector * (radius / Math.Sin(half));
+                var arc = new ArcCurve(new Arc(axis.From + side0 * d, centre - bisector * radius, axis.From + side1 * d));
+                outBreps0 = new[] { trim ? TrimBack(face0, axis, side0, d, tolerance) : face0.DuplicateFace(false) };
+                outBreps1 = new[] { trim ? TrimBack(face1, axis, side1, d, tolerance) : face1.DuplicateFace(false) };
+                return new[] { Surface.CreateExtrusion(arc, axis.Direction).ToBrep() };
+            }
+
+            /// <summary>A flat cut between two faces, from the distances along each from where their tangent planes meet; trimmed as the round is.</summary>
+            public static Brep[] CreateChamferSurface(BrepFace face0, Point2d uv0, double radius0, BrepFace face1, Point2d uv1, double radius1, bool trim, bool extend, double tolerance, out Brep[] outBreps0, out Brep[] outBreps1)
+            {
+                outBreps0 = new Brep[0]; outBreps1 = new Brep[0];
+                if (!Corner(face0, uv0, face1, uv1, out Line axis, out Vector3d side0, out Vector3d side1)) return new Brep[0];
+                outBreps0 = new[] { trim ? TrimBack(face0, axis, side0, radius0, tolerance) : face0.DuplicateFace(false) };
+                outBreps1 = new[] { trim ? TrimBack(face1, axis, side1, radius1, tolerance) : face1.DuplicateFace(false) };
+                var edge0 = new LineCurve(axis.From + side0 * radius0, axis.To + side0 * radius0);
+                var edge1 = new LineCurve(axis.From + side1 * radius1, axis.To + side1 * radius1);
+                return new[] { NurbsSurface.CreateRuledSurface(edge0, edge1).ToBrep() };
             }
 
             /// <summary>The face's trims pulled from its 3D edges onto the surface by closest point.</summary>

@@ -349,5 +349,28 @@ namespace Flexibility.Tests
             Assert.Equal(4, boxes.Count(b => b.Max.Y < 1e-9));
             Assert.Contains(boxes, b => b.Min.DistanceTo(new Point3d(1, 9, 1)) < 1e-6 && b.Max.DistanceTo(new Point3d(9, 9, 9)) < 1e-6);
         }
+
+        private const string Floor = "surface({0,0,0},{10,0,0},{10,10,0},{0,10,0})", Wall = "surface({0,0,0},{10,0,0},{10,0,10},{0,0,10})";
+        private static BoundingBox Outline(Brep b) => b.Edges.Aggregate(BoundingBox.Empty, (box, e) => BoundingBox.Union(box, e.GetBoundingBox(true)));
+
+        [Fact]
+        public void Chamfer_surface_cuts_across_the_corner_at_each_distance_and_trims_both_faces_back()
+        {
+            var parts = Run.Component("ChamferSurface", "SrfA=" + Floor, "SrfB=" + Wall, "uvA={0.5,0.5,0}", "uvB={0.5,0.5,0}", "R-A=2", "R-B=3", "trim=true", "ext?=true", "tol=0.001", "j?=false").Values(0).Cast<Brep>().Select(Outline).ToList();
+            Assert.Equal(new[] { "0,0,0 - 10,2,3", "0,2,0 - 10,10,0", "0,0,3 - 10,0,10" }, parts.Select(b => b.ToString()));
+        }
+
+        [Fact]
+        public void Fillet_surface_rounds_the_corner_with_an_arc_touching_both_faces_it_trims()
+        {
+            var joined = (Brep)Run.Component("FilletSurface", "SurfaceA=" + Floor, "SurfaceB=" + Wall, "uvA={0.5,0.5,0}", "uvB={0.5,0.5,0}", "radius=2", "trim=true", "extend=true", "tolerance=0.001").Values(0).Single();
+            Assert.Equal(3, joined.Faces.Count);
+            var round = joined.Faces.Select(f => f.DuplicateFace(false)).Single(f => !f.Faces[0].IsPlanar(1e-6));
+            for (int k = 0; k <= 4; k++)
+            {
+                var p = round.Faces[0].PointAt(round.Faces[0].Domain(0).ParameterAt(k / 4.0), round.Faces[0].Domain(1).Mid);
+                Assert.Equal(2, new Point3d(0, 2, 2).DistanceTo(new Point3d(0, p.Y, p.Z)), 6);
+            }
+        }
     }
 }
