@@ -640,6 +640,38 @@ namespace Rhino.Geometry
                 return new[] { NurbsSurface.CreateRuledSurface(edge0, edge1).ToBrep() };
             }
 
+            /// <summary>
+            /// A surface between the two edges over their domains: across it a cubic from each edge,
+            /// leaving along its face's tangent plane straight out of the face (a straight line for
+            /// position continuity), the two edges taken the same way round unless reversed.
+            /// </summary>
+            public static Brep[] CreateBlendSurface(BrepFace face0, BrepEdge edge0, Interval domain0, bool rev0, BlendContinuity continuity0, BrepFace face1, BrepEdge edge1, Interval domain1, bool rev1, BlendContinuity continuity1)
+            {
+                Curve Part(BrepEdge e, Interval d, bool rev) { var c = e.DuplicateCurve().Trim(d) ?? e.DuplicateCurve(); if (rev) c.Reverse(); return c; }
+                var c0 = Part(edge0, domain0, rev0); var c1 = Part(edge1, domain1, rev1);
+                Vector3d Out(BrepFace face, Curve c, double t, BlendContinuity continuity)
+                {
+                    if (continuity == BlendContinuity.Position) return Vector3d.Zero;
+                    var p = c.PointAt(t);
+                    face.ClosestPoint(p, out double u, out double v);
+                    var away = Vector3d.CrossProduct(c.TangentAt(t), face.NormalAt(u, v)); away.Unitize();
+                    var inside = face.PointAt(face.Domain(0).Mid, face.Domain(1).Mid) - p;
+                    return away * inside > 0 ? -away : away;
+                }
+                const int n = 12;
+                var pts = new List<Point3d>();
+                for (int k = 0; k <= n; k++)
+                {
+                    double t0 = c0.Domain.ParameterAt(k / (double)n), t1 = c1.Domain.ParameterAt(k / (double)n);
+                    Point3d p0 = c0.PointAt(t0), p1 = c1.PointAt(t1);
+                    double reach = p0.DistanceTo(p1) / 3;
+                    var o0 = Out(face0, c0, t0, continuity0); var o1 = Out(face1, c1, t1, continuity1);
+                    pts.AddRange(new[] { p0, o0.IsZero ? p0 + (p1 - p0) / 3 : p0 + o0 * reach, o1.IsZero ? p1 + (p0 - p1) / 3 : p1 + o1 * reach, p1 });
+                }
+                var blend = NurbsSurface.CreateFromPoints(pts, n + 1, 4, 3, 3);
+                return blend == null ? new Brep[0] : new[] { blend.ToBrep() };
+            }
+
             /// <summary>The face's trims pulled from its 3D edges onto the surface by closest point.</summary>
             public static Brep CreateTrimmedSurface(BrepFace trimSource, Surface surfaceSource, double tolerance)
             {

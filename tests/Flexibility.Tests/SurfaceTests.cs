@@ -372,5 +372,16 @@ namespace Flexibility.Tests
                 Assert.Equal(2, new Point3d(0, 2, 2).DistanceTo(new Point3d(0, p.Y, p.Z)), 6);
             }
         }
+
+        [Fact]
+        public void Blend_surface_joins_the_two_edges_leaving_each_face_along_its_plane()
+        {
+            var blend = ((Brep)Run.Component("BlendSurface", "SrfA=surface({0,0,0},{10,0,0},{10,5,0},{0,5,0})", "SrfB=surface({0,10,5},{10,10,5},{10,15,5},{0,15,5})", "Eg-A=2", "Eg-B=0", "d-A=0 To 1", "d-B=0 To 1", "revA=true", "revB=false", "C-A=1", "C-B=1", "full?=true").Values(0).Single()).Faces[0];
+            Interval u = blend.Domain(0), v = blend.Domain(1);
+            Assert.Equal(0, blend.PointAt(u.Mid, v.T0).DistanceTo(new Point3d(5, 5, 0)), 6);
+            Assert.Equal(0, blend.PointAt(u.Mid, v.T1).DistanceTo(new Point3d(5, 10, 5)), 6);
+            var leaving = blend.PointAt(u.Mid, v.ParameterAt(0.01)) - blend.PointAt(u.Mid, v.T0);
+            Assert.True(System.Math.Abs(leaving.Z) < 0.1 * leaving.Length && leaving.Y > 0);
+        }
     }
 }
