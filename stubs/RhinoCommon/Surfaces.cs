@@ -291,6 +291,28 @@ namespace Rhino.Geometry
             foreach (var f in faces) brep.Append(f);
         }
 
+        /// <summary>The faces that meet at the vertex.</summary>
+        private static IEnumerable<int> VertexFaces(Brep brep, int vertex) => brep.Vertices[vertex].EdgeIndices().SelectMany(e => brep.Edges[e].AdjacentFaces()).Distinct();
+
+        /// <summary>The face's corners round its outer loop.</summary>
+        private static List<int> Corners(BrepFace face) => face.OuterLoop.Trims.Select(t => t.StartVertex.VertexIndex).ToList();
+
+        /// <summary>A planar face through the corners.</summary>
+        private static Brep FlatFace(IEnumerable<Point3d> corners, double tolerance)
+        {
+            var pts = corners.ToList();
+            return Brep.CreatePlanarBreps(new PolylineCurve(pts.Concat(pts.Take(1))), tolerance)?.FirstOrDefault();
+        }
+
+        /// <summary>Where the first three planes that cross in a point meet, or the fallback.</summary>
+        private static Point3d Meet(IEnumerable<Plane> planes, Point3d fallback)
+        {
+            var list = planes.ToList();
+            foreach (var a in list) foreach (var b in list) foreach (var c in list)
+                if (Math.Abs(a.ZAxis * Vector3d.CrossProduct(b.ZAxis, c.ZAxis)) > 1e-9 && Rhino.Geometry.Intersect.Intersection.PlanePlanePlane(a, b, c, out Point3d p)) return p;
+            return fallback;
+        }
+
         /// <summary>
         /// The axis where the tangent planes at the two picked points meet, spanning both faces,
         /// and the unit directions in each plane from the axis towards its pick.
@@ -470,6 +492,30 @@ namespace Rhino.Geometry
                 return mesh.IsPointInside(point, tolerance, strictlyIn);
             }
 
+            /// <summary>
+            /// The solid of planar faces with one face moved by the transform and the faces round it
+            /// carried along: each corner of the moved face goes where its moved plane meets the
+            /// planes of the other faces at that corner, and every face is laid again through its
+            /// corners (the faces come back unjoined; curved faces give nothing: the simplified form).
+            /// </summary>
+            public Brep PushPullExtend(int faceIndex, Transform transform, double tolerance)
+            {
+                var planes = new Plane[brep.Faces.Count];
+                for (int f = 0; f < planes.Length; f++) if (!brep.Faces[f].TryGetPlane(out planes[f], tolerance)) return null;
+                planes[faceIndex].Transform(transform);
+                var moved = new HashSet<int>(Corners(brep.Faces[faceIndex]));
+                var at = Enumerable.Range(0, brep.Vertices.Count).Select(v => moved.Contains(v) ? Meet(VertexFaces(brep, v).Select(f => planes[f]), brep.Vertices[v].Location) : brep.Vertices[v].Location).ToArray();
+                var result = new Brep();
+                foreach (var face in brep.Faces)
+                {
+                    var piece = FlatFace(Corners(face).Select(v => at[v]), tolerance);
+                    if (piece == null) continue;
+                    if (piece.Faces[0].NormalAt(piece.Faces[0].Domain(0).Mid, piece.Faces[0].Domain(1).Mid) * (face.OrientationIsReversed ? -planes[face.FaceIndex].ZAxis : planes[face.FaceIndex].ZAxis) < 0) piece.Flip();
+                    result.Append(piece);
+                }
+                return result;
+            }
+
             public Brep RemoveHoles(double tolerance) =>
                 brep.RemoveHoles(brep.Loops.Where(l => l.LoopType == BrepLoopType.Inner).Select(l => new ComponentIndex(ComponentIndexType.BrepLoop, l.LoopIndex)), tolerance);
         }
@@ -571,25 +617,12 @@ namespace Rhino.Geometry
                     if (brep.IsSolid && brep.SolidOrientation == BrepSolidOrientation.Inward) planes[f].Flip();
                 }
                 Plane Inner(int f) => gone.Contains(f) ? planes[f] : new Plane(planes[f].Origin - planes[f].ZAxis * distance, planes[f].ZAxis);
-                Point3d InnerVertex(int v)
-                {
-                    var faces = brep.Vertices[v].EdgeIndices().SelectMany(e => brep.Edges[e].AdjacentFaces()).Distinct().Select(Inner).ToList();
-                    foreach (var a in faces) foreach (var b in faces) foreach (var c in faces)
-                    {
-                        double det = a.ZAxis * Vector3d.CrossProduct(b.ZAxis, c.ZAxis);
-                        if (Math.Abs(det) < 1e-9) continue;
-                        double da = a.ZAxis * (Vector3d)a.Origin, db = b.ZAxis * (Vector3d)b.Origin, dc = c.ZAxis * (Vector3d)c.Origin;
-                        return new Point3d((Vector3d.CrossProduct(b.ZAxis, c.ZAxis) * da + Vector3d.CrossProduct(c.ZAxis, a.ZAxis) * db + Vector3d.CrossProduct(a.ZAxis, b.ZAxis) * dc) / det);
-                    }
-                    return brep.Vertices[v].Location;
-                }
-                var inner = Enumerable.Range(0, brep.Vertices.Count).Select(InnerVertex).ToArray();
-                List<int> Corners(BrepFace face) => face.OuterLoop.Trims.Select(t => t.StartVertex.VertexIndex).ToList();
-                Brep Flat(IEnumerable<Point3d> pts) => Brep.CreatePlanarBreps(new PolylineCurve(pts.Concat(pts.Take(1))), tolerance)?.FirstOrDefault();
+                var inner = Enumerable.Range(0, brep.Vertices.Count).Select(v => Meet(VertexFaces(brep, v).Select(Inner), brep.Vertices[v].Location)).ToArray();
                 var shell = new Brep();
                 foreach (var face in brep.Faces)
                 {
                     var corners = Corners(face);
+                    Brep Flat(IEnumerable<Point3d> pts) => FlatFace(pts, tolerance);
                     if (gone.Contains(face.FaceIndex))
                     {
                         for (int k = 0; k < corners.Count; k++)
