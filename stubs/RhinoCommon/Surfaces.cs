@@ -516,6 +516,33 @@ namespace Rhino.Geometry
                 return result;
             }
 
+            /// <summary>
+            /// Each chosen planar face replaced by a face inset by the distance (its edges moved in
+            /// parallel) and a ring of faces from each old edge to its inset one; the other faces
+            /// kept (the faces come back unjoined; curved faces stay as they are: the simplified form).
+            /// </summary>
+            public Brep InsetFaces(IEnumerable<int> faceIndices, double distance, bool loose, bool ignoreSeams, bool creaseCorners, double tolerance, double angleTolerance)
+            {
+                var chosen = new HashSet<int>(faceIndices);
+                var result = new Brep();
+                foreach (var face in brep.Faces)
+                {
+                    if (!chosen.Contains(face.FaceIndex) || !face.TryGetPlane(out Plane plane, tolerance)) { result.Append(face.DuplicateFace(false)); continue; }
+                    var c = Corners(face).Select(v => brep.Vertices[v].Location).ToList();
+                    var centre = new Point3d(c.Aggregate(Vector3d.Zero, (a, p) => a + (Vector3d)p) / c.Count);
+                    var inset = c.Select((p, i) =>
+                    {
+                        Vector3d e1 = p - c[(i + c.Count - 1) % c.Count], e2 = c[(i + 1) % c.Count] - p; e1.Unitize(); e2.Unitize();
+                        var in1 = Vector3d.CrossProduct(plane.ZAxis, e1); var in2 = Vector3d.CrossProduct(plane.ZAxis, e2);
+                        if ((centre - p) * (in1 + in2) < 0) { in1 = -in1; in2 = -in2; }
+                        return p + (in1 + in2) * (distance / (1 + in1 * in2));
+                    }).ToList();
+                    var pieces = new[] { FlatFace(inset, tolerance) }.Concat(c.Select((p, i) => FlatFace(new[] { p, c[(i + 1) % c.Count], inset[(i + 1) % c.Count], inset[i] }, tolerance)));
+                    foreach (var piece in pieces.Where(x => x != null)) result.Append(piece);
+                }
+                return result;
+            }
+
             public Brep RemoveHoles(double tolerance) =>
                 brep.RemoveHoles(brep.Loops.Where(l => l.LoopType == BrepLoopType.Inner).Select(l => new ComponentIndex(ComponentIndexType.BrepLoop, l.LoopIndex)), tolerance);
         }

@@ -395,5 +395,15 @@ namespace Flexibility.Tests
             Assert.Equal(new BoundingBox(0, 0, 0, 10, 10, 15).ToString(), pushed.Faces.Select(f => f.DuplicateFace(false)).Aggregate(BoundingBox.Empty, (b, f) => BoundingBox.Union(b, f.GetBoundingBox(true))).ToString());
             Assert.Equal(4, pushed.Faces.Count(f => f.DuplicateFace(false).GetBoundingBox(true).Diagonal.Z > 14.9));
         }
+
+        [Fact]
+        public void Inset_face_edges_replace_a_face_with_an_inset_face_and_a_ring()
+        {
+            var inset = (Brep)Run.Component("Inset_face_edges", "B=box({0,0,0},{10,10,10})", "FaceIx=0", "Dist=1", "Creas=false", "Loose=false", "NoSeams=false").Values(0).Single();
+            Assert.Equal(5 + 1 + 4, inset.Faces.Count);
+            var boxes = inset.Faces.Select(f => f.DuplicateFace(false).GetBoundingBox(true)).ToList();
+            Assert.Contains(boxes, b => System.Math.Round(b.Diagonal.Length, 6) == System.Math.Round(8 * System.Math.Sqrt(2), 6));
+            Assert.Equal(4, boxes.Count(b => b.Diagonal.Length < 10.1 && b.Diagonal.Length > 10));
+        }
     }
 }
