@@ -304,6 +304,25 @@ namespace Rhino.Geometry
             return Brep.CreatePlanarBreps(new PolylineCurve(pts.Concat(pts.Take(1))), tolerance)?.FirstOrDefault();
         }
 
+        /// <summary>The planar face with the edge's ends moved straight out of it, in its plane, onto the target plane.</summary>
+        private static Brep Stretch(BrepFace face, int edgeIndex, Plane target, double tolerance)
+        {
+            face.TryGetPlane(out Plane plane, tolerance);
+            var edge = face.Brep.Edges[edgeIndex];
+            var corners = Corners(face);
+            var centre = new Point3d(corners.Aggregate(Vector3d.Zero, (a, v) => a + (Vector3d)face.Brep.Vertices[v].Location) / corners.Count);
+            var out_ = Vector3d.CrossProduct(plane.ZAxis, edge.PointAtEnd - edge.PointAtStart); out_.Unitize();
+            if ((centre - edge.PointAtStart) * out_ > 0) out_ = -out_;
+            double reach = out_ * target.ZAxis;
+            if (Math.Abs(reach) < 1e-12) return null;
+            var ends = new HashSet<int> { edge.StartVertex.VertexIndex, edge.EndVertex.VertexIndex };
+            return FlatFace(corners.Select(v =>
+            {
+                var p = face.Brep.Vertices[v].Location;
+                return ends.Contains(v) ? p + out_ * (((target.Origin - p) * target.ZAxis) / reach) : p;
+            }), tolerance);
+        }
+
         /// <summary>Where the first three planes that cross in a point meet, or the fallback.</summary>
         private static Point3d Meet(IEnumerable<Plane> planes, Point3d fallback)
         {
@@ -665,6 +684,25 @@ namespace Rhino.Geometry
                     if (back != null) { back.Flip(); shell.Append(back); }
                 }
                 return new[] { shell };
+            }
+
+            /// <summary>
+            /// Two planar faces each stretched from the given edge, in its own plane and straight out
+            /// of the face, until the edge lies on the other face's plane (curved faces give false).
+            /// </summary>
+            public static bool ExtendBrepFacesToConnect(BrepFace face0, int edgeIndex0, BrepFace face1, int edgeIndex1, double tolerance, double angleTolerance, out Brep outBrep0, out Brep outBrep1)
+            {
+                outBrep0 = outBrep1 = null;
+                if (!face0.TryGetPlane(out Plane plane0, tolerance) || !face1.TryGetPlane(out Plane plane1, tolerance)) return false;
+                outBrep0 = Stretch(face0, edgeIndex0, plane1, tolerance); outBrep1 = Stretch(face1, edgeIndex1, plane0, tolerance);
+                return outBrep0 != null && outBrep1 != null;
+            }
+
+            /// <summary>As above, from each face's edge nearest the point.</summary>
+            public static bool ExtendBrepFacesToConnect(BrepFace face0, Point3d edgeHint0, BrepFace face1, Point3d edgeHint1, double tolerance, double angleTolerance, out Brep outBrep0, out Brep outBrep1)
+            {
+                int Nearest(BrepFace f, Point3d p) => f.AdjacentEdges().OrderBy(e => { var c = f.Brep.Edges[e]; c.ClosestPoint(p, out double t); return c.PointAt(t).DistanceTo(p); }).First();
+                return Brep.ExtendBrepFacesToConnect(face0, Nearest(face0, edgeHint0), face1, Nearest(face1, edgeHint1), tolerance, angleTolerance, out outBrep0, out outBrep1);
             }
 
             /// <summary>

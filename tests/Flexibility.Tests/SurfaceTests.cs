@@ -405,5 +405,18 @@ namespace Flexibility.Tests
             Assert.Contains(boxes, b => System.Math.Round(b.Diagonal.Length, 6) == System.Math.Round(8 * System.Math.Sqrt(2), 6));
             Assert.Equal(4, boxes.Count(b => b.Diagonal.Length < 10.1 && b.Diagonal.Length > 10));
         }
+
+        [Fact]
+        public void Connect_surface_stretches_both_faces_from_the_chosen_edges_until_they_meet()
+        {
+            const string floor = "surface({0,0,0},{10,0,0},{10,5,0},{0,5,0})", wall = "surface({0,10,2},{10,10,2},{10,10,8},{0,10,8})";
+            var byIndex = Run.Component("Connect_Surface", "A=" + floor, "Fac-A=0", "Edg-A=2", "B=" + wall, "Fac-B=0", "Edg-B=0");
+            var byPoint = Run.Component("Connect_Surface_Points", "A=" + floor, "P0={5,5,0}", "B=" + wall, "P1={5,10,2}");
+            foreach (var c in new[] { byIndex, byPoint })
+            {
+                Assert.Equal("0,0,0 - 10,10,0", ((Brep)c.Values(0).Single()).GetBoundingBox(true).ToString());
+                Assert.Equal("0,10,0 - 10,10,8", ((Brep)c.Values(1).Single()).GetBoundingBox(true).ToString());
+            }
+        }
     }
 }
