@@ -343,6 +343,47 @@ namespace Rhino.Geometry
             }
         }
     
+        /// <summary>
+        /// The mesh cut where the field changes sign: each triangle that straddles it split along the
+        /// line between the points where the field is zero on its edges; the parts with the field
+        /// above and below zero, each that has faces.
+        /// </summary>
+        private static Mesh[] CutByField(Mesh mesh, Func<Point3d, double> field)
+        {
+            var sides = new[] { new Mesh(), new Mesh() };
+            void Add(int side, params Point3d[] pts)
+            {
+                var m = sides[side]; int start = m.Vertices.Count;
+                foreach (var p in pts) m.Vertices.Add(p);
+                for (int k = 1; k + 1 < pts.Length; k++) m.Faces.AddFace(start, start + k, start + k + 1);
+            }
+            foreach (var f in mesh.Faces)
+            {
+                var tris = f.IsQuad ? new[] { new[] { f.A, f.B, f.C }, new[] { f.A, f.C, f.D } } : new[] { new[] { f.A, f.B, f.C } };
+                foreach (var t in tris)
+                {
+                    var p = t.Select(i => (Point3d)mesh.Vertices[i]).ToArray();
+                    var v = p.Select(field).ToArray();
+                    if (v.All(x => x >= 0)) { Add(0, p); continue; }
+                    if (v.All(x => x <= 0)) { Add(1, p); continue; }
+                    var pos = new List<Point3d>(); var neg = new List<Point3d>();
+                    for (int k = 0; k < 3; k++)
+                    {
+                        int n = (k + 1) % 3;
+                        (v[k] >= 0 ? pos : neg).Add(p[k]);
+                        if ((v[k] >= 0) != (v[n] >= 0))
+                        {
+                            var z = p[k] + (p[n] - p[k]) * (v[k] / (v[k] - v[n]));
+                            pos.Add(z); neg.Add(z);
+                        }
+                    }
+                    Add(0, pos.ToArray()); Add(1, neg.ToArray());
+                }
+            }
+            foreach (var m in sides) { m.Vertices.CombineIdentical(true, true); m.Normals.ComputeNormals(); }
+            return sides.Where(m => m.Faces.Count > 0).ToArray();
+        }
+
         extension(Mesh mesh)
         {
             /// <summary>
@@ -460,6 +501,68 @@ namespace Rhino.Geometry
                 while (target > 0 && Math.Abs(result.Faces.Count * 4 - target) < Math.Abs(result.Faces.Count - target)) result.Subdivide();
                 result.Normals.ComputeNormals();
                 return result;
+            }
+
+            /// <summary>The mesh cut by the plane into the parts on either side.</summary>
+            public Mesh[] Split(Plane plane) => CutByField(mesh, p => plane.DistanceTo(p));
+
+            /// <summary>
+            /// The mesh cut where it passes through each cutter, the side of a cutter told by the
+            /// normal at its nearest point (cut lines run straight across each triangle: the simplified form).
+            /// </summary>
+            public Mesh[] Split(IEnumerable<Mesh> meshes)
+            {
+                var parts = new List<Mesh> { mesh };
+                foreach (var cutter in meshes.Where(m => m != null))
+                {
+                    cutter.FaceNormals.ComputeFaceNormals();
+                    parts = parts.SelectMany(m => CutByField(m, p =>
+                    {
+                        var hit = cutter.ClosestMeshPoint(p, 0);
+                        return hit == null ? 1 : (p - hit.Point) * (Vector3d)cutter.FaceNormals[hit.FaceIndex];
+                    })).ToList();
+                }
+                return parts.ToArray();
+            }
+
+            /// <summary>
+            /// The mesh cut along polylines lying on it: inside and outside a closed one, either side of
+            /// an open one, both told in the polyline's own plane (cut lines run straight across
+            /// each triangle: the simplified form).
+            /// </summary>
+            public Mesh[] SplitWithProjectedPolylines(IEnumerable<PolylineCurve> curves, double tolerance)
+            {
+                // Triangles are split in four until they are small beside the curves, so a cut can follow them.
+                var list = curves.Where(c => c != null).ToList();
+                var fine = mesh.DuplicateMesh();
+                double size = list.Count == 0 ? 0 : list.Min(c => c.GetBoundingBox(true).Diagonal.Length) / 8;
+                for (int k = 0; k < 6 && size > 0 && fine.TopologyEdges.Count > 0 && Enumerable.Range(0, fine.TopologyEdges.Count).Max(e => fine.TopologyEdges.EdgeLine(e).Length) > size; k++) fine.Subdivide();
+                var parts = new List<Mesh> { fine };
+                foreach (var curve in list)
+                {
+                    var pl = curve.ToPolyline();
+                    if (!curve.TryGetPlane(out Plane plane, Math.Max(tolerance, 1e-6))) plane = new Plane(pl[0], Vector3d.CrossProduct(pl[pl.Count - 1] - pl[0], Vector3d.ZAxis).IsTiny() ? Vector3d.XAxis : Vector3d.CrossProduct(pl[pl.Count - 1] - pl[0], Vector3d.ZAxis));
+                    var uv = pl.Select(q => { plane.ClosestParameter(q, out double a, out double b); return (a, b); }).ToArray();
+                    var known = new Dictionary<Point3d, double>();
+                    double Field(Point3d p)
+                    {
+                        if (known.TryGetValue(p, out double f)) return f;
+                        var q = plane.ClosestPoint(p);
+                        double t = pl.ClosestParameter(q), d = pl.PointAt(t).DistanceTo(q);
+                        if (curve.IsClosed)
+                        {
+                            plane.ClosestParameter(q, out double x, out double y);
+                            bool inside = false;
+                            for (int i = 0, j = uv.Length - 1; i < uv.Length; j = i++)
+                                if ((uv[i].b > y) != (uv[j].b > y) && x < (uv[j].a - uv[i].a) * (y - uv[i].b) / (uv[j].b - uv[i].b) + uv[i].a) inside = !inside;
+                            return known[p] = inside ? d : -d;
+                        }
+                        int seg = (int)Math.Min(Math.Floor(t), pl.SegmentCount - 1);
+                        return known[p] = Vector3d.CrossProduct(pl[seg + 1] - pl[seg], q - pl[seg]) * plane.ZAxis > 0 ? d : -d;
+                    }
+                    parts = parts.SelectMany(m => CutByField(m, Field)).ToList();
+                }
+                return parts.ToArray();
             }
 
             /// <summary>Splits each face into four: at the edge midpoints, and at the centre of a quad.</summary>

@@ -229,5 +229,17 @@ namespace Flexibility.Tests
             Assert.All(new[] { coarse, fine }, m => Assert.True(m.Faces.All(f => f.IsQuad)));
             Assert.Equal(4 * coarse.Faces.Count, fine.Faces.Count);
         }
+
+        [Fact]
+        public void Mesh_split_cuts_by_a_plane_and_by_a_curve_projected_onto_the_mesh()
+        {
+            var halves = Run.Component("MeshSplit", "m=box({0,0,0},{10,10,10})", "pl={0,0,4}", "t=0.01").Values(0).Cast<Mesh>().Select(m => m.GetBoundingBox(true)).OrderBy(b => b.Min.Z).ToList();
+            Assert.Equal((4.0, 4.0), (halves[0].Max.Z, halves[1].Min.Z));
+            var pieces = Run.Component("MeshSplitCrv", "m=surface({0,0,0},{10,0,0},{10,10,0},{0,10,0})", "c=circle({5,5,5},3)", "d={0,0,-1}", "t=0.01", "f=true").Values(0).Cast<Mesh>().ToList();
+            Assert.Equal(2, pieces.Count);
+            var disc = pieces.OrderBy(m => AreaMassProperties.Compute(m).Area).First();
+            Assert.InRange(AreaMassProperties.Compute(disc).Area, 26, 29);
+            Assert.InRange(disc.GetBoundingBox(true).Diagonal.X, 5.7, 6.01);
+        }
     }
 }
