@@ -212,6 +212,13 @@ namespace Rhino.Geometry
                 return curves.Select(c => { c.TryGetPolyline(out Polyline pl); return pl; }).Where(pl => pl != null).ToArray();
             }
 
+            /// <summary>Each mesh cut where it passes through the cutters, as Split with meshes cuts it.</summary>
+            public static Mesh[] CreateBooleanSplit(IEnumerable<Mesh> meshesToSplit, IEnumerable<Mesh> meshSplitters)
+            {
+                var cutters = meshSplitters.Where(m => m != null).ToList();
+                return meshesToSplit.Where(m => m != null).SelectMany(m => m.Split(cutters)).ToArray();
+            }
+
             /// <summary>A closed polyline filled with triangles, ear by ear, in its best-fit plane.</summary>
             public static Mesh CreateFromClosedPolyline(Polyline polyline)
             {
@@ -345,7 +352,7 @@ namespace Rhino.Geometry
     
         /// <summary>
         /// The mesh cut where the field changes sign: each triangle that straddles it split along the
-        /// line between the points where the field is zero on its edges; the parts with the field
+        /// line between the points where the field turns over on its edges; the parts with the field
         /// above and below zero, each that has faces.
         /// </summary>
         private static Mesh[] CutByField(Mesh mesh, Func<Point3d, double> field)
@@ -373,7 +380,10 @@ namespace Rhino.Geometry
                         (v[k] >= 0 ? pos : neg).Add(p[k]);
                         if ((v[k] >= 0) != (v[n] >= 0))
                         {
-                            var z = p[k] + (p[n] - p[k]) * (v[k] / (v[k] - v[n]));
+                            // The crossing is found by halving the edge, so a field that is not straight along it is still met.
+                            double lo = 0, hi = 1;
+                            for (int it = 0; it < 40; it++) { double mid = 0.5 * (lo + hi); if ((field(p[k] + (p[n] - p[k]) * mid) >= 0) == (v[k] >= 0)) lo = mid; else hi = mid; }
+                            var z = p[k] + (p[n] - p[k]) * (0.5 * (lo + hi));
                             pos.Add(z); neg.Add(z);
                         }
                     }

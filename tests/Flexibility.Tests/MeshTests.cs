@@ -234,12 +234,20 @@ namespace Flexibility.Tests
         public void Mesh_split_cuts_by_a_plane_and_by_a_curve_projected_onto_the_mesh()
         {
             var halves = Run.Component("MeshSplit", "m=box({0,0,0},{10,10,10})", "pl={0,0,4}", "t=0.01").Values(0).Cast<Mesh>().Select(m => m.GetBoundingBox(true)).OrderBy(b => b.Min.Z).ToList();
-            Assert.Equal((4.0, 4.0), (halves[0].Max.Z, halves[1].Min.Z));
+            Assert.Equal((4.0, 4.0), (System.Math.Round(halves[0].Max.Z, 9), System.Math.Round(halves[1].Min.Z, 9)));
             var pieces = Run.Component("MeshSplitCrv", "m=surface({0,0,0},{10,0,0},{10,10,0},{0,10,0})", "c=circle({5,5,5},3)", "d={0,0,-1}", "t=0.01", "f=true").Values(0).Cast<Mesh>().ToList();
             Assert.Equal(2, pieces.Count);
             var disc = pieces.OrderBy(m => AreaMassProperties.Compute(m).Area).First();
             Assert.InRange(AreaMassProperties.Compute(disc).Area, 26, 29);
             Assert.InRange(disc.GetBoundingBox(true).Diagonal.X, 5.7, 6.01);
+        }
+
+        [Fact]
+        public void Mesh_boolean_split_cuts_the_mesh_where_the_splitter_passes_through_it()
+        {
+            var parts = Run.Component("Mesh_Boolean_split", "Mesh=box({0,0,0},{10,10,10})", "Splite=box({5,-1,-1},{15,11,11})").Values(0).Cast<Mesh>().Select(m => m.GetBoundingBox(true)).OrderBy(b => b.Min.X).ToList();
+            Assert.Equal(2, parts.Count);
+            Assert.Equal((5.0, 5.0), (System.Math.Round(parts[0].Max.X, 9), System.Math.Round(parts[1].Min.X, 9)));
         }
     }
 }
