@@ -157,6 +157,7 @@ namespace FlexibilityHost
                     foreach (var m in obj.RuntimeMessages(level)) sb.AppendLine($"{level}: {m}{(obj == c ? "" : $" (input {obj.NickName})")}");
             var display = new DisplayPipeline();
             c.OnPingDocument().DrawPreviews(display);
+            DisplayConduit.DrawEnabled(display);
             sb.AppendLine($"Preview: {display.Drawn.Count} items drawn");
             foreach (var item in display.Drawn.Take(10)) sb.AppendLine("  " + item);
             var added = RhinoDoc.ActiveDoc.Objects.Skip(docObjectsBefore).ToList();

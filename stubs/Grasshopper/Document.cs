@@ -165,7 +165,10 @@ namespace Grasshopper.Kernel
         public bool LoadAssembly(Assembly assembly)
         {
             var types = assembly.GetTypes().Where(t => t.IsClass && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null).ToList();
-            foreach (var t in types.Where(t => typeof(GH_AssemblyInfo).IsAssignableFrom(t))) Libraries.Add((GH_AssemblyInfo)Activator.CreateInstance(t));
+            // One library per assembly, named by the first assembly info that gives the library an Id.
+            var infos = types.Where(t => typeof(GH_AssemblyInfo).IsAssignableFrom(t)).Select(t => (GH_AssemblyInfo)Activator.CreateInstance(t)).ToList();
+            var library = infos.FirstOrDefault(i => i.Id != Guid.Empty) ?? infos.FirstOrDefault();
+            if (library != null) Libraries.Add(library);
             foreach (var t in types.Where(t => typeof(GH_AssemblyPriority).IsAssignableFrom(t)))
                 if (((GH_AssemblyPriority)Activator.CreateInstance(t)).PriorityLoad() == GH_LoadingInstruction.Abort) return false;
             foreach (var t in types.Where(t => typeof(IGH_DocumentObject).IsAssignableFrom(t)))

@@ -1,6 +1,7 @@
 // Stand-in for RhinoCommon's display (Rhino.Display), which Rhino3dm lacks: a pipeline that
 // records what is drawn into it, so a preview can be read back.
 using System.Collections.Generic;
+using System.Linq;
 using System.Drawing;
 using Rhino.Geometry;
 
@@ -157,6 +158,33 @@ namespace Rhino.Display
             CameraLocation = fixedPoint + (CameraLocation - fixedPoint) / magnificationFactor;
             CameraTarget = fixedPoint + (CameraTarget - fixedPoint) / magnificationFactor;
             return true;
+        }
+    }
+
+    public class DrawEventArgs
+    {
+        public DrawEventArgs(DisplayPipeline display, RhinoViewport viewport) { Display = display; Viewport = viewport; }
+        public DisplayPipeline Display { get; }
+        public RhinoViewport Viewport { get; }
+    }
+
+    /// <summary>Draws into every view while enabled; a redraw runs the enabled conduits in the order they were enabled.</summary>
+    public class DisplayConduit
+    {
+        private static readonly List<DisplayConduit> On = new List<DisplayConduit>();
+        public bool Enabled
+        {
+            get => On.Contains(this);
+            set { if (!value) On.Remove(this); else if (!On.Contains(this)) On.Add(this); }
+        }
+        protected virtual void PostDrawObjects(DrawEventArgs e) { }
+        protected virtual void DrawForeground(DrawEventArgs e) { }
+
+        /// <summary>Runs the enabled conduits' drawing into the pipeline, as a redraw of its view does.</summary>
+        public static void DrawEnabled(DisplayPipeline display)
+        {
+            var e = new DrawEventArgs(display, display.Viewport);
+            foreach (var c in On.ToArray()) { c.PostDrawObjects(e); c.DrawForeground(e); }
         }
     }
 

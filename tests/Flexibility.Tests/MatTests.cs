@@ -173,14 +173,20 @@ namespace Flexibility.Tests
         }
 
         [Fact]
-        public void Display_items_draw_the_point_marker_and_the_curve_with_its_arrow_heads()
+        public void Display_items_hand_the_conduit_the_point_marker_and_the_curve_with_its_arrow_heads()
         {
-            var point = Preview(Run.Component("Component_PointDisplayItem", "Pt={1,2,3}", "Col=255,0,0", "Rad=7", "Sty=3", "Lvl=true")).Single();
-            Assert.Equal(("Point X", new Rhino.Geometry.Point3d(1, 2, 3), 7), (point.Kind, (Rhino.Geometry.Point3d)point.Geometry, point.Thickness));
-            var curve = Preview(Run.Component("Curve_Display_Item_", "Crv=line({0,0,0},{10,0,0})", "Col=0,0,255", "W=3", "SArr=1", "EArr=-1"));
-            Assert.Equal(new[] { "Curve", "ArrowHead" }, curve.Select(d => d.Kind));
-            Assert.Equal(new Rhino.Geometry.Point3d(0, 0, 0), ((Rhino.Geometry.Line)curve[1].Geometry).From);
-            Assert.Equal(3, curve[0].Thickness);
+            System.Collections.Generic.List<Rhino.Display.DrawnItem> Conduit(Grasshopper.Kernel.GH_Component c)
+            {
+                var display = new Rhino.Display.DisplayPipeline();
+                Rhino.Display.DisplayConduit.DrawEnabled(display);
+                return display.Drawn;
+            }
+            var drawn = Conduit(Run.Component("Component_PointDisplayItem", "Pt={1,2,3}", "Col=255,0,0", "Rad=7", "Sty=3", "Lvl=true"));
+            Assert.Contains(drawn, d => d.Kind == "Point X" && (Rhino.Geometry.Point3d)d.Geometry == new Rhino.Geometry.Point3d(1, 2, 3) && d.Thickness == 7);
+            drawn = Conduit(Run.Component("Curve_Display_Item_", "Crv=line({0,0,0},{10,0,17})", "Col=0,0,255", "W=3", "SArr=1", "EArr=-1"));
+            Assert.Contains(drawn, d => d.Kind == "Curve" && d.Geometry is Rhino.Geometry.Curve k && k.PointAtEnd == new Rhino.Geometry.Point3d(10, 0, 17) && d.Thickness == 3);
+            Assert.Contains(drawn, d => d.Kind == "ArrowHead" && ((Rhino.Geometry.Line)d.Geometry).From == Rhino.Geometry.Point3d.Origin);
+            Assert.DoesNotContain(drawn, d => d.Kind == "ArrowHead" && ((Rhino.Geometry.Line)d.Geometry).From == new Rhino.Geometry.Point3d(10, 0, 17));
         }
 
         [Fact]

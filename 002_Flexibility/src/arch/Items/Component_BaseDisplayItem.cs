@@ -2,14 +2,13 @@ using System.Collections.Generic;
 using System.Linq;
 using AldaLix;
 using Grasshopper.Kernel;
-using Rhino.Display;
 using Rhino.Geometry;
 
 namespace Flexibility.arch.Items
 {
     /// <summary>
-    /// Base of the components whose one output is a display item: the items it holds are drawn in
-    /// the viewport, those with a higher priority after the others and above the scene.
+    /// Base of the components whose one output is a display item, which the item hands to the
+    /// AldaLix conduit to draw.
     /// </summary>
     public abstract class Component_BaseDisplayItem : Component_AldaLix
     {
@@ -25,16 +24,9 @@ namespace Flexibility.arch.Items
 
         private IEnumerable<DisplayItem> Items => Params.Output[0].VolatileData.AllData(true).OfType<DisplayItem>();
 
-        public override BoundingBox ClippingBox => Items.Aggregate(BoundingBox.Empty, (box, item) => BoundingBox.Union(box, item.Boundingbox));
+        /// <summary>Each solution hands the conduit a fresh set of items.</summary>
+        protected override void BeforeSolveInstance() => AldaLixInfo.Conduit.Clear(this);
 
-        public override void DrawViewportWires(IGH_PreviewArgs args)
-        {
-            foreach (var item in Items.OrderBy(i => i.Priority))
-            {
-                if (item.Priority > 0) args.Display.PushDepthTesting(false);
-                item.Draw(args.Display);
-                if (item.Priority > 0) args.Display.PopDepthTesting();
-            }
-        }
+        public override BoundingBox ClippingBox => Items.Aggregate(BoundingBox.Empty, (box, item) => BoundingBox.Union(box, item.Boundingbox));
     }
 }

@@ -12,7 +12,12 @@ namespace Flexibility.arch.Items
     /// <summary>Something a display item component draws: its geometry, how, and at what priority.</summary>
     public abstract class DisplayItem : GH_Goo<GeometryBase>
     {
-        protected DisplayItem(GeometryBase geometry, int priority) : base(geometry) { Priority = priority; }
+        /// <summary>The item goes to the conduit for its owner to show.</summary>
+        protected DisplayItem(IGH_Component owner, GeometryBase geometry, int priority) : base(geometry)
+        {
+            Priority = priority;
+            AldaLixInfo.Conduit.Add(owner, this);
+        }
         public int Priority { get; }
         public BoundingBox Boundingbox => m_value?.GetBoundingBox(true) ?? BoundingBox.Empty;
         public abstract void Draw(DisplayPipeline display);
@@ -27,7 +32,7 @@ namespace Flexibility.arch.Items
         private readonly float _radius;
 
         public PointDisplayItem(IGH_Component owner, GH_Point point, Color colour, PointStyle style, float radius, int priority)
-          : base(new Rhino.Geometry.Point(point.Value), priority)
+          : base(owner, new Rhino.Geometry.Point(point.Value), priority)
         {
             _colour = colour; _style = style; _radius = radius;
         }
@@ -42,7 +47,7 @@ namespace Flexibility.arch.Items
         private readonly double _startArrow, _endArrow;
 
         public ArrowCurveDisplayItem(IGH_Component owner, GH_Curve curve, CurveDisplayAttribute attribute, double startArrowSize, double endArrowSize)
-          : base(curve.Value, attribute.TopMost ? 1 : 0)
+          : base(owner, curve.Value, attribute.TopMost ? 1 : 0)
         {
             _attribute = attribute; _startArrow = startArrowSize; _endArrow = endArrowSize;
         }
