@@ -49,6 +49,29 @@ namespace Rhino.Geometry
         extension(SubD subd)
         {
             /// <summary>
+            /// How many face packs the SubD's faces make: quads joined edge to edge make one pack,
+            /// each other face its own (the packs are counted, not stored on the faces: Rhino3dm's
+            /// SubD holds no pack ids).
+            /// </summary>
+            public uint PackFaces()
+            {
+                var net = Mesh.CreateFromSubDControlNet(subd);
+                if (net == null) return 0;
+                var te = net.TopologyEdges;
+                var root = Enumerable.Range(0, net.Faces.Count).ToArray();
+                int Find(int f) => root[f] == f ? f : root[f] = Find(root[f]);
+                for (int e = 0; e < te.Count; e++)
+                {
+                    var faces = te.GetConnectedFaces(e);
+                    if (faces.Length == 2 && net.Faces[faces[0]].IsQuad && net.Faces[faces[1]].IsQuad) root[Find(faces[0])] = Find(faces[1]);
+                }
+                return (uint)Enumerable.Range(0, net.Faces.Count).Select(Find).Distinct().Count();
+            }
+        }
+
+        extension(SubD subd)
+        {
+            /// <summary>
             /// A faceted brep of the SubD: its control net with each vertex moved to its limit
             /// point (the simplified form of Rhino's exact conversion).
             /// </summary>

@@ -155,5 +155,16 @@ namespace Flexibility.Tests
             var bridged = (SubD)Run.Component("SubDMeshBridge", "S-A=box({0,0,0},{2,2,2})", "S-B=box({0,0,5},{2,2,7})", "Indx-A=1", "Indx-B=0").Values(0).Single();
             Assert.Equal(6 + 6 - 2 + 4, bridged.Faces.Count);
         }
+
+        [Fact]
+        public void Pack_faces_counts_joined_quads_as_one_pack_and_each_other_face_alone()
+        {
+            var net = new Rhino.Geometry.Mesh();
+            foreach (var p in new[] { (0, 0), (1, 0), (2, 0), (0, 1), (1, 1), (2, 1), (3, 0) }) net.Vertices.Add(p.Item1, p.Item2, 0);
+            net.Faces.AddFace(0, 1, 4, 3); net.Faces.AddFace(1, 2, 5, 4); net.Faces.AddFace(2, 6, 5);
+            var subd = Rhino.Geometry.SubD.CreateFromMesh(net);
+            var c = Run.WithTree("SubPackFaces", 0, Run.Tree((new Grasshopper.Kernel.Data.GH_Path(0), new object[] { subd })));
+            Assert.Equal("Number of face packs = 2", c.Texts(0).Single());
+        }
     }
 }
