@@ -48,6 +48,41 @@ namespace Rhino.Geometry
 
         extension(SubD subd)
         {
+            /// <summary>Moves the control points of the components' vertices (faces' corners, edges' ends, vertices) by the transform; returns how many moved.</summary>
+            public uint TransformComponents(IEnumerable<ComponentIndex> components, Transform xform, SubDComponentLocation componentLocation)
+            {
+                var moved = new List<SubDVertex>();
+                void Take(SubDVertex v) { if (v != null && !moved.Any(m => m.Id == v.Id)) moved.Add(v); }
+                foreach (var ci in components)
+                    switch (subd.ComponentFromComponentIndex(ci))
+                    {
+                        case SubDFace f: for (int i = 0; i < f.VertexCount; i++) Take(f.VertexAt(i)); break;
+                        case SubDEdge e: Take(e.VertexFrom); Take(e.VertexTo); break;
+                        case SubDVertex v: Take(v); break;
+                    }
+                foreach (var v in moved) { var p = v.ControlNetPoint; p.Transform(xform); v.SetControlNetPoint(p, false); }
+                subd.ClearEvaluationCache();
+                return (uint)moved.Count;
+            }
+
+            /// <summary>Moves the vertex's control point by what its limit point misses the point by, until it meets it.</summary>
+            public bool SetVertexSurfacePoint(uint vertexIndex, Point3d surfacePoint)
+            {
+                var v = subd.Vertices.Find((int)vertexIndex);
+                if (v == null) return false;
+                for (int k = 0; k < 20; k++)
+                {
+                    subd.ClearEvaluationCache();
+                    var miss = surfacePoint - v.SurfacePoint();
+                    if (miss.Length < 1e-9) break;
+                    v.SetControlNetPoint(v.ControlNetPoint + miss, false);
+                }
+                subd.ClearEvaluationCache();
+                return true;
+            }
+
+            public Brep ToBrep() => subd.ToBrep(null);
+
             /// <summary>
             /// How many face packs the SubD's faces make: quads joined edge to edge make one pack,
             /// each other face its own (the packs are counted, not stored on the faces: Rhino3dm's
@@ -234,6 +269,15 @@ namespace Rhino.Geometry
                 subd.ClearEvaluationCache();
                 if (worst < 1e-9) break;
             }
+        }
+    }
+
+    public static class SubDEdgeStandIn
+    {
+        extension(SubDEdge edge)
+        {
+            /// <summary>The edge as the line between its ends' limit points (the simplified form of its limit curve).</summary>
+            public NurbsCurve ToNurbsCurve(bool clampEnds) => new LineCurve(edge.VertexFrom.SurfacePoint(), edge.VertexTo.SurfacePoint()).ToNurbsCurve();
         }
     }
 }

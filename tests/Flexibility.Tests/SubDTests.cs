@@ -166,5 +166,17 @@ namespace Flexibility.Tests
             var c = Run.WithTree("SubPackFaces", 0, Run.Tree((new Grasshopper.Kernel.Data.GH_Path(0), new object[] { subd })));
             Assert.Equal("Number of face packs = 2", c.Texts(0).Single());
         }
+
+        [Fact]
+        public void SubD_transform_moves_the_chosen_faces_and_gives_their_surfaces_but_no_edges_without_an_edge_transform()
+        {
+            var before = ((SubD)Run.Component("SubD_Transform", "Subd=cylinder({0,0,0},2,5)").Values(0).Single()).GetBoundingBox(true);
+            var lift = Run.Tree((new Grasshopper.Kernel.Data.GH_Path(0), new object[] { Transform.Translation(0, 0, 30) }));
+            var c = Run.WithTree("SubD_Transform", 4, lift, "Subd=cylinder({0,0,0},2,5)", "*Face-Ix=1|2|3|4|5|6|7|8|9|10|11|12|13|14|15|16|17|18|19|20|21|22|23|24|25|26|27|28|29|30|31|32", "*Edg-Ix=0|1");
+            var after = ((SubD)c.Values(0).Single()).GetBoundingBox(true);
+            Assert.True(after.Max.Z > before.Max.Z + 20);
+            Assert.NotEmpty(c.Values(1));
+            Assert.Empty(c.Values(2));
+        }
     }
 }
