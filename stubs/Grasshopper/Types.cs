@@ -79,13 +79,15 @@ namespace Grasshopper.Kernel.Types
         public virtual IGH_GeometricGoo Transform(Rhino.Geometry.Transform xform)
         {
             var g = GH_Convert.ToGeometry(m_value)?.Duplicate();
-            return g != null && g.Transform(xform) ? GH_Convert.ToGeometricGoo(g is Point p ? (object)p.Location : g) : null;
+            return g != null && g.Transform(xform) ? Wrapped(g) : null;
         }
+        /// <summary>Geometry as goo again, a point as the point goo holds.</summary>
+        private static IGH_GeometricGoo Wrapped(GeometryBase g) => GH_Convert.ToGeometricGoo(g is Point p ? (object)p.Location : g);
         public virtual IGH_GeometricGoo Morph(SpaceMorph xmorph)
         {
             var g = GH_Convert.ToGeometry(m_value);
             if (g == null || !xmorph.Morph(g)) return null;
-            return g == (object)m_value ? this : GH_Convert.ToGeometricGoo(g is Point p ? (object)p.Location : g);
+            return g == (object)m_value ? this : Wrapped(g);
         }
         public virtual BoundingBox Boundingbox => (m_value as GeometryBase ?? GH_Convert.ToGeometry(m_value))?.GetBoundingBox(true) ?? BoundingBox.Empty;
         public BoundingBox ClippingBox => Boundingbox;

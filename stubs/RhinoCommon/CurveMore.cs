@@ -389,12 +389,8 @@ namespace Rhino.Geometry
             public static Point3d[] MeshLine(Mesh mesh, Line line)
             {
                 var hits = new List<Point3d>();
-                foreach (var f in mesh.Faces)
-                {
-                    var tris = f.IsQuad ? new[] { new[] { f.A, f.B, f.C }, new[] { f.A, f.C, f.D } } : new[] { new[] { f.A, f.B, f.C } };
-                    foreach (var t in tris)
-                        if (Hit(line.From, line.To, mesh.Vertices[t[0]], mesh.Vertices[t[1]], mesh.Vertices[t[2]], out Point3d p) && !hits.Any(h => h.DistanceTo(p) < 1e-9)) hits.Add(p);
-                }
+                foreach (var t in MoreStandIns.Triangles(mesh))
+                    if (MoreStandIns.SegmentTriangle(line.From, line.To, t, out Point3d p) && !hits.Any(h => h.DistanceTo(p) < 1e-9)) hits.Add(p);
                 return hits.ToArray();
             }
 
@@ -404,18 +400,6 @@ namespace Rhino.Geometry
                 var meshes = breps.Select(b => { var m = new Mesh(); foreach (var part in Mesh.CreateFromBrep(b, MeshingParameters.Default)) m.Append(part); return m; }).ToList();
                 return points.SelectMany(p => meshes.Select(m => MeshRay(m, p, direction)).Where(q => q.IsValid).OrderBy(q => q.DistanceTo(p)).Take(1)).ToArray();
             }
-        }
-
-        private static bool Hit(Point3d a, Point3d b, Point3d t0, Point3d t1, Point3d t2, out Point3d hit)
-        {
-            hit = Point3d.Unset;
-            var e1 = t1 - t0; var e2 = t2 - t0; var d = b - a;
-            var pv = Vector3d.CrossProduct(d, e2); double det = e1 * pv;
-            if (Math.Abs(det) < 1e-14) return false;
-            var tv = a - t0; double u = tv * pv / det; if (u < -1e-12 || u > 1 + 1e-12) return false;
-            var qv = Vector3d.CrossProduct(tv, e1); double v = d * qv / det; if (v < -1e-12 || u + v > 1 + 1e-12) return false;
-            double s = e2 * qv / det; if (s < -1e-12 || s > 1 + 1e-12) return false;
-            hit = a + d * s; return true;
         }
 
         extension(Mesh mesh)

@@ -80,9 +80,8 @@ namespace Rhino.Geometry
                         blockers.Add(m);
                         break;
                 }
-            var triangles = blockers.SelectMany(m => m.Faces.SelectMany(f => f.IsQuad
-                ? new[] { new Point3d[] { m.Vertices[f.A], m.Vertices[f.B], m.Vertices[f.C] }, new Point3d[] { m.Vertices[f.A], m.Vertices[f.C], m.Vertices[f.D] } }
-                : new[] { new Point3d[] { m.Vertices[f.A], m.Vertices[f.B], m.Vertices[f.C] } })).ToList();
+            var triangles = blockers.SelectMany(m => MoreStandIns.Triangles(m)).ToList();
+            var scene = triangles.Aggregate(BoundingBox.Empty, (b, t) => BoundingBox.Union(b, new BoundingBox(t)));
             var dir = parameters.Direction;
             var right = Vector3d.CrossProduct(dir, parameters.Up); right.Unitize();
             var view = new Plane(parameters.Camera, right, Vector3d.CrossProduct(right, dir));
@@ -92,9 +91,10 @@ namespace Rhino.Geometry
             {
                 if (parameters.ClippingPlanes.Any(c => c.DistanceTo(p) < -tol)) return HiddenLineDrawingSegment.Visibility.Clipped;
                 var ray = parameters.Parallel ? -dir : parameters.Camera - p;
-                double far = parameters.Parallel ? double.MaxValue : ray.Length;
+                double far = parameters.Parallel ? scene.Diagonal.Length + p.DistanceTo(scene.Center) : ray.Length;
                 ray.Unitize();
-                return triangles.Any(t => Hit(p + ray * (10 * tol), ray, t, far)) ? HiddenLineDrawingSegment.Visibility.Hidden : HiddenLineDrawingSegment.Visibility.Visible;
+                Point3d from = p + ray * (10 * tol), to = p + ray * far;
+                return triangles.Any(t => MoreStandIns.SegmentTriangle(from, to, t, out _)) ? HiddenLineDrawingSegment.Visibility.Hidden : HiddenLineDrawingSegment.Visibility.Visible;
             }
 
             var segments = new List<HiddenLineDrawingSegment>();
@@ -114,18 +114,6 @@ namespace Rhino.Geometry
                 }
             }
             return new HiddenLineDrawing(segments);
-        }
-
-        /// <summary>Whether the ray from the origin meets the triangle before the distance (Möller–Trumbore).</summary>
-        private static bool Hit(Point3d origin, Vector3d ray, Point3d[] t, double far)
-        {
-            var e1 = t[1] - t[0]; var e2 = t[2] - t[0];
-            var p = Vector3d.CrossProduct(ray, e2); double det = e1 * p;
-            if (Math.Abs(det) < 1e-14) return false;
-            var s = origin - t[0]; double u = s * p / det; if (u < 0 || u > 1) return false;
-            var q = Vector3d.CrossProduct(s, e1); double v = ray * q / det; if (v < 0 || u + v > 1) return false;
-            double d = e2 * q / det;
-            return d > 0 && d < far;
         }
     }
 }

@@ -108,9 +108,27 @@ namespace Rhino.Geometry
                 return id;
             };
             var rebuilt = faces.Select((f, i) => f.IsQuad ? new MeshFace(corner(i, f.A), corner(i, f.B), corner(i, f.C), corner(i, f.D)) : new MeshFace(corner(i, f.A), corner(i, f.B), corner(i, f.C))).ToList();
+            Refill(mesh, points, rebuilt);
+        }
+
+        /// <summary>Puts the points and faces in place of the mesh's own.</summary>
+        private static void Refill(Mesh mesh, IEnumerable<Point3d> points, IEnumerable<MeshFace> faces)
+        {
             mesh.Faces.Clear(); mesh.Vertices.Clear(); mesh.Normals.Clear();
             foreach (var p in points) mesh.Vertices.Add(p);
-            foreach (var f in rebuilt) mesh.Faces.AddFace(f);
+            foreach (var f in faces) mesh.Faces.AddFace(f);
+        }
+
+        /// <summary>The index of the middle of two of the points, added to them the first time the pair is asked for.</summary>
+        private static Func<int, int, int> Midpoints(List<Point3d> points)
+        {
+            var mids = new Dictionary<(int, int), int>();
+            return (a, b) =>
+            {
+                var key = (Math.Min(a, b), Math.Max(a, b));
+                if (!mids.TryGetValue(key, out int id)) { id = points.Count; points.Add(0.5 * (points[a] + points[b])); mids[key] = id; }
+                return id;
+            };
         }
 
         extension(Mesh mesh)
@@ -274,10 +292,7 @@ namespace Rhino.Geometry
                     if (a != b) { links[a].Add(b); links[b].Add(a); }
                 }
                 if (nodes.Count < 3) return null;
-                var centre = new Point3d(nodes.Aggregate(Vector3d.Zero, (acc, q) => acc + (Vector3d)q) / nodes.Count);
-                var spread = nodes.Select(q => q - centre).OrderByDescending(d => d.Length).First();
-                var across = nodes.Select(q => Vector3d.CrossProduct(spread, q - centre)).OrderByDescending(d => d.Length).First();
-                var all = new Plane(centre, across.IsTiny() ? Vector3d.ZAxis : across);
+                Plane.FitPlaneToPoints(nodes, out Plane all);
                 var normals = nodes.Select((p, i) =>
                 {
                     var n = Vector3d.Zero; var around = links[i].Select(j => nodes[j] - p).ToList();
@@ -454,9 +469,7 @@ namespace Rhino.Geometry
                     foreach (var t in tris) for (int k = 0; k < 3; k++) if (t[k] == b) t[k] = a;
                     tris.RemoveAll(t => t.Distinct().Count() < 3);
                 }
-                mesh.Faces.Clear(); mesh.Vertices.Clear(); mesh.Normals.Clear();
-                foreach (var p in pts) mesh.Vertices.Add(p);
-                foreach (var t in tris) mesh.Faces.AddFace(t[0], t[1], t[2]);
+                Refill(mesh, pts, tris.Select(t => new MeshFace(t[0], t[1], t[2])));
                 mesh.Compact();
                 mesh.Normals.ComputeNormals();
                 return tris.Count < before;
@@ -491,22 +504,18 @@ namespace Rhino.Geometry
             /// </summary>
             public Mesh QuadRemesh(QuadRemeshParameters parameters)
             {
-                var result = new Mesh();
-                foreach (var v in mesh.Vertices) result.Vertices.Add(v);
-                var mids = new Dictionary<(int, int), int>();
-                int Mid(int a, int b)
-                {
-                    var key = (Math.Min(a, b), Math.Max(a, b));
-                    if (!mids.TryGetValue(key, out int id)) { id = result.Vertices.Count; result.Vertices.Add(0.5 * ((Point3d)mesh.Vertices[a] + mesh.Vertices[b])); mids[key] = id; }
-                    return id;
-                }
+                var points = mesh.Vertices.Select(v => (Point3d)v).ToList();
+                var Mid = Midpoints(points);
+                var quads = new List<MeshFace>();
                 foreach (var f in mesh.Faces)
                 {
-                    if (f.IsQuad) { result.Faces.AddFace(f); continue; }
-                    int c = result.Vertices.Count; result.Vertices.Add(((Point3d)mesh.Vertices[f.A] + mesh.Vertices[f.B] + mesh.Vertices[f.C]) / 3);
+                    if (f.IsQuad) { quads.Add(f); continue; }
+                    int c = points.Count; points.Add((points[f.A] + points[f.B] + points[f.C]) / 3);
                     int ab = Mid(f.A, f.B), bc = Mid(f.B, f.C), ca = Mid(f.C, f.A);
-                    result.Faces.AddFace(f.A, ab, c, ca); result.Faces.AddFace(f.B, bc, c, ab); result.Faces.AddFace(f.C, ca, c, bc);
+                    quads.AddRange(new[] { new MeshFace(f.A, ab, c, ca), new MeshFace(f.B, bc, c, ab), new MeshFace(f.C, ca, c, bc) });
                 }
+                var result = new Mesh();
+                Refill(result, points, quads);
                 int target = parameters?.TargetQuadCount ?? 0;
                 while (target > 0 && Math.Abs(result.Faces.Count * 4 - target) < Math.Abs(result.Faces.Count - target)) result.Subdivide();
                 result.Normals.ComputeNormals();
@@ -580,13 +589,7 @@ namespace Rhino.Geometry
             {
                 var faces = Enumerable.Range(0, mesh.Faces.Count).Select(i => mesh.Faces[i]).ToList();
                 var points = Enumerable.Range(0, mesh.Vertices.Count).Select(i => (Point3d)mesh.Vertices[i]).ToList();
-                var mids = new Dictionary<(int, int), int>();
-                int Mid(int a, int b)
-                {
-                    var key = (Math.Min(a, b), Math.Max(a, b));
-                    if (!mids.TryGetValue(key, out int id)) { id = points.Count; points.Add(0.5 * (points[a] + points[b])); mids[key] = id; }
-                    return id;
-                }
+                var Mid = Midpoints(points);
                 var rebuilt = new List<MeshFace>();
                 foreach (var f in faces)
                 {
@@ -602,9 +605,7 @@ namespace Rhino.Geometry
                         rebuilt.AddRange(new[] { new MeshFace(f.A, ab, ca), new MeshFace(ab, f.B, bc), new MeshFace(ca, bc, f.C), new MeshFace(ab, bc, ca) });
                     }
                 }
-                mesh.Faces.Clear(); mesh.Vertices.Clear(); mesh.Normals.Clear();
-                foreach (var p in points) mesh.Vertices.Add(p);
-                foreach (var f in rebuilt) mesh.Faces.AddFace(f);
+                Refill(mesh, points, rebuilt);
                 mesh.Normals.ComputeNormals();
             }
         }

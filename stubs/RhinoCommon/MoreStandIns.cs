@@ -129,20 +129,17 @@ namespace Rhino.Geometry
             }
         }
 
-        internal static IEnumerable<Point3d[]> FaceTriangles(Mesh m, int face) => Triangles(m, face);
-        private static IEnumerable<Point3d[]> Triangles(Mesh m, int face)
+        /// <summary>The face's triangles (a quad split along its first diagonal).</summary>
+        internal static IEnumerable<Point3d[]> Triangles(Mesh m, int face)
         {
             var f = m.Faces[face];
             yield return new Point3d[] { m.Vertices[f.A], m.Vertices[f.B], m.Vertices[f.C] };
             if (f.IsQuad) yield return new Point3d[] { m.Vertices[f.A], m.Vertices[f.C], m.Vertices[f.D] };
         }
-        internal static bool Crosses(Point3d[] p, Point3d[] q, out Line line) => TriangleTriangle(p, q, out line);
-        private static IEnumerable<Point3d[]> Triangles(Mesh m) => m.Faces.SelectMany(f => f.IsQuad
-            ? new[] { new Point3d[] { m.Vertices[f.A], m.Vertices[f.B], m.Vertices[f.C] }, new Point3d[] { m.Vertices[f.A], m.Vertices[f.C], m.Vertices[f.D] } }
-            : new[] { new Point3d[] { m.Vertices[f.A], m.Vertices[f.B], m.Vertices[f.C] } });
+        internal static IEnumerable<Point3d[]> Triangles(Mesh m) => Enumerable.Range(0, m.Faces.Count).SelectMany(f => Triangles(m, f));
 
         /// <summary>Where a segment crosses a triangle, if it does.</summary>
-        private static bool SegmentTriangle(Point3d a, Point3d b, Point3d[] t, out Point3d hit)
+        internal static bool SegmentTriangle(Point3d a, Point3d b, Point3d[] t, out Point3d hit)
         {
             hit = Point3d.Unset;
             var e1 = t[1] - t[0]; var e2 = t[2] - t[0]; var d = b - a;
@@ -155,7 +152,7 @@ namespace Rhino.Geometry
         }
 
         /// <summary>The segment two triangles share, from the edges of each that cross the other.</summary>
-        private static bool TriangleTriangle(Point3d[] p, Point3d[] q, out Line line)
+        internal static bool TriangleTriangle(Point3d[] p, Point3d[] q, out Line line)
         {
             line = Line.Unset;
             var hits = new List<Point3d>();
@@ -331,12 +328,12 @@ namespace Rhino.Geometry.Intersect
             void Add(Point3d p) { if (result.Count < maxEventCount) result.Add(new MeshClash { MeshA = meshA, MeshB = meshB, ClashPoint = p, ClashRadius = distance }); }
             var boxB = meshB.GetBoundingBox(true); boxB.Inflate(distance);
             for (int f = 0; f < meshA.Faces.Count && result.Count < maxEventCount; f++)
-                foreach (var p in MoreStandIns.FaceTriangles(meshA, f))
+                foreach (var p in MoreStandIns.Triangles(meshA, f))
                 {
                     if (!BoundingBox.Intersection(new BoundingBox(p), boxB).IsValid) continue;
                     for (int g = 0; g < meshB.Faces.Count && result.Count < maxEventCount; g++)
-                        foreach (var q in MoreStandIns.FaceTriangles(meshB, g))
-                            if (MoreStandIns.Crosses(p, q, out Line line)) Add(line.PointAt(0.5));
+                        foreach (var q in MoreStandIns.Triangles(meshB, g))
+                            if (MoreStandIns.TriangleTriangle(p, q, out Line line)) Add(line.PointAt(0.5));
                 }
             if (distance > 0)
                 foreach (var v in meshA.Vertices.Select(v => (Point3d)v).Concat(meshB.Vertices.Select(v => (Point3d)v)))

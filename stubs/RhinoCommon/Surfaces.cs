@@ -265,27 +265,35 @@ namespace Rhino.Geometry
                     return (edge, t.Edge.EdgeIndex);
                 }).ToList();
                 var curves = edit == null ? edges.Select(x => x.edge).ToList() : edit(edges);
-                return (l.LoopType, curves.Select(edge =>
-                {
-                    if (edge.TryGetPolyline(out Polyline corners)) return new PolylineCurve(corners.Select(toUV));
-                    var uv = CurveStandIn.Samples(edge).Where((x, k) => k % 4 == 0).Concat(new[] { edge.Domain.T1 }).Distinct().Select(x => toUV(edge.PointAt(x)));
-                    return Curve.CreateInterpolatedCurve(uv, 3);
-                }).ToList());
+                return (l.LoopType, curves.Select(edge => Mapped(edge, toUV)).ToList());
             });
+
+        /// <summary>The curve mapped point by point: a polyline through its mapped corners, else a cubic through mapped samples.</summary>
+        private static Curve Mapped(Curve curve, Func<Point3d, Point3d> map)
+        {
+            if (curve.TryGetPolyline(out Polyline corners)) return new PolylineCurve(corners.Select(map));
+            return Curve.CreateInterpolatedCurve(CurveStandIn.Samples(curve).Where((x, k) => k % 4 == 0).Concat(new[] { curve.Domain.T1 }).Distinct().Select(x => map(curve.PointAt(x))), 3);
+        }
+
+        /// <summary>The surface's parameters at its point nearest the given one, as x and y.</summary>
+        private static Point3d ParametersAt(Surface surface, Point3d point)
+        {
+            surface.ClosestPoint(point, out double u, out double v);
+            return new Point3d(u, v, 0);
+        }
+
+        /// <summary>The face laid again on its surface from its loops (those kept, as the edit leaves them), facing as it did.</summary>
+        private static Brep Relaid(BrepFace face, Func<BrepLoop, bool> keep, Func<List<(Curve curve, int edge)>, List<Curve>> edit, double tolerance)
+        {
+            var piece = Trimmed(face.UnderlyingSurface(), Loops(face, p => ParametersAt(face, p), keep, edit).ToList(), tolerance);
+            if (face.OrientationIsReversed) piece.Flip();
+            return piece;
+        }
 
         /// <summary>Rebuilds every face of the brep, in place, from its loops as the edit leaves them (faces come back unjoined).</summary>
         private static void Rebuild(Brep brep, Func<List<(Curve curve, int edge)>, List<Curve>> edit, double tolerance)
         {
-            var faces = brep.Faces.Select(face =>
-            {
-                var piece = Trimmed(face.UnderlyingSurface(), Loops(face, p =>
-                {
-                    face.ClosestPoint(p, out double u, out double v);
-                    return new Point3d(u, v, 0);
-                }, null, edit).ToList(), tolerance);
-                if (face.OrientationIsReversed) piece.Flip();
-                return piece;
-            }).ToList();
+            var faces = brep.Faces.Select(face => Relaid(face, null, edit, tolerance)).ToList();
             for (int i = brep.Faces.Count - 1; i >= 0; i--) brep.Faces.RemoveAt(i);
             brep.Compact();
             foreach (var f in faces) brep.Append(f);
@@ -431,10 +439,9 @@ namespace Rhino.Geometry
             /// </summary>
             public Brep Split(IEnumerable<Curve> curves, double tolerance)
             {
-                Point3d UV(Point3d p) { face.ClosestPoint(p, out double u, out double v); return new Point3d(u, v, 0); }
+                Point3d UV(Point3d p) => ParametersAt(face, p);
                 var outer = Loops(face, UV, l => l.LoopType == BrepLoopType.Outer).SelectMany(l => l.Item2);
-                var cutters = curves.Where(c => c != null).Select(c => c.TryGetPolyline(out Polyline pl) ? new PolylineCurve(pl.Select(UV))
-                    : Curve.CreateInterpolatedCurve(CurveStandIn.Samples(c).Where((t, k) => k % 4 == 0).Concat(new[] { c.Domain.T1 }).Distinct().Select(t => UV(c.PointAt(t))), 3));
+                var cutters = curves.Where(c => c != null).Select(c => Mapped(c, UV));
                 var regions = Curve.CreateBooleanRegions(Curve.JoinCurves(outer, tolerance).Concat(cutters), Plane.WorldXY, false, tolerance);
                 if (regions.RegionCount < 2) return face.Brep.DuplicateBrep();
                 var others = Enumerable.Range(0, face.Brep.Faces.Count).Where(i => i != face.FaceIndex).ToList();
@@ -458,8 +465,8 @@ namespace Rhino.Geometry
                 Interval su = trimSource.Domain(0), sv = trimSource.Domain(1), tu = surfaceSource.Domain(0), tv = surfaceSource.Domain(1);
                 return Trimmed(surfaceSource, Loops(trimSource, p =>
                 {
-                    trimSource.ClosestPoint(p, out double u, out double v);
-                    return new Point3d(tu.ParameterAt(su.NormalizedParameterAt(u)), tv.ParameterAt(sv.NormalizedParameterAt(v)), 0);
+                    var uv = ParametersAt(trimSource, p);
+                    return new Point3d(tu.ParameterAt(su.NormalizedParameterAt(uv.X)), tv.ParameterAt(sv.NormalizedParameterAt(uv.Y)), 0);
                 }), tolerance);
             }
 
@@ -468,16 +475,7 @@ namespace Rhino.Geometry
             {
                 var gone = new HashSet<int>(loops.Where(c => c.ComponentIndexType == ComponentIndexType.BrepLoop).Select(c => c.Index));
                 var result = new Brep();
-                foreach (var face in brep.Faces)
-                {
-                    var piece = Trimmed(face.UnderlyingSurface(), Loops(face, p =>
-                    {
-                        face.ClosestPoint(p, out double u, out double v);
-                        return new Point3d(u, v, 0);
-                    }, l => l.LoopType != BrepLoopType.Inner || !gone.Contains(l.LoopIndex)), tolerance);
-                    if (face.OrientationIsReversed) piece.Flip();
-                    result.Append(piece);
-                }
+                foreach (var face in brep.Faces) result.Append(Relaid(face, l => l.LoopType != BrepLoopType.Inner || !gone.Contains(l.LoopIndex), null, tolerance));
                 return result;
             }
 
@@ -774,11 +772,7 @@ namespace Rhino.Geometry
             public static Brep CreateTrimmedSurface(BrepFace trimSource, Surface surfaceSource, double tolerance)
             {
                 if (trimSource == null || surfaceSource == null) return null;
-                return Trimmed(surfaceSource, Loops(trimSource, p =>
-                {
-                    surfaceSource.ClosestPoint(p, out double u, out double v);
-                    return new Point3d(u, v, 0);
-                }), tolerance);
+                return Trimmed(surfaceSource, Loops(trimSource, p => ParametersAt(surfaceSource, p)), tolerance);
             }
         }
     }
