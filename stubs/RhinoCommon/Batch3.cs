@@ -199,14 +199,30 @@ namespace Rhino.Geometry
                 return solidify ? Solid(mesh, copy, p => d * distance) : copy;
             }
 
-            /// <summary>Each vertex moved along its normal; a solid joins the copy to the original, reversed, with walls at the open edges.</summary>
+            /// <summary>
+            /// Each vertex moved so that the planes of its faces move the distance along their normals
+            /// (least squares; one plane: along its normal); a solid joins the copy to the original,
+            /// reversed, with walls at the open edges.
+            /// </summary>
             public Mesh Offset(double distance, bool solidify)
             {
                 var copy = mesh.DuplicateMesh();
-                copy.Normals.ComputeNormals();
-                for (int i = 0; i < copy.Vertices.Count; i++) copy.Vertices.SetVertex(i, new Point3d(copy.Vertices[i]) + new Vector3d(copy.Normals[i]) * distance);
+                copy.FaceNormals.ComputeFaceNormals();
+                var tv = copy.TopologyVertices;
+                for (int t = 0; t < tv.Count; t++)
+                {
+                    var m = new Transform(0); m[3, 3] = 1; var sum = Vector3d.Zero;
+                    for (int r = 0; r < 3; r++) m[r, r] = 1e-9;
+                    foreach (var n in tv.ConnectedFaces(t).Select(f => (Vector3d)copy.FaceNormals[f]))
+                    {
+                        sum += n;
+                        for (int r = 0; r < 3; r++) for (int c = 0; c < 3; c++) m[r, c] += n[r] * n[c];
+                    }
+                    var shift = m.TryGetInverse(out var inverse) ? inverse * (sum * distance) : Vector3d.Zero;
+                    foreach (int i in tv.MeshVertexIndices(t)) copy.Vertices.SetVertex(i, new Point3d(mesh.Vertices[i]) + shift);
+                }
                 if (!solidify) { copy.RebuildNormals(); return copy; }
-                return Solid(mesh, copy, p => VertexNormalNear(mesh, p) * distance);
+                return Solid(mesh, copy, p => new Point3d(copy.Vertices[Nearest(mesh, p)]) - p);
             }
         }
 
@@ -231,12 +247,11 @@ namespace Rhino.Geometry
             return result;
         }
 
-        private static Vector3d VertexNormalNear(Mesh m, Point3d p)
+        private static int Nearest(Mesh m, Point3d p)
         {
-            m.Normals.ComputeNormals();
             int best = 0; double d = double.MaxValue;
             for (int i = 0; i < m.Vertices.Count; i++) { double e = new Point3d(m.Vertices[i]).DistanceTo(p); if (e < d) { d = e; best = i; } }
-            return new Vector3d(m.Normals[best]);
+            return best;
         }
 
         extension(Brep brep)

@@ -14,6 +14,8 @@ namespace Rhino.Geometry
     {
         [DllImport("librhino3dm_native", CallingConvention = CallingConvention.Cdecl)]
         private static extern IntPtr ON_SubD_CreateFromMesh(IntPtr meshConstPtr, IntPtr toSubDParameters);
+        [DllImport("librhino3dm_native", EntryPoint = "_ZN7ON_SubDaSERKS_", CallingConvention = CallingConvention.Cdecl)]
+        private static extern IntPtr ON_SubD_Assign(IntPtr subd, IntPtr source);
 
         private const BindingFlags Internal = BindingFlags.Instance | BindingFlags.NonPublic;
         private static readonly ConditionalWeakTable<SubDCreationOptions, StrongBox<bool>> Interpolate = new ConditionalWeakTable<SubDCreationOptions, StrongBox<bool>>();
@@ -48,6 +50,26 @@ namespace Rhino.Geometry
 
         extension(SubD subd)
         {
+            /// <summary>
+            /// Adjacent faces in one plane become one face each: the control net with them merged is
+            /// made a SubD again, its creases kept, and copied over this one (OpenNURBS's own SubD assignment);
+            /// true when any did.
+            /// </summary>
+            public bool MergeAllCoplanarFaces(double tolerance, double angleTolerance)
+            {
+                var net = Mesh.CreateFromSubDControlNet(subd);
+                if (net == null || !net.MergeAllCoplanarFaces(tolerance, angleTolerance)) return false;
+                var merged = SubD.CreateFromMesh(net, SubDCreationOptions.ConvexCornersAndInteriorCreases);
+                if (merged == null) return false;
+                var creases = subd.Edges.Where(e => e.Tag == SubDEdgeTag.Crease).Select(e => e.ControlNetLine.PointAt(0.5)).ToList();
+                foreach (var e in merged.Edges)
+                    if (creases.Any(c => c.DistanceTo(e.ControlNetLine.PointAt(0.5)) <= tolerance)) e.Tag = SubDEdgeTag.Crease;
+                merged.UpdateAllTagsAndSectorCoefficients();
+                ON_SubD_Assign((IntPtr)typeof(SubD).GetMethod("NonConstPointer", Internal, null, Type.EmptyTypes, null).Invoke(subd, null), Pointer(merged));
+                GC.KeepAlive(merged);
+                return true;
+            }
+
             /// <summary>Moves the control points of the components' vertices (faces' corners, edges' ends, vertices) by the transform; returns how many moved.</summary>
             public uint TransformComponents(IEnumerable<ComponentIndex> components, Transform xform, SubDComponentLocation componentLocation)
             {

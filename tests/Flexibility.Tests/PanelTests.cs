@@ -216,5 +216,15 @@ namespace Flexibility.Tests
             var fromBrep = (Point3d[])Run.WithTree("Brep_twisted_Box", 0, Run.Tree((new Grasshopper.Kernel.Data.GH_Path(0), new object[] { box }))).Values(0).Single();
             Assert.Equal(new[] { v[0], v[1], v[4], v[6], v[3], v[2], v[5], v[7] }, fromBrep);
         }
+
+        [Fact]
+        public void OffsetGeometry_moves_a_subds_faces_out_by_the_distance_and_merges_the_flat_ones()
+        {
+            var c = Run.Component("OffsetGeometry", "Geo=cylinder({0,0,0},5,10)", "dist=1", "solid=false", "round=false", "2side??=false", "mergeF?=true");
+            var moved = (SubD)c.Values(0).Single();
+            Assert.Equal(8 + 2, moved.Faces.Count);
+            Assert.Equal("-1,11", $"{moved.GetBoundingBox(true).Min.Z:0.######},{moved.GetBoundingBox(true).Max.Z:0.######}");
+            Assert.Equal(new[] { "Rhino.Geometry.SubD" }, c.Texts(1));
+        }
     }
 }

@@ -178,5 +178,14 @@ namespace Flexibility.Tests
             Assert.NotEmpty(c.Values(1));
             Assert.Empty(c.Values(2));
         }
+
+        [Fact]
+        public void SubD_offset_makes_a_closed_shell_whose_flat_faces_merge()
+        {
+            var shell = (SubD)Run.Component("SubD_offset", "S=cylinder({0,0,0},5,10)", "d?=1", "solid?=true", "Both=false", "MergF=true").Values(0).Single();
+            Assert.True(shell.IsSolid);
+            Assert.Equal(2 * (8 + 2), shell.Faces.Count);
+            Assert.Equal(11, shell.GetBoundingBox(true).Max.Z, 6);
+        }
     }
 }

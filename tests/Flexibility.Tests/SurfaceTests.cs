@@ -418,5 +418,13 @@ namespace Flexibility.Tests
                 Assert.Equal("0,10,0 - 10,10,8", ((Brep)c.Values(1).Single()).GetBoundingBox(true).ToString());
             }
         }
+
+        [Fact]
+        public void Merge_all_coplanar_faces_joins_a_subd_cylinders_flat_faces_and_keeps_its_creases()
+        {
+            var merged = (SubD)Run.Component("MergeAllCoplanarFaces", "Geo=cylinder({0,0,0},5,10)").Values(0).Single();
+            Assert.Equal(8 + 2, merged.Faces.Count);
+            Assert.Equal(2 * 8, merged.Edges.Count(e => e.Tag == SubDEdgeTag.Crease));
+        }
     }
 }
