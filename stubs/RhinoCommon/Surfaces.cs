@@ -250,7 +250,6 @@ namespace Rhino.Geometry
             return brep;
         }
 
-        /// <summary>Each loop of the face, each trim as points along its edge (in the trim's direction) mapped to 2D by the given function.</summary>
         /// <summary>
         /// Each loop of the face as its edges in the trims' direction (changed by the edit, when
         /// given, which sees each with its edge index), mapped to 2D by the given function.
@@ -454,6 +453,96 @@ namespace Rhino.Geometry
                 }
                 return result;
             }
+
+            /// <summary>
+            /// The face's surface fitted again between the trim edge and the side of its domain that the
+            /// face lies on, so the edge becomes an untrimmed edge (split at the knots, given as fractions
+            /// along the edge, when sections are asked); the fit quality is how far the new edge strays
+            /// from the old one at most.
+            /// </summary>
+            public Surface[] RefitTrim(BrepEdge edge, IEnumerable<double> knots, double tolerance, bool bSections, ref double fitQuality)
+            {
+                var uv = Mapped(edge.DuplicateCurve(), p => ParametersAt(face, p));
+                var mid = uv.PointAt(uv.Domain.Mid);
+                bool acrossV = Across(face, uv);
+                var inside = acrossV ? new Point3d((face.Domain(0).T0 + mid.X) / 2, mid.Y, 0) : new Point3d(mid.X, (face.Domain(1).T0 + mid.Y) / 2, 0);
+                var refit = Refit(face, uv, face.IsPointOnFace(inside.X, inside.Y) == PointFaceRelation.Interior);
+                fitQuality = Fit(refit.edge, edge.DuplicateCurve());
+                return Sections(refit.fit, bSections ? knots : new double[0]);
+            }
+
+            /// <summary>
+            /// The face split by the curve projected onto it along the direction (pulled to it by closest
+            /// point when the direction is zero), each side fitted again so the split is an untrimmed
+            /// edge of both (they meet the curve either way: the simplified form); with divide, each
+            /// side is split at the knots. The split edges are given out, the projected curve added.
+            /// </summary>
+            public void RefitSplit(Curve curve, Vector3d direction, double tolerance, IEnumerable<double> knots, bool meetCurve, bool divide, List<Surface> surfaces0, List<Surface> surfaces1, List<Curve> curves, out Curve split0, out Curve split1)
+            {
+                var onFace = curve;
+                if (!direction.IsZero)
+                {
+                    var mesh = new Mesh();
+                    foreach (var m in Mesh.CreateFromBrep(face.DuplicateFace(false), MeshingParameters.Default) ?? new Mesh[0]) mesh.Append(m);
+                    onFace = Curve.ProjectToMesh(curve, mesh, direction, tolerance).FirstOrDefault() ?? curve;
+                }
+                var uv = Mapped(onFace, p => ParametersAt(face, p));
+                curves.Add(face.Pushup(uv, tolerance));
+                var low = Refit(face, uv, true); var high = Refit(face, uv, false);
+                surfaces0.AddRange(Sections(low.fit, divide ? knots : new double[0]));
+                surfaces1.AddRange(Sections(high.fit, divide ? knots : new double[0]));
+                split0 = low.edge; split1 = high.edge;
+            }
+        }
+
+        /// <summary>Whether the curve in the parameter space runs more across v than across u.</summary>
+        private static bool Across(Surface surface, Curve uv) =>
+            Math.Abs(uv.PointAtEnd.Y - uv.PointAtStart.Y) / surface.Domain(1).Length >= Math.Abs(uv.PointAtEnd.X - uv.PointAtStart.X) / surface.Domain(0).Length;
+
+        /// <summary>
+        /// A surface laid through the surface's points between a curve across it (in its parameter
+        /// space, drawn on straight to the domain's ends) and the domain's low or high side: rows
+        /// evenly along the domain, each from the side to the curve (or from the curve to the side),
+        /// so the curve is its edge (given too).
+        /// </summary>
+        private static (Surface fit, Curve edge) Refit(Surface surface, Curve uv, bool low)
+        {
+            const int n = 16;
+            bool acrossV = Across(surface, uv);
+            Interval across = surface.Domain(acrossV ? 0 : 1), along = surface.Domain(acrossV ? 1 : 0);
+            var curve = CurveStandIn.Samples(uv).Select(t => uv.PointAt(t)).Select(p => acrossV ? (along: p.Y, at: p.X) : (along: p.X, at: p.Y)).OrderBy(p => p.along).ToList();
+            double At(double a)
+            {
+                int k = 1;
+                while (k < curve.Count - 1 && curve[k].along < a) k++;
+                var (p, q) = (curve[k - 1], curve[k]);
+                double at = q.along - p.along < 1e-12 ? p.at : p.at + (q.at - p.at) * (a - p.along) / (q.along - p.along);
+                return Math.Max(across.T0, Math.Min(across.T1, at));
+            }
+            var pts = new List<Point3d>();
+            for (int i = 0; i <= n; i++)
+            {
+                double a = along.ParameterAt(i / (double)n), at = At(a);
+                var row = low ? new Interval(across.T0, at) : new Interval(at, across.T1);
+                for (int j = 0; j <= n; j++)
+                {
+                    double t = row.ParameterAt(j / (double)n);
+                    pts.Add(acrossV ? surface.PointAt(t, a) : surface.PointAt(a, t));
+                }
+            }
+            var fit = NurbsSurface.CreateFromPoints(pts, n + 1, n + 1, 3, 3);
+            return (fit, fit.IsoCurve(0, low ? fit.Domain(1).T1 : fit.Domain(1).T0));
+        }
+
+        /// <summary>How far the edge strays from the curve at most (at the curve's samples).</summary>
+        private static double Fit(Curve edge, Curve curve) =>
+            CurveStandIn.Samples(curve).Max(t => { edge.ClosestPoint(curve.PointAt(t), out double s); return edge.PointAt(s).DistanceTo(curve.PointAt(t)); });
+
+        /// <summary>The surface cut across its rows at the knots (fractions along its first direction).</summary>
+        private static Surface[] Sections(Surface surface, IEnumerable<double> knots)
+        {
+            var cuts = new[] { 0.0 }.Concat(knots.Where(k => k > 0 && k < 1).OrderBy(k => k)).Concat(new[] { 1.0 }).Distinct().ToList();
+            return Enumerable.Range(0, cuts.Count - 1).Select(k => surface.Trim(new Interval(surface.Domain(0).ParameterAt(cuts[k]), surface.Domain(0).ParameterAt(cuts[k + 1])), surface.Domain(1))).ToArray();
         }
 
         extension(Brep brep)

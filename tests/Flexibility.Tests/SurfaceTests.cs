@@ -426,5 +426,27 @@ namespace Flexibility.Tests
             Assert.Equal(8 + 2, merged.Faces.Count);
             Assert.Equal(2 * 8, merged.Edges.Count(e => e.Tag == SubDEdgeTag.Crease));
         }
+
+        [Fact]
+        public void RefitTrim_lays_the_surface_again_so_the_trim_edge_is_its_own_edge()
+        {
+            var c = Run.Component("RefitTrim", "Srf=polyline({0,0,0},{10,0,0},{8,5,0},{2,5,0},{0,0,0})", "Index=1");
+            var refit = (Brep)c.Values(0).Single();
+            Assert.Equal("0,0,0 - 10,5,0", refit.GetBoundingBox(true).ToString());
+            Assert.Contains(refit.Edges, e => e.PointAtStart.DistanceTo(new Point3d(8, 5, 0)) < 1e-6 && e.PointAtEnd.DistanceTo(new Point3d(10, 0, 0)) < 1e-6);
+            Assert.True(c.Numbers(1).Single() < 1e-6);
+        }
+
+        [Fact]
+        public void Refit_split_cuts_along_each_projected_curve_and_divides_the_pieces_at_the_knots()
+        {
+            const string square = "Srf=surface({0,0,0},{10,0,0},{10,10,0},{0,10,0})";
+            var once = Run.Component("Refit_Split", square, "Crv=line({4,0,5},{6,10,5})", "Knots=0.5", "Meet=true", "Divide=false", "Vec={0,0,1}");
+            Assert.Equal(new[] { "0,0,0 - 6,10,0", "4,0,0 - 10,10,0" }, once.Values(0).Select(b => ((Brep)b).GetBoundingBox(true).ToString()));
+            Assert.Equal("4,0,0 - 10,10,0", ((Brep)once.Values(1).Single()).GetBoundingBox(true).ToString());
+            var twice = Run.Component("Refit_Split", square, "Crv=line({4,0,5},{6,10,5})|line({0,7,3},{10,7,3})", "Knots=0.5", "Meet=true", "Divide=true", "Vec={0,0,1}");
+            Assert.Equal(new[] { "0,0,0 - 5,5,0", "0,5,0 - 6,10,0", "4,0,0 - 7.7,7,0", "7,0,0 - 10,7,0", "5.4,7,0 - 8,10,0", "7.7,7,0 - 10,10,0" },
+                twice.Values(0).Select(b => ((Brep)b).GetBoundingBox(true).ToString()));
+        }
     }
 }
