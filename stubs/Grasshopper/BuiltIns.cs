@@ -56,6 +56,31 @@ namespace Grasshopper.Kernel.Components
         }
     }
 
+    /// <summary>
+    /// A model object's parts, each with the object's attributes: a curve's segments, a brep's
+    /// faces, a mesh's pieces that share no vertex; anything else is its own one part.
+    /// </summary>
+    public class ExplodeObject : GH_BuiltIn
+    {
+        public ExplodeObject() : base("Explode Object", "Explode", "4b8d2f6e-1a3c-4e5b-9d7f-0c2e4a6b8d13") { }
+        protected override void RegisterInputParams(GH_InputParamManager p) => p.AddParameter(new Grasshopper.Rhinoceros.Model.Params.Param_ModelObject(), "Object", "O", "", GH_ParamAccess.item);
+        protected override void RegisterOutputParams(GH_OutputParamManager p) => p.AddParameter(new Grasshopper.Rhinoceros.Model.Params.Param_ModelObject(), "Objects", "O", "", GH_ParamAccess.list);
+        protected override void SolveInstance(IGH_DataAccess DA)
+        {
+            Grasshopper.Rhinoceros.Model.ModelObject o = null;
+            if (!DA.GetData(0, ref o)) return;
+            IEnumerable<GeometryBase> parts;
+            switch (o.Geometry)
+            {
+                case Curve c: parts = Explode.Segments(c, true); break;
+                case Brep b: parts = b.Faces.Select(f => f.DuplicateFace(false)); break;
+                case Mesh m: parts = m.ExplodeAtUnweldedEdges(); break;
+                default: parts = new[] { o.Geometry }; break;
+            }
+            DA.SetDataList(0, parts.Select(g => new Grasshopper.Rhinoceros.Model.ModelObject(g, o.Attributes.Duplicate())));
+        }
+    }
+
     /// <summary>A curve's segments (split at its kinks, polycurves into their parts) and their vertices.</summary>
     public class Explode : GH_BuiltIn
     {
@@ -74,7 +99,7 @@ namespace Grasshopper.Kernel.Components
             DA.SetDataList(1, vertices);
         }
 
-        private static List<Curve> Segments(Curve c, bool recursive)
+        internal static List<Curve> Segments(Curve c, bool recursive)
         {
             if (c is PolyCurve pc) return pc.Explode().SelectMany(s => recursive ? Segments(s, true) : new List<Curve> { s }).ToList();
             if (c is PolylineCurve pl) return Enumerable.Range(0, pl.PointCount - 1).Select(i => (Curve)new LineCurve(pl.Point(i), pl.Point(i + 1))).ToList();

@@ -252,5 +252,19 @@ namespace Flexibility.Tests
             Assert.StartsWith("Flexibility ", Panel(c, "PlugIns Used"));
             Assert.Equal("", Panel(Run.Component("PluginList", "Run=true"), "PlugIns Used"));
         }
+
+        [Fact]
+        public void Explode_object_gives_each_objects_parts_on_its_branch_or_grouped_by_kind_when_sorted()
+        {
+            const string objects = "O=polyline({0,0,0},{1,0,0},{1,1,0})|box({0,0,0},{1,1,1})";
+            var apart = Run.Component("Explode_Object", objects, "S=false");
+            Assert.Equal(new[] { "{0}", "{1}" }, apart.Paths(0));
+            var parts = apart.Values(0).Cast<Grasshopper.Rhinoceros.Model.ModelObject>().ToList();
+            Assert.Equal(new[] { 1.0, 1.0 }, parts.Take(2).Select(o => ((Curve)o.Geometry).GetLength()));
+            Assert.Equal(6, parts.Skip(2).Count(o => ((Brep)o.Geometry).Faces.Count == 1));
+            var sorted = Run.Component("Explode_Object", objects, "S=true");
+            Assert.Equal(new[] { "{0}", "{1}" }, sorted.Paths(0));
+            Assert.Equal(Enumerable.Repeat("Brep", 6).Concat(Enumerable.Repeat("Curve", 2)), sorted.Values(0).Select(o => o.ToString()));
+        }
     }
 }
