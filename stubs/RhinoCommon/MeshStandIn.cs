@@ -226,7 +226,7 @@ namespace Rhino.Geometry
                 var topo = mesh.TopologyEdges;
                 var segments = Enumerable.Range(0, topo.Count).Where(e => topo.GetConnectedFaces(e).Length == 1).Select(topo.EdgeLine).ToList();
                 if (segments.Count == 0) return null;
-                var curves = Curve.JoinCurves(segments.Select(l => new LineCurve(l)), 1e-9);
+                var curves = Curve.JoinCurves(segments.Select(l => new LineCurve(l)).ToList(), 1e-9);
                 return curves.Select(c => { c.TryGetPolyline(out Polyline pl); return pl; }).Where(pl => pl != null).ToArray();
             }
 

@@ -210,7 +210,7 @@ namespace Rhino.Geometry
             {
                 intersectionPoints = new Point3d[0];
                 var lines = Intersection.MeshMeshFast(Grasshopper_Mesh(brepA), Grasshopper_Mesh(brepB));
-                intersectionCurves = lines.Length == 0 ? new Curve[0] : Curve.JoinCurves(lines.Select(l => new LineCurve(l)), Math.Max(tolerance, 1e-6));
+                intersectionCurves = lines.Length == 0 ? new Curve[0] : Curve.JoinCurves(lines.Select(l => new LineCurve(l)).ToList(), Math.Max(tolerance, 1e-6));
                 return true;
             }
 

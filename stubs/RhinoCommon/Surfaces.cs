@@ -439,7 +439,7 @@ namespace Rhino.Geometry
             public Brep Split(IEnumerable<Curve> curves, double tolerance)
             {
                 Point3d UV(Point3d p) => ParametersAt(face, p);
-                var outer = Loops(face, UV, l => l.LoopType == BrepLoopType.Outer).SelectMany(l => l.Item2);
+                var outer = Loops(face, UV, l => l.LoopType == BrepLoopType.Outer).SelectMany(l => l.Item2).ToList();
                 var cutters = curves.Where(c => c != null).Select(c => Mapped(c, UV));
                 var regions = Curve.CreateBooleanRegions(Curve.JoinCurves(outer, tolerance).Concat(cutters), Plane.WorldXY, false, tolerance);
                 if (regions.RegionCount < 2) return face.Brep.DuplicateBrep();
@@ -992,7 +992,7 @@ namespace Rhino.Geometry
             {
                 // A polyline goes up segment by segment, so its corners stay corners.
                 if (curve2d.TryGetPolyline(out Polyline corners) && corners.SegmentCount > 1)
-                    return Curve.JoinCurves(corners.GetSegments().Select(l => surface.Pushup(new LineCurve(l), tolerance)), tolerance).FirstOrDefault();
+                    return Curve.JoinCurves(corners.GetSegments().Select(l => surface.Pushup(new LineCurve(l), tolerance)).ToList(), tolerance).FirstOrDefault();
                 var ts = CurveStandIn.Samples(curve2d);
                 var pts = ts.Where((t, k) => k % 4 == 0 || k == ts.Length - 1).Select(t => { var p = curve2d.PointAt(t); return surface.PointAt(p.X, p.Y); }).ToList();
                 // Points that lie on one line (a straight line on a plane) go up as that line.
