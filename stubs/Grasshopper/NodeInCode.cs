@@ -1,8 +1,9 @@
 // Stand-in for Rhino.NodeInCode, Rhino's way of calling a Grasshopper component as a function.
 // It lives beside the Grasshopper stand-in because it runs components through the same solve
-// loop: it finds this plug-in's components by name, and plain stand-ins of the Grasshopper
-// built-ins that the plug-in calls (BuiltIns.cs).
+// loop: it finds this plug-in's components by name (another plug-in's by its assembly's name too),
+// and plain stand-ins of the Grasshopper built-ins that the plug-in calls (BuiltIns.cs).
 using System;
+using System.Reflection;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -30,7 +31,16 @@ namespace Rhino.NodeInCode
             if (builtIn != null) return new ComponentFunctionInfo(builtIn, name);
             var proxy = Instances.ComponentServer.ObjectProxies.Where(p => !p.Obsolete).FirstOrDefault(Match)
                 ?? Instances.ComponentServer.ObjectProxies.FirstOrDefault(Match);
-            return proxy == null ? null : new ComponentFunctionInfo(proxy.Type, proxy.Desc.Name);
+            if (proxy != null) return new ComponentFunctionInfo(proxy.Type, proxy.Desc.Name);
+            var plugin = library ? PluginComponent(fullName.Substring(0, fullName.LastIndexOf('.')), name) : null;
+            return plugin == null ? null : new ComponentFunctionInfo(plugin, name);
+        }
+
+        /// <summary>A component class of another plug-in, found by its assembly's name, as Grasshopper has every plug-in loaded.</summary>
+        private static Type PluginComponent(string library, string name)
+        {
+            try { return Assembly.Load(library).GetTypes().FirstOrDefault(t => t.Name == name && typeof(GH_Component).IsAssignableFrom(t)); }
+            catch (System.IO.IOException) { return null; }
         }
 
         private static bool Same(string a, string b) => string.Equals(a?.Replace(" ", "").TrimEnd('_'), b.Replace(" ", "").TrimEnd('_'), StringComparison.OrdinalIgnoreCase);

@@ -501,5 +501,42 @@ namespace Flexibility.Tests
             string Side(string point) => Run.Component("Point_in_Curves_", "Point=" + point, "Curves=rectangle({0,0,0},10,10)", "Text Size=1", "Color=255,0,0").Texts(1).Single();
             Assert.Equal(new[] { "Inside", "Outside", "Coincident" }, new[] { Side("{5,5,0}"), Side("{20,5,0}"), Side("{10,5,0}") });
         }
+
+        [Fact]
+        public void Split_join_gives_a_joint_stub_along_each_line_at_each_node_and_the_lines_shortened_by_it()
+        {
+            var c = Run.Component("Split_join", "L=line({0,0,0},{10,0,0})|line({10,0,0},{10,10,0})|line({0,0,0},{0,10,0})", "Dist=2");
+            var joints = c.Values(0).Cast<Line>().ToList();
+            Assert.Equal(6, joints.Count);
+            Assert.All(joints, j => Assert.Equal(2, j.Length, 9));
+            Assert.Equal(2, joints.Count(j => j.From == Point3d.Origin));
+            Assert.Contains(new Line(new Point3d(10, 0, 0), new Point3d(10, 2, 0)), joints);
+            Assert.Equal(new[] { new Line(new Point3d(2, 0, 0), new Point3d(8, 0, 0)), new Line(new Point3d(10, 2, 0), new Point3d(10, 8, 0)), new Line(new Point3d(0, 2, 0), new Point3d(0, 8, 0)) }, c.Values(1).Cast<Line>());
+        }
+
+        /// <summary>The field value at the remeshed vertices nearest each point (on the outlines).</summary>
+        private static double[] TweenValues(string curves, params Point3d[] at)
+        {
+            var c = Run.Component("TweenCloseCurves", "Crvs=" + curves, "Length=0.5", "Count=3", "m off=true");
+            var mesh = (Mesh)c.Values(1).Single();
+            return at.Select(p => (double)mesh.TextureCoordinates[Enumerable.Range(0, mesh.Vertices.Count).OrderBy(i => p.DistanceTo(mesh.Vertices[i])).First()].Y).ToArray();
+        }
+
+        [Fact]
+        public void Tween_close_curves_draws_contours_between_the_outline_and_the_hole()
+        {
+            var c = Run.Component("TweenCloseCurves", "Crvs=circle({0,0,0},5)|circle({0,0,0},2)", "Length=0.5", "Count=3");
+            var radii = c.Values(0).Cast<Curve>().SelectMany(k => new[] { k.PointAtStart, k.PointAtEnd }).Select(p => p.DistanceTo(Point3d.Origin)).ToList();
+            Assert.NotEmpty(radii);
+            Assert.All(radii, r => Assert.InRange(r, 2.1, 4.9));
+            Assert.Equal(2, c.Values(2).Count);
+            Assert.Equal(new[] { 0.0, 1.0 }, TweenValues("circle({0,0,0},5)|circle({0,0,0},2)", new Point3d(5, 0, 0), new Point3d(2, 0, 0)));
+        }
+
+        [Fact]
+        public void Tween_close_curves_holds_the_longest_outline_at_zero_and_every_hole_at_one()
+        {
+            Assert.Equal(new[] { 0.0, 1.0, 1.0 }, TweenValues("circle({0,0,0},5)|circle({-2.5,0,0},1)|circle({2.5,0,0},1.5)", new Point3d(0, 5, 0), new Point3d(-2.5, 1, 0), new Point3d(2.5, 1.5, 0)));
+        }
     }
 }

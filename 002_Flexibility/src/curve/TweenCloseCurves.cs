@@ -416,9 +416,9 @@ namespace Flexibility.curve
             var length = doubles.ToList();
             doubles.Sort();
             
-            foreach (var num in length)
+            foreach (var num in doubles)
             {
-                loftcurves.Add(s[doubles.IndexOf(num)]);
+                loftcurves.Add(s[length.IndexOf(num)]);
             }
 
             return loftcurves;
