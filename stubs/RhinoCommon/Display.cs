@@ -7,6 +7,9 @@ using Rhino.Geometry;
 
 namespace Rhino.Display
 {
+    /// <summary>A display mode of the viewports (the plug-in only names the type).</summary>
+    public class DisplayModeDescription { }
+
     /// <summary>One thing drawn: its kind, the geometry, colour and thickness.</summary>
     public class DrawnItem
     {

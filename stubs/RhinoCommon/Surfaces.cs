@@ -77,6 +77,20 @@ namespace Rhino.Geometry
 
     public static class BrepStandIn
     {
+        [System.Runtime.InteropServices.DllImport("librhino3dm_native", EntryPoint = "_ZN7ON_Brep25CombineCoincidentVerticesER13ON_BrepVertexS1_")]
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.I1)]
+        private static extern bool ON_Brep_CombineCoincidentVertices(IntPtr brep, IntPtr vertex0, IntPtr vertex1);
+        [System.Runtime.InteropServices.DllImport("librhino3dm_native", EntryPoint = "_ZN7ON_Brep22CombineCoincidentEdgesER11ON_BrepEdgeS1_")]
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.I1)]
+        private static extern bool ON_Brep_CombineCoincidentEdges(IntPtr brep, IntPtr edge0, IntPtr edge1);
+        [System.Runtime.InteropServices.DllImport("librhino3dm_native", EntryPoint = "_ZN11ON_BrepEdge7ReverseEv")]
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.I1)]
+        private static extern bool ON_BrepEdge_Reverse(IntPtr edge);
+
+        /// <summary>The OpenNURBS object under a Rhino3dm one (its internal pointer method).</summary>
+        private static IntPtr NativePointer(object o, string method) =>
+            (IntPtr)o.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public, null, Type.EmptyTypes, null).Invoke(o, null);
+
         extension(Brep)
         {
             /// <summary>
@@ -156,11 +170,35 @@ namespace Rhino.Geometry
             public static Brep[] CreatePlanarBreps(Curve inputLoop, double tolerance) => Brep.CreatePlanarBreps(new[] { inputLoop }, tolerance);
 
             /// <summary>The breps appended into one (their edges are not merged: the simplified form).</summary>
+            /// <summary>
+            /// The breps put together: vertices within the tolerance made one, then edges between the
+            /// same vertices through the same middle made one (OpenNURBS's own brep code in Rhino3dm's
+            /// native library); pieces that do not touch stay in the one brep (the simplified form).
+            /// </summary>
             public static Brep[] JoinBreps(System.Collections.Generic.IEnumerable<Brep> brepsToJoin, double tolerance)
             {
                 var all = new Brep();
                 foreach (var b in brepsToJoin) if (b != null) all.Append(b);
-                return all.Faces.Count == 0 ? null : new[] { all };
+                if (all.Faces.Count == 0) return null;
+                var brep = NativePointer(all, "NonConstPointer");
+                var gone = new HashSet<int>();
+                for (int i = 0; i < all.Vertices.Count; i++)
+                    for (int j = i + 1; j < all.Vertices.Count; j++)
+                        if (!gone.Contains(i) && !gone.Contains(j) && all.Vertices[i].Location.DistanceTo(all.Vertices[j].Location) <= tolerance
+                            && ON_Brep_CombineCoincidentVertices(brep, NativePointer(all.Vertices[i], "NonConstPointer"), NativePointer(all.Vertices[j], "NonConstPointer"))) gone.Add(j);
+                gone.Clear();
+                for (int i = 0; i < all.Edges.Count; i++)
+                    for (int j = i + 1; j < all.Edges.Count; j++)
+                    {
+                        BrepEdge a = all.Edges[i], b = all.Edges[j];
+                        if (gone.Contains(i) || gone.Contains(j) || a.StartVertex == null || b.StartVertex == null || a.PointAt(a.Domain.Mid).DistanceTo(b.PointAt(b.Domain.Mid)) > tolerance) continue;
+                        bool same = a.StartVertex.VertexIndex == b.StartVertex.VertexIndex && a.EndVertex.VertexIndex == b.EndVertex.VertexIndex;
+                        if (!same && !(a.StartVertex.VertexIndex == b.EndVertex.VertexIndex && a.EndVertex.VertexIndex == b.StartVertex.VertexIndex)) continue;
+                        if (!same) ON_BrepEdge_Reverse(NativePointer(b, "_InternalGetConstPointer"));
+                        if (ON_Brep_CombineCoincidentEdges(brep, NativePointer(a, "_InternalGetConstPointer"), NativePointer(b, "_InternalGetConstPointer"))) gone.Add(j);
+                    }
+                all.Compact();
+                return new[] { all };
             }
         }
     }
@@ -655,6 +693,77 @@ namespace Rhino.Geometry
 
         extension(Brep)
         {
+            /// <summary>
+            /// The planar-faced brep with each edge rounded (fillet, and blend: a ruled surface between
+            /// arcs at its ends that touch both faces) or cut (chamfer: a ruled surface between the
+            /// rails); the rails are set back from the edge by the radii, from its start to its end, as
+            /// the rail type measures them, and the face at each end of the edge takes the arc or line
+            /// in place of its corner. Curved faces, edges that share an end and ends where more than
+            /// three faces meet are not done (the simplified form): the result is then empty.
+            /// </summary>
+            public static Brep[] CreateFilletEdges(Brep brep, IEnumerable<int> edgeIndices, IEnumerable<double> startRadii, IEnumerable<double> endRadii, BlendType blendType, RailType railType, double tolerance)
+            {
+                var edges = edgeIndices.ToList(); var r0 = startRadii.ToList(); var r1 = endRadii.ToList();
+                if (brep == null || edges.Count == 0 || r0.Count < edges.Count || r1.Count < edges.Count || brep.Faces.Any(f => !f.IsPlanar(tolerance))
+                    || edges.Any(e => e < 0 || e >= brep.Edges.Count || brep.Edges[e].Valence != EdgeAdjacency.Interior)) return new Brep[0];
+                var ends = edges.SelectMany(e => new[] { brep.Edges[e].StartVertex.VertexIndex, brep.Edges[e].EndVertex.VertexIndex }).ToList();
+                if (ends.Distinct().Count() < ends.Count || ends.Any(v => VertexFaces(brep, v).Count() != 3)) return new Brep[0];
+                Vector3d Outward(BrepFace f) { f.TryGetPlane(out Plane pl, tolerance); return f.OrientationIsReversed ? -pl.ZAxis : pl.ZAxis; }
+                Point3d At(int v) => brep.Vertices[v].Location;
+                var rails = new Dictionary<(int vertex, int edge), Point3d>();
+                var rounded = new Dictionary<int, int>();
+                var pieces = new List<Brep>();
+                for (int k = 0; k < edges.Count; k++)
+                {
+                    var e = brep.Edges[edges[k]];
+                    var faces = e.AdjacentFaces().Select(f => brep.Faces[f]).ToList();
+                    double half = (Math.PI - Vector3d.VectorAngle(Outward(faces[0]), Outward(faces[1]))) / 2;
+                    double Setback(double r) => railType == RailType.RollingBall ? r / Math.Tan(half) : railType == RailType.DistanceBetweenRails ? r / (2 * Math.Sin(half)) : r;
+                    var d = e.PointAtEnd - e.PointAtStart; d.Unitize();
+                    var cuts = new List<Curve>();
+                    foreach (var (v, r) in new[] { (e.StartVertex.VertexIndex, r0[k]), (e.EndVertex.VertexIndex, r1[k]) })
+                    {
+                        rounded[v] = e.EdgeIndex;
+                        foreach (int g in brep.Vertices[v].EdgeIndices().Where(g => g != e.EdgeIndex))
+                        {
+                            var other = brep.Edges[g].StartVertex.VertexIndex == v ? brep.Edges[g].EndVertex.VertexIndex : brep.Edges[g].StartVertex.VertexIndex;
+                            var u = At(other) - At(v); u.Unitize();
+                            rails[(v, g)] = At(v) + u * (Setback(r) / Vector3d.CrossProduct(u, d).Length);
+                        }
+                        var sides = faces.Select(f => rails[(v, brep.Vertices[v].EdgeIndices().First(g => g != e.EdgeIndex && brep.Edges[g].AdjacentFaces().Contains(f.FaceIndex)))]).ToList();
+                        cuts.Add(Cut(sides[0], At(v) - sides[0], sides[1]));
+                    }
+                    var blend = NurbsSurface.CreateRuledSurface(cuts[0], cuts[1]).ToBrep();
+                    var mid = blend.Faces[0].NormalAt(blend.Faces[0].Domain(0).Mid, blend.Faces[0].Domain(1).Mid);
+                    if (mid * (Outward(faces[0]) + Outward(faces[1])) < 0) blend.Flip();
+                    pieces.Add(blend);
+                }
+                Curve Cut(Point3d a, Vector3d towardsCorner, Point3d b) => blendType == BlendType.Chamfer ? new LineCurve(a, b) : (Curve)new ArcCurve(new Arc(a, towardsCorner, b));
+                foreach (var face in brep.Faces)
+                {
+                    var trims = face.OuterLoop.Trims.ToList();
+                    if (!trims.Any(t => rounded.ContainsKey(t.StartVertex.VertexIndex))) { pieces.Add(face.DuplicateFace(false)); continue; }
+                    var outline = new List<Curve>(); Point3d? last = null;
+                    void To(Point3d p) { if (last.HasValue && last.Value.DistanceTo(p) > tolerance) outline.Add(new LineCurve(last.Value, p)); last = p; }
+                    for (int i = 0; i < trims.Count; i++)
+                    {
+                        int v = trims[i].StartVertex.VertexIndex, gin = trims[(i + trims.Count - 1) % trims.Count].Edge.EdgeIndex, gout = trims[i].Edge.EdgeIndex;
+                        if (!rounded.TryGetValue(v, out int e)) To(At(v));
+                        else if (gout == e) To(rails[(v, gin)]);
+                        else if (gin == e) To(rails[(v, gout)]);
+                        else { To(rails[(v, gin)]); outline.Add(Cut(rails[(v, gin)], At(v) - rails[(v, gin)], rails[(v, gout)])); last = rails[(v, gout)]; }
+                    }
+                    To(outline.Count > 0 ? outline[0].PointAtStart : last.Value);
+                    var loops = Curve.JoinCurves(outline, tolerance).Concat(face.Loops.Where(l => l.LoopType == BrepLoopType.Inner).Select(l => l.To3dCurve())).ToList();
+                    var piece = Brep.CreatePlanarBreps(loops, tolerance)?.FirstOrDefault();
+                    if (piece == null) return new Brep[0];
+                    piece.Faces[0].TryGetPlane(out Plane made, tolerance);
+                    if ((piece.Faces[0].OrientationIsReversed ? -made.ZAxis : made.ZAxis) * Outward(face) < 0) piece.Flip();
+                    pieces.Add(piece);
+                }
+                return Brep.JoinBreps(pieces, tolerance) ?? new Brep[0];
+            }
+
             public static Brep[] CreateOffsetBrep(Brep brep, double distance, bool solid, bool extend, double tolerance, out Brep[] outBlends, out Brep[] outWalls) =>
                 Brep.CreateOffsetBrep(brep, distance, solid, extend, false, tolerance, out outBlends, out outWalls);
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Rhino.Geometry;
 using Xunit;
@@ -447,6 +448,30 @@ namespace Flexibility.Tests
             var twice = Run.Component("Refit_Split", square, "Crv=line({4,0,5},{6,10,5})|line({0,7,3},{10,7,3})", "Knots=0.5", "Meet=true", "Divide=true", "Vec={0,0,1}");
             Assert.Equal(new[] { "0,0,0 - 5,5,0", "0,5,0 - 6,10,0", "4,0,0 - 7.7,7,0", "7,0,0 - 10,7,0", "5.4,7,0 - 8,10,0", "7.7,7,0 - 10,10,0" },
                 twice.Values(0).Select(b => ((Brep)b).GetBoundingBox(true).ToString()));
+        }
+
+        [Fact]
+        public void Fillet_chamfer_edge_rounds_each_edge_from_its_start_radius_to_its_end_radius()
+        {
+            var b = (Brep)Run.Component("Fillet_chamfer_EdgeVarible", "Brep=box({0,0,0},{10,10,10})", "EdgeIndeces=0|6", "StartRadii=2|1", "EndRadii=2|3", "blendType=1", "railType=0").Values(0).Single();
+            Assert.True(b.IsSolid);
+            Assert.Equal(8, b.Faces.Count);
+            Assert.Superset(new HashSet<string> { "0,0,2", "0,2,0", "10,2,0", "10,0,2", "10,10,9", "10,9,10", "0,7,10", "0,10,7" }, new HashSet<string>(b.Vertices.Select(v => v.Location.ToString())));
+            var round = b.Faces.Where(f => !f.IsPlanar(1e-6)).OrderBy(f => f.PointAt(f.Domain(0).Mid, f.Domain(1).Mid).Z).First();
+            for (int k = 0; k <= 4; k++)
+            {
+                var p = round.PointAt(round.Domain(0).Mid, round.Domain(1).ParameterAt(k / 4.0));
+                Assert.Equal(2, new Point3d(p.X, 2, 2).DistanceTo(p), 6);
+            }
+        }
+
+        [Fact]
+        public void Fillet_chamfer_edge_2_cuts_the_edges_one_after_another_by_the_last_result_s_indices()
+        {
+            var b = (Brep)Run.Component("Fillet_chamfer_EdgeVarible2", "Brep=box({0,0,0},{10,10,10})", "EdgeIndeces=0|8", "StartRadii=2|1", "EndRadii=2|1", "blendType=0", "railType=0").Values(0).Single();
+            Assert.True(b.IsSolid);
+            Assert.All(b.Faces, f => Assert.True(f.IsPlanar(1e-6)));
+            Assert.Superset(new HashSet<string> { "0,0,2", "0,2,0", "10,2,0", "10,0,2", "10,10,9", "10,9,10", "0,9,10", "0,10,9" }, new HashSet<string>(b.Vertices.Select(v => v.Location.ToString())));
         }
     }
 }
