@@ -95,9 +95,6 @@ namespace Rhino.Geometry
             public static Brep[] CreateFromSweep(Curve rail1, Curve rail2, IEnumerable<Curve> shapes, Point3d start, Point3d end, bool closed, double tolerance, SweepRebuild rebuild, int rebuildPointCount, double refitTolerance, bool preserveHeight, bool autoAdjust) =>
                 Brep.CreateFromSweep(rail1, rail2, shapes.First(), closed, tolerance);
 
-            /// <summary>The breps put together as one (their edges are not merged: the simplified form).</summary>
-            public static Brep[] CreateSolid(IEnumerable<Brep> breps, double tolerance) => Brep.JoinBreps(breps, tolerance) ?? new Brep[0];
-
             public static Brep MergeSurfaces(Surface surface0, Surface surface1, double tolerance, double angleToleranceRadians) => Brep.MergeSurfaces(surface0?.ToBrep(), surface1?.ToBrep(), tolerance, angleToleranceRadians);
             public static Brep MergeSurfaces(Brep brep0, Brep brep1, double tolerance, double angleToleranceRadians) => Brep.JoinBreps(new[] { brep0, brep1 }, tolerance)?.FirstOrDefault();
 

@@ -473,5 +473,38 @@ namespace Flexibility.Tests
             Assert.All(b.Faces, f => Assert.True(f.IsPlanar(1e-6)));
             Assert.Superset(new HashSet<string> { "0,0,2", "0,2,0", "10,2,0", "10,0,2", "10,10,9", "10,9,10", "0,9,10", "0,10,9" }, new HashSet<string>(b.Vertices.Select(v => v.Location.ToString())));
         }
+
+        /// <summary>The brep's bounding box, rounded.</summary>
+        private static string Span(object brep)
+        {
+            var box = ((Brep)brep).GetBoundingBox(true);
+            string Corner(Point3d p) => string.Join(",", new[] { p.X, p.Y, p.Z }.Select(x => System.Math.Round(x, 6) + 0.0));
+            return Corner(box.Min) + " - " + Corner(box.Max);
+        }
+
+        [Fact]
+        public void Boolean_split_cuts_a_box_into_its_part_outside_the_cutter_and_its_part_inside_each_closed()
+        {
+            var pieces = Run.Component("BooleanSplit", "Br=box({0,0,0},{10,10,10})", "C=box({5,5,5},{15,15,15})").Values(0).Cast<Brep>().ToList();
+            Assert.Equal(new[] { "0,0,0 - 10,10,10", "5,5,5 - 10,10,10" }, pieces.Select(Span));
+            Assert.Equal(new[] { 9, 6 }, pieces.Select(b => b.Faces.Count));
+            Assert.All(pieces, b => Assert.True(b.IsSolid));
+        }
+
+        [Fact]
+        public void Brep_split_plan_slices_a_solid_at_each_plane_into_closed_slabs()
+        {
+            var slabs = Run.Component("BrepSplitPlan_solid_", "brep=box({0,0,0},{10,10,10})", "Pl={0,0,4}|{0,0,7}", "Union=false").Values(0);
+            Assert.Equal(new[] { "0,0,7 - 10,10,10", "0,0,4 - 10,10,7", "0,0,0 - 10,10,4" }, slabs.Select(Span));
+            Assert.All(slabs, b => Assert.True(((Brep)b).IsSolid));
+        }
+
+        [Fact]
+        public void Brep_split_plan_first_joins_overlapping_breps_when_union_is_on()
+        {
+            const string boxes = "brep=box({0,0,0},{10,10,10})|box({5,5,5},{15,15,15})";
+            Assert.Equal(new[] { "0,0,4 - 15,15,15", "0,0,0 - 10,10,4" }, Run.Component("BrepSplitPlan_solid_", boxes, "Pl={0,0,4}", "Union=true").Values(0).Select(Span));
+            Assert.Equal(3, Run.Component("BrepSplitPlan_solid_", boxes, "Pl={0,0,4}", "Union=false").Values(0).Count);
+        }
     }
 }
