@@ -6,6 +6,9 @@ using System.Linq;
 
 namespace Rhino.Geometry
 {
+    /// <summary>What a fillet does to the faces it joins (the plug-in asks for trimming).</summary>
+    public enum FilletSurfaceSplitType { Trim }
+
     /// <summary>Area and area centroid, integrated over a grid of the surface's parameter space.</summary>
     public class AreaMassProperties
     {
@@ -493,6 +496,53 @@ namespace Rhino.Geometry
             }
 
             /// <summary>
+            /// A rolling-ball fillet from the rail on this face to the other face: at each of the
+            /// sections along the rail, the circle touching this face at the rail and touching the other
+            /// face (from a start near the given fractions of its domain), its arc lofted into the
+            /// fillet; trimmed, each face keeps its side away from the fillet. The arcs are circular
+            /// (the arc sliders and degrees are not used: the simplified form). The fit results are
+            /// the ball's radii at the sections.
+            /// </summary>
+            public bool FilletSurfaceToRail(Curve curveOnFace0, BrepFace face1, double u1, double v1, int railDegree, int arcDegree, IEnumerable<double> arcSliders, int numBezierSrfs, bool extend, FilletSurfaceSplitType splitType, double tolerance, List<Brep> outFillets, List<Brep> outBreps0, List<Brep> outBreps1, out double[] fitResults)
+            {
+                fitResults = new double[0];
+                if (curveOnFace0 == null || face1 == null || numBezierSrfs < 1) return false;
+                var hint = face1.PointAt(face1.Domain(0).ParameterAt(u1), face1.Domain(1).ParameterAt(v1));
+                Point3d OnFace1(Point3d p) { face1.ClosestPoint(p, out double u, out double v); return face1.PointAt(u, v); }
+                var arcs = new List<Curve>(); var touches = new List<Point3d>(); var radii = new List<double>();
+                for (int i = 0; i <= numBezierSrfs; i++)
+                {
+                    var p = curveOnFace0.PointAt(curveOnFace0.Domain.ParameterAt(i / (double)numBezierSrfs));
+                    face.ClosestPoint(p, out double u0, out double v0);
+                    var n = face.NormalAt(u0, v0);
+                    if ((hint - p) * n < 0) n = -n;
+                    // The radius at which the ball's centre is as far from the other face as from this one, by secants.
+                    double Miss(double r) => OnFace1(p + n * r).DistanceTo(p + n * r) - r;
+                    double a = 0, b = Math.Max(OnFace1(p).DistanceTo(p), tolerance);
+                    for (int k = 0; k < 50 && Math.Abs(Miss(b)) > tolerance * 1e-3; k++)
+                    {
+                        double fa = Miss(a), fb = Miss(b);
+                        if (Math.Abs(fb - fa) < 1e-15) break;
+                        (a, b) = (b, b - fb * (b - a) / (fb - fa));
+                    }
+                    var q = OnFace1(p + n * b);
+                    var along = (q - p) - ((q - p) * n) * n;
+                    arcs.Add(new ArcCurve(new Arc(p, along, q)));
+                    touches.Add(q); radii.Add(b);
+                }
+                var fillet = Brep.CreateFromLoft(arcs, Point3d.Unset, Point3d.Unset, LoftType.Normal, false).FirstOrDefault();
+                if (fillet == null) return false;
+                outFillets.Add(fillet);
+                var far = new PolylineCurve(touches);
+                fitResults = radii.ToArray();
+                // Each face keeps the pieces behind the fillet: away from where it leaves this face, and where it arrives on the other.
+                Vector3d leave = arcs[arcs.Count / 2].TangentAtStart, arrive = arcs[arcs.Count / 2].TangentAtEnd;
+                outBreps0.AddRange(Kept(face, curveOnFace0, c => (c - arcs[arcs.Count / 2].PointAtStart) * leave < 0, splitType, tolerance));
+                outBreps1.AddRange(Kept(face1, far, c => (c - arcs[arcs.Count / 2].PointAtEnd) * arrive > 0, splitType, tolerance));
+                return true;
+            }
+
+            /// <summary>
             /// The face's surface fitted again between the trim edge and the side of its domain that the
             /// face lies on, so the edge becomes an untrimmed edge (split at the knots, given as fractions
             /// along the edge, when sections are asked); the fit quality is how far the new edge strays
@@ -531,6 +581,16 @@ namespace Rhino.Geometry
                 surfaces1.AddRange(Sections(high.fit, divide ? knots : new double[0]));
                 split0 = low.edge; split1 = high.edge;
             }
+        }
+
+        /// <summary>The face's pieces either side of the curve that the test keeps (by the middle of their edges), trimmed; else the face whole.</summary>
+        private static IEnumerable<Brep> Kept(BrepFace face, Curve cut, Func<Point3d, bool> keep, FilletSurfaceSplitType splitType, double tolerance)
+        {
+            var whole = new[] { face.DuplicateFace(false) };
+            if (splitType != FilletSurfaceSplitType.Trim) return whole;
+            var kept = face.DuplicateFace(false).Faces[0].Split(new[] { cut }, tolerance).Faces.Select(f => f.DuplicateFace(false))
+                .Where(piece => keep(piece.Edges.Aggregate(BoundingBox.Empty, (b, e) => BoundingBox.Union(b, e.GetBoundingBox(true))).Center)).ToList();
+            return kept.Count > 0 ? kept : (IEnumerable<Brep>)whole;
         }
 
         /// <summary>Whether the curve in the parameter space runs more across v than across u.</summary>

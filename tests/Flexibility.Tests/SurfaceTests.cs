@@ -474,10 +474,10 @@ namespace Flexibility.Tests
             Assert.Superset(new HashSet<string> { "0,0,2", "0,2,0", "10,2,0", "10,0,2", "10,10,9", "10,9,10", "0,9,10", "0,10,9" }, new HashSet<string>(b.Vertices.Select(v => v.Location.ToString())));
         }
 
-        /// <summary>The brep's bounding box, rounded.</summary>
+        /// <summary>The box round the brep's edges, rounded.</summary>
         private static string Span(object brep)
         {
-            var box = ((Brep)brep).GetBoundingBox(true);
+            var box = ((Brep)brep).Edges.Aggregate(BoundingBox.Empty, (b, e) => BoundingBox.Union(b, e.GetBoundingBox(true)));
             string Corner(Point3d p) => string.Join(",", new[] { p.X, p.Y, p.Z }.Select(x => System.Math.Round(x, 6) + 0.0));
             return Corner(box.Min) + " - " + Corner(box.Max);
         }
@@ -505,6 +505,21 @@ namespace Flexibility.Tests
             const string boxes = "brep=box({0,0,0},{10,10,10})|box({5,5,5},{15,15,15})";
             Assert.Equal(new[] { "0,0,4 - 15,15,15", "0,0,0 - 10,10,4" }, Run.Component("BrepSplitPlan_solid_", boxes, "Pl={0,0,4}", "Union=true").Values(0).Select(Span));
             Assert.Equal(3, Run.Component("BrepSplitPlan_solid_", boxes, "Pl={0,0,4}", "Union=false").Values(0).Count);
+        }
+
+        [Fact]
+        public void Fillet_surface_to_rail_rolls_a_ball_from_the_rail_to_the_other_face_and_trims_both()
+        {
+            var c = Run.Component("FilletSurfaceToRail", "A=surface({0,0,0},{10,0,0},{10,10,0},{0,10,0})", "B=surface({0,10,0},{10,10,0},{10,10,10},{0,10,10})", "Crv=line({0,7,0},{10,7,0})");
+            var fillet = ((Brep)c.Values(0).Single()).Faces[0];
+            for (int i = 0; i <= 4; i++)
+                for (int j = 0; j <= 4; j++)
+                {
+                    var p = fillet.PointAt(fillet.Domain(0).ParameterAt(i / 4.0), fillet.Domain(1).ParameterAt(j / 4.0));
+                    Assert.Equal(3, new Point3d(p.X, 7, 3).DistanceTo(p), 2);
+                }
+            Assert.Equal("0,0,0 - 10,7,0", Span(c.Values(1).Single()));
+            Assert.Equal("0,10,3 - 10,10,10", Span(c.Values(2).Single()));
         }
     }
 }
