@@ -1,5 +1,6 @@
 // Stand-in for RhinoCommon surface types and members that Rhino3dm lacks (area properties, planar
-// breps, patches, curves pushed up from parameter space), computed by sampling.
+// breps, patches, curves pushed up from parameter space, refits and fillets), computed by sampling;
+// brep joins go through OpenNURBS's own brep code in Rhino3dm's native library.
 using System;
 using System.Collections.Generic;
 using System.Linq;
