@@ -69,12 +69,11 @@ namespace Kangaroo2Component
                     if (Inside(p) && Clearance(p) > length / 2) points.Add(p);
                 }
             var triangles = Delaunay(points).Where(t => Inside(new Point2d((points[t[0]].X + points[t[1]].X + points[t[2]].X) / 3, (points[t[0]].Y + points[t[1]].Y + points[t[2]].Y) / 3))).ToList();
+            var around = points.Select(p => new HashSet<int>()).ToList();
+            foreach (var t in triangles) foreach (int a in t) foreach (int b in t) if (a != b) around[a].Add(b);
             for (int step = 0; step < iterations; step++)
                 for (int i = border; i < points.Count; i++)
-                {
-                    var around = triangles.Where(t => t.Contains(i)).SelectMany(t => t).Where(k => k != i).Distinct().ToList();
-                    if (around.Count > 0) points[i] = new Point2d(around.Average(k => points[k].X), around.Average(k => points[k].Y));
-                }
+                    if (around[i].Count > 0) points[i] = new Point2d(around[i].Average(k => points[k].X), around[i].Average(k => points[k].Y));
             var mesh = new Mesh();
             var used = triangles.SelectMany(t => t).Distinct().OrderBy(k => k).ToList();
             var index = used.Select((k, n) => (k, n)).ToDictionary(x => x.k, x => x.n);
