@@ -829,9 +829,11 @@ namespace Rhino.Geometry
                 Brep.CreateOffsetBrep(brep, distance, solid, extend, false, tolerance, out outBlends, out outWalls);
 
             /// <summary>
-            /// Each face moved along its normal by the distance: a planar face as it is, another as a
-            /// surface through its offset points (untrimmed); for a solid, joined with the original and
-            /// a ruled wall along each naked edge (extending and shrinking are not done: the simplified form).
+            /// Each face moved along its normal by the distance: on a polyhedron whose corners each meet
+            /// three faces, each corner to where its faces' moved planes meet; otherwise a planar face
+            /// as it is, another as a surface through its offset points (untrimmed); for a solid, joined
+            /// with the original and a ruled wall along each naked edge (extending and shrinking are not
+            /// done: the simplified form).
             /// </summary>
             public static Brep[] CreateOffsetBrep(Brep brep, double distance, bool solid, bool extend, bool shrink, double tolerance, out Brep[] outBlends, out Brep[] outWalls)
             {
@@ -843,7 +845,25 @@ namespace Rhino.Geometry
                     var n = f.NormalAt(u, v); return f.OrientationIsReversed ? -n : n;
                 }
                 var offset = new Brep();
-                foreach (var face in brep.Faces)
+                if (brep.Faces.All(f => f.IsPlanar(tolerance)) && brep.Vertices.All(v => VertexFaces(brep, v.VertexIndex).Count() == 3))
+                {
+                    // Each corner goes where the moved planes of its three faces meet, so the faces stay joined.
+                    var moved = brep.Vertices.Select(v => Meet(VertexFaces(brep, v.VertexIndex).Select(f =>
+                    {
+                        var n = Normal(brep.Faces[f], v.Location);
+                        return new Plane(v.Location + n * distance, n);
+                    }), v.Location)).ToList();
+                    foreach (var face in brep.Faces)
+                    {
+                        var piece = FlatFace(Corners(face).Select(i => moved[i]), tolerance);
+                        if (piece == null) continue;
+                        var mid = piece.Faces[0].PointAt(piece.Faces[0].Domain(0).Mid, piece.Faces[0].Domain(1).Mid);
+                        if (Normal(piece.Faces[0], mid) * Normal(face, mid) < 0) piece.Flip();
+                        offset.Append(piece);
+                    }
+                    offset = Brep.JoinBreps(new[] { offset }, tolerance)[0];
+                }
+                else foreach (var face in brep.Faces)
                 {
                     Brep piece;
                     if (face.IsPlanar(tolerance))

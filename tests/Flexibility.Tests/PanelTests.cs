@@ -226,5 +226,18 @@ namespace Flexibility.Tests
             Assert.Equal("-1,11", $"{moved.GetBoundingBox(true).Min.Z:0.######},{moved.GetBoundingBox(true).Max.Z:0.######}");
             Assert.Equal(new[] { "Rhino.Geometry.SubD" }, c.Texts(1));
         }
+
+        [Fact]
+        public void OffsetGeometry_walls_a_box_the_distance_either_side_when_both_sides_are_on()
+        {
+            var wall = (Brep)Run.Component("OffsetGeometry", "Geo=box({0,0,0},{10,10,10})", "dist=1", "solid=true", "round=false", "2side??=true", "mergeF?=false").Values(0).Single();
+            Assert.True(wall.IsSolid);
+            Assert.Equal(12, wall.Faces.Count);
+            var corners = wall.Vertices.Select(v => string.Join(",", new[] { v.Location.X, v.Location.Y, v.Location.Z }.Select(x => Math.Round(x, 6)))).ToList();
+            Assert.Contains("-1,-1,-1", corners);
+            Assert.Contains("11,11,11", corners);
+            Assert.Contains("1,1,1", corners);
+            Assert.Contains("9,9,9", corners);
+        }
     }
 }
