@@ -44,13 +44,12 @@ namespace Rhino.Geometry
             if (section.Count == 0) { outside.Add(face.DuplicateFace(false)); return (inside, outside); }
             var outer = face.OuterLoop.To3dCurve();
             var holes = face.Loops.Where(l => l.LoopType == BrepLoopType.Inner).Select(l => l.To3dCurve()).ToList();
-            var normal = face.OrientationIsReversed ? -plane.ZAxis : plane.ZAxis;
+            var normal = BrepTrimStandIn.Outward(face, tolerance);
             void Add(List<Brep> to, IEnumerable<Curve> loops)
             {
                 foreach (var piece in Brep.CreatePlanarBreps(loops.ToList(), tolerance) ?? new Brep[0])
                 {
-                    piece.Faces[0].TryGetPlane(out Plane made, tolerance);
-                    if ((piece.Faces[0].OrientationIsReversed ? -made.ZAxis : made.ZAxis) * normal < 0) piece.Flip();
+                    BrepTrimStandIn.Facing(piece, normal, tolerance);
                     to.Add(piece);
                 }
             }
@@ -122,7 +121,8 @@ namespace Rhino.Geometry
                 return closed.SelectMany(c => planes.Aggregate(new[] { c }, (pieces, plane) => pieces.SelectMany(p =>
                 {
                     // The half-space under the plane, as a box well past the brep.
-                    double r = 10 * (p.GetBoundingBox(true).Diagonal.Length + p.GetBoundingBox(true).Center.DistanceTo(plane.Origin) + 1);
+                    var box = p.GetBoundingBox(true);
+                    double r = 10 * (box.Diagonal.Length + box.Center.DistanceTo(plane.Origin) + 1);
                     return Split(p, new Box(plane, new Interval(-r, r), new Interval(-r, r), new Interval(-r, 0)).ToBrep(), tolerance);
                 }).ToArray())).ToArray();
             }

@@ -20,7 +20,7 @@ namespace Rhino.Geometry
         private const BindingFlags Internal = BindingFlags.Instance | BindingFlags.NonPublic;
         private static readonly ConditionalWeakTable<SubDCreationOptions, StrongBox<bool>> Interpolate = new ConditionalWeakTable<SubDCreationOptions, StrongBox<bool>>();
 
-        private static IntPtr Pointer(object o) => (IntPtr)o.GetType().GetMethod("ConstPointer", Internal, null, Type.EmptyTypes, null).Invoke(o, null);
+        private static IntPtr Pointer(object o) => BrepStandIn.NativePointer(o, "ConstPointer");
 
         extension(SubDCreationOptions options)
         {
@@ -65,7 +65,7 @@ namespace Rhino.Geometry
                 foreach (var e in merged.Edges)
                     if (creases.Any(c => c.DistanceTo(e.ControlNetLine.PointAt(0.5)) <= tolerance)) e.Tag = SubDEdgeTag.Crease;
                 merged.UpdateAllTagsAndSectorCoefficients();
-                ON_SubD_Assign((IntPtr)typeof(SubD).GetMethod("NonConstPointer", Internal, null, Type.EmptyTypes, null).Invoke(subd, null), Pointer(merged));
+                ON_SubD_Assign(BrepStandIn.NativePointer(subd, "NonConstPointer"), Pointer(merged));
                 GC.KeepAlive(merged);
                 return true;
             }

@@ -92,7 +92,7 @@ namespace Rhino.Geometry
         private static extern bool ON_BrepEdge_Reverse(IntPtr edge);
 
         /// <summary>The OpenNURBS object under a Rhino3dm one (its internal pointer method).</summary>
-        private static IntPtr NativePointer(object o, string method) =>
+        internal static IntPtr NativePointer(object o, string method) =>
             (IntPtr)o.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public, null, Type.EmptyTypes, null).Invoke(o, null);
 
         extension(Brep)
@@ -264,6 +264,22 @@ namespace Rhino.Geometry
 
     public static class BrepTrimStandIn
     {
+        /// <summary>The box round the brep's edges (a trimmed face's own extent).</summary>
+        private static BoundingBox EdgeBox(Brep brep) => brep.Edges.Aggregate(BoundingBox.Empty, (b, e) => BoundingBox.Union(b, e.GetBoundingBox(true)));
+
+        /// <summary>The planar face's normal, turned as the face is.</summary>
+        internal static Vector3d Outward(BrepFace face, double tolerance)
+        {
+            face.TryGetPlane(out Plane plane, tolerance);
+            return face.OrientationIsReversed ? -plane.ZAxis : plane.ZAxis;
+        }
+
+        /// <summary>Turns the planar one-face brep to face along the normal.</summary>
+        internal static void Facing(Brep piece, Vector3d normal, double tolerance)
+        {
+            if (Outward(piece.Faces[0], tolerance) * normal < 0) piece.Flip();
+        }
+
         /// <summary>A one-face brep on the surface, bounded by loops of curves in its parameter space.</summary>
         private static Brep Trimmed(Surface surface, IEnumerable<(BrepLoopType type, List<Curve> curves)> loops, double tolerance)
         {
@@ -408,7 +424,7 @@ namespace Rhino.Geometry
             foreach (var f in split.Faces)
             {
                 var piece = f.DuplicateFace(false);
-                var centre = piece.Edges.Aggregate(BoundingBox.Empty, (b, e) => BoundingBox.Union(b, e.GetBoundingBox(true))).Center;
+                var centre = EdgeBox(piece).Center;
                 if ((centre - axis.From) * side > distance) kept.Append(piece);
             }
             return kept.Faces.Count > 0 ? kept : face.DuplicateFace(false);
@@ -537,9 +553,9 @@ namespace Rhino.Geometry
                 var far = new PolylineCurve(touches);
                 fitResults = radii.ToArray();
                 // Each face keeps the pieces behind the fillet: away from where it leaves this face, and where it arrives on the other.
-                Vector3d leave = arcs[arcs.Count / 2].TangentAtStart, arrive = arcs[arcs.Count / 2].TangentAtEnd;
-                outBreps0.AddRange(Kept(face, curveOnFace0, c => (c - arcs[arcs.Count / 2].PointAtStart) * leave < 0, splitType, tolerance));
-                outBreps1.AddRange(Kept(face1, far, c => (c - arcs[arcs.Count / 2].PointAtEnd) * arrive > 0, splitType, tolerance));
+                var middle = arcs[arcs.Count / 2];
+                outBreps0.AddRange(Kept(face, curveOnFace0, c => (c - middle.PointAtStart) * middle.TangentAtStart < 0, splitType, tolerance));
+                outBreps1.AddRange(Kept(face1, far, c => (c - middle.PointAtEnd) * middle.TangentAtEnd > 0, splitType, tolerance));
                 return true;
             }
 
@@ -589,8 +605,7 @@ namespace Rhino.Geometry
         {
             var whole = new[] { face.DuplicateFace(false) };
             if (splitType != FilletSurfaceSplitType.Trim) return whole;
-            var kept = face.DuplicateFace(false).Faces[0].Split(new[] { cut }, tolerance).Faces.Select(f => f.DuplicateFace(false))
-                .Where(piece => keep(piece.Edges.Aggregate(BoundingBox.Empty, (b, e) => BoundingBox.Union(b, e.GetBoundingBox(true))).Center)).ToList();
+            var kept = whole[0].Faces[0].Split(new[] { cut }, tolerance).Faces.Select(f => f.DuplicateFace(false)).Where(piece => keep(EdgeBox(piece).Center)).ToList();
             return kept.Count > 0 ? kept : (IEnumerable<Brep>)whole;
         }
 
@@ -769,7 +784,6 @@ namespace Rhino.Geometry
                     || edges.Any(e => e < 0 || e >= brep.Edges.Count || brep.Edges[e].Valence != EdgeAdjacency.Interior)) return new Brep[0];
                 var ends = edges.SelectMany(e => new[] { brep.Edges[e].StartVertex.VertexIndex, brep.Edges[e].EndVertex.VertexIndex }).ToList();
                 if (ends.Distinct().Count() < ends.Count || ends.Any(v => VertexFaces(brep, v).Count() != 3)) return new Brep[0];
-                Vector3d Outward(BrepFace f) { f.TryGetPlane(out Plane pl, tolerance); return f.OrientationIsReversed ? -pl.ZAxis : pl.ZAxis; }
                 Point3d At(int v) => brep.Vertices[v].Location;
                 var rails = new Dictionary<(int vertex, int edge), Point3d>();
                 var rounded = new Dictionary<int, int>();
@@ -778,7 +792,7 @@ namespace Rhino.Geometry
                 {
                     var e = brep.Edges[edges[k]];
                     var faces = e.AdjacentFaces().Select(f => brep.Faces[f]).ToList();
-                    double half = (Math.PI - Vector3d.VectorAngle(Outward(faces[0]), Outward(faces[1]))) / 2;
+                    double half = (Math.PI - Vector3d.VectorAngle(Outward(faces[0], tolerance), Outward(faces[1], tolerance))) / 2;
                     double Setback(double r) => railType == RailType.RollingBall ? r / Math.Tan(half) : railType == RailType.DistanceBetweenRails ? r / (2 * Math.Sin(half)) : r;
                     var d = e.PointAtEnd - e.PointAtStart; d.Unitize();
                     var cuts = new List<Curve>();
@@ -796,7 +810,7 @@ namespace Rhino.Geometry
                     }
                     var blend = NurbsSurface.CreateRuledSurface(cuts[0], cuts[1]).ToBrep();
                     var mid = blend.Faces[0].NormalAt(blend.Faces[0].Domain(0).Mid, blend.Faces[0].Domain(1).Mid);
-                    if (mid * (Outward(faces[0]) + Outward(faces[1])) < 0) blend.Flip();
+                    if (mid * (Outward(faces[0], tolerance) + Outward(faces[1], tolerance)) < 0) blend.Flip();
                     pieces.Add(blend);
                 }
                 Curve Cut(Point3d a, Vector3d towardsCorner, Point3d b) => blendType == BlendType.Chamfer ? new LineCurve(a, b) : (Curve)new ArcCurve(new Arc(a, towardsCorner, b));
@@ -818,8 +832,7 @@ namespace Rhino.Geometry
                     var loops = Curve.JoinCurves(outline, tolerance).Concat(face.Loops.Where(l => l.LoopType == BrepLoopType.Inner).Select(l => l.To3dCurve())).ToList();
                     var piece = Brep.CreatePlanarBreps(loops, tolerance)?.FirstOrDefault();
                     if (piece == null) return new Brep[0];
-                    piece.Faces[0].TryGetPlane(out Plane made, tolerance);
-                    if ((piece.Faces[0].OrientationIsReversed ? -made.ZAxis : made.ZAxis) * Outward(face) < 0) piece.Flip();
+                    Facing(piece, Outward(face, tolerance), tolerance);
                     pieces.Add(piece);
                 }
                 return Brep.JoinBreps(pieces, tolerance) ?? new Brep[0];
@@ -857,8 +870,7 @@ namespace Rhino.Geometry
                     {
                         var piece = FlatFace(Corners(face).Select(i => moved[i]), tolerance);
                         if (piece == null) continue;
-                        var mid = piece.Faces[0].PointAt(piece.Faces[0].Domain(0).Mid, piece.Faces[0].Domain(1).Mid);
-                        if (Normal(piece.Faces[0], mid) * Normal(face, mid) < 0) piece.Flip();
+                        Facing(piece, Outward(face, tolerance), tolerance);
                         offset.Append(piece);
                     }
                     offset = Brep.JoinBreps(new[] { offset }, tolerance)[0];
