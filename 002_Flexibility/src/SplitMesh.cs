@@ -33,12 +33,10 @@ namespace Flexibility
 
             foreach (Mesh i in mesh)
             {
+                var projCrv = new List<PolylineCurve>();
                 foreach (Curve j in crv)
                 {
-                    var projCrv = new List<PolylineCurve>();
-
-                    // The projection is done per mesh and curve, so one mesh hit by two curves is
-                    // split twice, once per curve, from its unsplit form.
+                    // Every curve is projected first; the mesh is split once with all of them.
                     var CURVE = Curve.ProjectToMesh(j, i, d, tolerance);
 
                     if (CURVE.Length != 0)
@@ -55,13 +53,16 @@ namespace Flexibility
                                 projCrv.Add(pullCurve as PolylineCurve);
                             }
                         }
-
-                        var meshesOut =
-                            i.SplitWithProjectedPolylines(projCrv, tolerance)
-                                .ToList();
-                        retval.AddRange(meshesOut);
-                        res.Add(i);
                     }
+                }
+
+                if (projCrv.Count != 0)
+                {
+                    var meshesOut =
+                        i.SplitWithProjectedPolylines(projCrv, tolerance)
+                            .ToList();
+                    retval.AddRange(meshesOut);
+                    res.Add(i);
                 }
             }
 

@@ -766,7 +766,7 @@ namespace Flexibility
                 rp(ref crv_b);
                     param = n;
 
-                    crv_b.ClosestPoint(crvA[j-1].PointAt(param), out n);
+                    crv_b.ClosestPoint(outPut[j-1].PointAt(param), out n);
                     crv_b.ChangeClosedCurveSeam(n);
 
                     outPut.Add(crv_b);

@@ -60,6 +60,10 @@ namespace Flexibility.Tests
             var pieces = c.Values(0).Cast<Curve>().ToList();
             Assert.Equal(pieces.Count, Convert.ToInt32(c.Values(1).Single()));
             Assert.Equal(4 * 19 * 15, pieces.Sum(p => { var b = p.GetBoundingBox(true); return b.Diagonal.X * b.Diagonal.Y; }), 6);
+            // The seed makes the split repeatable.
+            string Split(string seed) => string.Join(" ", Run.Component("Random_Rectangle", seed).Values(0).Cast<Curve>().Select(k => k.GetBoundingBox(true).Min));
+            Assert.Equal(Split("seed=7"), Split("seed=7"));
+            Assert.NotEqual(Split("seed=7"), Split("seed=8"));
         }
 
         [Fact]
@@ -67,6 +71,9 @@ namespace Flexibility.Tests
         {
             var spiral = (Curve)Run.Component("SpiralNgon", "len=6.85", "n=2", "Seg=4", "gap=0.08").Values(0).Single();
             Assert.Equal(6.77 + 6.69 + 6.61 + 6.53, spiral.GetLength(), 6);
+            // The turn of a heptagon is 360/7 degrees, so seven equal edges close.
+            var heptagon = (Curve)Run.Component("SpiralNgon", "len=5", "n=2", "Seg=7", "gap=0").Values(0).Single();
+            Assert.Equal(0, heptagon.PointAtStart.DistanceTo(heptagon.PointAtEnd), 6);
         }
 
         [Fact]
@@ -108,6 +115,9 @@ namespace Flexibility.Tests
             var grown = (Curve)c.Values(0).Single();
             Assert.True(grown.GetLength() > 6 + 3 * Math.Sqrt(2));
             Assert.Equal("triangular", c.Message);
+            // An equilateral bump over the middle third: four edges of a third each.
+            var line = (Curve)Run.Component("FractalA", "pline=line({0,0,0},{9,0,0})", "N=1", "amp=1").Values(0).Single();
+            Assert.Equal(12, line.GetLength(), 6);
         }
 
         [Fact]
@@ -203,6 +213,11 @@ namespace Flexibility.Tests
         {
             var c = Run.Component("ChamferCurve", Bottom, Side, "d-A=1", "d-B=1");
             Assert.Equal(Math.Sqrt(2), ((Curve)c.Values(0)[2]).GetLength(), 6);
+            // distA cuts curve A and distB curve B.
+            var k = Run.Component("ChamferCurve", "CrvA=line({0,0,0},{10,0,0})", "CrvB=line({12,2,0},{12,10,0})", "d-A=2", "d-B=3").Values(0).Cast<Curve>().ToList();
+            Assert.Equal(new[] { 10.0, 7 }, k.Take(2).Select(x => Math.Round(x.GetLength(), 6)));
+            Assert.Equal(0, k[2].PointAtStart.DistanceTo(new Point3d(10, 0, 0)), 9);
+            Assert.Equal(0, k[2].PointAtEnd.DistanceTo(new Point3d(12, 3, 0)), 9);
         }
 
         [Fact]
@@ -251,7 +266,9 @@ namespace Flexibility.Tests
         {
             var seams = Run.Component("SeamCurves", "C=circle({0,0,0},1)|circle({0,0,1},1)", "P=0.5").Values(0).Cast<Curve>().ToList();
             Assert.All(seams, k => Assert.Equal(-1, k.PointAtStart.X, 6));
-            Assert.Equal(2, Run.Component("SeamCurves_OBSOLETE", "Curves=circle({0,0,0},1)|circle({0,0,1},1)", "P=0.5").Values(0).Count);
+            // Each seam is found from the seam before it, so both sit at the half way point.
+            var old = Run.Component("SeamCurves_OBSOLETE", "Curves=circle({0,0,0},5)|circle({0,0,5},5)", "P=0.5").Values(0).Cast<Curve>().ToList();
+            Assert.Equal(0, old[1].PointAtStart.DistanceTo(new Point3d(-5, 0, 5)), 6);
         }
 
         [Fact]
@@ -385,8 +402,10 @@ namespace Flexibility.Tests
         [Fact]
         public void Soft_edit_curve_moves_the_point_at_t_by_delta_and_leaves_the_far_part()
         {
-            var edited = (Curve)Run.Component("Soft Edit Curve", "Crv=line({0,0,0},{10,0,0})", "d={0,2,0}", "len=3").Values(0).Single();
+            var c = Run.Component("Soft Edit Curve", "Crv=line({0,0,0},{10,0,0})", "d={0,2,0}", "len=3");
+            var edited = (Curve)c.Values(0).Single();
             Assert.Equal(0, Distance(edited, new Point3d(5, 2, 0)), 6);
+            Assert.Equal(0, Distance((Curve)c.Preview().Single().Geometry, new Point3d(5, 2, 0)), 6);  // the edited curve is drawn
             Assert.Equal(0, Distance(edited, new Point3d(1, 0, 0)), 6);
         }
 
@@ -498,8 +517,9 @@ namespace Flexibility.Tests
         [Fact]
         public void Point_in_curves_tells_inside_outside_and_on_the_curve()
         {
-            string Side(string point) => Run.Component("Point_in_Curves_", "Point=" + point, "Curves=rectangle({0,0,0},10,10)", "Text Size=1", "Color=255,0,0").Texts(1).Single();
-            Assert.Equal(new[] { "Inside", "Outside", "Coincident" }, new[] { Side("{5,5,0}"), Side("{20,5,0}"), Side("{10,5,0}") });
+            string Side(string point) { var c = Run.Component("Point_in_Curves_", "Point=" + point, "Curves=rectangle({0,0,0},10,10)", "Text Size=1", "Color=255,0,0"); return c.Texts(0).Single() + c.Texts(1).Single(); }
+            // The codes as the output describes them: 0 outside, 1 coincident, 2 inside.
+            Assert.Equal(new[] { "2Inside", "0Outside", "1Coincident" }, new[] { Side("{5,5,0}"), Side("{20,5,0}"), Side("{10,5,0}") });
         }
 
         [Fact]

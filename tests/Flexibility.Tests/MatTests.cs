@@ -17,6 +17,7 @@ namespace Flexibility.Tests
             Assert.Equal(2, added.Count);
             Assert.All(added, o => Assert.Equal("Default", doc.Layers[o.Attributes.LayerIndex].Name));
             Assert.Equal(doc.Layers.Select(l => l.Name), c.Texts(0));
+            Assert.Equal(2, c.Values(1).Count);  // one layer a geometry, the last index repeated
             Run.Component("Bake_With_Texture_OBSOLETE", "Geo=box({0,0,0},{1,1,1})", "Box=box({-1,-1,-1},{2,2,2})", "Bake?=false", "index?=0");
             Assert.Equal(before + 2, doc.Objects.Count);
         }
@@ -26,13 +27,6 @@ namespace Flexibility.Tests
         {
             Assert.Equal(new[] { 2.5 }, Run.Component("LinetypeScale", "Lts=2.5").Numbers(0));
             Assert.Equal(2.5, RhinoDoc.ActiveDoc.Linetypes.LinetypeScale);
-        }
-
-        private static System.Collections.Generic.List<Rhino.Display.DrawnItem> Preview(Grasshopper.Kernel.GH_Component c)
-        {
-            var display = new Rhino.Display.DisplayPipeline();
-            c.OnPingDocument().DrawPreviews(display);
-            return display.Drawn;
         }
 
         [Fact]
@@ -59,7 +53,7 @@ namespace Flexibility.Tests
         [Fact]
         public void Curve_preview_draws_the_curve_in_its_colour_and_width()
         {
-            var drawn = Preview(Run.Component("Curve_Preview", "Crv=line({0,0,0},{3,0,0})", "W=3", "Col=255,0,0"));
+            var drawn = Run.Preview(Run.Component("Curve_Preview", "Crv=line({0,0,0},{3,0,0})", "W=3", "Col=255,0,0"));
             var item = Assert.Single(drawn);
             Assert.Equal(3, item.Thickness);
             Assert.Equal(System.Drawing.Color.FromArgb(255, 0, 0).ToArgb(), item.Colour.ToArgb());
@@ -70,7 +64,7 @@ namespace Flexibility.Tests
         {
             var c = Run.Component("SideDisplay", "G=surface({0,0,0},{1,0,0},{1,1,0},{0,1,0})", "F=255,0,0", "B=0,0,255", "W=true", "WC=0,0,0", "MS=0.5");
             Assert.Equal(4, ((Rhino.Geometry.Curve)c.Values(0).Single()).GetLength(), 6);
-            Assert.Contains(Preview(c), d => d.Kind == "Mesh" && d.Colour.R == 255);
+            Assert.Contains(Run.Preview(c), d => d.Kind == "Mesh" && d.Colour.R == 255);
             Assert.Empty(Run.Component("SideDisplay", "G=box({0,0,0},{1,1,1})", "F=255,0,0", "B=0,0,255", "W=true", "WC=0,0,0", "MS=0.5").Values(0));
         }
 
@@ -128,9 +122,12 @@ namespace Flexibility.Tests
         [Fact]
         public void Uv_display_draws_the_surface_directions_as_arrows()
         {
-            var drawn = Preview(Run.Component("UVDisplay2", "Srf=surface({0,0,0},{4,0,0},{4,4,0},{0,4,0})", "Size=1", "D=2"));
+            var drawn = Run.Preview(Run.Component("UVDisplay2", "Srf=surface({0,0,0},{4,0,0},{4,4,0},{0,4,0})", "Size=1", "D=2"));
             Assert.Contains(drawn, d => d.Kind == "Arrow" && d.Colour.R == 255 && d.Colour.G == 0);
             Assert.Contains(drawn, d => d.Kind == "Arrow" && d.Colour.G == 128);
+            // Each surface of the solution is drawn, not only the last.
+            var two = Run.Preview(Run.Component("UVDisplay2", "Srf=surface({0,0,0},{4,0,0},{4,4,0},{0,4,0})|surface({0,0,5},{4,0,5},{4,4,5},{0,4,5})", "Size=1", "D=2"));
+            Assert.Equal(2 * drawn.Count, two.Count);
         }
 
         [Fact]
@@ -167,7 +164,7 @@ namespace Flexibility.Tests
         [Fact]
         public void Custom_preview_draws_each_geometry_in_its_own_colour()
         {
-            var drawn = Preview(Run.Component("Custom Preview", "G=line({0,0,0},{1,0,0})|box({0,0,0},{1,1,1})", "C=255,0,0|0,0,255"));
+            var drawn = Run.Preview(Run.Component("Custom Preview", "G=line({0,0,0},{1,0,0})|box({0,0,0},{1,1,1})", "C=255,0,0|0,0,255"));
             Assert.Contains(drawn, d => d.Kind == "Curve" && d.Colour.R == 255);
             Assert.Contains(drawn, d => d.Kind == "Brep" && d.Colour.B == 255);
         }
@@ -197,15 +194,15 @@ namespace Flexibility.Tests
             dashed.AppendSegment(2, true); dashed.AppendSegment(1, false);
             doc.Model.AllLinetypes.Add(dashed);
             doc.Linetypes.LinetypeScale = 0.5;
-            var drawn = Preview(Run.Component("Custom_Curve_Preview", "C=line({0,0,0},{10,0,0})", "L=Dashed Test", "Col=255,0,0", "Top=true")).Single();
+            var drawn = Run.Preview(Run.Component("Custom_Curve_Preview", "C=line({0,0,0},{10,0,0})", "L=Dashed Test", "Col=255,0,0", "Top=true")).Single();
             Assert.Equal(("Curve 1 0.5", 255), (drawn.Kind, (int)drawn.Colour.R));
-            Assert.Empty(Preview(Run.Component("Custom_Curve_Preview", "C=line({0,0,0},{10,0,0})", "L=No Such Linetype")));
+            Assert.Empty(Run.Preview(Run.Component("Custom_Curve_Preview", "C=line({0,0,0},{10,0,0})", "L=No Such Linetype")));
         }
 
         [Fact]
         public void Wire_preview_draws_each_kind_with_its_edge_colour_and_the_curves_in_theirs()
         {
-            var drawn = Preview(Run.Component("Wire_Preview", "Geo=box({0,0,0},{1,1,1})|cylinder({0,0,0},1,2)", "EdgeColor=0,255,0", "EdgeWMesh=2", "DensityBrep=1", "thicknessSudD =3", "thicknessCurve=4", "Curve=line({0,0,0},{1,0,0})", "colorCurve=255,0,0"));
+            var drawn = Run.Preview(Run.Component("Wire_Preview", "Geo=box({0,0,0},{1,1,1})|cylinder({0,0,0},1,2)", "EdgeColor=0,255,0", "EdgeWMesh=2", "DensityBrep=1", "thicknessSudD =3", "thicknessCurve=4", "Curve=line({0,0,0},{1,0,0})", "colorCurve=255,0,0"));
             Assert.Equal(new[] { "Brep", "BrepWires", "SubD", "SubDWires", "Curve" }, drawn.Select(d => d.Kind));
             Assert.Equal((0, 255, 3), (drawn[3].Colour.R, drawn[3].Colour.G, drawn[3].Thickness));
             Assert.Equal((255, 4), (drawn[4].Colour.R, drawn[4].Thickness));

@@ -159,19 +159,23 @@ namespace Flexibility.Tests
         }
 
         [Fact]
-        public void Subdivide_mesh_splits_each_quad_in_four_once_more_than_asked()
+        public void Subdivide_mesh_splits_each_quad_in_four_as_many_times_as_asked()
         {
             var mesh = (Mesh)Run.Component("Subdivide Mesh", "M=box({0,0,0},{2,2,2})", "N=1").Values(0).Single();
-            Assert.Equal(6 * 16, mesh.Faces.Count);
+            Assert.Equal(6 * 4, mesh.Faces.Count);
+            Assert.Equal(6, ((Mesh)Run.Component("Subdivide Mesh", "M=box({0,0,0},{2,2,2})", "N=0").Values(0).Single()).Faces.Count);
             Assert.Equal(new BoundingBox(new Point3d(0, 0, 0), new Point3d(2, 2, 2)), mesh.GetBoundingBox(true));
         }
 
         [Fact]
         public void Smooth_mesh_moves_vertices_only_along_the_chosen_axes()
         {
-            var box = ((Mesh)Run.Component("SmoothMesh", "M=box({0,0,0},{2,2,2})", "fact=0.5", "X=false", "Y=false", "Z=true", "FixEdge=false", "cSys=0", "pln={0,0,0}", "Step=1", "loop=0", "SubDiv=0").Values(0).Single()).GetBoundingBox(true);
+            var box = ((Mesh)Run.Component("SmoothMesh", "M=box({0,0,0},{2,2,2})", "fact=0.5", "X=false", "Y=false", "Z=true", "FixEdge=false", "cSys=0", "pln={0,0,0}", "Step=1", "loop=1", "SubDiv=0").Values(0).Single()).GetBoundingBox(true);
             Assert.Equal(2, box.Max.X - box.Min.X, 9);
             Assert.True(box.Max.Z - box.Min.Z < 1.9);
+            // Two passes, each subdividing once.
+            var twice = (Mesh)Run.Component("SmoothMesh", "M=box({0,0,0},{2,2,2})", "loop=2", "SubDiv=1").Values(0).Single();
+            Assert.Equal(6 * 16, twice.Faces.Count);
         }
 
         [Fact]
@@ -240,6 +244,12 @@ namespace Flexibility.Tests
             var disc = pieces.OrderBy(m => AreaMassProperties.Compute(m).Area).First();
             Assert.InRange(AreaMassProperties.Compute(disc).Area, 26, 29);
             Assert.InRange(disc.GetBoundingBox(true).Diagonal.X, 5.7, 6.01);
+            // Without fast the split is kept too.
+            var square = Run.Component("MeshSplitCrv", "m=surface({0,0,0},{4,0,0},{4,4,0},{0,4,0})", "c=polyline({1,1,0},{3,1,0},{3,3,0},{1,3,0},{1,1,0})", "f=false").Values(0).Cast<Mesh>();
+            Assert.Equal(new[] { 4.0, 12 }, square.Select(m => System.Math.Round(AreaMassProperties.Compute(m).Area, 6)).OrderBy(a => a));
+            // With two meshes every cutter over a mesh cuts it once: four quarters and the untouched mesh.
+            var quarters = Run.Component("MeshSplitCrv", "m=surface({0,0,0},{10,0,0},{10,10,0},{0,10,0})|surface({20,0,0},{30,0,0},{30,10,0},{20,10,0})", "c=line({5,-1,1},{5,11,1})|line({-1,5,1},{11,5,1})", "d={0,0,-1}", "f=false").Values(0).Cast<Mesh>();
+            Assert.Equal(new[] { 25.0, 25, 25, 25, 100 }, quarters.Select(m => System.Math.Round(AreaMassProperties.Compute(m).Area, 6)).OrderBy(a => a));
         }
 
         [Fact]

@@ -26,6 +26,7 @@ namespace Flexibility.Tests
             Assert.All(hexagons, h => Assert.Equal(2 + 4 * System.Math.Sqrt(2), h.GetLength(), 6));
             Assert.Equal(2, c.Values(1).Count);
             Assert.Equal("{3.5, 2, 0}", c.Texts(2)[4]);
+            Assert.Equal(new[] { "{3.5, 0, 0}", "{3.5, 4, 0}" }, c.Texts(3));  // a centre for each half
         }
 
         [Fact]
@@ -67,6 +68,9 @@ namespace Flexibility.Tests
             var cells = c.Values(0).Cast<Curve>().ToList();
             Assert.Equal(4, cells.Count);
             Assert.Equal(25, cells.Sum(Area), 6);
+            // Min raises each cell's seed count for the next pass to at least 3, more cells than the 4.
+            var next = Run.Component("Isorim_Voronoi", "P={1,1,0}|{4,1,0}|{2,3,0}|{4,4,0}", "N=2", "S=1", "SS=0.5", "R=0 To 1", "A={0,0,0}", "Min=3", "Seed=1", "Pln={0,0,0}", "B=rectangle({0,0,0},5,5)", "SV=false").Values(0);
+            Assert.True(next.Count > 4);
         }
 
         [Fact]

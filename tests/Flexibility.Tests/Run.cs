@@ -45,6 +45,14 @@ namespace Flexibility.Tests
         public static List<string> Paths(this GH_Component c, int output) =>
             c.Params.Output[output].VolatileData.Paths.Select(p => p.ToString()).ToList();
 
+        /// <summary>What the document's previews draw.</summary>
+        public static List<Rhino.Display.DrawnItem> Preview(this GH_Component c)
+        {
+            var display = new Rhino.Display.DisplayPipeline();
+            c.OnPingDocument().DrawPreviews(display);
+            return display.Drawn;
+        }
+
         public static IList<string> Errors(this GH_Component c) =>
             c.RuntimeMessages(GH_RuntimeMessageLevel.Error).Concat(c.RuntimeMessages(GH_RuntimeMessageLevel.Warning)).ToList();
     }

@@ -115,6 +115,8 @@ namespace Flexibility.Tests
             var c = Run.Component("InsetMeshSubD", "M=surface({0,0,0},{4,0,0},{4,4,0},{0,4,0})", "dist=0.5", "join=true", "tol=0.01", "mode=0", "subd?=false", "P mode=true");
             Assert.Equal(4, ((Mesh)c.Values(0).Single()).Faces.Count);
             Assert.Equal("Mesh Output", c.Message);
+            // As SubDs in panel mode: one panel a face.
+            Assert.Equal(6, Run.Component("InsetMeshSubD", "M=box({0,0,0},{2,2,2})", "dist=0.2", "subd?=true", "P mode=true").Values(1).Count);
         }
 
         [Fact]
@@ -135,6 +137,7 @@ namespace Flexibility.Tests
         {
             var bridged = Made("SubD_mesh_Bridge_OBSOLETE", "subdA=box({0,0,0},{1,1,1})", "subdB=box({3,0,0},{4,1,1})", "Ix-A=1", "Ix-B=3", "Param=0.5");
             Assert.True(bridged.Faces.Count > 12);
+            Assert.All(bridged.Faces, f => Assert.Equal(4, f.VertexCount));
             Assert.Equal(4, bridged.GetBoundingBox(true).Diagonal.X, 6);
         }
 
@@ -154,6 +157,7 @@ namespace Flexibility.Tests
         {
             var bridged = (SubD)Run.Component("SubDMeshBridge", "S-A=box({0,0,0},{2,2,2})", "S-B=box({0,0,5},{2,2,7})", "Indx-A=1", "Indx-B=0").Values(0).Single();
             Assert.Equal(6 + 6 - 2 + 4, bridged.Faces.Count);
+            Assert.All(bridged.Faces, f => Assert.Equal(4, f.VertexCount));  // the loops' corners are the faces' own
         }
 
         [Fact]
@@ -177,6 +181,13 @@ namespace Flexibility.Tests
             Assert.True(after.Max.Z > before.Max.Z + 20);
             Assert.NotEmpty(c.Values(1));
             Assert.Empty(c.Values(2));
+            // Edge and vertex 0 are the SubD's first (its ids start at 1).
+            var up = Run.Tree((new Grasshopper.Kernel.Data.GH_Path(0), new object[] { Transform.Translation(0, 0, 1) }));
+            var edge = Run.WithTree("SubD_Transform", 5, up, "Subd=cylinder({0,0,0},2,5)", "*Edg-Ix=0");
+            Assert.Empty(edge.Errors());
+            Assert.Single(edge.Values(2));
+            var vertex = (SubD)Run.WithTree("SubD_Transform", 6, up, "Subd=cylinder({0,0,0},2,5)", "*Vrtex-Ix=0").Values(0).Single();
+            Assert.Equal(1, vertex.Vertices.Find(1).SurfacePoint().Z, 6);
         }
 
         [Fact]
@@ -186,6 +197,8 @@ namespace Flexibility.Tests
             Assert.True(shell.IsSolid);
             Assert.Equal(2 * (8 + 2), shell.Faces.Count);
             Assert.Equal(11, shell.GetBoundingBox(true).Max.Z, 6);
+            // Both sides, merged: the two offsets once.
+            Assert.Equal(2, Run.Component("SubD_offset", "S=cylinder({0,0,0},5,10)", "d?=1", "solid?=false", "Both=true", "MergF=true").Values(0).Count);
         }
     }
 }

@@ -39,6 +39,9 @@ namespace Flexibility.Tests
             var c = Run.Component("ChangeViewport_Names", "Run=true", "ix=1");
             Assert.Equal("Front", c.Texts(2).Single());
             Assert.Equal("Front", Rhino.RhinoApp.Scripts.Last());
+            int sent = Rhino.RhinoApp.Scripts.Count;
+            Run.Component("ChangeViewport_Names", "Run=false", "ix=2");
+            Assert.Equal(sent, Rhino.RhinoApp.Scripts.Count);  // nothing is sent while Run is off
         }
 
         [Fact]
@@ -95,6 +98,11 @@ namespace Flexibility.Tests
             Assert.Equal(System.Math.Sqrt(3), viewport.CameraDirection.Length, 6);
             Assert.False(viewport.IsParallelProjection);
             Assert.Equal("Top", viewport.Name);
+            // Without a name the active view is zoomed and keeps its name.
+            var active = Rhino.RhinoDoc.ActiveDoc.Views.ActiveView.ActiveViewport;
+            string name = active.Name;
+            Run.Component("ZoomSelect", "Geo=box({10,0,0},{12,2,2})", "Reset=true", "Zoom=2");
+            Assert.Equal(name, active.Name);
         }
 
         [Fact]

@@ -152,10 +152,6 @@ namespace Flexibility.Gh.action
             // bounding-box centre as it appears after any fit above. A zoom of 1 leaves the scale
             // unchanged.
             rhinoView.ActiveViewport.Magnify(zoom, true, convertedPT);
-            
-            // The viewport is renamed to the input text even when the lookup fell back to the
-            // active view, and it takes an empty name when no name was given.
-            rhinoView.ActiveViewport.Name = viewportname;
         }
         private BoundingBox bbx(List<GeometryBase> geometry) {
             List<GeometryBase> geometry_list = geometry;

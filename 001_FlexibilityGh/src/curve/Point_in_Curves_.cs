@@ -52,8 +52,8 @@ namespace Flexibility.Gh.curve
     }
 
     /// <summary>
-    /// Tests one point against every curve and reduces the results to one code: 2 inside, 0
-    /// coincident, 1 outside, 3 when more than one curve is inside or coincident.
+    /// Tests one point against every curve and reduces the results to one code: 2 inside, 1
+    /// coincident, 0 outside, 3 when more than one curve is inside or coincident.
     /// </summary>
     protected override void SolveInstance(IGH_DataAccess da)
     {
@@ -96,7 +96,7 @@ namespace Flexibility.Gh.curve
         else if (S == Rhino.Geometry.PointContainment.Coincident)
         {
           SetsMain.Add(S);
-          SideIndex.Add(0);
+          SideIndex.Add(1);
         }
         else
         {
@@ -104,7 +104,7 @@ namespace Flexibility.Gh.curve
           if (outsideCount == Sets.Count - 1)
           {
             SetsMain.Add(S);
-            SideIndex.Add(1);
+            SideIndex.Add(0);
             break;
           }
           outsideCount++;

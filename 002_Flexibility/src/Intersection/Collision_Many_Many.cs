@@ -202,7 +202,7 @@ namespace Flexibility.Intersections
         {
             var result = Rhino.Geometry.Intersect.Intersection.CurveBrep(curve, brep, 1e-05, out Curve[] crvs, out Point3d[] pts);
             var ti = curve.DivideByCount(segments, true);
-            return result && crvs != null && crvs.Length > 0 || pts.Length > 0 || ti != null;
+            return result && crvs != null && crvs.Length > 0 || pts.Length > 0;
         }
 
         private bool CheckIntersection_CurveCurve(Curve curve1, Curve curve2, int segments)

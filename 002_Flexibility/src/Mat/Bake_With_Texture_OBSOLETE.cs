@@ -200,12 +200,11 @@ namespace Flexibility.Mat
             }
 
 
-            // With fewer boxes than geometry the last box is reused. The loop runs Count
-            // difference plus one times, so 2 boxes and 5 geometries give 6 mappings. An empty box
-            // list with any geometry makes the last-box lookup throw.
+            // With fewer boxes than geometry the last box is reused, so 2 boxes and 5 geometries
+            // give 5 mappings. An empty box list with any geometry makes the last-box lookup throw.
             if (Box.Count < Geos.Count)
             {
-                for (int g = 0; g <= (Geos.Count - Box.Count); g++)
+                for (int g = 0; g < (Geos.Count - Box.Count); g++)
                 {
                     TextureMapping.Add(Rhino.Render.TextureMapping.CreateBoxMapping(Box[Box.Count - 1].Plane, Box[Box.Count - 1].X, Box[Box.Count - 1].Y, Box[Box.Count - 1].Z, true));
                 }
@@ -221,12 +220,11 @@ namespace Flexibility.Mat
                 indicesI.Add(doc.Layers.FindByFullPath(list1[index2], 0));
                 list2.Add(list1[index2]);
             }
-            // With fewer indices than geometry the last index is repeated, again one extra time.
-            // With no index at all the last-index lookup throws, although the input description
+            // With fewer indices than geometry the last index is repeated. With no index at all the last-index lookup throws, although the input description
             // says an empty list bakes every layer.
             if (index.Count < Geos.Count)// if less bake with latest number in index .
             {
-                for (int g = 0; g <= (Geos.Count - index.Count); g++)
+                for (int g = 0; g < (Geos.Count - index.Count); g++)
                 {
                     indicesI.Add(doc.Layers.FindByFullPath(list1[index[index.Count - 1]], 0));
                     list2.Add(list1[index[index.Count - 1]]);

@@ -49,13 +49,9 @@ namespace Flexibility.Mat
             // parameters and negative values no points.
             if (_currentDensity < 1) _currentDensity = 1;
 
-            // Cached faces are cleared before rebuilding so the preview never mixes results from
-            // earlier solutions.
-            _faces.Clear();
-
-            // The box covers the whole brep so arrows near faces stay inside the clipping region,
+            // The box covers every brep so arrows near faces stay inside the clipping region,
             // though arrows longer than the box can still reach past it.
-            _bbox = brep.GetBoundingBox(false);
+            _bbox.Union(brep.GetBoundingBox(false));
 
             foreach (BrepFace face in brep.Faces)
             {
@@ -66,6 +62,14 @@ namespace Flexibility.Mat
                     OrientationReversed = face.OrientationIsReversed
                 });
             }
+        }
+
+        // Cached faces are cleared once per solution, so the preview never mixes results from
+        // earlier solutions and holds every surface of this one.
+        protected override void BeforeSolveInstance()
+        {
+            _faces.Clear();
+            _bbox = BoundingBox.Empty;
         }
 
         private List<Point2d> GetUVPoints(BrepFace face, int d)

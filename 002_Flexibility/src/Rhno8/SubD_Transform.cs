@@ -140,9 +140,9 @@ namespace Flexibility.Rhno8
                 int vc = subd.Vertices.Count;
                 for (int i = 0; i < vertexIx.Count; i++)
                 {
-                    // Vertex indices are zero-based and wrapped into 0..vc-1; with 8 vertices, -1
-                    // becomes 7.
-                    int vid = (vertexIx[i] % vc + vc) % vc;
+                    // Vertex indices are zero-based and wrapped into 0..vc-1 (with 8 vertices, -1
+                    // becomes 7), then shifted by one, as SubD ids start at 1.
+                    int vid = (vertexIx[i] % vc + vc) % vc + 1;
                     var v = subd.Vertices.Find(vid);
                     if (v == null) continue;
                     // The vertex is moved through its limit surface point, so the control net is
@@ -194,7 +194,7 @@ namespace Flexibility.Rhno8
                     // 10 edges, 12 becomes 2.
                     int idx = ((id % ec) + ec) % ec;
                     NurbsCurve c = null;
-                    var edge = subd.Edges.Find(idx);
+                    var edge = subd.Edges.Find(idx + 1);
                     if (edge != null) c = edge.ToNurbsCurve(true);
                     if (c != null) cur.Add(c);
                 }
@@ -252,8 +252,8 @@ namespace Flexibility.Rhno8
                 for (int bi = 0, nx = 0, j = 0; j < ix.BranchCount; j++)
                 {
                     var br = ix.Branch(new GH_Path(j));
-                    // With 10 edges, index -3 wraps to 7.
-                    var cis = br.ConvertAll(jj => subd.Edges.Find((jj % edgeCount + edgeCount) % edgeCount).ComponentIndex());
+                    // With 10 edges, index -3 wraps to 7 (SubD id 8, as ids start at 1).
+                    var cis = br.ConvertAll(jj => subd.Edges.Find((jj % edgeCount + edgeCount) % edgeCount + 1).ComponentIndex());
                     subd.TransformComponents(cis, tr[bi], SubDComponentLocation.Unset);
                     nx++;
                     bi = Math.Min(nx, tr.Count - 1);

@@ -260,14 +260,13 @@ namespace Flexibility.Subd
                     if (panelMode)
                     {
                         List<SubD> subds = new List<SubD>();
-                        // Each panel becomes its own SubD. The output list is set again after
-                        // every panel, so the last call holds all of them.
+                        // Each panel becomes its own SubD; the list is set once after the loop.
                         foreach (var item in MeshPanel)
                         {
                             subds.Add(SubD.CreateFromMesh(item));
-                            da.SetDataList(1, subds);
 
                         }
+                        da.SetDataList(1, subds);
                     }
                     frameToRender.UnifyNormals();
                     frameToRender.RebuildNormals();

@@ -182,8 +182,8 @@ namespace Flexibility.Subd
                             List<Point3d> aa = new List<Point3d>();
                             List<Point3d> bb = new List<Point3d>();
 
-                            foreach (var j in topA) aa.Add(subdA.Vertices[j]);
-                            foreach (var j in topB) bb.Add(subdB.Vertices[j]);
+                            foreach (var j in topA) aa.Add(subdA.TopologyVertices[j]);
+                            foreach (var j in topB) bb.Add(subdB.TopologyVertices[j]);
 
                             var polyline1 = new Polyline(aa);
                             var polyline2 = new Polyline(bb);

@@ -148,9 +148,9 @@ namespace Flexibility.Subd
                             List<Point3d> point3DA = new List<Point3d>();
                             List<Point3d> point3DB = new List<Point3d>();
                             foreach (int pt in topologicalVerticesA_list)
-                                point3DA.Add((Point3d)subdA.Vertices[pt]);
+                                point3DA.Add((Point3d)subdA.TopologyVertices[pt]);
                             foreach (int pt in topologicalVerticesB_list)
-                                point3DB.Add((Point3d)subdB.Vertices[pt]);
+                                point3DB.Add((Point3d)subdB.TopologyVertices[pt]);
 
                             Polyline polylineA = new Polyline(point3DA);
                             Polyline polylineB = new Polyline(point3DB);

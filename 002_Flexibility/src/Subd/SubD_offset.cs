@@ -98,10 +98,9 @@ namespace Flexibility.Subd
                 A = A.Offset(2 * distance, false);
                 BPList.Add(A);
 
-                // The unmerged pair goes out first. When merging is on, the second SetDataList
-                // replaces that output with the merged list.
+                // The unmerged pair goes out unless merging is on; then the merged list does.
                 var list = BPList.ToList();
-                da.SetDataList(0,list);
+                if (!isMerge) da.SetDataList(0,list);
                 if (isMerge)
                 {
                     // MergeAllCoplanarFaces modifies each SubD in place, so SubdSigle holds the

@@ -87,10 +87,10 @@ namespace Flexibility.View
             if (ix > 7) ix = 7;
             if (ix < 0) ix = 0;
 
-            // The string is run as a command script, so a given name is sent as typed; without one
-            // the standard name at ix is used.
-            if (!HasVne) RhinoApp.RunScript(vn[ix], true);
-            if (HasVne) RhinoApp.RunScript(Vne, true);
+            // The string is run as a command script only while Run is on, so a given name is sent
+            // as typed; without one the standard name at ix is used.
+            if (tg && !HasVne) RhinoApp.RunScript(vn[ix], true);
+            if (tg && HasVne) RhinoApp.RunScript(Vne, true);
 
             Rhino.RhinoDoc StNames = Rhino.RhinoDoc.ActiveDoc;
             // When there is no active document the output is a single message string rather than a

@@ -186,7 +186,7 @@ namespace Flexibility.curve
                 if (Swap) RP.swap(ref p0, ref p1);
 
                 List<Curve> test2 = RP.conect(p0, p1, 100);
-                test2 = RP.ChamferCrve(test2[0], test2[1], distA, distB);
+                test2 = RP.ChamferCrve(test2[1], test2[0], distA, distB); // conect gives [B, A]
                 // Only the chamfer segment of the first corner is kept; the trimmed curves come
                 // from the second pass.
                 curves.Add(test2[2]);
@@ -200,7 +200,7 @@ namespace Flexibility.curve
                 if (Swap) RP.swap(ref p31, ref p30);
 
                 test2 = RP.conect(p31, p30, 100);
-                test2 = RP.ChamferCrve(test2[0], test2[1], distA, distB);
+                test2 = RP.ChamferCrve(test2[1], test2[0], distA, distB); // conect gives [B, A]
 
                 curves.AddRange(test2);
 
@@ -213,7 +213,7 @@ namespace Flexibility.curve
             {
                 List<Curve> test2 = RP.conect(curvesa[0], curvesa[1], 50);
 
-                test2 = RP.ChamferCrve(test2[0], test2[1], distA, distB);
+                test2 = RP.ChamferCrve(test2[1], test2[0], distA, distB); // conect gives [B, A]
 
                 da.SetDataList(0, test2);
                 da.SetDataList(1, Curve.JoinCurves(test2));

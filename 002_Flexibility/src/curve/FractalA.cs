@@ -130,11 +130,9 @@ namespace Flexibility.curve
                     if (triton)
                     {
                         p.Add(li[i] + (km * dist / 3));
-                        // The apex height is dist * sin(pi/180) * amp, because the division by 3
-                        // happens inside the sine: for dist = 9 and amp = 0.95 that is about 9 *
-                        // 0.01745 * 0.95 = 0.149, a very flat bump rather than an equilateral
-                        // peak.
-                        p.Add(mid + (-m * dist * Math.Sin(RhinoMath.ToRadians(60) / 3) * amp));
+                        // The apex height is dist * sin(60 deg) / 3 * amp: with amp = 1 an
+                        // equilateral peak of side dist / 3.
+                        p.Add(mid + (-m * dist * Math.Sin(RhinoMath.ToRadians(60)) / 3 * amp));
                         p.Add(li[i] + (km * dist * 2 / 3));
                         // continue skips the square branch below, so exactly one bump shape is
                         // added per edge.

@@ -28,8 +28,7 @@ namespace Flexibility.curve
         }
 
         /// <summary>
-        /// Created without a seed, so results change on every solve; the seed input is read but not
-        /// applied.
+        /// Seeded from the seed input on every solve, so a seed gives the same rectangles.
         /// </summary>
         RangedRandom rand = new RangedRandom();
 
@@ -86,6 +85,7 @@ namespace Flexibility.curve
             da.GetData(6, ref m3);
             da.GetData(7, ref m4);
             da.GetData(8, ref iseed);
+            rand = new RangedRandom(iseed);
 
 
 

@@ -55,6 +55,7 @@ namespace Flexibility.curve
                 Oldcurve = newCurve;
             }
 
+            if (Oldcurve != null) prvc(Oldcurve, 0, Color.DarkRed, 3);
             da.SetData(0, Oldcurve);
         }
 

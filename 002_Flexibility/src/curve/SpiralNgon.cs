@@ -74,11 +74,9 @@ namespace Flexibility.curve
                 Line1.Domain = interval;
                 int k = 0;
                 Vector3d vectorAngleR = Vector3d.YAxis;
-                // This is the exterior angle of a regular polygon, computed in integer arithmetic
-                // before the conversion. With 8 segments it gives 180 − 1080/8 = 45°; with 7 it
-                // gives 180 − 128 = 52°, because 900/7 truncates. amplifyRandom then scales the
-                // angle.
-                var angle = RhinoMath.ToRadians((180 - (segments - 2) * 180 / (segments)) * (amplifyRandom));
+                // This is the exterior angle of a regular polygon: with 8 segments 180 − 1080/8 =
+                // 45°, with 7 about 51.43°. amplifyRandom then scales the angle.
+                var angle = RhinoMath.ToRadians((180 - (segments - 2) * 180.0 / (segments)) * (amplifyRandom));
                
                 // The loop starts at 1, so it builds n − 1 modules. With n = 12 and 8 segments
                 // that is 88 edges.

@@ -86,9 +86,7 @@ namespace Flexibility.mesh
             // Perform smoothing operations for a specified number of steps and loop count
             if (outputMesh != null)
             {
-                // The bound is inclusive, so the loop runs loopCount + 1 times. For example, loop
-                // 2 smooths 3 times.
-                for (int i = 0; i <= loopCount; i++)
+                for (int i = 0; i < loopCount; i++)
                 {
                     if (outputMesh != null)
                     {

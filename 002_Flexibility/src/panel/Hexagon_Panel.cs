@@ -141,8 +141,8 @@ namespace Flexibility.Panel
                     }
                 }
                 // vcount - vcount + 1 equals 1, so this loop runs once with i = 0. It builds open
-                // four-point half-hexagons on rows 0 and 1 at the staggered columns, and records
-                // no centre for them.
+                // four-point half-hexagons on rows 0 and 1 at the staggered columns, each centred
+                // at the midpoint of its two points on row 0.
                 for (int i = 0; i <= vcount - vcount + 1; i += 2)
                 {
                     for (int j = 2; j <= hcount - 3; j += 4)
@@ -154,6 +154,7 @@ namespace Flexibility.Panel
                         Pont1.Add(D2[i][j + 3]);
                         Polyline p1 = new Polyline(Pont1);
                         Half_Hex.Add(p1);
+                        CenH.Add((D2[i][j] + D2[i][j + 3]) / 2);
                         
                     }
                 }
@@ -185,9 +186,8 @@ namespace Flexibility.Panel
                 var Cen1 = Cen;
                 var CenH1 = CenH;
                 DA.SetDataList(0, heg1);
-                // Half_Hex lists first-row halves before last-row ones, but CenH holds only
-                // last-row centres. So CenH[k] belongs to Half_Hex[k + number of first-row
-                // halves], not to Half_Hex[k].
+                // Half_Hex lists first-row halves before last-row ones, and CenH[k] is the centre
+                // of Half_Hex[k].
                 DA.SetDataList(1, Half_Hex1);
                 DA.SetDataList(2, Cen1);
                 DA.SetDataList(3, CenH1);
@@ -291,6 +291,7 @@ namespace Flexibility.Panel
                         Pont1.Add(D2[i][j + 3]);
                         Polyline p1 = new Polyline(Pont1);
                         Half_Hex.Add(p1);
+                        CenH.Add((D2[i][j] + D2[i][j + 3]) / 2);
 
                     }
                 }
