@@ -152,7 +152,12 @@ namespace Grasshopper.GUI.Canvas
             using (Graphics = Graphics.FromImage(bmp))
             {
                 Graphics.SmoothingMode = SmoothingMode.AntiAlias;
-                Graphics.Clear(Color.FromArgb(212, 208, 200));
+                Graphics.Clear(GH_Skin.canvas_back);
+                using (var grid = new Pen(GH_Skin.canvas_grid))
+                {
+                    for (int x = 0; GH_Skin.canvas_grid_col > 0 && x < width; x += GH_Skin.canvas_grid_col) Graphics.DrawLine(grid, x, 0, x, height);
+                    for (int row = 0; GH_Skin.canvas_grid_row > 0 && row < height; row += GH_Skin.canvas_grid_row) Graphics.DrawLine(grid, 0, row, width, row);
+                }
                 var objects = Document?.Objects ?? Enumerable.Empty<IGH_DocumentObject>();
                 float y = 10;
                 foreach (var o in objects) { o.Attributes.Pivot = new PointF(10, y); o.Attributes.PerformLayout(); y = o.Attributes.Bounds.Bottom + 40; }

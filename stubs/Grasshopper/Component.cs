@@ -412,3 +412,17 @@ namespace Grasshopper.Kernel
         public void DisableGapLogic() { }
     }
 }
+
+namespace Grasshopper.Kernel.Components
+{
+    /// <summary>What a document holds in place of a component whose plug-in is missing: its name, no parameters, an error when solved.</summary>
+    public class GH_PlaceholderComponent : GH_Component
+    {
+        public GH_PlaceholderComponent() : this("Placeholder") { }
+        public GH_PlaceholderComponent(string name) : base(name, name, "A component whose plug-in is missing", "Params", "Util") { }
+        public override Guid ComponentGuid => new Guid("5e0b22ab-f3aa-4cc2-8329-2bd1c5a8ed2c");
+        protected override void RegisterInputParams(GH_InputParamManager pManager) { }
+        protected override void RegisterOutputParams(GH_OutputParamManager pManager) { }
+        protected override void SolveInstance(IGH_DataAccess DA) => AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"The plug-in of '{Name}' is missing");
+    }
+}

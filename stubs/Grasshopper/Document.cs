@@ -218,9 +218,13 @@ namespace Grasshopper.GUI
         }
     }
 
-    /// <summary>The window that holds the canvas.</summary>
+    /// <summary>The window that holds the canvas and, above it, the canvas toolbar.</summary>
     public class GH_DocumentEditor : System.Windows.Forms.Form
     {
-        public GH_DocumentEditor() { Text = "Grasshopper"; }
+        public GH_DocumentEditor()
+        {
+            Text = "Grasshopper";
+            Controls.Add(new System.Windows.Forms.ToolStrip { Name = "CanvasToolbar", Dock = System.Windows.Forms.DockStyle.Top });
+        }
     }
 }

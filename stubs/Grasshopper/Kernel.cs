@@ -148,7 +148,8 @@ namespace Grasshopper.Kernel
         public virtual GH_Exposure Exposure => GH_Exposure.primary;
         public virtual bool Obsolete => GetType().Name.ToUpperInvariant().Contains("OBSOLETE");
         protected virtual Bitmap Icon => Internal_Icon_24x24;
-        protected virtual Bitmap Internal_Icon_24x24 => null;
+        /// <summary>A blank 24x24 placeholder where an object has no art of its own.</summary>
+        protected virtual Bitmap Internal_Icon_24x24 => new Bitmap(24, 24);
         public Bitmap Icon_24x24 => Icon;
         public IGH_Attributes Attributes
         {

@@ -238,6 +238,8 @@ namespace Grasshopper.Kernel
         public static bool TryConvert<T>(object source, out T target)
         {
             target = default;
+            // Geometry referenced from Rhino casts to a Guid as the id of its object.
+            if ((typeof(T) == typeof(Guid) || typeof(T) == typeof(GH_Guid)) && source is IGH_GeometricGoo { IsReferencedGeometry: true } reference) source = reference.ReferenceID;
             if (source is IGH_Goo goo) source = goo.ScriptVariable();
             if (source == null) return false;
             var t = typeof(T);

@@ -2,8 +2,9 @@
 // Rhino3dm lacks. The curves, brep edges and mesh creases and rims are taken in the camera's frame
 // (x right, y up, z towards the camera); each is split where its visibility changes, found by
 // casting rays from samples along it towards the camera against the meshed geometry. Points on the
-// far side of a clipping plane are clipped. Silhouettes of smooth surfaces and section cuts are not
-// made (the simplified form).
+// far side of a clipping plane are clipped, and geometry there hides nothing; each brep's section
+// with each clipping plane is drawn as a section cut. Silhouettes of smooth surfaces are not made
+// (the simplified form).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -68,6 +69,9 @@ namespace Rhino.Geometry
                     case Brep b:
                         foreach (var e in b.Edges) curves.Add((e.DuplicateCurve(), e.Valence == EdgeAdjacency.Naked ? SilhouetteType.Boundary : SilhouetteType.Crease));
                         blockers.AddRange(Mesh.CreateFromBrep(b, MeshingParameters.Default) ?? new Mesh[0]);
+                        foreach (var plane in parameters.ClippingPlanes)
+                            if (Intersect.Intersection.BrepPlane(b, plane, parameters.AbsoluteTolerance, out var cuts, out _))
+                                curves.AddRange(cuts.Select(k => (k, SilhouetteType.SectionCut)));
                         break;
                     case Mesh m:
                         var te = m.TopologyEdges; m.FaceNormals.ComputeFaceNormals();
@@ -87,14 +91,15 @@ namespace Rhino.Geometry
             var view = new Plane(parameters.Camera, right, Vector3d.CrossProduct(right, dir));
             var toView = Transform.ChangeBasis(Plane.WorldXY, view);
 
+            bool Clipped(Point3d p) => parameters.ClippingPlanes.Any(c => c.DistanceTo(p) < -tol);
             HiddenLineDrawingSegment.Visibility Seen(Point3d p)
             {
-                if (parameters.ClippingPlanes.Any(c => c.DistanceTo(p) < -tol)) return HiddenLineDrawingSegment.Visibility.Clipped;
+                if (Clipped(p)) return HiddenLineDrawingSegment.Visibility.Clipped;
                 var ray = parameters.Parallel ? -dir : parameters.Camera - p;
                 double far = parameters.Parallel ? scene.Diagonal.Length + p.DistanceTo(scene.Center) : ray.Length;
                 ray.Unitize();
                 Point3d from = p + ray * (10 * tol), to = p + ray * far;
-                return triangles.Any(t => MoreStandIns.SegmentTriangle(from, to, t, out _)) ? HiddenLineDrawingSegment.Visibility.Hidden : HiddenLineDrawingSegment.Visibility.Visible;
+                return triangles.Any(t => MoreStandIns.SegmentTriangle(from, to, t, out var hit) && !Clipped(hit)) ? HiddenLineDrawingSegment.Visibility.Hidden : HiddenLineDrawingSegment.Visibility.Visible;
             }
 
             var segments = new List<HiddenLineDrawingSegment>();

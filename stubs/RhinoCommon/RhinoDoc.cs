@@ -295,8 +295,17 @@ namespace Rhino.DocObjects.Tables
     {
         private readonly List<Rhino.Display.RhinoView> _views = new List<Rhino.Display.RhinoView>
         {
-            new Rhino.Display.RhinoView("Perspective"), new Rhino.Display.RhinoView("Top"), new Rhino.Display.RhinoView("Front"), new Rhino.Display.RhinoView("Right")
+            new Rhino.Display.RhinoView("Perspective"), Standard("Top", -Vector3d.ZAxis, Vector3d.YAxis), Standard("Front", Vector3d.YAxis, Vector3d.ZAxis), Standard("Right", -Vector3d.XAxis, Vector3d.ZAxis)
         };
+        /// <summary>A parallel view looking along the direction at the origin, as Rhino's standard views are.</summary>
+        private static Rhino.Display.RhinoView Standard(string name, Vector3d direction, Vector3d up)
+        {
+            var view = new Rhino.Display.RhinoView(name);
+            view.MainViewport.CameraLocation = Point3d.Origin - direction * 100;
+            view.MainViewport.CameraUp = up;
+            view.MainViewport.ChangeToParallelProjection(true);
+            return view;
+        }
         public Rhino.Display.RhinoView ActiveView { get; set; }
         internal ViewTable() { ActiveView = _views[0]; }
         public int RedrawCount { get; private set; }
@@ -315,11 +324,26 @@ namespace Rhino.DocObjects.Tables
         private readonly RhinoDoc _doc;
         internal NamedViewTable(RhinoDoc doc) { _doc = doc; }
         public int Count => _doc.Model.AllNamedViews.Count;
+        /// <summary>Saves the viewport's camera under the name; -1 when no view has the viewport.</summary>
         public int Add(string name, Guid viewportId)
         {
-            _doc.Model.AllNamedViews.Add(new ViewInfo { Name = name });
+            var from = _doc.Views.Select(v => v.MainViewport).FirstOrDefault(v => v.Id == viewportId);
+            if (from == null) return -1;
+            var view = new ViewInfo { Name = name };
+            var camera = view.Viewport;
+            camera.SetCameraLocation(from.CameraLocation); camera.SetCameraDirection(from.CameraDirection); camera.SetCameraUp(from.CameraUp);
+            camera.TargetPoint = from.CameraTarget; camera.IsParallelProjection = from.IsParallelProjection; camera.Camera35mmLensLength = from.Camera35mmLensLength;
+            _doc.Model.AllNamedViews.Add(view);
             return Count - 1;
         }
-        public bool Select(int index, Rhino.Display.RhinoViewport viewport) => index >= 0 && index < Count;
+        /// <summary>Puts the saved camera back into the viewport.</summary>
+        public bool Select(int index, Rhino.Display.RhinoViewport viewport)
+        {
+            if (index < 0 || index >= Count || viewport == null) return false;
+            var camera = this.ElementAt(index).Viewport;
+            viewport.CameraLocation = camera.CameraLocation; viewport.CameraTarget = camera.TargetPoint; viewport.CameraUp = camera.CameraUp;
+            if (camera.IsParallelProjection) viewport.ChangeToParallelProjection(true); else viewport.ChangeToPerspectiveProjection(true, camera.Camera35mmLensLength);
+            return true;
+        }
     }
 }

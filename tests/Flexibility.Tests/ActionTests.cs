@@ -93,8 +93,8 @@ namespace Flexibility.Tests
         [Fact]
         public void Sel_duplicate_latches_and_runs_the_macro_when_rhino_is_idle()
         {
+            // The host raises Idle once the solution is done, as Rhino does.
             Assert.Equal("Executing... (latched)", Run.Component("selDuplicate", "selDuplicate=true", "D=60").Texts(0).Single());
-            Rhino.RhinoApp.RaiseIdle();
             Assert.Contains("SelDup _Pause _Delete _Enter", Rhino.RhinoApp.Scripts);
         }
 
@@ -174,13 +174,21 @@ namespace Flexibility.Tests
         [Fact]
         public void Remove_placeholder_reports_the_removal()
         {
-            Assert.Equal("Removed", Run.Component("RemovePlaceholder", "Remove?=true").Message);
+            static int Left(Grasshopper.Kernel.GH_Component c) => c.OnPingDocument().Objects.Count(o => o is Grasshopper.Kernel.Components.GH_PlaceholderComponent);
+            var removing = Run.Component("RemovePlaceholder", "Remove?=true", "placeholder=Missing Component");
+            Assert.Equal("Removed", removing.Message);
+            Assert.Equal(0, Left(removing));
+            Assert.Equal(1, Left(Run.Component("RemovePlaceholder", "placeholder=Missing Component")));
         }
 
         [Fact]
         public void Bottom_adds_its_buttons_to_the_toolbar()
         {
             Assert.StartsWith("Add or remove bottom to Canvas Toolbar", Run.Component("bottom").Texts(0).Single());
+            var toolbar = Grasshopper.Instances.DocumentEditor.Controls.OfType<System.Windows.Forms.ToolStrip>().Single();
+            Assert.Equal(new[] { "Undo", "Redo", "Delete", "Enable/Disable", "Preview On/Off" }, toolbar.Items.Cast<System.Windows.Forms.ToolStripItem>().Select(i => i.Text));
+            Run.Component("bottom", "add-B-----=false", "remove-B-----=true");
+            Assert.Empty(toolbar.Items);
         }
 
         [Fact]
@@ -237,7 +245,6 @@ namespace Flexibility.Tests
             try
             {
                 Assert.StartsWith("Saving", Run.Component("Save R8", "S=true", "V=7").Texts(0).Single());
-                Rhino.RhinoApp.RaiseIdle();
                 Assert.StartsWith("! _-Save _Version=7", Rhino.RhinoApp.Scripts.Last());
             }
             finally { doc.Path = path; }

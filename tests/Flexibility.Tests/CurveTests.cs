@@ -379,10 +379,11 @@ namespace Flexibility.Tests
         [Fact]
         public void Force_point_pulls_the_points_inside_the_attractor_out_and_curves_each_row()
         {
-            var rows = Enumerable.Range(0, 3).Select(r => (new Grasshopper.Kernel.Data.GH_Path(r), Enumerable.Range(0, 5).Select(x => (object)new Point3d(x, r, 0)).ToArray())).ToArray();
-            var c = Run.WithTree("forcePoint", 0, Run.Tree(rows), "Attr=circle({2,1,0},0.5)", "Amp=0");
-            Assert.Equal(3, c.Values(1).Count);
-            Assert.DoesNotContain(new Point3d(2, 1, 0), c.Values(0).Cast<Point3d>());
+            // A 5 x 3 grid, a branch a row; (2,1) is pulled to its nearest outside point, then half way back.
+            string rows = string.Join(";", Enumerable.Range(0, 3).Select(r => string.Join("|", Enumerable.Range(0, 5).Select(x => $"{{{x},{r},0}}"))));
+            var c = Run.Component("forcePoint", "Pts=" + rows, "Attr=circle({2,1,0},0.5)", "Amp=0.5");
+            Assert.Equal("{2, 0.5, 0}", c.Texts(0)[7]);
+            Assert.Equal((3, 5), (c.Values(1).Count, c.Values(2).Count));
         }
 
         [Fact]

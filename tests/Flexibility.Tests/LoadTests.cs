@@ -27,5 +27,12 @@ namespace Flexibility.Tests
             Assert.Contains("Remap_Numbers_OBSOLETE", ex.Message);
             Assert.Equal(typeof(number.Remap_Numbers), Host.Find("Remap_Numbers").Type);
         }
+
+        [Fact]
+        public void The_host_refuses_a_parameter_and_a_value_it_cannot_read_with_exit_code_2()
+        {
+            Assert.Equal(2, Host.Main(new[] { "run", "GeometryParameter" }));
+            Assert.Equal(2, Host.Main(new[] { "run", "Remap_Numbers", "Value=line({0,0,0})" }));
+        }
     }
 }

@@ -390,8 +390,7 @@ namespace Flexibility.Tests
         {
             var box = new Box(new BoundingBox(0, 0, 0, 10, 10, 10)).ToBrep();
             int top = box.Faces.Select((f, k) => (k, z: f.PointAt(f.Domain(0).Mid, f.Domain(1).Mid).Z)).OrderBy(x => x.z).Last().k;
-            var lift = Run.Tree((new Grasshopper.Kernel.Data.GH_Path(0), new object[] { Transform.Translation(0, 0, 5) }));
-            var pushed = (Brep)Run.WithTree("PushPull", 2, lift, "B=box({0,0,0},{10,10,10})", "Ix=" + top).Values(0).Single();
+            var pushed = (Brep)Run.Component("PushPull", "B=box({0,0,0},{10,10,10})", "Ix=" + top, "Tr=move(0,0,5)").Values(0).Single();
             Assert.Equal(6, pushed.Faces.Count);
             Assert.Equal(new BoundingBox(0, 0, 0, 10, 10, 15).ToString(), pushed.Faces.Select(f => f.DuplicateFace(false)).Aggregate(BoundingBox.Empty, (b, f) => BoundingBox.Union(b, f.GetBoundingBox(true))).ToString());
             Assert.Equal(4, pushed.Faces.Count(f => f.DuplicateFace(false).GetBoundingBox(true).Diagonal.Z > 14.9));
