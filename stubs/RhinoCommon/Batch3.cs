@@ -83,14 +83,21 @@ namespace Rhino.Geometry
             /// <summary>A polycurve's sub-curves; the segments of any other curve.</summary>
             public Curve[] GetSubCurves() => curve is PolyCurve polycurve ? polycurve.Explode() : curve.DuplicateSegments();
 
-            /// <summary>The fewest-point rebuild of the degree whose samples all lie within the tolerance of the curve.</summary>
+            /// <summary>
+            /// A curve of the degree through points at equal lengths along this one (periodic when
+            /// it is closed), with the fewest points, counted up by a tenth at a time, whose curve
+            /// has every sample of this one within the tolerance; null past 1000 points.
+            /// </summary>
             public Curve Fit(int degree, double fitTolerance, double angleTolerance)
             {
                 var samples = CurveStandIn.Samples(curve).Select(curve.PointAt).ToList();
-                for (int count = degree + 1; count <= Math.Min(200, samples.Count); count++)
+                for (int count = degree + 1; count <= 1000; count = Math.Max(count + 1, count * 11 / 10))
                 {
-                    var fit = curve.Rebuild(count, degree, true);
-                    if (samples.All(p => { fit.ClosestPoint(p, out double t); return fit.PointAt(t).DistanceTo(p) <= fitTolerance; })) return fit;
+                    var ts = curve.DivideByCount(curve.IsClosed ? count : count - 1, true);
+                    if (ts == null) return null;
+                    var pts = ts.Select(curve.PointAt).ToList();
+                    var fit = curve.IsClosed ? Curve.CreateInterpolatedCurve(pts.Append(pts[0]), degree, CurveKnotStyle.ChordPeriodic) : Curve.CreateInterpolatedCurve(pts, degree);
+                    if (fit != null && samples.All(p => { fit.ClosestPoint(p, out double t); return fit.PointAt(t).DistanceTo(p) <= fitTolerance; })) return fit;
                 }
                 return null;
             }

@@ -152,13 +152,24 @@ namespace Rhino.Geometry
                 return pl.Count < before ? new PolylineCurve(pl) : null;
             }
 
-            /// <summary>The curve made longer along its end tangent to a point (a straight line to it).</summary>
+            /// <summary>
+            /// The curve made longer from its end to a point: a straight line, an arc tangent to the
+            /// curve there, or (smooth) a parabola leaving along the tangent.
+            /// </summary>
             public Curve Extend(CurveEnd side, CurveExtensionStyle style, Point3d endPoint)
             {
+                bool atStart = side == CurveEnd.Start;
+                var from = atStart ? curve.PointAtStart : curve.PointAtEnd;
+                var tangent = atStart ? -curve.TangentAtStart : curve.TangentAtEnd;
+                var arc = new Arc(from, tangent, endPoint);
+                Curve piece = style == CurveExtensionStyle.Arc && arc.IsValid ? new ArcCurve(arc)
+                    : style == CurveExtensionStyle.Smooth ? NurbsCurve.Create(false, 2, new[] { from, from + tangent * (from.DistanceTo(endPoint) / 2), endPoint })
+                    : new LineCurve(from, endPoint);
+                if (atStart) piece.Reverse();
                 var result = new PolyCurve();
-                if (side == CurveEnd.Start) result.Append(new Line(endPoint, curve.PointAtStart));
+                if (atStart) result.Append(piece);
                 result.Append(curve.DuplicateCurve());
-                if (side == CurveEnd.End) result.Append(new Line(curve.PointAtEnd, endPoint));
+                if (!atStart) result.Append(piece);
                 return result;
             }
 
@@ -347,7 +358,8 @@ namespace Rhino.Geometry
                 var bis = d0 + d1; bis.Unitize();
                 var arc = new Arc(s, corner + bis * (radius / Math.Sin(half) - radius), e);
                 if (!arc.IsValid) return null;
-                var result = trim ? new List<Curve> { UpTo(curve0, s, corner), UpTo(curve1, e, corner), new ArcCurve(arc) } : new List<Curve> { new ArcCurve(arc) };
+                var arcCurve = new ArcCurve(arc);
+                var result = trim ? new List<Curve> { UpTo(curve0, arcCurve.PointAtStart, corner), UpTo(curve1, arcCurve.PointAtEnd, corner), arcCurve } : new List<Curve> { arcCurve };
                 return join ? Curve.JoinCurves(result, Math.Max(tolerance, 1e-6)) : result.ToArray();
             }
         }
@@ -359,7 +371,10 @@ namespace Rhino.Geometry
             var d = far - corner; d.Unitize(); return d;
         }
 
-        /// <summary>The part of the curve from its end away from the corner up to the point, a line added when the point lies past it.</summary>
+        /// <summary>
+        /// The part of the curve from its end away from the corner up to the point (ending there
+        /// exactly), a line added when the point lies past it.
+        /// </summary>
         private static Curve UpTo(Curve c, Point3d p, Point3d corner)
         {
             bool startFar = c.PointAtStart.DistanceTo(corner) > c.PointAtEnd.DistanceTo(corner);
@@ -367,7 +382,7 @@ namespace Rhino.Geometry
             var q = c.PointAt(t);
             Curve part = startFar ? c.Trim(c.Domain.T0, t) : c.Trim(t, c.Domain.T1);
             if (part == null) part = c.DuplicateCurve();
-            if (q.DistanceTo(p) < 1e-9) return part;
+            if (q.DistanceTo(p) < 1e-9) { if (startFar) part.SetEndPoint(p); else part.SetStartPoint(p); return part; }
             var joined = Curve.JoinCurves(new Curve[] { part, new LineCurve(q, p) }, 1e-9);
             return joined.Length == 1 ? joined[0] : part;
         }

@@ -125,7 +125,15 @@ namespace Rhino.Geometry
                 double same = curveA.PointAtStart.DistanceTo(curveB.PointAtStart) + curveA.PointAtEnd.DistanceTo(curveB.PointAtEnd);
                 double flipped = curveA.PointAtStart.DistanceTo(curveB.PointAtEnd) + curveA.PointAtEnd.DistanceTo(curveB.PointAtStart);
                 if (Math.Abs(same - flipped) > 1e-9) return same < flipped;
-                return curveA.TangentAt(curveA.Domain.Mid) * curveB.TangentAt(curveB.Domain.Mid) >= 0;
+                // Ends that tell nothing (closed curves): the directions of travel at points along
+                // B against A's at its closest points, summed.
+                double along = 0;
+                for (int k = 1; k < 8; k++)
+                {
+                    double tb = curveB.Domain.ParameterAt(k / 8.0);
+                    if (curveA.ClosestPoint(curveB.PointAt(tb), out double ta)) along += curveA.TangentAt(ta) * curveB.TangentAt(tb);
+                }
+                return along >= 0;
             }
 
             /// <summary>
@@ -192,19 +200,29 @@ namespace Rhino.Geometry
                 return result;
             }
 
-            /// <summary>Interpolation with the parameter spacing of the knot style (uniform, chord or its square root).</summary>
-            public static Curve CreateInterpolatedCurve(IEnumerable<Point3d> points, int degree, CurveKnotStyle knots) =>
-                Interpolate(points.ToList(), degree, knots == CurveKnotStyle.Uniform || knots == CurveKnotStyle.UniformPeriodic ? 0 : knots == CurveKnotStyle.ChordSquareRoot || knots == CurveKnotStyle.ChordSquareRootPeriodic ? 0.5 : 1);
+            /// <summary>
+            /// Interpolation with the parameter spacing of the knot style (uniform, chord or its
+            /// square root); with a periodic style and the last point on the first, a periodic
+            /// curve (uniform knots) through the points.
+            /// </summary>
+            public static Curve CreateInterpolatedCurve(IEnumerable<Point3d> points, int degree, CurveKnotStyle knots)
+            {
+                var pts = points.ToList();
+                bool periodic = knots == CurveKnotStyle.UniformPeriodic || knots == CurveKnotStyle.ChordPeriodic || knots == CurveKnotStyle.ChordSquareRootPeriodic;
+                if (periodic && pts.Count > 3 && pts[0].DistanceTo(pts[pts.Count - 1]) < 1e-12) return InterpolatePeriodic(pts.Take(pts.Count - 1).ToList(), degree);
+                return Interpolate(pts, degree, knots == CurveKnotStyle.Uniform || knots == CurveKnotStyle.UniformPeriodic ? 0 : knots == CurveKnotStyle.ChordSquareRoot || knots == CurveKnotStyle.ChordSquareRootPeriodic ? 0.5 : 1);
+            }
 
             /// <summary>
             /// The curve moved sideways in the plane by the distance, to the right of its direction
-            /// (tangent x normal) for a positive one: polylines segment by segment with sharp
-            /// corners, arcs and circles by radius, other curves through offset samples.
+            /// (tangent x normal) for a positive one: polylines segment by segment, the gaps at
+            /// outer corners closed as the corner style says, arcs and circles by radius, other
+            /// curves through offset samples.
             /// </summary>
             public Curve[] Offset(Plane plane, double distance, double tolerance, CurveOffsetCornerStyle cornerStyle)
             {
                 var n = plane.ZAxis;
-                if (curve.TryGetPolyline(out Polyline pl)) return new Curve[] { OffsetPolyline(pl, n, distance) };
+                if (curve.TryGetPolyline(out Polyline pl)) return new Curve[] { OffsetPolyline(pl, n, distance, cornerStyle) };
                 if (curve.TryGetArc(plane, out Arc arc, tolerance))
                 {
                     var right = Vector3d.CrossProduct(curve.TangentAtStart, n);
@@ -229,15 +247,64 @@ namespace Rhino.Geometry
                 return curve.Offset(new Plane(curve.PointAt(t), normal), d, tolerance, cornerStyle);
             }
 
-            public Curve[] Offset(Point3d directionPoint, Vector3d normal, double distance, double tolerance, double angleTolerance, bool loose, CurveOffsetCornerStyle cornerStyle, CurveOffsetEndStyle endStyle) =>
-                curve.Offset(directionPoint, normal, distance, tolerance, cornerStyle);
+            /// <summary>
+            /// As above; loose moves each control point sideways by the distance instead. With an
+            /// end style an open curve's offset is closed back to the curve: a line or a half circle
+            /// across each end, the curve itself reversed between.
+            /// </summary>
+            public Curve[] Offset(Point3d directionPoint, Vector3d normal, double distance, double tolerance, double angleTolerance, bool loose, CurveOffsetCornerStyle cornerStyle, CurveOffsetEndStyle endStyle)
+            {
+                curve.ClosestPoint(directionPoint, out double t);
+                double d = (directionPoint - curve.PointAt(t)) * Vector3d.CrossProduct(curve.TangentAt(t), normal) < 0 ? -distance : distance;
+                Curve[] offsets;
+                if (loose)
+                {
+                    var nc = curve.ToNurbsCurve();
+                    for (int i = 0; i < nc.Points.Count; i++)
+                    {
+                        var side = Vector3d.CrossProduct(curve.TangentAt(nc.GrevilleParameter(i)), normal); side.Unitize();
+                        nc.Points.SetPoint(i, nc.Points[i].Location + side * d);
+                    }
+                    offsets = new Curve[] { nc };
+                }
+                else offsets = curve.Offset(directionPoint, normal, distance, tolerance, cornerStyle);
+                if (endStyle == CurveOffsetEndStyle.None || curve.IsClosed || offsets == null || offsets.Length != 1) return offsets;
+                Curve Cap(Point3d from, Point3d to, Vector3d outward) => endStyle == CurveOffsetEndStyle.Round
+                    ? new ArcCurve(new Arc(from, (from + to) / 2 + outward * (from.DistanceTo(to) / 2), to)) : (Curve)new LineCurve(from, to);
+                var back = curve.DuplicateCurve(); back.Reverse();
+                var loop = new[] { offsets[0], Cap(offsets[0].PointAtEnd, curve.PointAtEnd, curve.TangentAtEnd), back, Cap(curve.PointAtStart, offsets[0].PointAtStart, -curve.TangentAtStart) };
+                return Curve.JoinCurves(loop, Math.Max(tolerance, 1e-6));
+            }
 
-            /// <summary>The plane through the point at t whose normal is the curve's tangent.</summary>
+            /// <summary>
+            /// The plane through the point at t whose normal is the curve's tangent, its x axis
+            /// carried from the curve's start without turning about the tangent (rotation
+            /// minimising, by double reflection over 64 steps a span).
+            /// </summary>
             public bool PerpendicularFrameAt(double t, out Plane plane)
             {
                 var tangent = curve.TangentAt(t);
-                plane = new Plane(curve.PointAt(t), tangent);
-                return tangent.IsValid && !tangent.IsZero;
+                plane = Plane.Unset;
+                if (!tangent.IsValid || tangent.IsZero) return false;
+                double t0 = curve.Domain.T0;
+                Point3d p = curve.PointAt(t0); Vector3d tan = curve.TangentAt(t0), x = new Plane(p, tan).XAxis;
+                int steps = Math.Max(1, (int)Math.Ceiling(64 * Math.Max(1, curve.SpanCount) * Math.Abs(t - t0) / curve.Domain.Length));
+                for (int k = 1; k <= steps; k++)
+                {
+                    double s = t0 + (t - t0) * k / steps;
+                    Point3d q = curve.PointAt(s); Vector3d qt = curve.TangentAt(s);
+                    var v1 = q - p; double c1 = v1 * v1;
+                    if (c1 > 1e-24)
+                    {
+                        var xl = x - 2 / c1 * (v1 * x) * v1; var tl = tan - 2 / c1 * (v1 * tan) * v1;
+                        var v2 = qt - tl; double c2 = v2 * v2;
+                        x = c2 > 1e-24 ? xl - 2 / c2 * (v2 * xl) * v2 : xl;
+                    }
+                    p = q; tan = qt;
+                }
+                x -= (x * tangent) * tangent; x.Unitize();
+                plane = new Plane(curve.PointAt(t), x, Vector3d.CrossProduct(tangent, x));
+                return true;
             }
 
             /// <summary>
@@ -384,20 +451,55 @@ namespace Rhino.Geometry
             return nc;
         }
 
-        /// <summary>Each segment moved by the distance to its right; neighbours meet where their lines cross.</summary>
-        private static Curve OffsetPolyline(Polyline pl, Vector3d normal, double distance)
+        /// <summary>
+        /// A periodic curve of the degree through the points, in order: its control points solved
+        /// from the basis of each at evenly spaced parameters (span middles for an even degree).
+        /// </summary>
+        private static Curve InterpolatePeriodic(List<Point3d> pts, int degree)
+        {
+            int n = pts.Count, p = Math.Max(1, Math.Min(degree, n - 1));
+            var a = new double[n, n];
+            Interval domain = Interval.Unset;
+            for (int j = 0; j < n; j++)
+            {
+                var basis = NurbsCurve.Create(true, p, Enumerable.Range(0, n).Select(k => k == j ? new Point3d(1, 0, 0) : Point3d.Origin));
+                domain = basis.Domain;
+                for (int i = 0; i < n; i++) a[i, j] = basis.PointAt(domain.ParameterAt((i + (p % 2 == 0 ? 0.5 : 0)) / n)).X;
+            }
+            return NurbsCurve.Create(true, p, Solve(a, pts));
+        }
+
+        /// <summary>
+        /// Each segment moved by the distance to its right; neighbours meet where their lines
+        /// cross, except at outer corners with a round (an arc about the corner), chamfer (a line)
+        /// or smooth (a parabola tangent to both) corner style, which close the gap between them.
+        /// </summary>
+        private static Curve OffsetPolyline(Polyline pl, Vector3d normal, double distance, CurveOffsetCornerStyle style = CurveOffsetCornerStyle.Sharp)
         {
             bool closed = pl.IsClosed;
-            var segs = pl.GetSegments().Select(l => { var side = Vector3d.CrossProduct(l.Direction, normal); side.Unitize(); return new Line(l.From + side * distance, l.To + side * distance); }).ToList();
-            var result = new Polyline();
-            for (int i = 0; i < segs.Count; i++)
+            var src = pl.GetSegments();
+            var segs = src.Select(l => { var side = Vector3d.CrossProduct(l.Direction, normal); side.Unitize(); return new Line(l.From + side * distance, l.To + side * distance); }).ToList();
+            int n = segs.Count;
+            // Where each moved segment starts and ends, and what fills the corner before it.
+            var from = segs.Select(l => l.From).ToArray(); var to = segs.Select(l => l.To).ToArray();
+            var fill = new Curve[n];
+            for (int i = closed ? 0 : 1; i < n; i++)
             {
-                if (i == 0 && !closed) { result.Add(segs[0].From); continue; }
-                var prev = segs[(i + segs.Count - 1) % segs.Count];
-                result.Add(Intersection.LineLine(prev, segs[i], out double a, out double b) && !double.IsNaN(a) ? prev.PointAt(a) : segs[i].From);
+                int j = (i + n - 1) % n;
+                if (!Intersection.LineLine(segs[j], segs[i], out double a, out double b) || double.IsNaN(a)) continue;
+                var corner = segs[j].PointAt(a);
+                bool outer = Vector3d.CrossProduct(src[j].Direction, src[i].Direction) * normal > 0 == distance > 0;
+                if (!outer || style == CurveOffsetCornerStyle.Sharp || style == CurveOffsetCornerStyle.None) { to[j] = from[i] = corner; continue; }
+                var bisector = corner - src[i].From; bisector.Unitize();
+                fill[i] = style == CurveOffsetCornerStyle.Round ? new ArcCurve(new Arc(to[j], src[i].From + bisector * Math.Abs(distance), from[i]))
+                    : style == CurveOffsetCornerStyle.Chamfer ? new LineCurve(to[j], from[i])
+                    : (Curve)NurbsCurve.Create(false, 2, new[] { to[j], corner, from[i] });
             }
-            if (closed) result.Add(result[0]); else result.Add(segs[segs.Count - 1].To);
-            return new PolylineCurve(result);
+            if (fill.All(f => f == null)) { var pts = new Polyline(from) { closed ? from[0] : to[n - 1] }; return new PolylineCurve(pts); }
+            var pieces = new List<Curve>();
+            for (int i = 0; i < n; i++) { if (fill[i] != null) pieces.Add(fill[i]); pieces.Add(new LineCurve(from[i], to[i])); }
+            var joined = Curve.JoinCurves(pieces, 1e-9);
+            return joined.Length == 1 ? joined[0] : null;
         }
 
         private static void Close(List<Point3d> loop, List<Curve> result, bool close)

@@ -77,21 +77,24 @@ namespace Rhino.Geometry
                 var pa = ta.Select(curveA.PointAt).ToArray(); var pb = tb.Select(curveB.PointAt).ToArray();
                 var events = new List<IntersectionEvent>();
                 double tol = Math.Max(tolerance, 1e-9);
+                var boxesB = Enumerable.Range(0, Math.Max(0, pb.Length - 1)).Select(j => new BoundingBox(new[] { pb[j], pb[j + 1] })).ToArray();
                 for (int i = 0; i + 1 < pa.Length; i++)
                 {
                     var segA = new Line(pa[i], pa[i + 1]);
                     var boxA = new BoundingBox(new[] { pa[i], pa[i + 1] }); boxA.Inflate(tol + segA.Length);
                     for (int j = 0; j + 1 < pb.Length; j++)
                     {
-                        if (!BoundingBox.Intersection(boxA, new BoundingBox(new[] { pb[j], pb[j + 1] })).IsValid) continue;
+                        if (!BoundingBox.Intersection(boxA, boxesB[j]).IsValid) continue;
                         var segB = new Line(pb[j], pb[j + 1]);
                         if (!Intersection.LineLine(segA, segB, out double a, out double b, tol, true)) continue;
                         if (segA.PointAt(a).DistanceTo(segB.PointAt(b)) > tol + 0.5 * (segA.Length + segB.Length)) continue;
                         double u = ta[i] + a * (ta[i + 1] - ta[i]), v = tb[j] + b * (tb[j + 1] - tb[j]);
                         for (int k = 0; k < 30; k++)
                         {
+                            double last = u;
                             curveB.ClosestPoint(curveA.PointAt(u), out v);
                             curveA.ClosestPoint(curveB.PointAt(v), out u);
+                            if (Math.Abs(u - last) < 1e-15) break;
                         }
                         Point3d A = curveA.PointAt(u), B = curveB.PointAt(v);
                         if (A.DistanceTo(B) > tol) continue;
@@ -101,7 +104,8 @@ namespace Rhino.Geometry
                 }
                 // Runs of samples lying on the other curve are overlaps; crossings inside them go.
                 double otol = Math.Max(overlapTolerance, tol);
-                Func<double, double, bool> within = (t, d) => { curveB.ClosestPoint(curveA.PointAt(t), out double w); return curveA.PointAt(t).DistanceTo(curveB.PointAt(w)) <= d; };
+                var boxB = curveB.GetBoundingBox(false); boxB.Inflate(otol);
+                Func<double, double, bool> within = (t, d) => { var p = curveA.PointAt(t); if (!boxB.Contains(p)) return false; curveB.ClosestPoint(p, out double w); return p.DistanceTo(curveB.PointAt(w)) <= d; };
                 // An overlap ends where the curves part: for curves that meet exactly, where they
                 // are more than 1e-9 apart (a shared corner), else where they pass the tolerance.
                 Func<double, double, double> edge = (inside, outside) =>

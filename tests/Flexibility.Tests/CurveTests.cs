@@ -106,6 +106,10 @@ namespace Flexibility.Tests
             var regions = Run.Component("CurveRegion__", "Crves=rectangle({0,0,0},4,4)|rectangle({2,2,0},4,4)").Values(0).Cast<Curve>().ToList();
             Assert.All(regions, r => Assert.True(r.IsClosed));
             Assert.Contains(regions, r => Math.Abs(r.GetLength() - 8) < 1e-6);
+            // Arcs that meet within the document tolerance join too.
+            var lens = Run.Component("CurveRegion__", "Crves=circle({0,0,0},2)|circle({2,0,0},2)").Values(0).Cast<Curve>().ToList();
+            Assert.Equal(3, lens.Count);
+            Assert.All(lens, r => Assert.True(r.IsClosed));
         }
 
         [Fact]
@@ -182,6 +186,9 @@ namespace Flexibility.Tests
             Assert.Equal(new[] { "{0, 0, 2}", "{2, 0, 2}", "{4, 0, 2}" }, c.Texts(1));
             Assert.Equal(4, ((Curve)c.Values(0).Single()).GetLength(), 6);
             Assert.Equal("Open Curve", c.Message);
+            // Closed through four profiles: periodic, so smooth at the seam.
+            var loop = (Curve)Run.Component("Curve_from_cross_section_profiles", "Crves=line({0,0,0},{0,0,5})|line({4,0,0},{4,0,5})|line({4,4,0},{4,4,5})|line({0,4,0},{0,4,5})", "SecLine=line({-1,0,2},{5,0,2})", "norm={0,1,0}", "Kn=1", "De=3", "Cl?=true").Values(0).Single();
+            Assert.True(loop.IsClosed && loop.IsPeriodic);
         }
 
         [Fact]
@@ -196,6 +203,11 @@ namespace Flexibility.Tests
         {
             Assert.Equal(24, ((Curve)Run.Component("offsetCruve", "Crv=rectangle({0,0,0},4,4)", "Pt={10,10,0}", "Vec={0,0,1}", "Dist=1").Values(0).Single()).GetLength(), 6);
             Assert.Equal(8, ((Curve)Run.Component("offsetCruve", "Crv=rectangle({0,0,0},4,4)", "Pt={2,2,0}", "Vec={0,0,1}", "Dist=1").Values(0).Single()).GetLength(), 6);
+            // Round corners outside, a round-capped slot on both sides of a line.
+            Assert.Equal(28 + 2 * Math.PI, ((Curve)Run.Component("offsetCruve", "Crv=rectangle({0,0,0},10,4)", "Pt={20,20,0}", "Dist=1", "Corn=2", "End=0").Values(0).Single()).GetLength(), 6);
+            var slot = (Curve)Run.Component("offsetCruve", "Crv=line({0,0,0},{10,0,0})", "Pt={5,5,0}", "Dist=1", "End=2", "2Sid=true").Values(0).Single();
+            Assert.True(slot.IsClosed);
+            Assert.Equal(20 + 2 * Math.PI, slot.GetLength(), 6);
         }
 
         private const string Bottom = "CrvA=line({0,0,0},{4,0,0})", Side = "CrvB=line({5,1,0},{5,5,0})";
@@ -206,6 +218,9 @@ namespace Flexibility.Tests
             var c = Run.Component("FilletCurve", Bottom, Side, "R=1", "RSide=1");
             Assert.Equal(8 + Math.PI / 2, ((Curve)c.Values(0).Single()).GetLength(), 6);
             Assert.Equal(10, ((Curve)c.Values(2).Single()).GetLength(), 6);
+            // The chamfer's pieces meet exactly, so they join with no tolerance.
+            var chamfer = (Curve)Run.Component("FilletCurve", "CrvA=line({0,0,0},{10,0,0})", "CrvB=line({10,0,0},{10,10,0})", "R=2").Values(1).Single();
+            Assert.Equal(16 + 2 * Math.Sqrt(2), chamfer.GetLength(), 6);
         }
 
         [Fact]
@@ -269,6 +284,9 @@ namespace Flexibility.Tests
             // Each seam is found from the seam before it, so both sit at the half way point.
             var old = Run.Component("SeamCurves_OBSOLETE", "Curves=circle({0,0,0},5)|circle({0,0,5},5)", "P=0.5").Values(0).Cast<Curve>().ToList();
             Assert.Equal(0, old[1].PointAtStart.DistanceTo(new Point3d(-5, 0, 5)), 6);
+            // Loops running the same way from other corners are left running that way.
+            var squares = Run.Component("SeamCurves_OBSOLETE", "Curves=polyline({0,0,0},{4,0,0},{4,4,0},{0,4,0},{0,0,0})|polyline({4,4,5},{0,4,5},{0,0,5},{4,0,5},{4,4,5})", "P=0.5").Values(0).Cast<Curve>();
+            Assert.All(squares, k => Assert.Equal(CurveOrientation.CounterClockwise, k.ClosedCurveOrientation(Vector3d.ZAxis)));
         }
 
         [Fact]
@@ -306,6 +324,8 @@ namespace Flexibility.Tests
             var spiral = (Curve)Run.Component("Spiral_Variable", "Pt={0,0,0}", "axisdir={0,0,1}", "RadiiPt={1,0,0}", "pitch=1", "turnCount=2", "r0=1", "r1=2").Values(0).Single();
             Assert.Equal(2, spiral.PointAtEnd.Z, 6);
             Assert.Equal(new Point3d(1, 0, 0), spiral.PointAtStart);
+            // Joined within the document tolerance, the varying spiral is one curve.
+            Assert.Single(Run.Component("Spiral_Variable", "r1=4|2", "join=true").Values(0));
         }
 
         [Fact]
@@ -344,6 +364,9 @@ namespace Flexibility.Tests
         {
             var c = Run.Component("CurveRegion", "Crvs=rectangle({0,0,0},4,4)|rectangle({2,2,0},4,4)", "combineRg=false");
             Assert.Equal(new[] { 8.0, 16, 16 }, c.Values(0).Cast<Curve>().Select(k => Math.Round(k.GetLength(), 6)).OrderBy(v => v));
+            // Combined, the regions are one outline.
+            var combined = Run.Component("CurveRegion", "Crvs=rectangle({0,0,0},4,4)|rectangle({2,2,0},4,4)", "combineRg=true").Values(0).Cast<Curve>();
+            Assert.Equal(new[] { 24.0 }, combined.Select(k => Math.Round(k.GetLength(), 6)));
         }
 
         [Fact]
@@ -351,6 +374,9 @@ namespace Flexibility.Tests
         {
             var c = Run.Component("CurveRegion_", "Crvs=rectangle({0,0,0},4,4)|rectangle({2,2,0},4,4)", "Pl={0,0,0}", "Pts={3,3,0}|{1,1,0}", "comb?=false");
             Assert.Equal(new[] { 8.0, 16 }, c.Values(0).Cast<Curve>().Select(k => Math.Round(k.GetLength(), 6)).OrderBy(v => v));
+            // Combined, the two held regions are the first square.
+            var combined = Run.Component("CurveRegion_", "Crvs=rectangle({0,0,0},4,4)|rectangle({2,2,0},4,4)", "Pl={0,0,0}", "Pts={3,3,0}|{1,1,0}", "comb?=true").Values(0).Cast<Curve>();
+            Assert.Equal(new[] { 16.0 }, combined.Select(k => Math.Round(k.GetLength(), 6)));
         }
 
         [Fact]
@@ -374,6 +400,10 @@ namespace Flexibility.Tests
         {
             Assert.Equal(5, Run.Component("lotfollah", "N=5").Values(0).Count);
             Assert.Equal(3, Run.Component("lotfollah", "N=3").Values(0).Count);
+            // Single sectors joined within the document tolerance close into rings.
+            var rings = Run.Component("lotfollah", "dens=4", "comp=2", "N=3", "step=50").Values(0).Cast<Curve>().ToList();
+            Assert.All(rings, r => Assert.True(r.IsClosed));
+            Assert.Equal(new[] { 25.218, 27.671, 33.337 }, rings.Select(r => Math.Round(r.GetLength(), 3)));
         }
 
         [Fact]
@@ -418,6 +448,10 @@ namespace Flexibility.Tests
             var loose = ((Curve)Run.Component("Curve Fit", zigzag, "d=3", "fTol=0.5").Values(0).Single()).ToNurbsCurve();
             Assert.True(loose.Points.Count < tight.Points.Count);
             Assert.True(Distance(tight, new Point3d(1, 2, 0)) <= 0.05);
+            // A closed curve is fitted too, as a closed curve within the tolerance.
+            var circle = (Curve)Run.Component("Curve Fit", "Crv=circle({0,0,0},5)", "d=3", "fTol=0.01").Values(0).Single();
+            Assert.True(circle.IsClosed);
+            Assert.Equal(10 * Math.PI, circle.GetLength(), 1);
         }
 
         [Fact]
@@ -450,6 +484,13 @@ namespace Flexibility.Tests
         {
             var closed = (Curve)Run.Component("Close Curve", "Crv=polyline({0,0,0},{10,0,0},{10,10,0})", "st=3", "R=1").Values(0).Single();
             Assert.True(closed.IsClosed);
+            // Extended as the style says: a line, an arc tangent to the end (a half circle here) or a smooth curve leaving along it.
+            const string u = "Crv=polyline({0,5,0},{0,0,0},{10,0,0},{10,5,0})";
+            Assert.Equal(30, ((Curve)Run.Component("Close Curve", u, "st=0").Values(0).Single()).GetLength(), 6);
+            Assert.Equal(20 + 5 * Math.PI, ((Curve)Run.Component("Close Curve", u, "st=1").Values(0).Single()).GetLength(), 6);
+            var smooth = (Curve)Run.Component("Close Curve", u, "st=2").Values(0).Single();
+            Assert.True(smooth.IsClosed);
+            Assert.InRange(smooth.GetLength(), 30.5, 20 + 5 * Math.PI);
         }
 
         [Fact]
@@ -480,6 +521,9 @@ namespace Flexibility.Tests
                 Assert.All(parcels, p => Assert.InRange(AreaMassProperties.Compute(p).Area, 49.8, 50.2));
                 c.Click(" FastItem");
             }
+            // The arrow is flowed along frames carried without turning, so it stays flat.
+            var arrow = (Curve)Run.Component("Divide_Area", "Curve=rectangle({0,0,0},10,10)", "Spilter=line({-5,12,0},{15,12,0})", "div=3", "m?=0", "t=0.01").Values(1).Single();
+            Assert.Equal(0, arrow.GetBoundingBox(true).Diagonal.Z, 6);
         }
 
         [Fact]

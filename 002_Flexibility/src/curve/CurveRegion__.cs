@@ -279,7 +279,7 @@ namespace Flexibility.curve
                 if (!heads.Contains(path.Indices[0]))
                 {
                     // Only the first joined curve is kept for each region.
-                    crvOut.Add(Curve.JoinCurves(crvRegions.Branch(path))[0]);
+                    crvOut.Add(Curve.JoinCurves(crvRegions.Branch(path), DocumentTolerance())[0]);
                 }
 
 

@@ -105,9 +105,9 @@ namespace Flexibility.curve
                 }
                 if (joinc) {
                     // After the lift each segment starts where the previous one ended, which lets
-                    // JoinCurves link them into one spiral; the ends join only if they fall within
-                    // the join tolerance.
-                    Curve[] spiralpolyR3 = Curve.JoinCurves(poloylineList);
+                    // JoinCurves link them into one spiral; the ends join when they fall within
+                    // the document tolerance.
+                    Curve[] spiralpolyR3 = Curve.JoinCurves(poloylineList, DocumentTolerance());
                     DA.SetDataList(0, spiralpolyR3);
                 }
                 else

@@ -311,7 +311,7 @@ namespace Flexibility.curve
                 var outcurves = new DataTree<Rhino.Geometry.Curve>();
 
                 for (var i = 0; i < cv.BranchCount; i++)
-                    outcurves.AddRange(Rhino.Geometry.Curve.JoinCurves(cv.Branch(new Grasshopper.Kernel.Data.GH_Path(i)).ConvertAll(ln => ln.ToNurbsCurve())).ToList());
+                    outcurves.AddRange(Rhino.Geometry.Curve.JoinCurves(cv.Branch(new Grasshopper.Kernel.Data.GH_Path(i)).ConvertAll(ln => ln.ToNurbsCurve()), DocumentTolerance()).ToList());
 
                 var cp = outcurves;
 

@@ -158,7 +158,7 @@ namespace Flexibility.curve { public class lotfollah : GH_Component
             {
                 // The rotated copies of a ring are joined, and only the first joined curve is
                 // kept.
-                curvescomp.Add(Curve.JoinCurves(Curvesla.EnsurePath(new Grasshopper.Kernel.Data.GH_Path(i)))[0]);
+                curvescomp.Add(Curve.JoinCurves(Curvesla.EnsurePath(new Grasshopper.Kernel.Data.GH_Path(i)), DocumentTolerance())[0]);
             }
 
             var angulo = 360.0 / k;
