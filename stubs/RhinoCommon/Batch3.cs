@@ -285,16 +285,24 @@ namespace Rhino.Geometry
                 return closestPoint.IsValid && (maximumDistance <= 0 || closestPoint.DistanceTo(testPoint) <= maximumDistance);
             }
 
-            /// <summary>The brep with a planar face over each planar loop of its naked edges.</summary>
+            /// <summary>
+            /// The brep with a planar face over each planar loop of its naked edges, sewn to it; the
+            /// first caps are faced (of the ways each can face) so the whole is a closed solid, where
+            /// one way does.
+            /// </summary>
             public Brep CapPlanarHoles(double tolerance)
             {
                 var loops = Curve.JoinCurves(brep.DuplicateNakedEdgeCurves(true, true), Math.Max(tolerance, 1e-6)).Where(c => c.IsClosed && c.IsPlanar(tolerance)).ToList();
                 if (loops.Count == 0) return null;
                 var caps = Brep.CreatePlanarBreps(loops, tolerance);
                 if (caps == null) return null;
-                var result = brep.DuplicateBrep();
-                foreach (var cap in caps) result.Append(cap);
-                return result;
+                for (int ways = 0; ways < 1 << Math.Min(caps.Length, 4); ways++)
+                {
+                    var faced = caps.Select((c, i) => { var d = c.DuplicateBrep(); if ((ways >> i & 1) == 1) d.Flip(); return d; });
+                    var solid = BrepStandIn.Sew(new[] { brep }.Concat(faced), tolerance);
+                    if (solid.IsSolid) return solid;
+                }
+                return BrepStandIn.Sew(new[] { brep }.Concat(caps), tolerance);
             }
         }
 

@@ -109,16 +109,29 @@ namespace Rhino.Geometry
             }
 
             /// <summary>
-            /// Closed breps cut by the planes of the planar open breps among them (each piece closed by
-            /// its section); with no such pair, the breps joined.
+            /// Closed breps cut by the planes of the planar open breps (caps) among them that lie
+            /// inside them, each plane once (each piece closed by its section); with no such pair,
+            /// the breps joined.
             /// </summary>
             public static Brep[] CreateSolid(IEnumerable<Brep> breps, double tolerance)
             {
                 var list = breps.Where(b => b != null).ToList();
                 var closed = list.Where(b => b.IsSolid).ToList();
-                var planes = list.Where(b => !b.IsSolid && b.Faces.Count == 1 && b.Faces[0].TryGetPlane(out _, tolerance)).Select(b => { b.Faces[0].TryGetPlane(out Plane p, tolerance); return p; }).ToList();
-                if (closed.Count == 0 || planes.Count == 0) return Brep.JoinBreps(list, tolerance) ?? new Brep[0];
-                return closed.SelectMany(c => planes.Aggregate(new[] { c }, (pieces, plane) => pieces.SelectMany(p =>
+                var caps = list.Where(b => !b.IsSolid && b.Faces.Count == 1 && b.Faces[0].TryGetPlane(out _, tolerance)).ToList();
+                if (closed.Count == 0 || caps.Count == 0) return Brep.JoinBreps(list, tolerance) ?? new Brep[0];
+                List<Plane> Inside(Brep solid)
+                {
+                    var planes = new List<Plane>();
+                    foreach (var cap in caps)
+                    {
+                        var centre = AreaMassProperties.Compute(cap)?.Centroid ?? Point3d.Unset;
+                        if (!centre.IsValid || !solid.IsPointInside(centre, tolerance, true)) continue;
+                        cap.Faces[0].TryGetPlane(out Plane plane, tolerance);
+                        if (!planes.Any(q => q.ZAxis.IsParallelTo(plane.ZAxis) != 0 && Math.Abs(q.DistanceTo(plane.Origin)) <= tolerance)) planes.Add(plane);
+                    }
+                    return planes;
+                }
+                return closed.SelectMany(c => Inside(c).Aggregate(new[] { c }, (pieces, plane) => pieces.SelectMany(p =>
                 {
                     // The half-space under the plane, as a box well past the brep.
                     var box = p.GetBoundingBox(true);

@@ -359,7 +359,7 @@ namespace Rhino.Geometry
             public Brep[] CreateSurfaces(Rhino.DocObjects.DimensionStyle dimStyle, double smallCapsScale, double spacing) =>
                 Brep.CreatePlanarBreps(entity.Explode(), 0.001) ?? new Brep[0];
 
-            /// <summary>The surfaces above, each with its outlines extruded by the height and a copy on top.</summary>
+            /// <summary>The surfaces above, each with its outlines extruded by the height and a copy on top, sewn into a solid.</summary>
             public Brep[] CreatePolySurfaces(Rhino.DocObjects.DimensionStyle dimStyle, double height, double smallCapsScale, double spacing)
             {
                 var direction = entity.Plane.ZAxis * height;
@@ -368,7 +368,7 @@ namespace Rhino.Geometry
                     var solid = face.DuplicateBrep();
                     foreach (var edge in face.DuplicateNakedEdgeCurves(true, true)) solid.Append(Surface.CreateExtrusion(edge, direction).ToBrep());
                     var top = face.DuplicateBrep(); top.Translate(direction); solid.Append(top);
-                    return solid;
+                    return BrepStandIn.Sew(new[] { solid }, 0.001);
                 }).ToArray();
             }
         }
@@ -428,10 +428,11 @@ namespace Rhino.Geometry
         }
 
         /// <summary>Steps between parameters grow as the chord length to the given power (0 even, 1 chord).</summary>
-        private static Curve Interpolate(List<Point3d> pts, int degree, double power)
+        internal static Curve Interpolate(List<Point3d> pts, int degree, double power)
         {
-            // A point repeating the one before adds nothing to pass through.
-            pts = pts.Where((q, i) => i == 0 || q.DistanceTo(pts[i - 1]) > 1e-12).ToList();
+            // A point repeating the one before adds nothing to pass through (with uniform
+            // parameters, power 0, it is kept: its parameter is its own).
+            if (power > 0) pts = pts.Where((q, i) => i == 0 || q.DistanceTo(pts[i - 1]) > 1e-12).ToList();
             if (pts.Count < 2) return null;
             int n = pts.Count, p = Math.Min(degree, n - 1);
             var u = new double[n];
@@ -455,7 +456,7 @@ namespace Rhino.Geometry
         /// A periodic curve of the degree through the points, in order: its control points solved
         /// from the basis of each at evenly spaced parameters (span middles for an even degree).
         /// </summary>
-        private static Curve InterpolatePeriodic(List<Point3d> pts, int degree)
+        internal static Curve InterpolatePeriodic(List<Point3d> pts, int degree)
         {
             int n = pts.Count, p = Math.Max(1, Math.Min(degree, n - 1));
             var a = new double[n, n];

@@ -16,7 +16,10 @@ namespace Rhino.Geometry
         public double Area { get; private set; }
         public Point3d Centroid { get; private set; }
 
-        public static AreaMassProperties Compute(Surface surface)
+        public static AreaMassProperties Compute(Surface surface) => Compute(surface, null);
+
+        /// <summary>The surface's area (midpoint rule on a 48 x 48 grid), only the cells whose middle is in the region when one is given.</summary>
+        private static AreaMassProperties Compute(Surface surface, Func<double, double, bool> inside)
         {
             const int n = 48;
             Interval u = surface.Domain(0), v = surface.Domain(1);
@@ -26,6 +29,7 @@ namespace Rhino.Geometry
                 for (int j = 0; j < n; j++)
                 {
                     // Midpoint rule: each cell's area is |Su x Sv| du dv at its centre.
+                    if (inside != null && !inside(u.T0 + (i + 0.5) * du, v.T0 + (j + 0.5) * dv)) continue;
                     if (!surface.Evaluate(u.T0 + (i + 0.5) * du, v.T0 + (j + 0.5) * dv, 1, out Point3d p, out Vector3d[] d)) continue;
                     double a = Vector3d.CrossProduct(d[0], d[1]).Length * du * dv;
                     area += a;
@@ -59,8 +63,27 @@ namespace Rhino.Geometry
             return new AreaMassProperties { Area = area, Centroid = new Point3d(centroid / area) };
         }
 
-        /// <summary>The sum over the faces.</summary>
-        public static AreaMassProperties Compute(Brep brep) => Sum(brep.Faces.Select(f => Compute(f.UnderlyingSurface())));
+        /// <summary>The sum over the faces, each as trimmed.</summary>
+        public static AreaMassProperties Compute(Brep brep) => Sum(brep.Faces.Select(Compute));
+
+        /// <summary>
+        /// A face as trimmed: untrimmed, its surface; planar, the area its outer loop bounds less
+        /// its holes'; else the surface's cells whose middle lies within the loops.
+        /// </summary>
+        private static AreaMassProperties Compute(BrepFace face)
+        {
+            if (face.IsSurface) return Compute(face.UnderlyingSurface());
+            if (face.IsPlanar(1e-6))
+            {
+                var loops = face.Loops.Select(l => (outer: l.LoopType == BrepLoopType.Outer, props: Compute(l.To3dCurve()))).Where(l => l.props != null).ToList();
+                double area = loops.Sum(l => l.outer ? l.props.Area : -l.props.Area);
+                if (area <= 0) return null;
+                var moment = loops.Aggregate(Vector3d.Zero, (m, l) => m + new Vector3d(l.props.Centroid) * (l.outer ? l.props.Area : -l.props.Area));
+                return new AreaMassProperties { Area = area, Centroid = new Point3d(moment / area) };
+            }
+            var flat = face.Loops.Select(l => (outer: l.LoopType == BrepLoopType.Outer, curve: l.To2dCurve())).Where(l => l.curve != null).ToList();
+            return Compute(face.UnderlyingSurface(), (u, v) => flat.All(l => (l.curve.Contains(new Point3d(u, v, 0), Plane.WorldXY, 1e-9) == PointContainment.Outside) != l.outer));
+        }
 
         /// <summary>The sum over the triangles.</summary>
         public static AreaMassProperties Compute(Mesh mesh) => Sum(mesh.Faces.SelectMany(f => f.IsQuad ? new[] { new[] { f.A, f.B, f.C }, new[] { f.A, f.C, f.D } } : new[] { new[] { f.A, f.B, f.C } })
@@ -90,6 +113,8 @@ namespace Rhino.Geometry
         [System.Runtime.InteropServices.DllImport("librhino3dm_native", EntryPoint = "_ZN11ON_BrepEdge7ReverseEv")]
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.I1)]
         private static extern bool ON_BrepEdge_Reverse(IntPtr edge);
+        [System.Runtime.InteropServices.DllImport("librhino3dm_native")]
+        private static extern void ON_BrepEdge_SetTolerance(IntPtr edge, double tolerance);
 
         /// <summary>The OpenNURBS object under a Rhino3dm one (its internal pointer method).</summary>
         internal static IntPtr NativePointer(object o, string method) =>
@@ -173,16 +198,26 @@ namespace Rhino.Geometry
 
             public static Brep[] CreatePlanarBreps(Curve inputLoop, double tolerance) => Brep.CreatePlanarBreps(new[] { inputLoop }, tolerance);
 
-            /// <summary>The breps appended into one (their edges are not merged: the simplified form).</summary>
-            /// <summary>
-            /// The breps put together: vertices within the tolerance made one, then edges between the
-            /// same vertices through the same middle made one (OpenNURBS's own brep code in Rhino3dm's
-            /// native library); pieces that do not touch stay in the one brep (the simplified form).
-            /// </summary>
+            /// <summary>The breps sewn together (<see cref="Sew"/>), one brep for each set of pieces that touch.</summary>
             public static Brep[] JoinBreps(System.Collections.Generic.IEnumerable<Brep> brepsToJoin, double tolerance)
             {
+                var all = Sew(brepsToJoin, tolerance);
+                if (all == null) return null;
+                var parts = all.GetConnectedComponents();
+                return parts != null && parts.Length > 1 ? parts : new[] { all };
+            }
+        }
+
+        /// <summary>
+        /// The breps put together in one: vertices within the tolerance made one, then edges between
+        /// the same vertices through the same middle made one (OpenNURBS's own brep code in Rhino3dm's
+        /// native library); null when there are no faces.
+        /// </summary>
+        internal static Brep Sew(IEnumerable<Brep> breps, double tolerance)
+        {
+            {
                 var all = new Brep();
-                foreach (var b in brepsToJoin) if (b != null) all.Append(b);
+                foreach (var b in breps) if (b != null) all.Append(b);
                 if (all.Faces.Count == 0) return null;
                 var brep = NativePointer(all, "NonConstPointer");
                 var gone = new HashSet<int>();
@@ -202,7 +237,9 @@ namespace Rhino.Geometry
                         if (ON_Brep_CombineCoincidentEdges(brep, NativePointer(a, "_InternalGetConstPointer"), NativePointer(b, "_InternalGetConstPointer"))) gone.Add(j);
                     }
                 all.Compact();
-                return new[] { all };
+                // An edge made one out of two is left without a tolerance: it gets the one it was joined within.
+                foreach (var edge in all.Edges) if (!(edge.Tolerance >= 0)) ON_BrepEdge_SetTolerance(NativePointer(edge, "_InternalGetConstPointer"), tolerance);
+                return all;
             }
         }
     }
@@ -347,13 +384,13 @@ namespace Rhino.Geometry
             return piece;
         }
 
-        /// <summary>Rebuilds every face of the brep, in place, from its loops as the edit leaves them (faces come back unjoined).</summary>
+        /// <summary>Rebuilds every face of the brep, in place, from its loops as the edit leaves them, the faces sewn together again.</summary>
         private static void Rebuild(Brep brep, Func<List<(Curve curve, int edge)>, List<Curve>> edit, double tolerance)
         {
-            var faces = brep.Faces.Select(face => Relaid(face, null, edit, tolerance)).ToList();
+            var faces = BrepStandIn.Sew(brep.Faces.Select(face => Relaid(face, null, edit, tolerance)).ToList(), tolerance);
             for (int i = brep.Faces.Count - 1; i >= 0; i--) brep.Faces.RemoveAt(i);
             brep.Compact();
-            foreach (var f in faces) brep.Append(f);
+            brep.Append(faces);
         }
 
         /// <summary>The faces that meet at the vertex.</summary>
@@ -491,8 +528,10 @@ namespace Rhino.Geometry
         {
             /// <summary>
             /// The brep with the face cut along the curves: its outer loop and the curves, pulled to
-            /// its parameters by closest point, make the regions of the new faces (appended unjoined,
-            /// inner loops not kept: the simplified form). Nothing cut gives the brep unchanged.
+            /// its parameters by closest point, make the regions of the new faces (inner loops not
+            /// kept: the simplified form), appended after the other faces; the edges of those that
+            /// the cuts end on are split there, and all are sewn together. Nothing cut gives the brep
+            /// unchanged.
             /// </summary>
             public Brep Split(IEnumerable<Curve> curves, double tolerance)
             {
@@ -505,10 +544,19 @@ namespace Rhino.Geometry
                 var result = others.Count == 0 ? new Brep() : face.Brep.DuplicateSubBrep(others);
                 for (int i = 0; i < regions.RegionCount; i++)
                 {
-                    var piece = Trimmed(face.UnderlyingSurface(), new[] { (BrepLoopType.Outer, regions.RegionCurves(i).ToList()) }, tolerance);
+                    // An edge a segment of the region's outline, so each can meet its neighbour's.
+                    var outline = regions.RegionCurves(i).SelectMany(c => c.DuplicateSegments() is { Length: > 0 } s ? s : new[] { c }).ToList();
+                    var piece = Trimmed(face.UnderlyingSurface(), new[] { (BrepLoopType.Outer, outline) }, tolerance);
                     if (face.OrientationIsReversed) piece.Flip();
                     result.Append(piece);
                 }
+                var ends = result.Vertices.Select(v => v.Location).Where(p => face.Brep.Vertices.All(v => v.Location.DistanceTo(p) > tolerance)).ToList();
+                Rebuild(result, loop => loop.SelectMany(x =>
+                {
+                    var ts = ends.Select(p => { x.curve.ClosestPoint(p, out double t); return (p, t); })
+                        .Where(h => x.curve.PointAt(h.t).DistanceTo(h.p) <= tolerance && x.curve.PointAtStart.DistanceTo(h.p) > tolerance && x.curve.PointAtEnd.DistanceTo(h.p) > tolerance).Select(h => h.t).OrderBy(t => t).ToList();
+                    return ts.Count == 0 ? new[] { x.curve } : x.curve.Split(ts);
+                }).ToList(), tolerance);
                 return result;
             }
 
@@ -673,13 +721,13 @@ namespace Rhino.Geometry
                 }), tolerance);
             }
 
-            /// <summary>Each face rebuilt without the given inner loops (the faces come back unjoined: the simplified form).</summary>
+            /// <summary>Each face rebuilt without the given inner loops, the faces sewn together again.</summary>
             public Brep RemoveHoles(IEnumerable<ComponentIndex> loops, double tolerance)
             {
                 var gone = new HashSet<int>(loops.Where(c => c.ComponentIndexType == ComponentIndexType.BrepLoop).Select(c => c.Index));
                 var result = new Brep();
                 foreach (var face in brep.Faces) result.Append(Relaid(face, l => l.LoopType != BrepLoopType.Inner || !gone.Contains(l.LoopIndex), null, tolerance));
-                return result;
+                return BrepStandIn.Sew(new[] { result }, tolerance);
             }
 
             /// <summary>
@@ -716,7 +764,7 @@ namespace Rhino.Geometry
             /// The solid of planar faces with one face moved by the transform and the faces round it
             /// carried along: each corner of the moved face goes where its moved plane meets the
             /// planes of the other faces at that corner, and every face is laid again through its
-            /// corners (the faces come back unjoined; curved faces give nothing: the simplified form).
+            /// corners and sewn to the others (curved faces give nothing: the simplified form).
             /// </summary>
             public Brep PushPullExtend(int faceIndex, Transform transform, double tolerance)
             {
@@ -733,13 +781,13 @@ namespace Rhino.Geometry
                     if (piece.Faces[0].NormalAt(piece.Faces[0].Domain(0).Mid, piece.Faces[0].Domain(1).Mid) * (face.OrientationIsReversed ? -planes[face.FaceIndex].ZAxis : planes[face.FaceIndex].ZAxis) < 0) piece.Flip();
                     result.Append(piece);
                 }
-                return result;
+                return BrepStandIn.Sew(new[] { result }, tolerance);
             }
 
             /// <summary>
             /// Each chosen planar face replaced by a face inset by the distance (its edges moved in
             /// parallel) and a ring of faces from each old edge to its inset one; the other faces
-            /// kept (the faces come back unjoined; curved faces stay as they are: the simplified form).
+            /// kept, all sewn together (curved faces stay as they are: the simplified form).
             /// </summary>
             public Brep InsetFaces(IEnumerable<int> faceIndices, double distance, bool loose, bool ignoreSeams, bool creaseCorners, double tolerance, double angleTolerance)
             {
@@ -760,7 +808,7 @@ namespace Rhino.Geometry
                     var pieces = new[] { FlatFace(inset, tolerance) }.Concat(c.Select((p, i) => FlatFace(new[] { p, c[(i + 1) % c.Count], inset[(i + 1) % c.Count], inset[i] }, tolerance)));
                     foreach (var piece in pieces.Where(x => x != null)) result.Append(piece);
                 }
-                return result;
+                return BrepStandIn.Sew(new[] { result }, tolerance);
             }
 
             public Brep RemoveHoles(double tolerance) =>
@@ -774,16 +822,18 @@ namespace Rhino.Geometry
             /// arcs at its ends that touch both faces) or cut (chamfer: a ruled surface between the
             /// rails); the rails are set back from the edge by the radii, from its start to its end, as
             /// the rail type measures them, and the face at each end of the edge takes the arc or line
-            /// in place of its corner. Curved faces, edges that share an end and ends where more than
-            /// three faces meet are not done (the simplified form): the result is then empty.
+            /// in place of its corner. Curved faces at the edges' ends, edges that share an end and ends
+            /// where more than three faces meet are not done (the simplified form): the result is then
+            /// empty.
             /// </summary>
             public static Brep[] CreateFilletEdges(Brep brep, IEnumerable<int> edgeIndices, IEnumerable<double> startRadii, IEnumerable<double> endRadii, BlendType blendType, RailType railType, double tolerance)
             {
                 var edges = edgeIndices.ToList(); var r0 = startRadii.ToList(); var r1 = endRadii.ToList();
-                if (brep == null || edges.Count == 0 || r0.Count < edges.Count || r1.Count < edges.Count || brep.Faces.Any(f => !f.IsPlanar(tolerance))
+                if (brep == null || edges.Count == 0 || r0.Count < edges.Count || r1.Count < edges.Count
                     || edges.Any(e => e < 0 || e >= brep.Edges.Count || brep.Edges[e].Valence != EdgeAdjacency.Interior)) return new Brep[0];
                 var ends = edges.SelectMany(e => new[] { brep.Edges[e].StartVertex.VertexIndex, brep.Edges[e].EndVertex.VertexIndex }).ToList();
-                if (ends.Distinct().Count() < ends.Count || ends.Any(v => VertexFaces(brep, v).Count() != 3)) return new Brep[0];
+                // Only the faces that meet at the edges' ends are laid again, so only they need be planar.
+                if (ends.Distinct().Count() < ends.Count || ends.Any(v => VertexFaces(brep, v).Count() != 3 || VertexFaces(brep, v).Any(f => !brep.Faces[f].IsPlanar(tolerance)))) return new Brep[0];
                 Point3d At(int v) => brep.Vertices[v].Location;
                 var rails = new Dictionary<(int vertex, int edge), Point3d>();
                 var rounded = new Dictionary<int, int>();
@@ -819,16 +869,28 @@ namespace Rhino.Geometry
                     var trims = face.OuterLoop.Trims.ToList();
                     if (!trims.Any(t => rounded.ContainsKey(t.StartVertex.VertexIndex))) { pieces.Add(face.DuplicateFace(false)); continue; }
                     var outline = new List<Curve>(); Point3d? last = null;
-                    void To(Point3d p) { if (last.HasValue && last.Value.DistanceTo(p) > tolerance) outline.Add(new LineCurve(last.Value, p)); last = p; }
+                    // The way to the point along the trim before it: its own edge where the trim is kept whole, else straight.
+                    void To(Point3d p, BrepTrim along)
+                    {
+                        if (last.HasValue && last.Value.DistanceTo(p) > tolerance)
+                        {
+                            var whole = At(along.StartVertex.VertexIndex).DistanceTo(last.Value) <= tolerance && At(along.EndVertex.VertexIndex).DistanceTo(p) <= tolerance;
+                            var piece = whole ? along.Edge.DuplicateCurve() : new LineCurve(last.Value, p);
+                            if (piece.PointAtStart.DistanceTo(last.Value) > piece.PointAtEnd.DistanceTo(last.Value)) piece.Reverse();
+                            outline.Add(piece);
+                        }
+                        last = p;
+                    }
                     for (int i = 0; i < trims.Count; i++)
                     {
-                        int v = trims[i].StartVertex.VertexIndex, gin = trims[(i + trims.Count - 1) % trims.Count].Edge.EdgeIndex, gout = trims[i].Edge.EdgeIndex;
-                        if (!rounded.TryGetValue(v, out int e)) To(At(v));
-                        else if (gout == e) To(rails[(v, gin)]);
-                        else if (gin == e) To(rails[(v, gout)]);
-                        else { To(rails[(v, gin)]); outline.Add(Cut(rails[(v, gin)], At(v) - rails[(v, gin)], rails[(v, gout)])); last = rails[(v, gout)]; }
+                        var before = trims[(i + trims.Count - 1) % trims.Count];
+                        int v = trims[i].StartVertex.VertexIndex, gin = before.Edge.EdgeIndex, gout = trims[i].Edge.EdgeIndex;
+                        if (!rounded.TryGetValue(v, out int e)) To(At(v), before);
+                        else if (gout == e) To(rails[(v, gin)], before);
+                        else if (gin == e) To(rails[(v, gout)], before);
+                        else { To(rails[(v, gin)], before); outline.Add(Cut(rails[(v, gin)], At(v) - rails[(v, gin)], rails[(v, gout)])); last = rails[(v, gout)]; }
                     }
-                    To(outline.Count > 0 ? outline[0].PointAtStart : last.Value);
+                    To(outline.Count > 0 ? outline[0].PointAtStart : last.Value, trims[trims.Count - 1]);
                     var loops = Curve.JoinCurves(outline, tolerance).Concat(face.Loops.Where(l => l.LoopType == BrepLoopType.Inner).Select(l => l.To3dCurve())).ToList();
                     var piece = Brep.CreatePlanarBreps(loops, tolerance)?.FirstOrDefault();
                     if (piece == null) return new Brep[0];
@@ -873,7 +935,7 @@ namespace Rhino.Geometry
                         Facing(piece, Outward(face, tolerance), tolerance);
                         offset.Append(piece);
                     }
-                    offset = Brep.JoinBreps(new[] { offset }, tolerance)[0];
+                    offset = BrepStandIn.Sew(new[] { offset }, tolerance);
                 }
                 else foreach (var face in brep.Faces)
                 {
@@ -905,7 +967,8 @@ namespace Rhino.Geometry
                     return NurbsSurface.CreateRuledSurface(edge, moved)?.ToBrep();
                 }).Where(w => w != null).ToArray();
                 var original = brep.DuplicateBrep(); original.Flip();
-                return Brep.JoinBreps(new[] { original, offset }.Concat(outWalls), tolerance);
+                // A closed brep and its offset are one solid with a hollow, its two shells apart.
+                return new[] { BrepStandIn.Sew(new[] { original, offset }.Concat(outWalls), tolerance) };
             }
 
             /// <summary>
@@ -937,8 +1000,8 @@ namespace Rhino.Geometry
             /// <summary>
             /// A hollow of a solid of planar faces: the chosen faces taken away, each other face kept
             /// with a copy moved inwards by the thickness (its corners where the moved planes meet,
-            /// at an opening the opening's own plane), and a rim round each opening (the faces come back
-            /// unjoined; a solid with a curved face gives nothing: the simplified form).
+            /// at an opening the opening's own plane), and a rim round each opening, all sewn together
+            /// (a solid with a curved face gives nothing: the simplified form).
             /// </summary>
             public static Brep[] CreateShell(Brep brep, IEnumerable<int> facesToRemove, double distance, double tolerance)
             {
@@ -972,7 +1035,7 @@ namespace Rhino.Geometry
                     var back = Flat(corners.Select(v => inner[v]));
                     if (back != null) { back.Flip(); shell.Append(back); }
                 }
-                return new[] { shell };
+                return new[] { BrepStandIn.Sew(new[] { shell }, tolerance) };
             }
 
             /// <summary>

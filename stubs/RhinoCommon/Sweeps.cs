@@ -1,6 +1,7 @@
-// Stand-in for RhinoCommon's lofts, sweeps, network surfaces, rail revolves, periodic surfaces and brep joins,
-// which Rhino3dm lacks: surfaces through sections carried along the rails (freeform or roadlike frames; sampled, then a
-// degree-3 surface on the grid of points: the simplified form), and joins that append.
+// Stand-in for RhinoCommon's lofts, sweeps, network surfaces, rail revolves, periodic surfaces and surface merges,
+// which Rhino3dm lacks: surfaces through sections carried along the rails (freeform or roadlike frames, the sections'
+// shapes blended between where they lie; sampled, then a cubic surface through the grid of points: the simplified
+// form), and coplanar faces merged into one.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,19 +12,71 @@ namespace Rhino.Geometry
     {
         private const int Across = 24, Along = 24;
 
-        /// <summary>A degree-3 surface whose control grid is the rows of points.</summary>
-        private static Brep Surface(List<List<Point3d>> rows) =>
-            NurbsSurface.CreateFromPoints(rows.SelectMany(r => r), rows.Count, rows[0].Count, 3, 3)?.ToBrep();
+        /// <summary>
+        /// The surface through the rows of points (uniform parameters): each row interpolated
+        /// across (degree 3), then their control points along the rows, of the degree given, or
+        /// periodic (closed round through the last row back to the first).
+        /// </summary>
+        internal static NurbsSurface Through(List<List<Point3d>> rows, int degree, bool periodic)
+        {
+            var across = rows.Select(r => CurveStandIn.Interpolate(r, 3, 0) as NurbsCurve).ToList();
+            if (across.Any(c => c == null)) return null;
+            int n = across[0].Points.Count;
+            var along = Enumerable.Range(0, n).Select(j =>
+            {
+                var column = across.Select(c => c.Points[j].Location).ToList();
+                return (periodic ? CurveStandIn.InterpolatePeriodic(column, degree) : CurveStandIn.Interpolate(column, degree, 0)) as NurbsCurve;
+            }).ToList();
+            if (along.Any(c => c == null)) return null;
+            int m = along[0].Points.Count;
+            var s = NurbsSurface.Create(3, false, along[0].Degree + 1, across[0].Degree + 1, m, n);
+            for (int i = 0; i < m; i++) for (int j = 0; j < n; j++) s.Points.SetPoint(i, j, along[j].Points[i].Location);
+            for (int k = 0; k < along[0].Knots.Count; k++) s.KnotsU[k] = along[0].Knots[k];
+            for (int k = 0; k < across[0].Knots.Count; k++) s.KnotsV[k] = across[0].Knots[k];
+            return s;
+        }
 
         private static List<Point3d> Section(Curve c) => c.DivideByCount(Across - 1, true).Concat(c.IsClosed ? new[] { c.Domain.T1 } : new double[0]).Select(c.PointAt).ToList();
 
-        /// <summary>The section, placed in the rail's frame at its start, carried to the frame at each step.</summary>
-        private static List<List<Point3d>> AlongRail(Curve rail, Curve shape) => AlongRail(rail, shape, Vector3d.Unset);
-
-        /// <summary>As above; with an up direction the frames are roadlike, keeping their y axis nearest it.</summary>
-        internal static List<List<Point3d>> AlongRail(Curve rail, Curve shape, Vector3d up)
+        /// <summary>Where along the rail the shape lies: the rail's parameter nearest it.</summary>
+        private static double Station(Curve rail, Curve shape)
         {
-            var ts = rail.DivideByCount(Along - 1, true);
+            rail.ClosestPoints(shape, out Point3d onRail, out _);
+            rail.ClosestPoint(onRail, out double t);
+            return t;
+        }
+
+        /// <summary>The rail's steps, the shapes' stations among them so the rows pass through each.</summary>
+        private static List<double> Steps(Curve rail, IEnumerable<double> stations)
+        {
+            var ts = rail.DivideByCount(Along - 1, true).ToList();
+            double gap = rail.Domain.Length / (4.0 * Along);
+            foreach (var s in stations) if (ts.All(t => Math.Abs(t - s) > gap)) ts.Add(s);
+            ts.Sort();
+            return ts;
+        }
+
+        /// <summary>The shapes' points (as local to each) blended between their stations, held past the ends.</summary>
+        private static List<Point3d> Blend(List<(double station, List<Point3d> points)> shapes, double t)
+        {
+            if (t <= shapes[0].station) return shapes[0].points;
+            for (int k = 1; k < shapes.Count; k++)
+                if (t <= shapes[k].station)
+                {
+                    var (a, b) = (shapes[k - 1], shapes[k]);
+                    double w = (t - a.station) / Math.Max(1e-12, b.station - a.station);
+                    return a.points.Zip(b.points, (p, q) => p + (q - p) * w).ToList();
+                }
+            return shapes[shapes.Count - 1].points;
+        }
+
+        /// <summary>
+        /// Each section, placed in the rail's frame where it lies, carried to the frame at each step,
+        /// the sections' shapes blended between their stations; with an up direction the frames are
+        /// roadlike, keeping their y axis nearest it.
+        /// </summary>
+        internal static List<List<Point3d>> AlongRail(Curve rail, IEnumerable<Curve> sections, Vector3d up)
+        {
             Func<double, Plane> frame = t =>
             {
                 rail.PerpendicularFrameAt(t, out Plane f);
@@ -31,72 +84,142 @@ namespace Rhino.Geometry
                 var y = up - (up * f.ZAxis) * f.ZAxis;
                 return new Plane(f.Origin, Vector3d.CrossProduct(y, f.ZAxis), y);
             };
-            var first = frame(ts[0]);
-            var pts = Section(shape);
-            return ts.Select(t =>
+            var shapes = sections.Select(s =>
+            {
+                double station = Station(rail, s);
+                var f = frame(station);
+                return (station, Section(s).Select(p => { f.RemapToPlaneSpace(p, out Point3d local); return local; }).ToList());
+            }).OrderBy(s => s.station).ToList();
+            return Steps(rail, shapes.Select(s => s.station)).Select(t =>
             {
                 var f = frame(t);
-                return pts.Select(p => { first.RemapToPlaneSpace(p, out Point3d local); return f.PointAt(local.X, local.Y, local.Z); }).ToList();
+                return Blend(shapes, t).Select(l => f.PointAt(l.X, l.Y, l.Z)).ToList();
             }).ToList();
         }
 
-        /// <summary>The section's ends kept on the two rails: turned and scaled with the span between them.</summary>
-        private static List<List<Point3d>> BetweenRails(Curve rail1, Curve rail2, Curve shape)
+        /// <summary>
+        /// The sections' ends kept on the two rails: each section brought back to where the rails
+        /// start (turned and scaled with the span between them), blended between their stations,
+        /// then turned and scaled out to each step.
+        /// </summary>
+        private static List<List<Point3d>> BetweenRails(Curve rail1, Curve rail2, IEnumerable<Curve> sections)
         {
-            var t1 = rail1.DivideByCount(Along - 1, true); var t2 = rail2.DivideByCount(Along - 1, true);
             Point3d a0 = rail1.PointAtStart, b0 = rail2.PointAtStart;
-            var pts = Section(shape);
-            return t1.Select((t, i) =>
+            Transform Span(Point3d a, Point3d b)
             {
-                Point3d a = rail1.PointAt(t), b = rail2.PointAt(t2[i]);
                 var rot = Transform.Rotation(b0 - a0, b - a, a0);
                 double scale = (b - a).Length / Math.Max(1e-12, (b0 - a0).Length);
-                var xf = Transform.Translation(a - a0) * Transform.Scale(a0, scale) * rot;
-                return pts.Select(p => { var q = p; q.Transform(xf); return q; }).ToList();
+                return Transform.Translation(a - a0) * Transform.Scale(a0, scale) * rot;
+            }
+            var shapes = sections.Select(s =>
+            {
+                double station = Station(rail1, s);
+                rail2.ClosestPoints(s, out Point3d b, out _);
+                Span(rail1.PointAt(station), b).TryGetInverse(out Transform back);
+                return (station, Section(s).Select(p => { p.Transform(back); return p; }).ToList());
+            }).OrderBy(s => s.station).ToList();
+            var t1 = Steps(rail1, shapes.Select(s => s.station));
+            return t1.Select(t =>
+            {
+                var a = rail1.PointAt(t);
+                var b = rail2.PointAt(LengthShare(rail2, LengthShare(rail1, t, true), false));
+                var xf = Span(a, b);
+                return Blend(shapes, t).Select(p => { var q = p; q.Transform(xf); return q; }).ToList();
             }).ToList();
+        }
+
+        /// <summary>The share of the curve's length up to the parameter, or (back) the parameter at the share.</summary>
+        private static double LengthShare(Curve c, double x, bool toShare)
+        {
+            if (toShare) return x <= c.Domain.T0 ? 0 : c.Trim(c.Domain.T0, x)?.GetLength() / c.GetLength() ?? 0;
+            return c.LengthParameter(x * c.GetLength(), out double t) ? t : c.Domain.ParameterAt(x);
+        }
+
+        /// <summary>The surface through the rows of a sweep.</summary>
+        private static Brep[] Swept(List<List<Point3d>> rows)
+        {
+            var s = Through(rows, 3, false);
+            return s == null ? new Brep[0] : new[] { s.ToBrep() };
         }
 
         extension(Brep)
         {
-            /// <summary>A surface through the section curves, each sampled at the same shares of its length.</summary>
+            /// <summary>
+            /// A surface through the section curves (each sampled at the same shares of its length),
+            /// from the start point and to the end point when given: ruled between sections for a
+            /// straight loft, else a cubic through them; closed round to the first when asked.
+            /// </summary>
             public static Brep[] CreateFromLoft(IEnumerable<Curve> curves, Point3d start, Point3d end, LoftType loftType, bool closed)
             {
                 var rows = curves.Where(c => c != null).Select(Section).ToList();
+                if (rows.Count == 0) return new Brep[0];
+                int n = rows[0].Count;
+                if (start.IsValid) rows.Insert(0, Enumerable.Repeat(start, n).ToList());
+                if (end.IsValid) rows.Add(Enumerable.Repeat(end, n).ToList());
                 if (rows.Count < 2) return new Brep[0];
-                if (closed) rows.Add(rows[0]);
-                var b = Surface(rows);
-                return b == null ? new Brep[0] : new[] { b };
+                var s = Through(rows, loftType == LoftType.Straight ? 1 : 3, closed);
+                return s == null ? new Brep[0] : new[] { s.ToBrep() };
             }
 
-            public static Brep[] CreateFromSweep(Curve rail, Curve shape, bool closed, double tolerance)
+            public static Brep[] CreateFromSweep(Curve rail, Curve shape, bool closed, double tolerance) => Brep.CreateFromSweep(rail, new[] { shape }, closed, tolerance);
+
+            public static Brep[] CreateFromSweep(Curve rail, IEnumerable<Curve> shapes, bool closed, double tolerance) => Swept(AlongRail(rail, shapes, Vector3d.Unset));
+
+            public static Brep[] CreateFromSweep(Curve rail, IEnumerable<Curve> shapes, Point3d startPoint, Point3d endPoint, SweepFrame frameType, Vector3d roadlikeNormal, bool closed, SweepBlend blendType, SweepMiter miterType, double tolerance, SweepRebuild rebuildType, int rebuildPointCount, double refitTolerance) =>
+                Swept(AlongRail(rail, shapes, frameType == SweepFrame.Roadlike ? roadlikeNormal : Vector3d.Unset));
+
+            /// <summary>
+            /// A sweep along each segment of the rail (split at its kinks) in turn, the first shape
+            /// carried from the end of one segment on to the next, the pieces joined.
+            /// </summary>
+            public static Brep[] CreateFromSweepSegmented(Curve rail, IEnumerable<Curve> shapes, bool closed, double tolerance)
             {
-                var b = Surface(AlongRail(rail, shape));
-                return b == null ? new Brep[0] : new[] { b };
+                var shape = shapes.FirstOrDefault();
+                if (shape == null) return new Brep[0];
+                var pieces = new List<Brep>();
+                foreach (var segment in rail.GetSubCurves().SelectMany(c => c.DuplicateSegments() is { Length: > 0 } s ? s : new[] { c }))
+                {
+                    var rows = AlongRail(segment, new[] { shape }, Vector3d.Unset);
+                    var piece = Through(rows, 3, false);
+                    if (piece == null) continue;
+                    pieces.Add(piece.ToBrep());
+                    shape = CurveStandIn.Interpolate(rows[rows.Count - 1], 3, 0);
+                }
+                return Brep.JoinBreps(pieces, Math.Max(tolerance, 1e-6)) ?? new Brep[0];
             }
 
-            public static Brep[] CreateFromSweep(Curve rail, IEnumerable<Curve> shapes, bool closed, double tolerance) => Brep.CreateFromSweep(rail, shapes.First(), closed, tolerance);
+            public static Brep[] CreateFromSweep(Curve rail1, Curve rail2, Curve shape, bool closed, double tolerance) => Brep.CreateFromSweep(rail1, rail2, new[] { shape }, closed, tolerance);
 
-            public static Brep[] CreateFromSweep(Curve rail, IEnumerable<Curve> shapes, Point3d startPoint, Point3d endPoint, SweepFrame frameType, Vector3d roadlikeNormal, bool closed, SweepBlend blendType, SweepMiter miterType, double tolerance, SweepRebuild rebuildType, int rebuildPointCount, double refitTolerance)
-            {
-                var b = Surface(AlongRail(rail, shapes.First(), frameType == SweepFrame.Roadlike ? roadlikeNormal : Vector3d.Unset));
-                return b == null ? new Brep[0] : new[] { b };
-            }
-
-            public static Brep[] CreateFromSweepSegmented(Curve rail, IEnumerable<Curve> shapes, bool closed, double tolerance) => Brep.CreateFromSweep(rail, shapes, closed, tolerance);
-
-            public static Brep[] CreateFromSweep(Curve rail1, Curve rail2, Curve shape, bool closed, double tolerance)
-            {
-                var b = Surface(BetweenRails(rail1, rail2, shape));
-                return b == null ? new Brep[0] : new[] { b };
-            }
-
-            public static Brep[] CreateFromSweep(Curve rail1, Curve rail2, IEnumerable<Curve> shapes, bool closed, double tolerance) => Brep.CreateFromSweep(rail1, rail2, shapes.First(), closed, tolerance);
+            public static Brep[] CreateFromSweep(Curve rail1, Curve rail2, IEnumerable<Curve> shapes, bool closed, double tolerance) => Swept(BetweenRails(rail1, rail2, shapes));
 
             public static Brep[] CreateFromSweep(Curve rail1, Curve rail2, IEnumerable<Curve> shapes, Point3d start, Point3d end, bool closed, double tolerance, SweepRebuild rebuild, int rebuildPointCount, double refitTolerance, bool preserveHeight, bool autoAdjust) =>
-                Brep.CreateFromSweep(rail1, rail2, shapes.First(), closed, tolerance);
+                Brep.CreateFromSweep(rail1, rail2, shapes, closed, tolerance);
 
             public static Brep MergeSurfaces(Surface surface0, Surface surface1, double tolerance, double angleToleranceRadians) => Brep.MergeSurfaces(surface0?.ToBrep(), surface1?.ToBrep(), tolerance, angleToleranceRadians);
-            public static Brep MergeSurfaces(Brep brep0, Brep brep1, double tolerance, double angleToleranceRadians) => Brep.JoinBreps(new[] { brep0, brep1 }, tolerance)?.FirstOrDefault();
+            /// <summary>
+            /// Two planar faces in one plane that meet become one face over their joint outline
+            /// (straight runs of it one edge each); other surfaces are joined where they meet.
+            /// </summary>
+            public static Brep MergeSurfaces(Brep brep0, Brep brep1, double tolerance, double angleToleranceRadians)
+            {
+                if (brep0?.Faces.Count == 1 && brep1?.Faces.Count == 1 && brep0.Faces[0].TryGetPlane(out Plane p0, tolerance) && brep1.Faces[0].TryGetPlane(out Plane p1, tolerance)
+                    && p0.ZAxis.IsParallelTo(p1.ZAxis, angleToleranceRadians) != 0 && Math.Abs(p0.DistanceTo(p1.Origin)) <= tolerance)
+                {
+                    var outlines = Curve.CreateBooleanUnion(new[] { brep0, brep1 }.Select(b => Curve.JoinCurves(b.DuplicateNakedEdgeCurves(true, false), tolerance).FirstOrDefault()), tolerance);
+                    if (outlines.Length == 1)
+                    {
+                        var outline = outlines[0];
+                        if (outline.TryGetPolyline(out Polyline pl)) { pl.MergeColinearSegments(angleToleranceRadians, true); outline = new PolylineCurve(pl); }
+                        var merged = Brep.CreatePlanarBreps(outline, tolerance)?.FirstOrDefault();
+                        if (merged != null)
+                        {
+                            if (merged.Faces[0].NormalAt(merged.Faces[0].Domain(0).Mid, merged.Faces[0].Domain(1).Mid) * brep0.Faces[0].NormalAt(brep0.Faces[0].Domain(0).Mid, brep0.Faces[0].Domain(1).Mid) < 0) merged.Flip();
+                            return merged;
+                        }
+                    }
+                }
+                return Brep.JoinBreps(new[] { brep0, brep1 }, tolerance)?.FirstOrDefault();
+            }
 
             public static Brep MergeSurfaces(Brep brep0, Brep brep1, double tolerance, double angleToleranceRadians, Point2d point0, Point2d point1, double roundness, bool smooth) =>
                 Brep.MergeSurfaces(brep0, brep1, tolerance, angleToleranceRadians);
@@ -170,8 +293,9 @@ namespace Rhino.Geometry
             }
 
             /// <summary>
-            /// The profile turned round the axis to each point of the rail, scaled by the rail's
-            /// distance from the axis against the profile's (and in height too when asked).
+            /// The profile turned round the axis to each point of the rail (a closed rail all the
+            /// way round, back to its start), scaled by the rail's distance from the axis against
+            /// the profile's (and its height along the axis too when asked).
             /// </summary>
             public static NurbsSurface CreateRailRevolvedSurface(Curve profile, Curve rail, Line axis, bool scaleHeight)
             {
@@ -180,35 +304,49 @@ namespace Rhino.Geometry
                 var start = rail.PointAtStart; double r0 = Math.Max(1e-12, radius(start));
                 var dir = axis.Direction; dir.Unitize();
                 Func<Point3d, Vector3d> radial = p => { var v = p - axis.ClosestPoint(p, false); v.Unitize(); return v; };
-                var rows = rail.DivideByCount(Along - 1, true).Select(t =>
+                var ts = rail.DivideByCount(Along - 1, true).ToList();
+                if (rail.IsClosed) ts.Add(rail.Domain.T1);
+                double turned = 0;
+                var rows = ts.Select(t =>
                 {
                     var q = rail.PointAt(t);
+                    // The angle carried on past a full turn, so a closed rail ends at 360 degrees.
                     double angle = Vector3d.VectorAngle(radial(start), radial(q), new Plane(axis.From, dir));
+                    while (angle < turned - Math.PI) angle += 2 * Math.PI;
+                    turned = angle;
                     double s = radius(q) / r0;
                     return pts.Select(p =>
                     {
                         var foot = axis.ClosestPoint(p, false);
-                        var moved = foot + (p - foot) * s;
-                        if (scaleHeight) moved = axis.From + (moved - axis.From) * s;
+                        if (scaleHeight) foot = axis.From + (foot - axis.From) * s;
+                        var moved = foot + (p - axis.ClosestPoint(p, false)) * s;
                         moved.Transform(Transform.Rotation(angle, dir, axis.From));
                         return moved;
                     }).ToList();
                 }).ToList();
-                return NurbsSurface.CreateFromPoints(rows.SelectMany(r => r), rows.Count, rows[0].Count, 3, 3);
+                return Through(rows, 3, false);
             }
         }
 
         extension(Surface)
         {
-            /// <summary>The surface made periodic in the direction: its control rows without the repeat, wrapped.</summary>
+            /// <summary>
+            /// The surface made periodic in the direction: sampled on a grid (without the repeated
+            /// row where it is closed), then a surface through the samples, periodic (uniform,
+            /// unclamped knots) that way.
+            /// </summary>
             public static Surface CreatePeriodicSurface(Surface surface, int direction, bool bSmooth)
             {
-                var ns = surface.ToNurbsSurface();
-                int cu = ns.Points.CountU, cv = ns.Points.CountV;
-                var grid = Enumerable.Range(0, cu).Select(i => Enumerable.Range(0, cv).Select(j => ns.Points.GetControlPoint(i, j).Location).ToList()).ToList();
-                if (direction == 0) grid = grid.Take(cu - 1).ToList(); else grid = grid.Select(r => r.Take(cv - 1).ToList()).ToList();
-                if (direction == 0) grid.AddRange(grid.Take(3).ToList()); else grid = grid.Select(r => r.Concat(r.Take(3)).ToList()).ToList();
-                return NurbsSurface.CreateFromPoints(grid.SelectMany(r => r), grid.Count, grid[0].Count, 3, 3);
+                Interval along = surface.Domain(direction), across = surface.Domain(1 - direction);
+                bool closed = surface.IsClosed(direction);
+                int m = Along, n = Across;
+                var rows = Enumerable.Range(0, m).Select(i => Enumerable.Range(0, n).Select(j =>
+                {
+                    double a = along.ParameterAt(i / (double)(closed ? m : m - 1)), b = across.ParameterAt(j / (double)(n - 1));
+                    return direction == 0 ? surface.PointAt(a, b) : surface.PointAt(b, a);
+                }).ToList()).ToList();
+                var s = Through(rows, 3, true);
+                return direction == 0 ? s : s?.Transpose() as NurbsSurface;
             }
         }
     }

@@ -15,7 +15,7 @@ namespace Rhino.Geometry
         public bool ExplodeOutput { get; set; }
         public double ExplodeSpacing { get; set; }
 
-        /// <summary>Adds the flat pieces (one brep, or one per face when exploded) and returns how many.</summary>
+        /// <summary>Adds the flat pieces (one brep, sewn where they meet, or one per face when exploded) and returns how many.</summary>
         public int PerformUnroll(List<Brep> flatBreps)
         {
             if (_brep == null || _brep.Faces.Count == 0) return 0;
@@ -48,7 +48,7 @@ namespace Rhino.Geometry
                 pieces.Add(face);
             }
             if (ExplodeOutput) flatBreps.AddRange(pieces);
-            else { var all = new Brep(); foreach (var p in pieces) all.Append(p); flatBreps.Add(all); }
+            else if (pieces.Count > 0) flatBreps.Add(BrepStandIn.Sew(pieces, 1e-6));
             return ExplodeOutput ? pieces.Count : 1;
         }
 

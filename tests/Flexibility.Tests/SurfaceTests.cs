@@ -7,6 +7,9 @@ namespace Flexibility.Tests
 {
     public class SurfaceTests
     {
+        /// <summary>The box round a brep's edges (a trimmed face's own box is its surface's).</summary>
+        private static BoundingBox EdgeBox(Brep b) => b.Edges.Aggregate(BoundingBox.Empty, (box, e) => BoundingBox.Union(box, e.GetBoundingBox(true)));
+
         [Fact]
         public void Point_in_surface_tells_whether_the_point_falls_within_the_surface_edges()
         {
@@ -169,7 +172,7 @@ namespace Flexibility.Tests
             var two = (Rhino.Geometry.Brep)Run.Component("Sweep 2point", "r1=line({0,0,0},{0,10,0})", "r2=line({4,0,0},{4,10,0})", sections).Values(0).Single();
             var one = (Rhino.Geometry.Brep)Run.Component("Sweep 2point", "r1=line({0,0,0},{0,10,0})", sections).Values(0).Single();
             foreach (var brep in new[] { two, one })
-                Assert.Equal(new Rhino.Geometry.Vector3d(4, 10, 2), brep.GetBoundingBox(true).Diagonal);
+                Assert.Equal(0, (new Rhino.Geometry.Vector3d(4, 10, 2) - brep.GetBoundingBox(true).Diagonal).Length, 6);
         }
 
         [Fact]
@@ -281,7 +284,7 @@ namespace Flexibility.Tests
             var split = (Brep)Run.Component("BrepSplitFace", "B=surface({0,0,0},{10,0,0},{10,10,2},{0,10,2})", "I=0", "C=line({5,-1,1},{5,11,1})|line({-1,5,1},{11,5,1})").Values(0).Single();
             Assert.True(split.IsValid);
             Assert.Equal(4, split.Faces.Count);
-            var boxes = split.Faces.Select(f => f.DuplicateFace(false).Edges.Single().GetBoundingBox(true)).ToList();
+            var boxes = split.Faces.Select(f => EdgeBox(f.DuplicateFace(false))).ToList();
             Assert.All(boxes, b => Assert.Equal(5, b.Max.X - b.Min.X, 3));
             Assert.Contains(boxes, b => b.Min.X < 1e-3 && b.Min.Y < 1e-3);
         }
@@ -323,7 +326,7 @@ namespace Flexibility.Tests
         {
             var pieces = Run.Component("SplitBrep", "B=surface({0,0,0},{10,0,0},{10,10,0},{0,10,0})", "cutters=line({5,-1,0},{5,11,0})|line({-1,5,0},{11,5,0})").Values(0).Cast<Brep>().ToList();
             Assert.Equal(4, pieces.Count);
-            Assert.All(pieces, p => Assert.Equal(5, p.Edges.Single().GetBoundingBox(true).Diagonal.X, 3));
+            Assert.All(pieces, p => Assert.Equal(5, EdgeBox(p).Diagonal.X, 3));
             var whole = (Brep)Run.Component("SplitBrep", "B=surface({0,0,0},{10,0,0},{10,10,0},{0,10,0})", "cutters=line({20,-1,0},{20,11,0})").Values(0).Single();
             Assert.Equal(4, whole.Edges.Count);
         }
