@@ -199,6 +199,9 @@ namespace Flexibility.Tests
             var mesh = (Mesh)c.Values(0).Single();
             Assert.Equal(new[] { 3, 4, 4 }, mesh.Faces.Select(f => f.IsQuad ? 4 : 3).OrderBy(n => n));
             Assert.Equal(3, ((Brep)c.Values(1).Single()).Faces.Count);
+            // Faces that do not touch come out as breps of their own.
+            const string apart = "lines=line({0,0,0},{1,0,0})|line({1,0,0},{1,1,0})|line({1,1,0},{0,1,0})|line({0,1,0},{0,0,0})|line({5,0,0},{6,0,0})|line({6,0,0},{6,1,0})|line({6,1,0},{5,1,0})|line({5,1,0},{5,0,0})";
+            Assert.Equal(2, Run.Component("Mesh_from_polyLine", apart, "mode=0", "MToB?=true", "merge?=3").Values(1).Count);
             var merged = (Brep)Run.Component("Mesh_from_polyLine", lines, "mode=0", "MToB?=true", "merge?=1").Values(1).Single();
             Assert.Equal(1, merged.Faces.Count);
             Assert.Equal(7, merged.Edges.Count);

@@ -111,6 +111,17 @@ namespace Flexibility.Tests
             var box = BoxOf(c);
             Assert.Equal(4, box.Diagonal.X, 6);
             Assert.Equal(4, box.Diagonal.Y, 6);
+            // A straight loft is ruled between the sections; a normal one curves through them.
+            double QuarterHeight(string type)
+            {
+                var face = ((Brep)Run.Component("LoftPoints", "Crv=line({0,0,0},{4,0,0})|line({0,2,1},{4,2,1})|line({0,4,0},{4,4,0})", "LType=" + type, "AlignP=false").Values(0).Single()).Faces[0];
+                return face.PointAt(face.Domain(0).ParameterAt(0.25), face.Domain(1).Mid).Z;
+            }
+            Assert.Equal(0.5, QuarterHeight("3"), 6);
+            Assert.Equal(0.75, QuarterHeight("0"), 6);
+            // A start point closes the loft to it.
+            var capped = (Brep)Run.Component("LoftPoints", "Crv=circle({0,0,0},1)|circle({0,0,2},1.5)|circle({0,0,4},1)", "S={0,0,-1}").Values(0).Single();
+            Assert.Equal(-1, capped.Faces[0].PointAt(capped.Faces[0].Domain(0).T0, capped.Faces[0].Domain(1).Mid).Z, 6);
         }
 
         [Fact]
@@ -119,6 +130,15 @@ namespace Flexibility.Tests
             var c = Run.Component("Sweep1_2", "R1=line({0,0,0},{0,0,5})", "S=circle({0,0,0},1)", "c?=false", "SpF?=false");
             Assert.Equal(5, BoxOf(c).Diagonal.Z, 6);
             Assert.Equal("Sweep1", c.Message);
+            // The surface passes through each section: flat at the first, peaked at the last.
+            const string sections = "S=line({0,-2,0},{0,2,0})|polyline({10,-2,0},{10,0,2},{10,2,0})";
+            foreach (var swept in new[] { Run.Component("Sweep1_2", "R1=line({0,0,0},{10,0,0})", sections), Run.Component("Sweep1Roadlike", "R=line({0,0,0},{10,0,0})", sections), Run.Component("Sweep2", "r1=line({0,-2,0},{10,-2,0})", "r2=line({0,2,0},{10,2,0})", sections.Replace("S=", "sec=")) })
+            {
+                var face = ((Brep)swept.Values(0).Single()).Faces[0];
+                Assert.True(new Point3d(10, 0, 2).DistanceTo(face.PointAt(face.Domain(0).T1, face.Domain(1).Mid)) < 0.1 || new Point3d(10, 0, 2).DistanceTo(face.PointAt(face.Domain(0).T0, face.Domain(1).Mid)) < 0.1);
+                face.ClosestPoint(new Point3d(0, 0, 0), out double u, out double v);
+                Assert.Equal(0, face.PointAt(u, v).DistanceTo(new Point3d(0, 0, 0)), 6);
+            }
         }
 
         [Fact]
@@ -128,6 +148,10 @@ namespace Flexibility.Tests
             var box = BoxOf(c);
             Assert.Equal(2, box.Diagonal.Z, 6);
             Assert.True(box.Diagonal.X > 3);
+            // Round a closed rail the surface closes: a tube of radius 2 and height 2.
+            var tube = (Brep)c.Values(0).Single();
+            Assert.True(tube.Faces[0].IsClosed(0) || tube.Faces[0].IsClosed(1));
+            Assert.Equal(8 * System.Math.PI, AreaMassProperties.Compute(tube).Area, 1);
         }
 
         [Fact]
@@ -136,7 +160,11 @@ namespace Flexibility.Tests
             Assert.Equal(6, ((Rhino.Geometry.Brep)Run.Component("CreatedSolide", "Br=box({0,0,0},{1,1,1})").Values(0).Single()).Faces.Count);
             var periodic = Run.Component("Make_periodic_Surface", "Srf=surface({0,0,0},{4,0,0},{4,4,0},{0,4,0})", "direction=0", "smooth=true", "Cap?=false");
             Assert.Equal("U direction", periodic.Message);
-            Assert.Single(periodic.Values(0));
+            Assert.True(AreaMassProperties.Compute((Brep)periodic.Values(0).Single()).Area > 10);  // wrapped round, not collapsed
+            // A sphere made periodic round its seam stays the sphere.
+            var sphere = (Brep)Run.Component("Make_periodic_Surface", "Srf=sphere({0,0,0},2)", "direction=0").Values(0).Single();
+            Assert.True(sphere.IsSolid);
+            Assert.Equal(16 * System.Math.PI, AreaMassProperties.Compute(sphere).Area, 1);
         }
 
         [Fact]
@@ -155,6 +183,9 @@ namespace Flexibility.Tests
             Assert.Equal(2, BoxOf(c).Diagonal.Z, 6);
             Assert.StartsWith("Bothside", c.Message);
             Assert.EndsWith("Cap on", c.Message);
+            var solid = (Brep)c.Values(0).Single();
+            Assert.True(solid.IsSolid);
+            Assert.Equal((3, 3), (solid.Faces.Count, solid.Edges.Count));
         }
 
         [Fact]
@@ -180,6 +211,11 @@ namespace Flexibility.Tests
         {
             var brep = (Rhino.Geometry.Brep)Run.Component("Sweep Segmented", "r=line({0,0,0},{0,0,10})", "sh?=circle({0,0,0},1)").Values(0).Single();
             Assert.Equal(10, brep.GetBoundingBox(true).Diagonal.Z, 6);
+            // Along an L each segment is swept on its own: two upright walls.
+            var walls = (Brep)Run.Component("Sweep Segmented", "r=polyline({0,0,0},{10,0,0},{10,10,0})", "sh?=line({0,0,0},{0,0,3})").Values(0).Single();
+            Assert.Equal(2, walls.Faces.Count);
+            Assert.Equal(60, AreaMassProperties.Compute(walls).Area, 3);
+            Assert.Equal(3, EdgeBox(walls).Diagonal.Z, 6);
         }
 
         [Fact]
@@ -215,8 +251,9 @@ namespace Flexibility.Tests
         [Fact]
         public void Surface_merge_merges_the_breps_pairwise_into_one()
         {
-            var merged = (Brep)Run.Component("Surface Merge", "B=surface({0,0,0},{5,0,0},{5,5,0},{0,5,0})|surface({5,0,0},{10,0,0},{10,5,0},{5,5,0})").Values(0).Single();
-            Assert.Equal(new Vector3d(10, 5, 0), merged.GetBoundingBox(true).Diagonal);
+            var merged = (Brep)Run.Component("Surface Merge", "B=surface({0,0,0},{5,0,0},{5,5,0},{0,5,0})|surface({5,0,0},{10,0,0},{10,5,0},{5,5,0})|surface({10,0,0},{15,0,0},{15,5,0},{10,5,0})").Values(0).Single();
+            Assert.Equal(new Vector3d(15, 5, 0), EdgeBox(merged).Diagonal);
+            Assert.Equal((1, 4), (merged.Faces.Count, merged.Edges.Count));
         }
 
         [Fact]
@@ -276,6 +313,11 @@ namespace Flexibility.Tests
             var one = (Brep)Run.WithTree("RemoveHoles", 0, tree, "ixs=1").Values(0).Single();
             Assert.True(one.IsValid);
             Assert.Equal(0, one.Loops.Single(l => l.LoopType == BrepLoopType.Inner).To3dCurve().GetBoundingBox(true).Min.DistanceTo(new Point3d(2, 2, 0)), 3);
+            Assert.Equal(100 - System.Math.PI, AreaMassProperties.Compute(one).Area, 2);  // the hole left is not counted
+            // Faces laid again are sewn again: a box stays a closed box.
+            var box = (Brep)Run.Component("RemoveHoles", "B=box({0,0,0},{2,2,2})").Values(0).Single();
+            Assert.True(box.IsSolid);
+            Assert.Equal(12, box.Edges.Count);
         }
 
         [Fact]
@@ -287,6 +329,11 @@ namespace Flexibility.Tests
             var boxes = split.Faces.Select(f => EdgeBox(f.DuplicateFace(false))).ToList();
             Assert.All(boxes, b => Assert.Equal(5, b.Max.X - b.Min.X, 3));
             Assert.Contains(boxes, b => b.Min.X < 1e-3 && b.Min.Y < 1e-3);
+            // Two faces of a box split: one closed brep, the edges the cuts end on split too.
+            var box = (Brep)Run.Component("BrepSplitFace", "B=box({0,0,0},{2,2,2})", "I=1|0", "C=line({1,0,-1},{1,0,3})|line({2,1,-1},{2,1,3})").Values(0).Single();
+            Assert.True(box.IsSolid);
+            Assert.Equal((8, 18), (box.Faces.Count, box.Edges.Count));
+            Assert.Equal(24, AreaMassProperties.Compute(box).Area, 6);
         }
 
         [Fact]
@@ -319,6 +366,13 @@ namespace Flexibility.Tests
             Assert.True(cut.IsValid);
             var merge = Run.WithTree("Brep_Merge_Edge", 0, Run.Tree((new Grasshopper.Kernel.Data.GH_Path(0), new object[] { cut })));
             Assert.Equal((2, 4), ((int)merge.Numbers(0).Single(), ((Brep)merge.Values(1).Single()).Edges.Count));
+            // On a box the faces stay joined: an edge split in three, and a box's edges merged back.
+            var box = (Brep)Run.Component("BrepSplitEdge", "Br=box({0,0,0},{2,2,2})", "indx=0", "p=0.5|1.5").Values(1).Single();
+            Assert.True(box.IsSolid);
+            Assert.Equal(14, box.Edges.Count);
+            var merged = (Brep)Run.Component("Brep_Merge_Edge", "Br=box({0,0,0},{2,2,2})").Values(1).Single();
+            Assert.True(merged.IsSolid);
+            Assert.Equal(12, merged.Edges.Count);
         }
 
         [Fact]
@@ -349,6 +403,7 @@ namespace Flexibility.Tests
         {
             var shell = (Brep)Run.Component("Shell", "B=box({0,0,0},{10,10,10})", "index=0", "T=1").Values(0).Single();
             Assert.Equal(5 + 5 + 4, shell.Faces.Count);
+            Assert.True(shell.IsSolid);
             var boxes = shell.Faces.Select(f => f.DuplicateFace(false).GetBoundingBox(true)).ToList();
             Assert.Equal(4, boxes.Count(b => b.Max.Y < 1e-9));
             Assert.Contains(boxes, b => b.Min.DistanceTo(new Point3d(1, 9, 1)) < 1e-6 && b.Max.DistanceTo(new Point3d(9, 9, 9)) < 1e-6);
@@ -474,6 +529,10 @@ namespace Flexibility.Tests
             Assert.True(b.IsSolid);
             Assert.All(b.Faces, f => Assert.True(f.IsPlanar(1e-6)));
             Assert.Superset(new HashSet<string> { "0,0,2", "0,2,0", "10,2,0", "10,0,2", "10,10,9", "10,9,10", "0,9,10", "0,10,9" }, new HashSet<string>(b.Vertices.Select(v => v.Location.ToString())));
+            // A chamfer after a fillet: only the faces at the chamfered edge's ends need be flat.
+            var mixed = (Brep)Run.Component("Fillet_chamfer_EdgeVarible2", "Brep=box({0,0,0},{10,10,10})", "EdgeIndeces=0|5", "StartRadii=1|2", "EndRadii=1|2", "blendType=1|0", "railType=0").Values(0).Single();
+            Assert.True(mixed.IsSolid);
+            Assert.Equal(8, mixed.Faces.Count);
         }
 
         /// <summary>The box round the brep's edges, rounded.</summary>
@@ -507,6 +566,10 @@ namespace Flexibility.Tests
             const string boxes = "brep=box({0,0,0},{10,10,10})|box({5,5,5},{15,15,15})";
             Assert.Equal(new[] { "0,0,4 - 15,15,15", "0,0,0 - 10,10,4" }, Run.Component("BrepSplitPlan_solid_", boxes, "Pl={0,0,4}", "Union=true").Values(0).Select(Span));
             Assert.Equal(3, Run.Component("BrepSplitPlan_solid_", boxes, "Pl={0,0,4}", "Union=false").Values(0).Count);
+            // Each box is cut once by each plane through it: three closed slabs each.
+            var slabs = Run.Component("BrepSplitPlan_solid_", "brep=box({0,0,0},{2,2,4})|box({5,0,0},{7,2,4})", "Pl={0,0,1}|{0,0,3}").Values(0).Cast<Brep>().ToList();
+            Assert.Equal(6, slabs.Count);
+            Assert.All(slabs, s => Assert.True(s.IsSolid));
         }
 
         [Fact]
