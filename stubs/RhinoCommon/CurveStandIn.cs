@@ -359,16 +359,30 @@ namespace Rhino.Geometry
             public Brep[] CreateSurfaces(Rhino.DocObjects.DimensionStyle dimStyle, double smallCapsScale, double spacing) =>
                 Brep.CreatePlanarBreps(entity.Explode(), 0.001) ?? new Brep[0];
 
-            /// <summary>The surfaces above, each with its outlines extruded by the height and a copy on top, sewn into a solid.</summary>
+            /// <summary>
+            /// The surfaces above, each with its outlines extruded by the height and a copy on top,
+            /// sewn into a solid, every face turned away from the glyph's material.
+            /// </summary>
             public Brep[] CreatePolySurfaces(Rhino.DocObjects.DimensionStyle dimStyle, double height, double smallCapsScale, double spacing)
             {
                 var direction = entity.Plane.ZAxis * height;
+                Vector3d Normal(Brep b) { var f = b.Faces[0]; var n = f.NormalAt(f.Domain(0).Mid, f.Domain(1).Mid); return f.OrientationIsReversed ? -n : n; }
                 return entity.CreateSurfaces(dimStyle, smallCapsScale, spacing).Select(face =>
                 {
-                    var solid = face.DuplicateBrep();
-                    foreach (var edge in face.DuplicateNakedEdgeCurves(true, true)) solid.Append(Surface.CreateExtrusion(edge, direction).ToBrep());
-                    var top = face.DuplicateBrep(); top.Translate(direction); solid.Append(top);
-                    return BrepStandIn.Sew(new[] { solid }, 0.001);
+                    var bottom = face.DuplicateBrep(); if (Normal(bottom) * direction > 0) bottom.Flip();
+                    var top = bottom.DuplicateBrep(); top.Flip(); top.Translate(direction);
+                    var pieces = new List<Brep> { bottom, top };
+                    var glyph = face.Faces[0];
+                    foreach (var edge in face.DuplicateNakedEdgeCurves(true, true))
+                    {
+                        var side = Surface.CreateExtrusion(edge, direction).ToBrep();
+                        // A side faces out of the glyph: a step from its middle along its normal leaves the face's region.
+                        var mid = edge.PointAt(edge.Domain.Mid) + Normal(side) * 1e-3;
+                        glyph.UnderlyingSurface().ClosestPoint(mid, out double u, out double v);
+                        if (glyph.IsPointOnFace(u, v) == PointFaceRelation.Interior) side.Flip();
+                        pieces.Add(side);
+                    }
+                    return BrepStandIn.Sew(pieces, 0.001);
                 }).ToArray();
             }
         }

@@ -224,6 +224,7 @@ namespace Flexibility.Tests
             Assert.Single(flat.Values(2));
             var solid = (Brep)Run.Component(outlinesPlus, "font=DejaVu Sans", "txt=o", "h?=2").Values(2).Single();
             Assert.Equal(2, solid.GetBoundingBox(true).Diagonal.Z, 6);
+            Assert.True(solid.IsSolid);  // sides, bottom and top joined and facing out
         }
 
         [Fact]
