@@ -447,15 +447,42 @@ namespace Rhino.Geometry
             }
 
             /// <summary>
-            /// A mesh filling the closed outer polyline (the simplified form of Rhino's patch: the
-            /// other boundaries and points are not followed).
+            /// A mesh of triangles filling the outer polyline in its plane, each segment divided into
+            /// the divisions: the holes (divided as finely) left open, the inner curves' and points'
+            /// points taken in (the triangles beyond the outline kept when not trimmed back); its
+            /// vertices pulled onto the surface when one is given.
             /// </summary>
             public static Mesh CreatePatch(Polyline outerBoundary, double angleToleranceRadians, Surface pullbackSurface, IEnumerable<Curve> innerBoundaryCurves, IEnumerable<Curve> innerBothSideCurves, IEnumerable<Point3d> innerPoints, bool trimback, int divisions)
             {
-                if (outerBoundary == null) return null;
+                if (outerBoundary == null || outerBoundary.Count < 3) return null;
                 var closed = new Polyline(outerBoundary);
-                if (!closed.IsClosed) closed.Add(closed[0]);
-                return Mesh.CreateFromClosedPolyline(closed);
+                if (closed.IsClosed) closed.RemoveAt(closed.Count - 1);
+                if (Plane.FitPlaneToPoints(closed, out Plane plane) != PlaneFitResult.Success) return null;
+                Point2d Flat(Point3d p) { plane.ClosestParameter(p, out double x, out double y); return new Point2d(x, y); }
+                int n = Math.Max(1, divisions);
+                var outer = closed.SelectMany((p, k) => Enumerable.Range(0, n).Select(j => p + (closed[(k + 1) % closed.Count] - p) * ((double)j / n))).ToList();
+                double spacing = outer.Select((p, k) => p.DistanceTo(outer[(k + 1) % outer.Count])).Average();
+                List<Point3d> Divided(Curve c, bool loop)
+                {
+                    int count = Math.Max(loop ? 3 : 1, (int)Math.Ceiling(c.GetLength() / spacing));
+                    return c.DivideByCount(count, true).Select(c.PointAt).ToList();
+                }
+                var loops = new List<List<Point3d>> { outer };
+                loops.AddRange((innerBoundaryCurves ?? new Curve[0]).Where(c => c != null && c.IsClosed).Select(c => Divided(c, true)));
+                var extra = (innerBothSideCurves ?? new Curve[0]).Where(c => c != null).SelectMany(c => Divided(c, false)).Concat(innerPoints ?? new Point3d[0]).ToList();
+                // Triangulated in the plane; each vertex where its point is.
+                var (_, triangles) = MeshStandIn.Fill(loops.Select(l => l.Select(Flat).ToList()).ToList(), extra.Select(Flat), 0, trimback);
+                var patch = new Mesh();
+                foreach (var p in loops.SelectMany(l => l).Concat(extra))
+                {
+                    var q = p;
+                    if (pullbackSurface != null && pullbackSurface.ClosestPoint(q, out double u, out double v)) q = pullbackSurface.PointAt(u, v);
+                    patch.Vertices.Add(q);
+                }
+                foreach (var t in triangles) patch.Faces.AddFace(t[0], t[1], t[2]);
+                patch.Compact();
+                patch.RebuildNormals();
+                return patch;
             }
         }
 

@@ -43,13 +43,14 @@ namespace Rhino.Geometry
 
         /// <summary>
         /// Grid cells across a face in one direction: one for a planar face, else enough that the
-        /// normal turns by at most the grid angle (20 degrees unless set) from cell to cell, and no
-        /// cell is longer than the maximum edge length (when set).
+        /// normal turns by at most the grid angle from cell to cell (unset, 20 degrees at density 0
+        /// down to 5 at density 1, the density being the relative tolerance), no cell longer than
+        /// the maximum edge length nor (down to a quarter turn a cell) shorter than the minimum.
         /// </summary>
         private static int GridCount(BrepFace face, int dir, MeshingParameters mp)
         {
             if (face.IsPlanar()) return Math.Max(1, mp.GridMinCount);
-            double angle = mp.GridAngle > 0 ? mp.GridAngle : Math.PI / 9, turn = 0, length = 0;
+            double angle = mp.GridAngle > 0 ? mp.GridAngle : Math.PI / 9 / (1 + 3 * Math.Max(0, Math.Min(1, mp.RelativeTolerance))), turn = 0, length = 0;
             Interval d = face.Domain(dir), o = face.Domain(1 - dir);
             Func<double, Point3d> at = t => dir == 0 ? face.PointAt(t, o.Mid) : face.PointAt(o.Mid, t);
             Func<double, Vector3d> normal = t => dir == 0 ? face.NormalAt(t, o.Mid) : face.NormalAt(o.Mid, t);
@@ -61,6 +62,8 @@ namespace Rhino.Geometry
             }
             int n = (int)Math.Ceiling(turn / angle);
             if (mp.MaximumEdgeLength > 0) n = Math.Max(n, (int)Math.Ceiling(length / mp.MaximumEdgeLength));
+            // Short cells stop the refinement, but not below a quarter turn a cell.
+            if (mp.MinimumEdgeLength > 0) n = Math.Max((int)Math.Ceiling(turn / (Math.PI / 2)), Math.Min(n, (int)Math.Floor(length / mp.MinimumEdgeLength)));
             return Math.Max(Math.Max(1, mp.GridMinCount), Math.Min(n, mp.GridMaxCount > 0 ? mp.GridMaxCount : 256));
         }
 
@@ -79,8 +82,8 @@ namespace Rhino.Geometry
         }
 
         /// <summary>
-        /// Gives each corner of each face its vertex again: faces around a point share one copy
-        /// unless a split edge lies between them.
+        /// Gives each corner of each face its vertex again: faces around a point that shared one
+        /// vertex share one copy unless a split edge lies between them (nothing is merged).
         /// </summary>
         internal static void ResplitEdges(Mesh mesh, HashSet<int> splitEdges) => Resplit(mesh, splitEdges);
 
@@ -91,12 +94,14 @@ namespace Rhino.Geometry
             var parent = new Dictionary<(int, int), (int, int)>();
             Func<(int, int), (int, int)> find = null;
             find = k => { if (!parent.TryGetValue(k, out var p)) return parent[k] = k; return p.Equals(k) ? k : (parent[k] = find(p)); };
+            // The mesh vertex a face uses at a topology vertex.
+            int At(int f, int t) { var x = faces[f]; return new[] { x.A, x.B, x.C, x.D }.First(v => tv.TopologyVertexIndex(v) == t); }
             for (int e = 0; e < topo.Count; e++)
             {
                 var con = topo.GetConnectedFaces(e);
                 if (con.Length != 2 || splitEdges.Contains(e)) continue;
                 var ends = topo.GetTopologyVertices(e);
-                foreach (int t in new[] { ends.I, ends.J }) parent[find((con[1], t))] = find((con[0], t));
+                foreach (int t in new[] { ends.I, ends.J }) if (At(con[0], t) == At(con[1], t)) parent[find((con[1], t))] = find((con[0], t));
             }
             var ids = new Dictionary<(int, int), int>();
             var points = new List<Point3d>();
@@ -129,6 +134,63 @@ namespace Rhino.Geometry
                 if (!mids.TryGetValue(key, out int id)) { id = points.Count; points.Add(0.5 * (points[a] + points[b])); mids[key] = id; }
                 return id;
             };
+        }
+
+        /// <summary>
+        /// Triangles filling the loops (a point is inside by the parity of the loops round it, so
+        /// the loops after the outer one are holes), in 2D: the loops' points, the given points and
+        /// (for a spacing above 0) an even triangular lattice of the spacing kept half a spacing from
+        /// the loops, joined by their Delaunay triangles, counter-clockwise; only those inside unless
+        /// all are kept.
+        /// </summary>
+        internal static (List<Point2d> points, List<int[]> triangles) Fill(List<List<Point2d>> loops, IEnumerable<Point2d> extra, double spacing, bool insideOnly)
+        {
+            var segments = loops.SelectMany(l => l.Select((p, k) => (a: p, b: l[(k + 1) % l.Count]))).ToList();
+            bool Inside(Point2d p) => segments.Count(s => (s.a.Y > p.Y) != (s.b.Y > p.Y) && p.X < s.a.X + (p.Y - s.a.Y) * (s.b.X - s.a.X) / (s.b.Y - s.a.Y)) % 2 == 1;
+            double Clearance(Point2d p) => segments.Min(s =>
+            {
+                var d = s.b - s.a; double t = d.Length < 1e-12 ? 0 : Math.Max(0, Math.Min(1, ((p - s.a).X * d.X + (p - s.a).Y * d.Y) / (d.X * d.X + d.Y * d.Y)));
+                return p.DistanceTo(s.a + d * t);
+            });
+            var points = loops.SelectMany(l => l).Concat(extra).ToList();
+            double minX = points.Min(p => p.X), maxX = points.Max(p => p.X), minY = points.Min(p => p.Y), maxY = points.Max(p => p.Y), row = spacing * Math.Sqrt(3) / 2;
+            int given = points.Count;
+            for (int k = 0; spacing > 0 && minY + k * row <= maxY; k++)
+                for (double x = minX + (k % 2) * spacing / 2; x <= maxX; x += spacing)
+                {
+                    var p = new Point2d(x, minY + k * row);
+                    if (Inside(p) && Clearance(p) > spacing / 2 && points.Take(given).All(q => q.DistanceTo(p) > spacing / 2)) points.Add(p);
+                }
+            var triangles = Delaunay(points).Where(t => !insideOnly || Inside(new Point2d((points[t[0]].X + points[t[1]].X + points[t[2]].X) / 3, (points[t[0]].Y + points[t[1]].Y + points[t[2]].Y) / 3))).ToList();
+            return (points, triangles);
+        }
+
+        /// <summary>
+        /// The Delaunay triangles of the points, counter-clockwise, one point added at a time (points on
+        /// a circumcircle, to rounding, leave its triangle).
+        /// </summary>
+        private static List<int[]> Delaunay(List<Point2d> pts)
+        {
+            int n = pts.Count;
+            double cx = pts.Average(p => p.X), cy = pts.Average(p => p.Y), r = 10 * (pts.Max(p => Math.Max(Math.Abs(p.X - cx), Math.Abs(p.Y - cy))) + 1);
+            double eps = 1e-10 * Math.Pow(r / 10, 4);
+            var all = pts.Concat(new[] { new Point2d(cx - 2 * r, cy - r), new Point2d(cx + 2 * r, cy - r), new Point2d(cx, cy + 2 * r) }).ToList();
+            bool InCircle(int[] t, Point2d p)
+            {
+                Point2d a = all[t[0]], b = all[t[1]], c = all[t[2]];
+                double ax = a.X - p.X, ay = a.Y - p.Y, bx = b.X - p.X, by = b.Y - p.Y, qx = c.X - p.X, qy = c.Y - p.Y;
+                return (ax * ax + ay * ay) * (bx * qy - qx * by) - (bx * bx + by * by) * (ax * qy - qx * ay) + (qx * qx + qy * qy) * (ax * by - bx * ay) > eps;
+            }
+            var tris = new List<int[]> { new[] { n, n + 1, n + 2 } };
+            for (int i = 0; i < n; i++)
+            {
+                var bad = tris.Where(t => InCircle(t, all[i])).ToList();
+                var edges = bad.SelectMany(t => new[] { (t[0], t[1]), (t[1], t[2]), (t[2], t[0]) }).ToList();
+                var rim = edges.Where(e => !edges.Contains((e.Item2, e.Item1))).ToList();
+                tris.RemoveAll(bad.Contains);
+                tris.AddRange(rim.Select(e => new[] { e.Item1, e.Item2, i }));
+            }
+            return tris.Where(t => t.All(k => k < n)).ToList();
         }
 
         extension(Mesh mesh)
@@ -337,7 +399,11 @@ namespace Rhino.Geometry
                 return result;
             }
 
-            /// <summary>One mesh per face: a grid of quads over the face's surface.</summary>
+            /// <summary>
+            /// One mesh per face: a grid of quads over the face's surface, points where it closes on
+            /// itself (a seam, a pole) made one, so a closed surface meshes closed: a quad that loses
+            /// a corner to a pole becomes a triangle.
+            /// </summary>
             public static Mesh[] CreateFromBrep(Brep brep, MeshingParameters meshingParameters)
             {
                 var result = new List<Mesh>();
@@ -347,9 +413,19 @@ namespace Rhino.Geometry
                     int nu = GridCount(face, 0, mp), nv = GridCount(face, 1, mp);
                     var m = new Mesh();
                     Interval u = face.Domain(0), v = face.Domain(1);
+                    var rim = new List<Point3d>();
+                    double weld = 1e-9 * Math.Max(1, face.GetBoundingBox(false).Diagonal.Length);
                     for (int i = 0; i <= nu; i++)
                         for (int j = 0; j <= nv; j++)
-                            m.Vertices.Add(face.PointAt(u.ParameterAt((double)i / nu), v.ParameterAt((double)j / nv)));
+                        {
+                            var p = face.PointAt(u.ParameterAt((double)i / nu), v.ParameterAt((double)j / nv));
+                            if (i == 0 || i == nu || j == 0 || j == nv)
+                            {
+                                var same = rim.FindIndex(q => q.DistanceTo(p) <= weld);
+                                if (same >= 0) p = rim[same]; else rim.Add(p);
+                            }
+                            m.Vertices.Add(p);
+                        }
                     for (int i = 0; i < nu; i++)
                         for (int j = 0; j < nv; j++)
                         {
@@ -358,6 +434,10 @@ namespace Rhino.Geometry
                             else m.Faces.AddFace(a, a + nv + 1, a + nv + 2, a + 1);
                         }
                     m.Vertices.CombineIdentical(true, true);
+                    var corners = m.Faces.Select(f => (f.IsQuad ? new[] { f.A, f.B, f.C, f.D } : new[] { f.A, f.B, f.C }).Distinct().ToArray()).Where(c => c.Length >= 3).ToList();
+                    m.Faces.Clear();
+                    foreach (var c in corners) if (c.Length == 4) m.Faces.AddFace(c[0], c[1], c[2], c[3]); else m.Faces.AddFace(c[0], c[1], c[2]);
+                    m.Compact();
                     m.Normals.ComputeNormals();
                     result.Add(m);
                 }

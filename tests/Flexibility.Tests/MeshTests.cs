@@ -20,9 +20,14 @@ namespace Flexibility.Tests
         public void Brep_to_mesh_gives_a_mesh_per_face_finer_where_the_face_curves()
         {
             Assert.Equal(6, Run.Component("Brep_To_Mesh", "B =" + Box).Values(0).Count);
-            var sphere = (Mesh)Run.Component("Brep_To_Mesh", "B =sphere({0,0,0},1)").Values(0).Single();
-            // 20 degrees a cell: 18 cells round, 9 from pole to pole.
+            var sphere = (Mesh)Run.Component("Brep_To_Mesh", "B =sphere({0,0,0},1)", "dens=0", "minL=0.01").Values(0).Single();
+            // 20 degrees a cell at density 0: 18 cells round, 9 from pole to pole; closed at the seam and poles.
             Assert.Equal(18 * 9, sphere.Faces.Count);
+            Assert.True(sphere.IsValid && sphere.IsClosed);
+            // Denser at density 1; the minimum edge length holds it back.
+            int Faces(string density, string minimum) => ((Mesh)Run.Component("Brep_To_Mesh", "B =sphere({0,0,0},2)", "dens=" + density, "minL=" + minimum).Values(0).Single()).Faces.Count;
+            Assert.True(Faces("1", "0.01") > Faces("0", "0.01"));
+            Assert.True(Faces("1", "1") < Faces("1", "0.01"));
         }
 
         [Fact]
@@ -97,6 +102,12 @@ namespace Flexibility.Tests
         {
             var mesh = (Mesh)Run.Component("patch_Mesh", "out=polyline({0,0,0},{2,0,0},{2,2,0},{0,2,0},{0,0,0})", "trimb=true", "div=4").Values(0).Single();
             Assert.Equal(4, AreaOf(mesh), 6);
+            // A hole is left open, within its division's polygon of the circle.
+            var holed = (Mesh)Run.Component("patch_Mesh", "out=rectangle({0,0,0},6,4)", "Holes=circle({3,2,0},1)", "div=4").Values(0).Single();
+            Assert.InRange(AreaOf(holed), 24 - System.Math.PI, 24 - 2.5);
+            // Inner points are taken in.
+            var lifted = (Mesh)Run.Component("patch_Mesh", "out=rectangle({0,0,0},6,4)", "Pts={3,2,1}").Values(0).Single();
+            Assert.Equal(1, lifted.GetBoundingBox(true).Max.Z, 6);
         }
 
         private static double AreaOf(Mesh m) => Enumerable.Range(0, m.Faces.Count).Sum(i =>
@@ -128,7 +139,7 @@ namespace Flexibility.Tests
         public void Mesh_explode_lists_vertices_faces_and_edges()
         {
             var c = Run.Component("Meshexplode", "Mesh=" + Box, "Vmode=false");
-            Assert.Equal(8, c.Values(0).Count);
+            Assert.Equal(24, c.Values(0).Count);  // unwelding at the box's creases merges nothing
             Assert.Equal(6, c.Values(1).Count);
         }
 
