@@ -357,15 +357,52 @@ namespace Rhino.Geometry
 
         extension(SubD)
         {
-            /// <summary>The SubDs' control nets put together, shared vertices joined, and made one SubD.</summary>
+            /// <summary>
+            /// The SubDs' control nets put together along their open edges: vertices on them of
+            /// different SubDs within the tolerance made one, each set of SubDs that so touch made one
+            /// SubD (those apart, or closed, stay apart), their own creases kept and, when asked, the
+            /// edges they were joined along made creases.
+            /// </summary>
             public static SubD[] JoinSubDs(IEnumerable<SubD> subdsToJoin, double tolerance, bool joinedEdgesAreCreases)
             {
-                var net = new Mesh();
-                foreach (var s in subdsToJoin.Where(s => s != null)) net.Append(Mesh.CreateFromSubDControlNet(s));
-                if (net.Faces.Count == 0) return new SubD[0];
-                net.Vertices.CombineIdentical(true, true);
-                var joined = SubD.CreateFromMesh(net, joinedEdgesAreCreases ? SubDCreationOptions.ConvexCornersAndInteriorCreases : SubDCreationOptions.Smooth);
-                return joined == null ? new SubD[0] : new[] { joined };
+                var list = subdsToJoin.Where(s => s != null).ToList();
+                var nets = list.Select(s => Mesh.CreateFromSubDControlNet(s)).ToList();
+                var seen = new List<(Point3d point, int owner)>();
+                var shared = new List<Point3d>();
+                var group = Enumerable.Range(0, list.Count).ToArray();
+                int Find(int i) => group[i] == i ? i : group[i] = Find(group[i]);
+                for (int s = 0; s < nets.Count; s++)
+                    for (int k = 0; nets[s] != null && k < nets[s].Vertices.Count; k++)
+                    {
+                        int t = nets[s].TopologyVertices.TopologyVertexIndex(k);
+                        if (!nets[s].TopologyVertices.ConnectedEdges(t).Any(e => nets[s].TopologyEdges.GetConnectedFaces(e).Length == 1)) continue;
+                        Point3d p = nets[s].Vertices[k];
+                        int hit = seen.FindIndex(x => x.owner != s && x.point.DistanceTo(p) <= tolerance);
+                        if (hit < 0) { seen.Add((p, s)); continue; }
+                        nets[s].Vertices.SetVertex(k, seen[hit].point);
+                        group[Find(s)] = Find(seen[hit].owner);
+                        shared.Add(seen[hit].point);
+                    }
+                // Their own creases inside them (an open edge is creased anyway).
+                var creases = list.SelectMany(s => s.Edges.Where(e => e.Tag == SubDEdgeTag.Crease && e.FaceCount > 1).Select(e => e.ControlNetLine.PointAt(0.5))).ToList();
+                bool Near(IEnumerable<Point3d> points, Point3d p) => points.Any(q => q.DistanceTo(p) <= Math.Max(tolerance, 1e-6));
+                var joined = new List<SubD>();
+                foreach (var members in Enumerable.Range(0, list.Count).Where(i => nets[i] != null).GroupBy(Find))
+                {
+                    var net = new Mesh();
+                    foreach (int i in members) net.Append(nets[i]);
+                    net.Vertices.CombineIdentical(true, true);
+                    var subd = SubD.CreateFromMesh(net, SubDCreationOptions.Smooth);
+                    if (subd == null) continue;
+                    foreach (var e in subd.Edges)
+                    {
+                        var line = e.ControlNetLine;
+                        if (Near(creases, line.PointAt(0.5)) || (joinedEdgesAreCreases && members.Count() > 1 && Near(shared, line.From) && Near(shared, line.To))) e.Tag = SubDEdgeTag.Crease;
+                    }
+                    subd.UpdateAllTagsAndSectorCoefficients();
+                    joined.Add(subd);
+                }
+                return joined.ToArray();
             }
 
             /// <summary>A SubD whose control net is the surface's NURBS control points.</summary>

@@ -470,18 +470,22 @@ namespace Rhino.Geometry
         /// A periodic curve of the degree through the points, in order: its control points solved
         /// from the basis of each at evenly spaced parameters (span middles for an even degree).
         /// </summary>
-        internal static Curve InterpolatePeriodic(List<Point3d> pts, int degree)
+        internal static Curve InterpolatePeriodic(List<Point3d> pts, int degree) => InterpolateUniform(pts, degree, true);
+
+        /// <summary>
+        /// A curve with uniform knots (as NurbsCurve.Create makes it, periodic or clamped) through
+        /// the points at evenly spaced parameters: its control points solved from each one's basis.
+        /// </summary>
+        internal static NurbsCurve InterpolateUniform(List<Point3d> pts, int degree, bool periodic)
         {
             int n = pts.Count, p = Math.Max(1, Math.Min(degree, n - 1));
             var a = new double[n, n];
-            Interval domain = Interval.Unset;
             for (int j = 0; j < n; j++)
             {
-                var basis = NurbsCurve.Create(true, p, Enumerable.Range(0, n).Select(k => k == j ? new Point3d(1, 0, 0) : Point3d.Origin));
-                domain = basis.Domain;
-                for (int i = 0; i < n; i++) a[i, j] = basis.PointAt(domain.ParameterAt((i + (p % 2 == 0 ? 0.5 : 0)) / n)).X;
+                var basis = NurbsCurve.Create(periodic, p, Enumerable.Range(0, n).Select(k => k == j ? new Point3d(1, 0, 0) : Point3d.Origin));
+                for (int i = 0; i < n; i++) a[i, j] = basis.PointAt(basis.Domain.ParameterAt(periodic ? (i + (p % 2 == 0 ? 0.5 : 0)) / n : (double)i / (n - 1))).X;
             }
-            return NurbsCurve.Create(true, p, Solve(a, pts));
+            return NurbsCurve.Create(periodic, p, Solve(a, pts));
         }
 
         /// <summary>

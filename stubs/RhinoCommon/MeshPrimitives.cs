@@ -35,6 +35,26 @@ namespace Rhino.Geometry
             return m;
         }
 
+        /// <summary>
+        /// A cap over the ring: with quads asked for and an even count, one quad for four points,
+        /// else quads from the centre over two segments each; otherwise a fan of triangles.
+        /// </summary>
+        private static Mesh Cap(Point3d centre, Func<double, Point3d> ring, int n, bool reversed, bool quads)
+        {
+            if (!quads || n % 2 == 1) return Fan(centre, ring, n, reversed);
+            var m = new Mesh();
+            if (n == 4)
+            {
+                for (int i = 0; i < 4; i++) m.Vertices.Add(ring(i / 4.0));
+                if (reversed) m.Faces.AddFace(0, 3, 2, 1); else m.Faces.AddFace(0, 1, 2, 3);
+                return m;
+            }
+            m.Vertices.Add(centre);
+            for (int i = 0; i < n; i++) m.Vertices.Add(ring((double)i / n));
+            for (int i = 0; i < n; i += 2) { int a = 1 + i, b = 1 + (i + 1) % n, c = 1 + (i + 2) % n; if (reversed) m.Faces.AddFace(0, c, b, a); else m.Faces.AddFace(0, a, b, c); }
+            return m;
+        }
+
         private static Mesh Done(Mesh m)
         {
             m.Vertices.CombineIdentical(true, true);
@@ -112,8 +132,8 @@ namespace Rhino.Geometry
                 var p = circle.Plane; double h = cylinder.Height2 - cylinder.Height1;
                 Func<double, double, Point3d> at = (u, v) => p.Origin + r * (Math.Cos(2 * Math.PI * u) * p.XAxis + Math.Sin(2 * Math.PI * u) * p.YAxis) + h * v * p.ZAxis;
                 var m = Grid(at, around, vertical, true);
-                if (capBottom) m.Append(Fan(p.Origin, u => at(u, 0), around, true));
-                if (capTop) m.Append(Fan(p.Origin + h * p.ZAxis, u => at(u, 1), around, false));
+                if (capBottom) m.Append(Cap(p.Origin, u => at(u, 0), around, true, quadCaps));
+                if (capTop) m.Append(Cap(p.Origin + h * p.ZAxis, u => at(u, 1), around, false, quadCaps));
                 return Done(m);
             }
 

@@ -106,118 +106,175 @@ namespace Rhino.Geometry
             public Brep ToBrep() => subd.ToBrep(null);
 
             /// <summary>
-            /// How many face packs the SubD's faces make: quads joined edge to edge make one pack,
-            /// each other face its own (the packs are counted, not stored on the faces: Rhino3dm's
-            /// SubD holds no pack ids).
+            /// How many face packs the SubD's faces make: quads joined across edges that are not
+            /// creases make one pack, each other face its own (the packs are counted, not stored on
+            /// the faces: Rhino3dm's SubD holds no pack ids; nor are they cut into rectangles).
             /// </summary>
-            public uint PackFaces()
+            public uint PackFaces() => (uint)Packs(subd, out _).Distinct().Count();
+        }
+
+        /// <summary>The pack of each face of the SubD's control net (quads joined across edges that are not creases).</summary>
+        private static int[] Packs(SubD subd, out Mesh net)
+        {
+            net = Mesh.CreateFromSubDControlNet(subd);
+            if (net == null) return new int[0];
+            var creases = subd.Edges.Where(e => e.Tag == SubDEdgeTag.Crease).Select(e => e.ControlNetLine.PointAt(0.5)).ToList();
+            var te = net.TopologyEdges;
+            var root = Enumerable.Range(0, net.Faces.Count).ToArray();
+            int Find(int f) => root[f] == f ? f : root[f] = Find(root[f]);
+            for (int e = 0; e < te.Count; e++)
             {
-                var net = Mesh.CreateFromSubDControlNet(subd);
-                if (net == null) return 0;
-                var te = net.TopologyEdges;
-                var root = Enumerable.Range(0, net.Faces.Count).ToArray();
-                int Find(int f) => root[f] == f ? f : root[f] = Find(root[f]);
-                for (int e = 0; e < te.Count; e++)
-                {
-                    var faces = te.GetConnectedFaces(e);
-                    if (faces.Length == 2 && net.Faces[faces[0]].IsQuad && net.Faces[faces[1]].IsQuad) root[Find(faces[0])] = Find(faces[1]);
-                }
-                return (uint)Enumerable.Range(0, net.Faces.Count).Select(Find).Distinct().Count();
+                var faces = te.GetConnectedFaces(e);
+                var mid = te.EdgeLine(e).PointAt(0.5);
+                if (faces.Length == 2 && net.Faces[faces[0]].IsQuad && net.Faces[faces[1]].IsQuad && !creases.Any(c => c.DistanceTo(mid) < 1e-6)) root[Find(faces[0])] = Find(faces[1]);
             }
+            return Enumerable.Range(0, net.Faces.Count).Select(Find).ToArray();
         }
 
         extension(SubD subd)
         {
             /// <summary>
             /// A faceted brep of the SubD: its control net with each vertex moved to its limit
-            /// point (the simplified form of Rhino's exact conversion).
+            /// point (control points matched within float precision, as the net holds them); packed,
+            /// the facets of a pack that lie in one plane are one face (the extraordinary-vertex
+            /// processing has nothing to do on facets: the simplified form of Rhino's exact conversion).
             /// </summary>
             public Brep ToBrep(SubDToBrepOptions options)
             {
                 var net = Mesh.CreateFromSubDControlNet(subd);
                 if (net == null) return null;
-                for (int i = 1; ; i++)
+                double near = 1e-5 * Math.Max(1, net.GetBoundingBox(false).Diagonal.Length);
+                for (var v = subd.Vertices.First; v != null; v = v.Next)
                 {
-                    var v = subd.Vertices.Find(i);
-                    if (v == null) break;
                     var cp = v.ControlNetPoint;
-                    for (int k = 0; k < net.Vertices.Count; k++) if (new Point3d(net.Vertices[k]).DistanceTo(cp) < 1e-9) net.Vertices.SetVertex(k, v.SurfacePoint());
+                    for (int k = 0; k < net.Vertices.Count; k++) if (new Point3d(net.Vertices[k]).DistanceTo(cp) < near) net.Vertices.SetVertex(k, v.SurfacePoint());
                 }
-                return Brep.CreateFromMesh(net, false);
+                var brep = Brep.CreateFromMesh(net, false);
+                if (brep != null && options != null && options.PackFaces && brep.MergeCoplanarFaces(near)) brep = BrepStandIn.Sew(new[] { brep }, near);
+                return brep;
             }
         }
 
         extension(SubD)
         {
             /// <summary>
-            /// A SubD whose control net runs through the curves' control points: the curves are
-            /// rebuilt SubD-friendly with one point count, then joined row by row into quads.
+            /// A SubD whose control net runs through the curves' control points (a periodic curve's
+            /// own points, without the wrapped ones): the curves are rebuilt SubD-friendly with one
+            /// point count, joined row by row into quads, the divisions' rows between adjacent
+            /// curves; corners and creases as asked.
             /// </summary>
             public static SubD CreateFromLoft(IEnumerable<NurbsCurve> curves, bool closed, bool addCorners, bool addCreases, int divisions)
             {
                 var list = curves.Where(c => c != null).ToList();
                 if (list.Count < 2) return null;
-                int count = Math.Max(4, list.Max(c => c.Points.Count));
-                var rows = list.Select(c => c.Points.Count == count ? c : NurbsCurve.CreateSubDFriendly(c, count, c.IsClosed)).Select(c => Enumerable.Range(0, c.Points.Count).Select(i => c.Points[i].Location).ToList()).ToList();
-                bool periodic = list[0].IsPeriodic;
-                int cols = rows[0].Count;
-                var mesh = new Mesh();
-                foreach (var row in rows) foreach (var p in row) mesh.Vertices.Add(p);
-                int rowCount = closed ? rows.Count : rows.Count - 1;
-                for (int r = 0; r < rowCount; r++)
-                    for (int i = 0; i < (periodic ? cols : cols - 1); i++)
+                int count = Math.Max(4, list.Max(Own));
+                var sections = list.Select(c => Own(c) == count ? c : NurbsCurve.CreateSubDFriendly(c, count, c.IsClosed)).Select(Points).ToList();
+                int n = Math.Max(1, divisions);
+                var rows = new List<List<Point3d>>();
+                for (int k = 0; k < sections.Count; k++)
+                {
+                    if (k > 0 || !closed) rows.Add(sections[k]);
+                    if (k + 1 < sections.Count || closed)
                     {
-                        int r2 = (r + 1) % rows.Count, i2 = (i + 1) % cols;
-                        mesh.Faces.AddFace(r * cols + i, r * cols + i2, r2 * cols + i2, r2 * cols + i);
+                        var next = sections[(k + 1) % sections.Count];
+                        for (int j = 1; j < n; j++) rows.Add(sections[k].Zip(next, (a, b) => a + (b - a) * ((double)j / n)).ToList());
                     }
-                return SubD.CreateFromMesh(mesh, addCreases ? SubDCreationOptions.ConvexCornersAndInteriorCreases : SubDCreationOptions.Smooth);
+                }
+                if (closed) rows.Add(sections[0]);
+                return Grid(rows, list[0].IsPeriodic || list[0].IsClosed, closed, Options(addCorners, addCreases));
             }
         }
 
         extension(SubD)
         {
             /// <summary>
-            /// A SubD swept along a rail: the first shape's control points carried, in the rail's
-            /// frame at its start, to the frame at each of the rail's SubD-friendly control points.
+            /// A SubD swept along a rail: each shape's control points, in the rail's frame where the
+            /// shape lies, carried to the frame at each of the rail's SubD-friendly points (and at
+            /// each shape), the shapes blended between where they lie; a closed rail closes round.
             /// </summary>
             public static SubD CreateFromSweep(NurbsCurve rail1, IEnumerable<NurbsCurve> shapes, bool closed, bool addCorners, bool roadlikeFrame, Vector3d roadlikeNormal)
             {
-                var shape = shapes?.FirstOrDefault();
-                if (rail1 == null || shape == null) return null;
-                var rows = RailParameters(rail1).Select(t => Frame(rail1, t, roadlikeFrame, roadlikeNormal)).ToList();
-                var first = rows[0];
-                var section = Enumerable.Range(0, shape.Points.Count).Select(i => shape.Points[i].Location).ToList();
-                return Grid(rows.Select(f => section.Select(p => { first.RemapToPlaneSpace(p, out Point3d local); return f.PointAt(local.X, local.Y, local.Z); }).ToList()).ToList(), shape.IsClosed, closed);
+                var list = shapes?.Where(s => s != null).ToList();
+                if (rail1 == null || list == null || list.Count == 0) return null;
+                var sections = list.Select(s =>
+                {
+                    rail1.ClosestPoints(s, out Point3d on, out _); rail1.ClosestPoint(on, out double t);
+                    var f = Frame(rail1, t, roadlikeFrame, roadlikeNormal);
+                    return (t, Points(s).Select(p => { f.RemapToPlaneSpace(p, out Point3d local); return local; }).ToList());
+                }).OrderBy(s => s.t).ToList();
+                var rows = RailParameters(rail1, sections.Select(s => s.t)).Select(t =>
+                {
+                    var f = Frame(rail1, t, roadlikeFrame, roadlikeNormal);
+                    return Blend(sections, t).Select(l => f.PointAt(l.X, l.Y, l.Z)).ToList();
+                }).ToList();
+                return Grid(rows, list[0].IsClosed, closed || rail1.IsClosed, Options(addCorners, false));
             }
 
             /// <summary>
-            /// A SubD swept between two rails: the shape's control points carried so that its
-            /// first and last points follow the rails, turning and scaling with the span between them.
+            /// A SubD swept between two rails: each shape's control points brought back to where the
+            /// rails start (turned and scaled with the span between them), blended between where the
+            /// shapes lie, then carried so the first and last points follow the rails.
             /// </summary>
             public static SubD CreateFromSweep(NurbsCurve rail1, NurbsCurve rail2, IEnumerable<NurbsCurve> shapes, bool closed, bool addCorners)
             {
-                var shape = shapes?.FirstOrDefault();
-                if (rail1 == null || rail2 == null || shape == null) return null;
-                var section = Enumerable.Range(0, shape.Points.Count).Select(i => shape.Points[i].Location).ToList();
-                var ts1 = RailParameters(rail1);
+                var list = shapes?.Where(s => s != null).ToList();
+                if (rail1 == null || rail2 == null || list == null || list.Count == 0) return null;
                 Point3d a0 = rail1.PointAtStart, b0 = rail2.PointAtStart;
-                var rows = ts1.Select((t, i) =>
+                Transform Span(Point3d a, Point3d b)
                 {
-                    double share = ts1.Count == 1 ? 0 : (double)i / (ts1.Count - 1);
-                    Point3d a = rail1.PointAt(t), b = rail2.PointAt(rail2.Domain.ParameterAt(share));
-                    var xf = Transform.Translation(a - a0) * Transform.Identity;
                     var rot = Transform.Rotation(b0 - a0, b - a, a0);
                     double scale = (b - a).Length / Math.Max(1e-12, (b0 - a0).Length);
-                    return section.Select(p => { var q = p; q.Transform(rot); q.Transform(Transform.Scale(a0, scale)); q.Transform(xf); return q; }).ToList();
+                    return Transform.Translation(a - a0) * Transform.Scale(a0, scale) * rot;
+                }
+                Point3d OnRail2(double t) => rail2.PointAt(rail2.Domain.ParameterAt(rail1.Domain.NormalizedParameterAt(t)));
+                var sections = list.Select(s =>
+                {
+                    rail1.ClosestPoints(s, out Point3d on, out _); rail1.ClosestPoint(on, out double t);
+                    Span(rail1.PointAt(t), OnRail2(t)).TryGetInverse(out Transform back);
+                    return (t, Points(s).Select(p => { p.Transform(back); return p; }).ToList());
+                }).OrderBy(s => s.t).ToList();
+                var rows = RailParameters(rail1, sections.Select(s => s.t)).Select(t =>
+                {
+                    var xf = Span(rail1.PointAt(t), OnRail2(t));
+                    return Blend(sections, t).Select(p => { var q = p; q.Transform(xf); return q; }).ToList();
                 }).ToList();
-                return Grid(rows, shape.IsClosed, closed);
+                return Grid(rows, list[0].IsClosed, closed || rail1.IsClosed, Options(addCorners, false));
             }
         }
 
-        private static List<double> RailParameters(NurbsCurve rail)
+        /// <summary>A curve's own control points (a periodic one's without the points it wraps round).</summary>
+        private static int Own(NurbsCurve c) => c.IsPeriodic ? c.Points.Count - c.Degree : c.Points.Count;
+        private static List<Point3d> Points(NurbsCurve c) => Enumerable.Range(0, Own(c)).Select(i => c.Points[i].Location).ToList();
+
+        private static SubDCreationOptions Options(bool corners, bool creases) =>
+            corners ? SubDCreationOptions.ConvexCornersAndInteriorCreases : creases ? SubDCreationOptions.InteriorCreases : SubDCreationOptions.Smooth;
+
+        /// <summary>
+        /// The rail's SubD-friendly points' parameters (its own count, at least four; round a
+        /// closed rail without the end), with the given stations among them.
+        /// </summary>
+        private static List<double> RailParameters(NurbsCurve rail, IEnumerable<double> stations)
         {
-            int n = Math.Max(4, rail.Points.Count);
-            return rail.DivideByCount(n - 1, true).ToList();
+            int n = Math.Max(4, Own(rail));
+            var ts = rail.DivideByCount(rail.IsClosed ? n : n - 1, true).ToList();
+            double gap = rail.Domain.Length / (4.0 * n);
+            foreach (var s in stations) if (ts.All(t => Math.Abs(t - s) > gap)) ts.Add(s);
+            ts.Sort();
+            return ts;
+        }
+
+        /// <summary>The shapes' points (as local to each) blended between their stations, held past the ends.</summary>
+        private static List<Point3d> Blend(List<(double t, List<Point3d> points)> shapes, double t)
+        {
+            if (t <= shapes[0].t) return shapes[0].points;
+            for (int k = 1; k < shapes.Count; k++)
+                if (t <= shapes[k].t)
+                {
+                    var (a, b) = (shapes[k - 1], shapes[k]);
+                    double w = (t - a.t) / Math.Max(1e-12, b.t - a.t);
+                    return a.points.Zip(b.points, (p, q) => p + (q - p) * w).ToList();
+                }
+            return shapes[shapes.Count - 1].points;
         }
 
         private static Plane Frame(NurbsCurve rail, double t, bool roadlike, Vector3d up)
@@ -233,8 +290,9 @@ namespace Rhino.Geometry
         }
 
         /// <summary>A SubD on a grid of rows of points, each row's ends joined when closedRows, the last row to the first when closed.</summary>
-        private static SubD Grid(List<List<Point3d>> rows, bool closedRows, bool closed)
+        private static SubD Grid(List<List<Point3d>> rows, bool closedRows, bool closed, SubDCreationOptions options)
         {
+            if (closed && rows.Count > 2 && rows[0].Zip(rows[rows.Count - 1], (a, b) => a.DistanceTo(b)).All(d => d < 1e-9)) rows = rows.Take(rows.Count - 1).ToList();
             int cols = rows[0].Count;
             if (closedRows && cols > 2 && rows[0][0].DistanceTo(rows[0][cols - 1]) < 1e-9) { rows = rows.Select(r => r.Take(cols - 1).ToList()).ToList(); cols--; }
             var mesh = new Mesh();
@@ -245,7 +303,7 @@ namespace Rhino.Geometry
                     int r2 = (r + 1) % rows.Count, i2 = (i + 1) % cols;
                     mesh.Faces.AddFace(r * cols + i, r * cols + i2, r2 * cols + i2, r2 * cols + i);
                 }
-            return SubD.CreateFromMesh(mesh, SubDCreationOptions.Smooth);
+            return SubD.CreateFromMesh(mesh, options);
         }
 
         extension(NurbsCurve)
@@ -262,14 +320,16 @@ namespace Rhino.Geometry
                 return NurbsCurve.Create(periodic, 3, ts.Select(curve.PointAt));
             }
 
-            /// <summary>As above through points; interpolating first when asked.</summary>
+            /// <summary>
+            /// As above from points: they are the control points, or, interpolating, the curve's
+            /// control points are solved so that it passes through them.
+            /// </summary>
             public static NurbsCurve CreateSubDFriendly(System.Collections.Generic.IEnumerable<Point3d> points, bool interpolatePoints, bool periodicClosedCurve)
             {
                 var pts = points.ToList();
                 if (pts.Count < 2) return null;
-                if (!interpolatePoints) return NurbsCurve.Create(periodicClosedCurve, 3, pts);
-                var through = Curve.CreateInterpolatedCurve(pts, 3);
-                return NurbsCurve.CreateSubDFriendly(through, Math.Max(4, pts.Count), periodicClosedCurve);
+                if (periodicClosedCurve && pts.Count > 3 && pts[0].DistanceTo(pts[pts.Count - 1]) < 1e-12) pts.RemoveAt(pts.Count - 1);
+                return interpolatePoints ? CurveStandIn.InterpolateUniform(pts, 3, periodicClosedCurve) : NurbsCurve.Create(periodicClosedCurve, 3, pts);
             }
         }
 

@@ -64,6 +64,8 @@ namespace Flexibility.Tests
             var box = cylinder.GetBoundingBox(true);
             Assert.True(box.Max.Z > 1 && box.Max.Z <= 2 + 1e-9);
             Assert.True(Made("SubDCone", "X.C=2", "Y.C=8").Faces.Count > 8);
+            // Quad caps: four sides one high, each cap one quad.
+            Assert.Equal(4 + 2, Made("SubDCylinder", "X.C=1", "Y.C=4", "quad?=true").Faces.Count);
         }
 
         [Fact]
@@ -74,6 +76,11 @@ namespace Flexibility.Tests
             Assert.True(fromCurve.IsClosed);
             var fromPoints = (NurbsCurve)Run.Component("SubDFriendelyCurve", "Pts={0,0,0}|{1,1,0}|{2,0,0}|{3,1,0}").Values(0).Single();
             Assert.Equal(3, fromPoints.Degree);
+            // Interpolating, the curve passes through the points.
+            var through = (NurbsCurve)Run.Component("SubDFriendelyCurve", "Pts={0,0,0}|{4,3,0}|{8,0,0}|{12,3,0}", "intpts?=true").Values(0).Single();
+            through.ClosestPoint(new Point3d(4, 3, 0), out double t);
+            Assert.Equal(0, through.PointAt(t).DistanceTo(new Point3d(4, 3, 0)), 6);
+            Assert.True(through.GetLength() > 15);
         }
 
         [Fact]
@@ -81,6 +88,10 @@ namespace Flexibility.Tests
         {
             var brep = (Brep)Run.Component("SubDToNurbs", "S=box({0,0,0},{1,1,1})").Values(0).Single();
             Assert.Equal(6, brep.Faces.Count);
+            // On the limit surface: a cylinder of radius 1, not its control net's 1.108; packed, each flat cap one face.
+            var cylinder = (Brep)Run.Component("SubDToNurbs", "S=cylinder({0,0,0},1,2)").Values(0).Single();
+            Assert.Equal(2, cylinder.GetBoundingBox(true).Diagonal.X, 6);
+            Assert.Equal(10, ((Brep)Run.Component("SubDToNurbs", "S=cylinder({0,0,0},1,2)", "PackF?=true").Values(0).Single()).Faces.Count);
         }
 
         [Fact]
@@ -98,6 +109,10 @@ namespace Flexibility.Tests
             var box = subd.GetBoundingBox(true);
             Assert.Equal(4, box.Diagonal.Y, 6);
             Assert.True(subd.Faces.Count >= 2);
+            // The divisions are the segments between adjacent curves; periodic curves close round.
+            Assert.Equal(3 * 3, Made("SubDLoft", "Crv=line({0,0,0},{10,0,0})|line({0,10,0},{10,10,0})", "dV=4", "dU=3").Faces.Count);
+            var tube = Made("SubDLoft", "Crv=circle({0,0,0},5)|circle({0,0,5},5)", "dV=6", "dU=1");
+            Assert.Equal((6, 18), (tube.Faces.Count, tube.Edges.Count));
         }
 
         [Fact]
@@ -107,6 +122,12 @@ namespace Flexibility.Tests
             Assert.Equal(5, one.GetBoundingBox(true).Diagonal.Z, 6);
             var two = (SubD)Run.Component("SubDSweep2", "r1=line({0,0,0},{0,5,0})", "r2=line({2,0,0},{2,5,0})", "shape=polyline({0,0,0},{1,0,1},{2,0,0})").Values(0).Single();
             Assert.Equal(5, two.GetBoundingBox(true).Diagonal.Y, 6);
+            // A periodic section's own points only: a tube of 4 x 6 faces; round closed rails, 8 x 3.
+            Assert.Equal(4 * 6, Made("SubDSweep1", "r=line({0,0,0},{0,0,8})", "sec=circle({0,0,0},2)", "dU=5", "dV=6").Faces.Count);
+            Assert.Equal(8 * 3, Made("SubDSweep2", "r1=circle({0,0,0},5)", "r2=circle({0,0,0},8)", "shape=line({5,0,0},{8,0,0})", "divU=8", "divV=4").Faces.Count);
+            // The net passes through a second section too.
+            var flared = Made("SubDSweep1", "r=line({0,0,0},{0,0,8})", "sec=circle({0,0,0},2)|circle({0,0,8},4)", "dU=5", "dV=6");
+            Assert.True(flared.GetBoundingBox(true).Max.X > 3.5);
         }
 
         [Fact]
@@ -128,8 +149,14 @@ namespace Flexibility.Tests
         [Fact]
         public void Subds_join_puts_touching_subds_into_one()
         {
-            var joined = Run.Component("SubDsJoin", "s=box({0,0,0},{1,1,1})|box({1,0,0},{2,1,1})", "tol=0.01").Values(0).Cast<SubD>().Single();
-            Assert.Equal(12, joined.Faces.Count);
+            // Open edges within the tolerance join; the joined edge a crease when asked.
+            const string squares = "s=surface({0,0,0},{1,0,0},{1,1,0},{0,1,0})|surface({1.005,0,0},{2,0,0},{2,1,0},{1.005,1,0})";
+            SubDEdgeTag Seam(bool creases) => Run.Component("SubDsJoin", squares, "tol=0.01", "Crs?=" + creases).Values(0).Cast<SubD>().Single().Edges.Single(e => e.ControlNetLine.PointAt(0.5).Y == 0.5 && e.ControlNetLine.PointAt(0.5).X > 0.5 && e.ControlNetLine.PointAt(0.5).X < 1.5).Tag;
+            Assert.Equal(SubDEdgeTag.Crease, Seam(true));
+            Assert.NotEqual(SubDEdgeTag.Crease, Seam(false));
+            Assert.Equal(2, Run.Component("SubDsJoin", squares, "tol=0.001").Values(0).Count);
+            // Closed SubDs have no open edges to join along.
+            Assert.Equal(2, Run.Component("SubDsJoin", "s=box({0,0,0},{1,1,1})|box({1,0,0},{2,1,1})", "tol=0.01").Values(0).Count);
         }
 
         [Fact]
@@ -150,6 +177,9 @@ namespace Flexibility.Tests
             Assert.Equal(12 * 13, mesh.Vertices.Count);
             Assert.Equal(4, mesh.GetBoundingBox(true).Max.Y, 1);
             Assert.Equal(11 * 12, ((SubD)Run.Component("SubDRailRevolve", profile, axis, "Rail=circle({0,0,0},3)").Values(0).Single()).Faces.Count);
+            // Scaled in height too, the profile ends on the rail, twice as far out and twice as high.
+            var scaled = ((SubD)Run.Component("SubDRailRevolve", "Prof=line({2,0,0},{2,0,4})", axis, "Rail=line({2,0,0},{0,4,0})", "h?=true").Values(0).Single()).GetBoundingBox(true);
+            Assert.Equal((4.0, 8.0), (System.Math.Round(scaled.Max.Y, 6), System.Math.Round(scaled.Max.Z, 6)));
         }
 
         [Fact]
@@ -158,6 +188,7 @@ namespace Flexibility.Tests
             var bridged = (SubD)Run.Component("SubDMeshBridge", "S-A=box({0,0,0},{2,2,2})", "S-B=box({0,0,5},{2,2,7})", "Indx-A=1", "Indx-B=0").Values(0).Single();
             Assert.Equal(6 + 6 - 2 + 4, bridged.Faces.Count);
             Assert.All(bridged.Faces, f => Assert.Equal(4, f.VertexCount));  // the loops' corners are the faces' own
+            Assert.Equal(6 + 6 - 2 + 2 * 4, Made("SubDMeshBridge", "S-A=box({0,0,0},{2,2,2})", "S-B=box({0,0,5},{2,2,7})", "Indx-A=1", "Indx-B=0", "Div=2").Faces.Count);
         }
 
         [Fact]
@@ -169,6 +200,8 @@ namespace Flexibility.Tests
             var subd = Rhino.Geometry.SubD.CreateFromMesh(net);
             var c = Run.WithTree("SubPackFaces", 0, Run.Tree((new Grasshopper.Kernel.Data.GH_Path(0), new object[] { subd })));
             Assert.Equal("Number of face packs = 2", c.Texts(0).Single());
+            // Packs stop at creases: the creased cylinder's caps and side.
+            Assert.Equal("Number of face packs = 3", Run.Component("SubPackFaces", "S=cylinder({0,0,0},1,2)").Texts(0).Single());
         }
 
         [Fact]
