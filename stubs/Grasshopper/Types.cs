@@ -160,13 +160,13 @@ namespace Grasshopper.Kernel.Types
     public class GH_Curve : GH_GeometricGoo<Curve> { public GH_Curve() { } public GH_Curve(Curve v) : base(v) { } }
     public class GH_Surface : GH_GeometricGoo<Brep> { public GH_Surface() { } public GH_Surface(Brep v) : base(v) { } public GH_Surface(Surface v) : base(v?.ToBrep()) { } public GH_Surface(GH_Surface other) : base((Brep)other?.Value?.Duplicate()) { ReferenceID = other?.ReferenceID ?? Guid.Empty; } }
     public class GH_Brep : GH_GeometricGoo<Brep> { public GH_Brep() { } public GH_Brep(Brep v) : base(v) { } }
-    /// <summary>A preview material, made from a colour or from a render material's basic colours.</summary>
+    /// <summary>A preview material, made from a colour or from a render material (its colours, transparency and textures).</summary>
     public class GH_Material : GH_Goo<Rhino.Display.DisplayMaterial>
     {
         public GH_Material() { }
         public GH_Material(Rhino.Display.DisplayMaterial v) : base(v) { }
         public GH_Material(Color colour) : base(new Rhino.Display.DisplayMaterial(colour)) { }
-        public GH_Material(Rhino.Render.RenderMaterial material) : base(material == null ? null : new Rhino.Display.DisplayMaterial(material.Material.DiffuseColor, material.Material.Transparency)) { }
+        public GH_Material(Rhino.Render.RenderMaterial material) : base(material == null ? null : new Rhino.Display.DisplayMaterial(material.Material)) { }
     }
     public class GH_MeshFace : GH_Goo<MeshFace> { public GH_MeshFace() { } public GH_MeshFace(MeshFace v) : base(v) { } public override string ToString() => m_value.IsQuad ? $"Q({m_value.A},{m_value.B},{m_value.C},{m_value.D})" : $"T({m_value.A},{m_value.B},{m_value.C})"; }
     public class GH_Extrusion : GH_GeometricGoo<Extrusion> { public GH_Extrusion() { } public GH_Extrusion(Extrusion v) : base(v) { } }
@@ -284,6 +284,8 @@ namespace Grasshopper.Kernel
                 }
                 return null;
             }
+            // A domain is the 2D domain with the interval both ways.
+            if (t == typeof(Types.UVInterval)) return s is Interval i ? (object)new Types.UVInterval(i, i) : null;
             if (t == typeof(Point3d))
             {
                 if (s is Point pt) return pt.Location;

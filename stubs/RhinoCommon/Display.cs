@@ -228,6 +228,12 @@ namespace Rhino.Display
         public DisplayMaterial() { }
         public DisplayMaterial(Color diffuse) { Diffuse = diffuse; }
         public DisplayMaterial(Color diffuse, double transparency) { Diffuse = diffuse; Transparency = transparency; }
+        /// <summary>A display material of the material's colours, transparency and textures.</summary>
+        public DisplayMaterial(Rhino.DocObjects.Material material) : this(material.DiffuseColor, material.Transparency) { _material = new Rhino.DocObjects.Material(material); }
+        private readonly Rhino.DocObjects.Material _material;
+        public Rhino.DocObjects.Texture GetBitmapTexture(bool front) => _material?.GetBitmapTexture();
+        public Rhino.DocObjects.Texture GetBumpTexture(bool front) => _material?.GetBumpTexture();
+        public Rhino.DocObjects.Texture GetEnvironmentTexture(bool front) => _material?.GetEnvironmentTexture();
         public Color Diffuse { get; set; } = Color.White;
         public Color BackDiffuse { get; set; } = Color.White;
         public bool IsTwoSided { get; set; }

@@ -23,6 +23,14 @@ namespace Rhino
             Groups = new GroupTable(this); DimStyles = new DimStyleTable(this); Linetypes = new LinetypeTable(this);
             Views = new ViewTable(); NamedViews = new NamedViewTable(this);
             Model.AllLayers.AddLayer("Default", Color.Black);
+            // The linetypes a new model has: solid and gap lengths (a zero-length solid is a dot).
+            foreach (var (name, pattern) in new[] { ("Continuous", new double[0]), ("Dashed", new[] { 1.0, 0.5 }), ("Dots", new[] { 0, 0.25 }), ("DashDot", new[] { 1.0, 0.25, 0, 0.25 }),
+                ("Hidden", new[] { 0.5, 0.25 }), ("Center", new[] { 2.0, 0.5, 0.5, 0.5 }), ("Border", new[] { 1.0, 0.5, 1, 0.5, 0, 0.5 }) })
+            {
+                var linetype = new Linetype { Name = name };
+                for (int k = 0; k < pattern.Length; k++) linetype.AppendSegment(pattern[k], k % 2 == 0);
+                Model.AllLinetypes.Add(linetype);
+            }
         }
         public File3dm Model { get; } = new File3dm();
         public ObjectTable Objects { get; }
@@ -51,15 +59,16 @@ namespace Rhino.DocObjects
     /// <summary>An object of the document: its id, geometry and attributes.</summary>
     public class RhinoObject
     {
-        internal RhinoObject(File3dmObject o) { Source = o; }
+        internal RhinoObject(File3dmObject o, GeometryBase kept = null) { Source = o; _kept = kept; }
+        private readonly GeometryBase _kept;
         internal File3dmObject Source { get; }
         public Guid Id => Source.Id;
-        public GeometryBase Geometry => Source.Geometry;
+        public GeometryBase Geometry => _kept ?? Source.Geometry;
         public ObjectAttributes Attributes => Source.Attributes;
         public bool IsLocked => Attributes.Mode == ObjectMode.Locked;
         public string Name => Attributes.Name;
         /// <summary>The object as the kind its geometry makes it.</summary>
-        internal static RhinoObject Of(File3dmObject o) => o.Geometry is Hatch ? new HatchObject(o) : new RhinoObject(o);
+        internal static RhinoObject Of(File3dmObject o, GeometryBase kept) => o.Geometry is Hatch ? new HatchObject(o) : new RhinoObject(o, kept);
     }
 
     public class HatchObject : RhinoObject
@@ -86,6 +95,7 @@ namespace Rhino.DocObjects.Tables
         private readonly RhinoDoc _doc;
         internal ObjectTable(RhinoDoc doc) { _doc = doc; }
         private File3dmObjectTable Table => _doc.Model.Objects;
+        private readonly Dictionary<Guid, GeometryBase> _kept = new Dictionary<Guid, GeometryBase>();
         public int Count => Table.Count;
         private ObjectAttributes Defaults(ObjectAttributes a) { a = a ?? new ObjectAttributes(); if (a.LayerIndex < 0) a.LayerIndex = _doc.Layers.CurrentLayerIndex; return a; }
 
@@ -96,7 +106,9 @@ namespace Rhino.DocObjects.Tables
             switch (geometry)
             {
                 case null: return Guid.Empty;
-                case Leader l: return Table.AddLeader(l.PlainText, l.Plane, l.Points2D, Defaults(attributes));
+                // The file's leader has only the text, plane and points; the leader itself, with its
+                // own dimension style values (text height), is kept for the object.
+                case Leader l: var id = Table.AddLeader(l.PlainText, l.Plane, l.Points2D, Defaults(attributes)); _kept[id] = l.Duplicate(); return id;
                 case Hatch h: return Table.AddHatch(h, Defaults(attributes));
                 case ClippingPlaneSurface c: return Table.AddClippingPlane(c.Plane, c.Domain(0).Length, c.Domain(1).Length, _doc.Views.GetViewList(true, false).Select(v => v.ActiveViewportID), Defaults(attributes));
                 case TextEntity t: return Table.AddText(t.PlainText, t.Plane, t.TextHeight, t.Font?.FamilyName ?? "Arial", false, false, t.Justification, Defaults(attributes));
@@ -123,7 +135,7 @@ namespace Rhino.DocObjects.Tables
         public RhinoObject Find(Guid objectId)
         {
             var o = Table.FindId(objectId);
-            return o == null ? null : RhinoObject.Of(o);
+            return o == null ? null : RhinoObject.Of(o, _kept.TryGetValue(objectId, out var g) ? g : null);
         }
 
         /// <summary>Puts new geometry in place of the object's, keeping its id and attributes.</summary>
@@ -184,7 +196,7 @@ namespace Rhino.DocObjects.Tables
             return Add(g, a);
         }
 
-        public IEnumerator<RhinoObject> GetEnumerator() => Table.Select(RhinoObject.Of).GetEnumerator();
+        public IEnumerator<RhinoObject> GetEnumerator() => Table.Select(o => RhinoObject.Of(o, _kept.TryGetValue(o.Id, out var g) ? g : null)).GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 

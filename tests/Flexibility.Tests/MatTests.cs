@@ -75,6 +75,9 @@ namespace Flexibility.Tests
             Assert.Equal(6, ((Rhino.Geometry.Mesh)c.Values(0).Single()).Faces.Count);
             var material = (Rhino.Display.DisplayMaterial)c.Values(1).Single();
             Assert.Equal(255, material.Diffuse.R);
+            // Its texture reaches the material output.
+            var textured = (Rhino.Display.DisplayMaterial)Run.Component("MappingMaterial", "Dif-P=/tmp/wood.png", "Dif-C=255,0,0").Values(1).Single();
+            Assert.Equal("/tmp/wood.png", textured.GetBitmapTexture(true).FileName);
         }
 
         [Fact]
@@ -159,6 +162,9 @@ namespace Flexibility.Tests
             var baked = doc.Objects.Skip(before).Single();
             Assert.Equal(baked.Id.ToString(), c.Texts(0).Single());
             Assert.Equal("note", ((Leader)baked.Geometry).PlainText);
+            // Baked with the height asked for.
+            Run.Component("leader", "bake=true", "text=tall", "h=1.5");
+            Assert.Equal(1.5, ((Leader)doc.Objects.Last().Geometry).TextHeight, 9);
         }
 
         [Fact]
@@ -189,13 +195,10 @@ namespace Flexibility.Tests
         [Fact]
         public void Custom_curve_preview_draws_with_the_named_linetype_pattern_and_skips_an_unknown_one()
         {
-            var doc = Rhino.RhinoDoc.ActiveDoc;
-            var dashed = new Rhino.DocObjects.Linetype { Name = "Dashed Test" };
-            dashed.AppendSegment(2, true); dashed.AppendSegment(1, false);
-            doc.Model.AllLinetypes.Add(dashed);
-            doc.Linetypes.LinetypeScale = 0.5;
-            var drawn = Run.Preview(Run.Component("Custom_Curve_Preview", "C=line({0,0,0},{10,0,0})", "L=Dashed Test", "Col=255,0,0", "Top=true")).Single();
-            Assert.Equal(("Curve 1 0.5", 255), (drawn.Kind, (int)drawn.Colour.R));
+            // A new document has Rhino's standard linetypes: Dashed is a dash of 1 and a gap of 0.5, here at half scale.
+            Rhino.RhinoDoc.ActiveDoc.Linetypes.LinetypeScale = 0.5;
+            var drawn = Run.Preview(Run.Component("Custom_Curve_Preview", "C=line({0,0,0},{10,0,0})", "L=Dashed", "Col=255,0,0", "Top=true")).Single();
+            Assert.Equal(("Curve 0.5 0.25", 255), (drawn.Kind, (int)drawn.Colour.R));
             Assert.Empty(Run.Preview(Run.Component("Custom_Curve_Preview", "C=line({0,0,0},{10,0,0})", "L=No Such Linetype")));
         }
 

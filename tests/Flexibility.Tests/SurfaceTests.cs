@@ -441,6 +441,10 @@ namespace Flexibility.Tests
             Assert.Equal(0, blend.PointAt(u.Mid, v.T1).DistanceTo(new Point3d(5, 10, 5)), 6);
             var leaving = blend.PointAt(u.Mid, v.ParameterAt(0.01)) - blend.PointAt(u.Mid, v.T0);
             Assert.True(System.Math.Abs(leaving.Z) < 0.1 * leaving.Length && leaving.Y > 0);
+            // Each edge's domain goes out as a 2D domain, the interval both ways.
+            var domains = Run.Component("BlendSurface", "SrfA=surface({0,0,0},{10,0,0},{10,5,0},{0,5,0})", "SrfB=surface({0,10,5},{10,10,5},{10,15,5},{0,15,5})", "Eg-A=2", "Eg-B=0");
+            var a = (Grasshopper.Kernel.Types.UVInterval)domains.Values(1).Single();
+            Assert.Equal(a.U, a.V);
         }
 
         [Fact]
