@@ -205,7 +205,7 @@ namespace Rhino.Geometry
                 var rows = RailParameters(rail1, sections.Select(s => s.t)).Select(t =>
                 {
                     var f = Frame(rail1, t, roadlikeFrame, roadlikeNormal);
-                    return Blend(sections, t).Select(l => f.PointAt(l.X, l.Y, l.Z)).ToList();
+                    return Sweeps.Blend(sections, t).Select(l => f.PointAt(l.X, l.Y, l.Z)).ToList();
                 }).ToList();
                 return Grid(rows, list[0].IsClosed, closed || rail1.IsClosed, Options(addCorners, false));
             }
@@ -236,7 +236,7 @@ namespace Rhino.Geometry
                 var rows = RailParameters(rail1, sections.Select(s => s.t)).Select(t =>
                 {
                     var xf = Span(rail1.PointAt(t), OnRail2(t));
-                    return Blend(sections, t).Select(p => { var q = p; q.Transform(xf); return q; }).ToList();
+                    return Sweeps.Blend(sections, t).Select(p => { var q = p; q.Transform(xf); return q; }).ToList();
                 }).ToList();
                 return Grid(rows, list[0].IsClosed, closed || rail1.IsClosed, Options(addCorners, false));
             }
@@ -263,19 +263,6 @@ namespace Rhino.Geometry
             return ts;
         }
 
-        /// <summary>The shapes' points (as local to each) blended between their stations, held past the ends.</summary>
-        private static List<Point3d> Blend(List<(double t, List<Point3d> points)> shapes, double t)
-        {
-            if (t <= shapes[0].t) return shapes[0].points;
-            for (int k = 1; k < shapes.Count; k++)
-                if (t <= shapes[k].t)
-                {
-                    var (a, b) = (shapes[k - 1], shapes[k]);
-                    double w = (t - a.t) / Math.Max(1e-12, b.t - a.t);
-                    return a.points.Zip(b.points, (p, q) => p + (q - p) * w).ToList();
-                }
-            return shapes[shapes.Count - 1].points;
-        }
 
         private static Plane Frame(NurbsCurve rail, double t, bool roadlike, Vector3d up)
         {

@@ -57,7 +57,7 @@ namespace Rhino.Geometry
         }
 
         /// <summary>The shapes' points (as local to each) blended between their stations, held past the ends.</summary>
-        private static List<Point3d> Blend(List<(double station, List<Point3d> points)> shapes, double t)
+        internal static List<Point3d> Blend(List<(double station, List<Point3d> points)> shapes, double t)
         {
             if (t <= shapes[0].station) return shapes[0].points;
             for (int k = 1; k < shapes.Count; k++)
