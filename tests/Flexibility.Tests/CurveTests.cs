@@ -596,6 +596,10 @@ namespace Flexibility.Tests
             Assert.All(radii, r => Assert.InRange(r, 2.1, 4.9));
             Assert.Equal(2, c.Values(2).Count);
             Assert.Equal(new[] { 0.0, 1.0 }, TweenValues("circle({0,0,0},5)|circle({0,0,0},2)", new Point3d(5, 0, 0), new Point3d(2, 0, 0)));
+            // Each level's pieces join within the document tolerance into one closed loop.
+            var loops = Run.Component("TweenCloseCurves", "Crvs=rectangle({0,0,0},10,10)|rectangle({3,3,0},4,4)", "Length=0.5", "Count=3", "m off=true").Values(0).Cast<Curve>().ToList();
+            Assert.Equal(3, loops.Count);
+            Assert.All(loops, k => Assert.True(k.IsClosed));
         }
 
         [Fact]
