@@ -96,7 +96,7 @@ namespace Rhino.Geometry
                     var ts = curve.DivideByCount(curve.IsClosed ? count : count - 1, true);
                     if (ts == null) return null;
                     var pts = ts.Select(curve.PointAt).ToList();
-                    var fit = curve.IsClosed ? Curve.CreateInterpolatedCurve(pts.Append(pts[0]), degree, CurveKnotStyle.ChordPeriodic) : Curve.CreateInterpolatedCurve(pts, degree);
+                    var fit = curve.IsClosed ? CurveStandIn.InterpolatePeriodic(pts, degree) : Curve.CreateInterpolatedCurve(pts, degree);
                     if (fit != null && samples.All(p => { fit.ClosestPoint(p, out double t); return fit.PointAt(t).DistanceTo(p) <= fitTolerance; })) return fit;
                 }
                 return null;
@@ -296,13 +296,15 @@ namespace Rhino.Geometry
                 if (loops.Count == 0) return null;
                 var caps = Brep.CreatePlanarBreps(loops, tolerance);
                 if (caps == null) return null;
+                Brep asMade = null;
                 for (int ways = 0; ways < 1 << Math.Min(caps.Length, 4); ways++)
                 {
                     var faced = caps.Select((c, i) => { var d = c.DuplicateBrep(); if ((ways >> i & 1) == 1) d.Flip(); return d; });
                     var solid = BrepStandIn.Sew(new[] { brep }.Concat(faced), tolerance);
                     if (solid.IsSolid) return solid;
+                    asMade = asMade ?? solid;
                 }
-                return BrepStandIn.Sew(new[] { brep }.Concat(caps), tolerance);
+                return asMade;
             }
         }
 
@@ -389,6 +391,7 @@ namespace Rhino.Geometry
                 var joined = new List<SubD>();
                 foreach (var members in Enumerable.Range(0, list.Count).Where(i => nets[i] != null).GroupBy(Find))
                 {
+                    bool seam = joinedEdgesAreCreases && members.Count() > 1;
                     var net = new Mesh();
                     foreach (int i in members) net.Append(nets[i]);
                     net.Vertices.CombineIdentical(true, true);
@@ -397,7 +400,7 @@ namespace Rhino.Geometry
                     foreach (var e in subd.Edges)
                     {
                         var line = e.ControlNetLine;
-                        if (Near(creases, line.PointAt(0.5)) || (joinedEdgesAreCreases && members.Count() > 1 && Near(shared, line.From) && Near(shared, line.To))) e.Tag = SubDEdgeTag.Crease;
+                        if (Near(creases, line.PointAt(0.5)) || (seam && Near(shared, line.From) && Near(shared, line.To))) e.Tag = SubDEdgeTag.Crease;
                     }
                     subd.UpdateAllTagsAndSectorCoefficients();
                     joined.Add(subd);

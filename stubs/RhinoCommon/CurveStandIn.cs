@@ -239,13 +239,8 @@ namespace Rhino.Geometry
             }
 
             /// <summary>As above, to the side of the direction point, in the plane of the normal.</summary>
-            public Curve[] Offset(Point3d directionPoint, Vector3d normal, double distance, double tolerance, CurveOffsetCornerStyle cornerStyle)
-            {
-                curve.ClosestPoint(directionPoint, out double t);
-                var right = Vector3d.CrossProduct(curve.TangentAt(t), normal);
-                double d = (directionPoint - curve.PointAt(t)) * right < 0 ? -distance : distance;
-                return curve.Offset(new Plane(curve.PointAt(t), normal), d, tolerance, cornerStyle);
-            }
+            public Curve[] Offset(Point3d directionPoint, Vector3d normal, double distance, double tolerance, CurveOffsetCornerStyle cornerStyle) =>
+                curve.Offset(new Plane(curve.PointAtStart, normal), Toward(curve, directionPoint, normal, distance), tolerance, cornerStyle);
 
             /// <summary>
             /// As above; loose moves each control point sideways by the distance instead. With an
@@ -254,8 +249,7 @@ namespace Rhino.Geometry
             /// </summary>
             public Curve[] Offset(Point3d directionPoint, Vector3d normal, double distance, double tolerance, double angleTolerance, bool loose, CurveOffsetCornerStyle cornerStyle, CurveOffsetEndStyle endStyle)
             {
-                curve.ClosestPoint(directionPoint, out double t);
-                double d = (directionPoint - curve.PointAt(t)) * Vector3d.CrossProduct(curve.TangentAt(t), normal) < 0 ? -distance : distance;
+                double d = Toward(curve, directionPoint, normal, distance);
                 Curve[] offsets;
                 if (loose)
                 {
@@ -442,6 +436,13 @@ namespace Rhino.Geometry
         }
 
         /// <summary>Steps between parameters grow as the chord length to the given power (0 even, 1 chord).</summary>
+        /// <summary>The distance signed to the side of the curve (to the right of it about the normal) where the point lies.</summary>
+        private static double Toward(Curve curve, Point3d directionPoint, Vector3d normal, double distance)
+        {
+            curve.ClosestPoint(directionPoint, out double t);
+            return (directionPoint - curve.PointAt(t)) * Vector3d.CrossProduct(curve.TangentAt(t), normal) < 0 ? -distance : distance;
+        }
+
         internal static Curve Interpolate(List<Point3d> pts, int degree, double power)
         {
             // A point repeating the one before adds nothing to pass through (with uniform

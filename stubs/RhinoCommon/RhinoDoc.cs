@@ -135,8 +135,11 @@ namespace Rhino.DocObjects.Tables
         public RhinoObject Find(Guid objectId)
         {
             var o = Table.FindId(objectId);
-            return o == null ? null : RhinoObject.Of(o, _kept.TryGetValue(objectId, out var g) ? g : null);
+            return o == null ? null : Of(o);
         }
+
+        /// <summary>The file's object as a document object, with the geometry kept for it where there is one.</summary>
+        private RhinoObject Of(File3dmObject o) => RhinoObject.Of(o, _kept.TryGetValue(o.Id, out var g) ? g : null);
 
         /// <summary>Puts new geometry in place of the object's, keeping its id and attributes.</summary>
         public bool Replace(Guid objectId, GeometryBase geometry)
@@ -146,12 +149,13 @@ namespace Rhino.DocObjects.Tables
             var attributes = o.Attributes.Duplicate();
             attributes.ObjectId = objectId;
             Table.Delete(objectId);
+            _kept.Remove(objectId);
             return Table.Add(geometry, attributes) == objectId;
         }
         public bool Replace(Guid objectId, Brep brep, bool ignoreModes) => Replace(objectId, (GeometryBase)brep);
 
-        public bool Delete(Guid objectId, bool quiet) => Table.Delete(objectId);
-        public int Delete(IEnumerable<Guid> objectIds, bool quiet) => objectIds.Count(id => Table.Delete(id));
+        public bool Delete(Guid objectId, bool quiet) { _kept.Remove(objectId); return Table.Delete(objectId); }
+        public int Delete(IEnumerable<Guid> objectIds, bool quiet) => objectIds.Count(id => Delete(id, quiet));
 
         public bool ModifyAttributes(Guid objectId, ObjectAttributes newAttributes, bool quiet)
         {
@@ -196,7 +200,7 @@ namespace Rhino.DocObjects.Tables
             return Add(g, a);
         }
 
-        public IEnumerator<RhinoObject> GetEnumerator() => Table.Select(o => RhinoObject.Of(o, _kept.TryGetValue(o.Id, out var g) ? g : null)).GetEnumerator();
+        public IEnumerator<RhinoObject> GetEnumerator() => Table.Select(Of).GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 

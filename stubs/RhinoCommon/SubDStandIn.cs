@@ -198,7 +198,7 @@ namespace Rhino.Geometry
                 if (rail1 == null || list == null || list.Count == 0) return null;
                 var sections = list.Select(s =>
                 {
-                    rail1.ClosestPoints(s, out Point3d on, out _); rail1.ClosestPoint(on, out double t);
+                    double t = Sweeps.Station(rail1, s);
                     var f = Frame(rail1, t, roadlikeFrame, roadlikeNormal);
                     return (t, Points(s).Select(p => { f.RemapToPlaneSpace(p, out Point3d local); return local; }).ToList());
                 }).OrderBy(s => s.t).ToList();
@@ -219,17 +219,11 @@ namespace Rhino.Geometry
             {
                 var list = shapes?.Where(s => s != null).ToList();
                 if (rail1 == null || rail2 == null || list == null || list.Count == 0) return null;
-                Point3d a0 = rail1.PointAtStart, b0 = rail2.PointAtStart;
-                Transform Span(Point3d a, Point3d b)
-                {
-                    var rot = Transform.Rotation(b0 - a0, b - a, a0);
-                    double scale = (b - a).Length / Math.Max(1e-12, (b0 - a0).Length);
-                    return Transform.Translation(a - a0) * Transform.Scale(a0, scale) * rot;
-                }
+                Transform Span(Point3d a, Point3d b) => Sweeps.Span(rail1.PointAtStart, rail2.PointAtStart, a, b);
                 Point3d OnRail2(double t) => rail2.PointAt(rail2.Domain.ParameterAt(rail1.Domain.NormalizedParameterAt(t)));
                 var sections = list.Select(s =>
                 {
-                    rail1.ClosestPoints(s, out Point3d on, out _); rail1.ClosestPoint(on, out double t);
+                    double t = Sweeps.Station(rail1, s);
                     Span(rail1.PointAt(t), OnRail2(t)).TryGetInverse(out Transform back);
                     return (t, Points(s).Select(p => { p.Transform(back); return p; }).ToList());
                 }).OrderBy(s => s.t).ToList();
@@ -256,11 +250,7 @@ namespace Rhino.Geometry
         private static List<double> RailParameters(NurbsCurve rail, IEnumerable<double> stations)
         {
             int n = Math.Max(4, Own(rail));
-            var ts = rail.DivideByCount(rail.IsClosed ? n : n - 1, true).ToList();
-            double gap = rail.Domain.Length / (4.0 * n);
-            foreach (var s in stations) if (ts.All(t => Math.Abs(t - s) > gap)) ts.Add(s);
-            ts.Sort();
-            return ts;
+            return Sweeps.Among(rail, rail.DivideByCount(rail.IsClosed ? n : n - 1, true), n, stations);
         }
 
 

@@ -39,7 +39,7 @@ namespace Rhino.Geometry
         private static List<Point3d> Section(Curve c) => c.DivideByCount(Across - 1, true).Concat(c.IsClosed ? new[] { c.Domain.T1 } : new double[0]).Select(c.PointAt).ToList();
 
         /// <summary>Where along the rail the shape lies: the rail's parameter nearest it.</summary>
-        private static double Station(Curve rail, Curve shape)
+        internal static double Station(Curve rail, Curve shape)
         {
             rail.ClosestPoints(shape, out Point3d onRail, out _);
             rail.ClosestPoint(onRail, out double t);
@@ -47,13 +47,24 @@ namespace Rhino.Geometry
         }
 
         /// <summary>The rail's steps, the shapes' stations among them so the rows pass through each.</summary>
-        private static List<double> Steps(Curve rail, IEnumerable<double> stations)
+        private static List<double> Steps(Curve rail, IEnumerable<double> stations) => Among(rail, rail.DivideByCount(Along - 1, true), Along, stations);
+
+        /// <summary>The rail's parameters (count of them along it) with the stations added where none lies within a quarter step.</summary>
+        internal static List<double> Among(Curve rail, IEnumerable<double> parameters, int count, IEnumerable<double> stations)
         {
-            var ts = rail.DivideByCount(Along - 1, true).ToList();
-            double gap = rail.Domain.Length / (4.0 * Along);
+            var ts = parameters.ToList();
+            double gap = rail.Domain.Length / (4.0 * count);
             foreach (var s in stations) if (ts.All(t => Math.Abs(t - s) > gap)) ts.Add(s);
             ts.Sort();
             return ts;
+        }
+
+        /// <summary>The turn and scale (about a0) that carries the span from a0 to b0 to the one from a to b, then the move to a.</summary>
+        internal static Transform Span(Point3d a0, Point3d b0, Point3d a, Point3d b)
+        {
+            var rot = Transform.Rotation(b0 - a0, b - a, a0);
+            double scale = (b - a).Length / Math.Max(1e-12, (b0 - a0).Length);
+            return Transform.Translation(a - a0) * Transform.Scale(a0, scale) * rot;
         }
 
         /// <summary>The shapes' points (as local to each) blended between their stations, held past the ends.</summary>
@@ -104,13 +115,7 @@ namespace Rhino.Geometry
         /// </summary>
         private static List<List<Point3d>> BetweenRails(Curve rail1, Curve rail2, IEnumerable<Curve> sections)
         {
-            Point3d a0 = rail1.PointAtStart, b0 = rail2.PointAtStart;
-            Transform Span(Point3d a, Point3d b)
-            {
-                var rot = Transform.Rotation(b0 - a0, b - a, a0);
-                double scale = (b - a).Length / Math.Max(1e-12, (b0 - a0).Length);
-                return Transform.Translation(a - a0) * Transform.Scale(a0, scale) * rot;
-            }
+            Transform Span(Point3d a, Point3d b) => Sweeps.Span(rail1.PointAtStart, rail2.PointAtStart, a, b);
             var shapes = sections.Select(s =>
             {
                 double station = Station(rail1, s);
@@ -318,8 +323,7 @@ namespace Rhino.Geometry
                     return pts.Select(p =>
                     {
                         var foot = axis.ClosestPoint(p, false);
-                        if (scaleHeight) foot = axis.From + (foot - axis.From) * s;
-                        var moved = foot + (p - axis.ClosestPoint(p, false)) * s;
+                        var moved = (scaleHeight ? axis.From + (foot - axis.From) * s : foot) + (p - foot) * s;
                         moved.Transform(Transform.Rotation(angle, dir, axis.From));
                         return moved;
                     }).ToList();
