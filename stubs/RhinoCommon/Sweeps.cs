@@ -1,7 +1,7 @@
 // Stand-in for RhinoCommon's lofts, sweeps, network surfaces, rail revolves, periodic surfaces and surface merges,
 // which Rhino3dm lacks: surfaces through sections carried along the rails (freeform or roadlike frames, the sections'
 // shapes blended between where they lie; sampled, then a cubic surface through the grid of points: the simplified
-// form), and coplanar faces merged into one.
+// form; polyline sections and the rail's kinks stay kinks, the rows at a kink mitred), and coplanar faces merged into one.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,18 +14,18 @@ namespace Rhino.Geometry
 
         /// <summary>
         /// The surface through the rows of points (uniform parameters): each row interpolated
-        /// across (degree 3), then their control points along the rows, of the degree given, or
-        /// periodic (closed round through the last row back to the first).
+        /// across (degree 3 unless given), then their control points along the rows, of the degree
+        /// given, kinked at the given rows, or periodic (closed round through the last row back to the first).
         /// </summary>
-        internal static NurbsSurface Through(List<List<Point3d>> rows, int degree, bool periodic)
+        internal static NurbsSurface Through(List<List<Point3d>> rows, int degree, bool periodic, int acrossDegree = 3, IList<int> kinks = null)
         {
-            var across = rows.Select(r => CurveStandIn.Interpolate(r, 3, 0) as NurbsCurve).ToList();
+            var across = rows.Select(r => CurveStandIn.Interpolate(r, acrossDegree, 0) as NurbsCurve).ToList();
             if (across.Any(c => c == null)) return null;
             int n = across[0].Points.Count;
             var along = Enumerable.Range(0, n).Select(j =>
             {
                 var column = across.Select(c => c.Points[j].Location).ToList();
-                return (periodic ? CurveStandIn.InterpolatePeriodic(column, degree) : CurveStandIn.Interpolate(column, degree, 0)) as NurbsCurve;
+                return periodic ? CurveStandIn.InterpolatePeriodic(column, degree) as NurbsCurve : Kinked(column, degree, kinks ?? new int[0]);
             }).ToList();
             if (along.Any(c => c == null)) return null;
             int m = along[0].Points.Count;
@@ -34,6 +34,52 @@ namespace Rhino.Geometry
             for (int k = 0; k < along[0].Knots.Count; k++) s.KnotsU[k] = along[0].Knots[k];
             for (int k = 0; k < across[0].Knots.Count; k++) s.KnotsV[k] = across[0].Knots[k];
             return s;
+        }
+
+        /// <summary>
+        /// A curve through the points (uniform parameters), kinked at the given indices: each run
+        /// between them interpolated on its own (all of the degree the shortest allows), the runs
+        /// joined end to end at knots of full multiplicity.
+        /// </summary>
+        private static NurbsCurve Kinked(List<Point3d> pts, int degree, IList<int> kinks)
+        {
+            var cuts = new[] { 0 }.Concat(kinks).Concat(new[] { pts.Count - 1 }).ToList();
+            int p = Math.Min(degree, Enumerable.Range(1, cuts.Count - 1).Min(k => cuts[k] - cuts[k - 1]));
+            var runs = Enumerable.Range(1, cuts.Count - 1).Select(k => CurveStandIn.Interpolate(pts.GetRange(cuts[k - 1], cuts[k] - cuts[k - 1] + 1), p, 0) as NurbsCurve).ToList();
+            if (runs.Any(r => r == null)) return null;
+            var cps = runs.SelectMany((r, k) => r.Points.Select(q => q.Location).Skip(k == 0 ? 0 : 1)).ToList();
+            var knots = runs.SelectMany((r, k) => r.Knots.Skip(k == 0 ? 0 : p).Select(x => x + k)).ToList();
+            var nc = new NurbsCurve(3, false, p + 1, cps.Count);
+            for (int i = 0; i < cps.Count; i++) nc.Points.SetPoint(i, cps[i]);
+            for (int i = 0; i < knots.Count; i++) nc.Knots[i] = knots[i];
+            return nc;
+        }
+
+        /// <summary>
+        /// Each section's points at the same shares of its length, and the degree across them:
+        /// where every section is a polyline, at each share where one of them has a corner
+        /// (degree 1, so the corners stay kinks); else at even shares (degree 3).
+        /// </summary>
+        private static (List<List<Point3d>> points, int degree) Sample(IList<Curve> sections)
+        {
+            var polylines = sections.Select(s => s.TryGetPolyline(out Polyline p) ? p : null).ToList();
+            if (polylines.Any(p => p == null)) return (sections.Select(Section).ToList(), 3);
+            var shares = polylines.SelectMany(p => Enumerable.Range(0, p.Count).Select(i => new Polyline(p.Take(i + 1)).Length / p.Length)).OrderBy(x => x).ToList();
+            shares = shares.Where((x, i) => i == 0 || x - shares[i - 1] > 1e-9).ToList();
+            return (polylines.Select(p => shares.Select(x => At(p, x)).ToList()).ToList(), 1);
+        }
+
+        /// <summary>The polyline's point at a share of its length.</summary>
+        private static Point3d At(Polyline p, double share)
+        {
+            double left = share * p.Length;
+            for (int i = 1; i < p.Count; i++)
+            {
+                double d = p[i - 1].DistanceTo(p[i]);
+                if (left <= d || i == p.Count - 1) return p.PointAt(i - 1 + (d > 0 ? Math.Min(1, left / d) : 0));
+                left -= d;
+            }
+            return p[0];
         }
 
         private static List<Point3d> Section(Curve c) => c.DivideByCount(Across - 1, true).Concat(c.IsClosed ? new[] { c.Domain.T1 } : new double[0]).Select(c.PointAt).ToList();
@@ -46,8 +92,27 @@ namespace Rhino.Geometry
             return t;
         }
 
-        /// <summary>The rail's steps, the shapes' stations among them so the rows pass through each.</summary>
-        private static List<double> Steps(Curve rail, IEnumerable<double> stations) => Among(rail, rail.DivideByCount(Along - 1, true), Along, stations);
+        /// <summary>
+        /// The rail's steps, the shapes' stations among them so the rows pass through each, and
+        /// which steps are the rail's kinks: a rail with kinks is divided piece by piece between
+        /// them (at least three steps a piece).
+        /// </summary>
+        private static (List<double> steps, List<int> kinks) Steps(Curve rail, IEnumerable<double> stations)
+        {
+            var ends = new List<double> { rail.Domain.T0 };
+            while (rail.GetNextDiscontinuity(Continuity.G1_continuous, ends[ends.Count - 1], rail.Domain.T1, out double k)) ends.Add(k);
+            if (ends.Count == 1) return (Among(rail, rail.DivideByCount(Along - 1, true), Along, stations), new List<int>());
+            ends.Add(rail.Domain.T1);
+            double length = rail.GetLength();
+            var ts = Enumerable.Range(1, ends.Count - 1).SelectMany(k =>
+            {
+                var piece = rail.Trim(ends[k - 1], ends[k]);
+                var inner = piece.DivideByCount(Math.Max(3, (int)Math.Round((Along - 1) * piece.GetLength() / length)), false);
+                return new[] { ends[k - 1] }.Concat(inner).Concat(k == ends.Count - 1 ? new[] { ends[k] } : new double[0]);
+            });
+            var steps = Among(rail, ts, Along, stations);
+            return (steps, ends.Skip(1).Take(ends.Count - 2).Select(k => steps.IndexOf(k)).ToList());
+        }
 
         /// <summary>The rail's parameters (count of them along it) with the stations added where none lies within a quarter step.</summary>
         internal static List<double> Among(Curve rail, IEnumerable<double> parameters, int count, IEnumerable<double> stations)
@@ -84,9 +149,10 @@ namespace Rhino.Geometry
         /// <summary>
         /// Each section, placed in the rail's frame where it lies, carried to the frame at each step,
         /// the sections' shapes blended between their stations; with an up direction the frames are
-        /// roadlike, keeping their y axis nearest it.
+        /// roadlike, keeping their y axis nearest it. At a kink of the rail the row is mitred: each
+        /// point carried along the rail onto the plane that halves the turn.
         /// </summary>
-        internal static List<List<Point3d>> AlongRail(Curve rail, IEnumerable<Curve> sections, Vector3d up)
+        internal static (List<List<Point3d>> rows, int across, List<int> kinks) AlongRail(Curve rail, IEnumerable<Curve> sections, Vector3d up)
         {
             Func<double, Plane> frame = t =>
             {
@@ -95,17 +161,23 @@ namespace Rhino.Geometry
                 var y = up - (up * f.ZAxis) * f.ZAxis;
                 return new Plane(f.Origin, Vector3d.CrossProduct(y, f.ZAxis), y);
             };
-            var shapes = sections.Select(s =>
+            var (points, across) = Sample(sections.ToList());
+            var shapes = sections.Zip(points, (s, pts) =>
             {
                 double station = Station(rail, s);
                 var f = frame(station);
-                return (station, Section(s).Select(p => { f.RemapToPlaneSpace(p, out Point3d local); return local; }).ToList());
+                return (station, pts.Select(p => { f.RemapToPlaneSpace(p, out Point3d local); return local; }).ToList());
             }).OrderBy(s => s.station).ToList();
-            return Steps(rail, shapes.Select(s => s.station)).Select(t =>
+            var (ts, kinks) = Steps(rail, shapes.Select(s => s.station));
+            double e = 1e-6 * rail.Domain.Length;
+            return (ts.Select((t, i) =>
             {
                 var f = frame(t);
-                return Blend(shapes, t).Select(l => f.PointAt(l.X, l.Y, l.Z)).ToList();
-            }).ToList();
+                var row = Blend(shapes, t).Select(l => f.PointAt(l.X, l.Y, l.Z)).ToList();
+                if (!kinks.Contains(i)) return row;
+                var halving = rail.TangentAt(t - e) + rail.TangentAt(t + e);
+                return row.Select(p => p - f.ZAxis * ((p - f.Origin) * halving / (f.ZAxis * halving))).ToList();
+            }).ToList(), across, kinks);
         }
 
         /// <summary>
@@ -113,24 +185,25 @@ namespace Rhino.Geometry
         /// start (turned and scaled with the span between them), blended between their stations,
         /// then turned and scaled out to each step.
         /// </summary>
-        private static List<List<Point3d>> BetweenRails(Curve rail1, Curve rail2, IEnumerable<Curve> sections)
+        private static (List<List<Point3d>> rows, int across, List<int> kinks) BetweenRails(Curve rail1, Curve rail2, IEnumerable<Curve> sections)
         {
             Transform Span(Point3d a, Point3d b) => Sweeps.Span(rail1.PointAtStart, rail2.PointAtStart, a, b);
-            var shapes = sections.Select(s =>
+            var (points, across) = Sample(sections.ToList());
+            var shapes = sections.Zip(points, (s, pts) =>
             {
                 double station = Station(rail1, s);
                 rail2.ClosestPoints(s, out Point3d b, out _);
                 Span(rail1.PointAt(station), b).TryGetInverse(out Transform back);
-                return (station, Section(s).Select(p => { p.Transform(back); return p; }).ToList());
+                return (station, pts.Select(p => { p.Transform(back); return p; }).ToList());
             }).OrderBy(s => s.station).ToList();
-            var t1 = Steps(rail1, shapes.Select(s => s.station));
-            return t1.Select(t =>
+            var (t1, kinks) = Steps(rail1, shapes.Select(s => s.station));
+            return (t1.Select(t =>
             {
                 var a = rail1.PointAt(t);
                 var b = rail2.PointAt(LengthShare(rail2, LengthShare(rail1, t, true), false));
                 var xf = Span(a, b);
                 return Blend(shapes, t).Select(p => { var q = p; q.Transform(xf); return q; }).ToList();
-            }).ToList();
+            }).ToList(), across, kinks);
         }
 
         /// <summary>The share of the curve's length up to the parameter, or (back) the parameter at the share.</summary>
@@ -140,10 +213,10 @@ namespace Rhino.Geometry
             return c.LengthParameter(x * c.GetLength(), out double t) ? t : c.Domain.ParameterAt(x);
         }
 
-        /// <summary>The surface through the rows of a sweep.</summary>
-        private static Brep[] Swept(List<List<Point3d>> rows)
+        /// <summary>The surface through the rows of a sweep, of the degree across, kinked at the kinks.</summary>
+        private static Brep[] Swept((List<List<Point3d>> rows, int across, List<int> kinks) net)
         {
-            var s = Through(rows, 3, false);
+            var s = Through(net.rows, 3, false, net.across, net.kinks);
             return s == null ? new Brep[0] : new[] { s.ToBrep() };
         }
 
@@ -184,11 +257,11 @@ namespace Rhino.Geometry
                 var pieces = new List<Brep>();
                 foreach (var segment in rail.GetSubCurves().SelectMany(c => c.DuplicateSegments() is { Length: > 0 } s ? s : new[] { c }))
                 {
-                    var rows = AlongRail(segment, new[] { shape }, Vector3d.Unset);
-                    var piece = Through(rows, 3, false);
+                    var (rows, across, kinks) = AlongRail(segment, new[] { shape }, Vector3d.Unset);
+                    var piece = Through(rows, 3, false, across, kinks);
                     if (piece == null) continue;
                     pieces.Add(piece.ToBrep());
-                    shape = CurveStandIn.Interpolate(rows[rows.Count - 1], 3, 0);
+                    shape = CurveStandIn.Interpolate(rows[rows.Count - 1], across, 0);
                 }
                 return Brep.JoinBreps(pieces, Math.Max(tolerance, 1e-6)) ?? new Brep[0];
             }

@@ -130,14 +130,13 @@ namespace Flexibility.Tests
             var c = Run.Component("Sweep1_2", "R1=line({0,0,0},{0,0,5})", "S=circle({0,0,0},1)", "c?=false", "SpF?=false");
             Assert.Equal(5, BoxOf(c).Diagonal.Z, 6);
             Assert.Equal("Sweep1", c.Message);
-            // The surface passes through each section: flat at the first, peaked at the last.
-            const string sections = "S=line({0,-2,0},{0,2,0})|polyline({10,-2,0},{10,0,2},{10,2,0})";
-            foreach (var swept in new[] { Run.Component("Sweep1_2", "R1=line({0,0,0},{10,0,0})", sections), Run.Component("Sweep1Roadlike", "R=line({0,0,0},{10,0,0})", sections), Run.Component("Sweep2", "r1=line({0,-2,0},{10,-2,0})", "r2=line({0,2,0},{10,2,0})", sections.Replace("S=", "sec=")) })
+            // The surface passes through each section, flat at the first; the last's peak stays a kink, split when asked.
+            const string sections = "S=line({0,0,0},{4,0,0})|polyline({0,10,0},{2,10,2},{4,10,0})";
+            foreach (var swept in new[] { Run.Component("Sweep1_2", "R1=line({0,0,0},{0,10,0})", sections, "SpF?=true"), Run.Component("Sweep2", "r1=line({0,0,0},{0,10,0})", "r2=line({4,0,0},{4,10,0})", sections.Replace("S=", "sec="), "Splitf?=true") })
             {
-                var face = ((Brep)swept.Values(0).Single()).Faces[0];
-                Assert.True(new Point3d(10, 0, 2).DistanceTo(face.PointAt(face.Domain(0).T1, face.Domain(1).Mid)) < 0.1 || new Point3d(10, 0, 2).DistanceTo(face.PointAt(face.Domain(0).T0, face.Domain(1).Mid)) < 0.1);
-                face.ClosestPoint(new Point3d(0, 0, 0), out double u, out double v);
-                Assert.Equal(0, face.PointAt(u, v).DistanceTo(new Point3d(0, 0, 0)), 6);
+                var brep = (Brep)swept.Values(0).Single();
+                Assert.Equal(2, brep.Faces.Count);
+                foreach (var p in new[] { new Point3d(2, 10, 2), new Point3d(2, 0, 0) }) Assert.Equal(0, brep.ClosestPoint(p).DistanceTo(p), 6);
             }
         }
 
@@ -225,6 +224,11 @@ namespace Flexibility.Tests
             var box = brep.GetBoundingBox(true);
             Assert.Equal(5, box.Diagonal.Z, 6);
             Assert.Equal(2, box.Diagonal.X, 6);
+            // Along an L the edge follows the rail round its corner, which stays a kink.
+            var wall = (Brep)Run.Component("Sweep1Roadlike", "R=polyline({0,0,0},{10,0,0},{10,10,0})", "S=line({0,0,0},{0,0,3})|line({10,10,0},{10,10,5})", "AlS=false").Values(0).Single();
+            Assert.Equal(0, wall.ClosestPoint(new Point3d(10, 0, 0)).DistanceTo(new Point3d(10, 0, 0)), 6);
+            wall.Faces.SplitKinkyFaces();
+            Assert.Equal(2, wall.Faces.Count);
         }
 
         private const string Network = "Crv=line({0,0,0},{10,0,0})|line({0,10,0},{10,10,0})|line({0,5,3},{10,5,3})|polyline({0,0,0},{0,5,3},{0,10,0})|polyline({10,0,0},{10,5,3},{10,10,0})";
