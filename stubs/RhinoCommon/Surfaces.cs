@@ -451,20 +451,37 @@ namespace Rhino.Geometry
             return axis.Length > 0;
         }
 
-        /// <summary>The face less the strip between the axis and the line parallel to it at the distance towards the side.</summary>
-        private static Brep TrimBack(BrepFace face, Line axis, Vector3d side, double distance, double tolerance)
+        /// <summary>
+        /// The face less the strip between the axis and the line parallel to it at the distance
+        /// towards the side. Extended, a face that ends short of the axis's ends is laid again over
+        /// its whole surface (its own trims dropped: the simplified form), cut at the axis's ends.
+        /// </summary>
+        private static Brep TrimBack(BrepFace face, Line axis, Vector3d side, double distance, double tolerance, bool extend)
         {
             var along = axis.Direction; along.Unitize();
-            var cut = new LineCurve(axis.From + side * distance - along * axis.Length, axis.To + side * distance + along * axis.Length);
-            var split = face.DuplicateFace(false).Faces[0].Split(new Curve[] { cut }, tolerance);
+            double e = tolerance / Math.Max(axis.Length, 1e-12);
+            Interval Reach(Brep b) { var ts = b.Edges.SelectMany(c => new[] { c.PointAtStart, c.PointAtEnd }).Select(q => axis.ClosestParameter(q)).ToList(); return new Interval(ts.Min(), ts.Max()); }
+            var cutters = new List<Curve> { new LineCurve(axis.From + side * distance - along * axis.Length, axis.To + side * distance + along * axis.Length) };
+            var source = face.DuplicateFace(false);
+            if (extend && (Reach(source).T0 > e || Reach(source).T1 < 1 - e))
+            {
+                source = face.UnderlyingSurface().ToBrep();
+                if (face.OrientationIsReversed) source.Flip();
+                double across = EdgeBox(source).Diagonal.Length;
+                var whole = Reach(source);
+                if (whole.T0 < -e) cutters.Add(new LineCurve(axis.From - side * across, axis.From + side * across));
+                if (whole.T1 > 1 + e) cutters.Add(new LineCurve(axis.To - side * across, axis.To + side * across));
+            }
+            var split = source.Faces[0].Split(cutters, tolerance);
             var kept = new Brep();
             foreach (var f in split.Faces)
             {
                 var piece = f.DuplicateFace(false);
                 var centre = EdgeBox(piece).Center;
-                if ((centre - axis.From) * side > distance) kept.Append(piece);
+                double at = axis.ClosestParameter(centre);
+                if ((centre - axis.From) * side > distance && at > -e && at < 1 + e) kept.Append(piece);
             }
-            return kept.Faces.Count > 0 ? kept : face.DuplicateFace(false);
+            return kept.Faces.Count > 0 ? kept : source;
         }
 
         extension(Rhino.Geometry.Collections.BrepEdgeList edges)
@@ -1061,7 +1078,8 @@ namespace Rhino.Geometry
             /// A round between two faces: the tangent planes at the picked points meet along an axis;
             /// an arc of the radius touching both planes on the picks' sides, run along the axis
             /// over the faces' length; with trimming, each face less the strip between the axis and
-            /// where the arc touches it (the simplified form: the faces are taken as their tangent planes).
+            /// where the arc touches it, extended to the fillet's ends when asked (the simplified form:
+            /// the faces are taken as their tangent planes).
             /// </summary>
             public static Brep[] CreateFilletSurface(BrepFace face0, Point2d uv0, BrepFace face1, Point2d uv1, double radius, bool trim, bool extend, double tolerance, out Brep[] outBreps0, out Brep[] outBreps1)
             {
@@ -1073,8 +1091,8 @@ namespace Rhino.Geometry
                 var bisector = side0 + side1; bisector.Unitize();
                 var centre = axis.From + bisector * (radius / Math.Sin(half));
                 var arc = new ArcCurve(new Arc(axis.From + side0 * d, centre - bisector * radius, axis.From + side1 * d));
-                outBreps0 = new[] { trim ? TrimBack(face0, axis, side0, d, tolerance) : face0.DuplicateFace(false) };
-                outBreps1 = new[] { trim ? TrimBack(face1, axis, side1, d, tolerance) : face1.DuplicateFace(false) };
+                outBreps0 = new[] { trim ? TrimBack(face0, axis, side0, d, tolerance, extend) : face0.DuplicateFace(false) };
+                outBreps1 = new[] { trim ? TrimBack(face1, axis, side1, d, tolerance, extend) : face1.DuplicateFace(false) };
                 return new[] { Surface.CreateExtrusion(arc, axis.Direction).ToBrep() };
             }
 
@@ -1083,8 +1101,8 @@ namespace Rhino.Geometry
             {
                 outBreps0 = new Brep[0]; outBreps1 = new Brep[0];
                 if (!Corner(face0, uv0, face1, uv1, out Line axis, out Vector3d side0, out Vector3d side1)) return new Brep[0];
-                outBreps0 = new[] { trim ? TrimBack(face0, axis, side0, radius0, tolerance) : face0.DuplicateFace(false) };
-                outBreps1 = new[] { trim ? TrimBack(face1, axis, side1, radius1, tolerance) : face1.DuplicateFace(false) };
+                outBreps0 = new[] { trim ? TrimBack(face0, axis, side0, radius0, tolerance, extend) : face0.DuplicateFace(false) };
+                outBreps1 = new[] { trim ? TrimBack(face1, axis, side1, radius1, tolerance, extend) : face1.DuplicateFace(false) };
                 var edge0 = new LineCurve(axis.From + side0 * radius0, axis.To + side0 * radius0);
                 var edge1 = new LineCurve(axis.From + side1 * radius1, axis.To + side1 * radius1);
                 return new[] { NurbsSurface.CreateRuledSurface(edge0, edge1).ToBrep() };

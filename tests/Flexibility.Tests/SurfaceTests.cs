@@ -434,6 +434,10 @@ namespace Flexibility.Tests
                 var p = round.Faces[0].PointAt(round.Faces[0].Domain(0).ParameterAt(k / 4.0), round.Faces[0].Domain(1).Mid);
                 Assert.Equal(2, new Point3d(0, 2, 2).DistanceTo(new Point3d(0, p.Y, p.Z)), 6);
             }
+            // A second wall is filleted to the floor as the first pass left it trimmed: the floor extended to meet its fillet.
+            var second = (Brep)Run.Component("FilletSurface", "SurfaceA=" + Floor, "SurfaceB=" + Wall + "|surface({10,0,0},{10,10,0},{10,10,10},{10,0,10})", "uvA={5,0.5,0}", "uvB={5,0.5,0}", "radius=2").Values(0).Single();
+            Assert.Equal((3, 10), (second.Faces.Count, second.Edges.Count));
+            Assert.Equal(new BoundingBox(0, 0, 0, 10, 10, 10), EdgeBox(second));
         }
 
         [Fact]
