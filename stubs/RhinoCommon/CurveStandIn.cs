@@ -254,9 +254,11 @@ namespace Rhino.Geometry
                 if (loose)
                 {
                     var nc = curve.ToNurbsCurve();
+                    // A closed curve's repeated control points (the end on the start, a periodic curve's wrapped ones) move as the ones they repeat.
+                    int once = nc.Points.Count - (curve.IsClosed ? (nc.IsPeriodic ? nc.Degree : 1) : 0);
                     for (int i = 0; i < nc.Points.Count; i++)
                     {
-                        var side = Vector3d.CrossProduct(curve.TangentAt(nc.GrevilleParameter(i)), normal); side.Unitize();
+                        var side = Vector3d.CrossProduct(curve.TangentAt(nc.GrevilleParameter(i % once)), normal); side.Unitize();
                         nc.Points.SetPoint(i, nc.Points[i].Location + side * d);
                     }
                     offsets = new Curve[] { nc };

@@ -208,6 +208,11 @@ namespace Flexibility.Tests
             var slot = (Curve)Run.Component("offsetCruve", "Crv=line({0,0,0},{10,0,0})", "Pt={5,5,0}", "Dist=1", "End=2", "2Sid=true").Values(0).Single();
             Assert.True(slot.IsClosed);
             Assert.Equal(20 + 2 * Math.PI, slot.GetLength(), 6);
+            // Loose, a closed curve stays closed: each control point moved once by the distance.
+            var loose = ((Curve)Run.Component("offsetCruve", "Point={-5,-5,0}", "Norm={0,0,1}", "Crv=rectangle({0,0,0},10,4)", "Dist=1", "Corn=1", "loose=true").Values(0).Single()).ToNurbsCurve();
+            Assert.True(loose.IsClosed);
+            var square = new Rectangle3d(Plane.WorldXY, 10, 4).ToNurbsCurve();
+            for (int i = 0; i < square.Points.Count; i++) Assert.Equal(1, square.Points[i].Location.DistanceTo(loose.Points[i].Location), 6);
         }
 
         private const string Bottom = "CrvA=line({0,0,0},{4,0,0})", Side = "CrvB=line({5,1,0},{5,5,0})";
