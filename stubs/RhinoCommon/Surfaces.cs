@@ -39,27 +39,31 @@ namespace Rhino.Geometry
             return new AreaMassProperties { Area = area, Centroid = new Point3d(moment / area) };
         }
 
-        /// <summary>The area a closed planar curve encloses, by the shoelace sum over its samples.</summary>
+        /// <summary>
+        /// The area a closed planar curve encloses and its centroid, by Green's theorem: the fan of
+        /// slivers from the start point c, each (P - c) x P' dt / 2 with its middle at (c + 2P) / 3,
+        /// integrated by Simpson's rule over 64 steps a span, each span evaluated from its own side
+        /// (so arcs and every kink are taken as they are).
+        /// </summary>
         public static AreaMassProperties Compute(Curve closedPlanarCurve)
         {
             if (closedPlanarCurve == null || !closedPlanarCurve.IsClosed) return null;
-            var pts = closedPlanarCurve.ToPolyline().ToPolyline();
-            var normal = new Vector3d(); var c = pts.CenterPoint();
-            var centroid = new Vector3d();
-            for (int i = 0; i + 1 < pts.Count; i++)
+            var c = closedPlanarCurve.PointAtStart;
+            var slivers = new List<(Vector3d cross, Point3d p)>();
+            for (int s = 0; s < Math.Max(1, closedPlanarCurve.SpanCount); s++)
             {
-                var cross = Vector3d.CrossProduct(pts[i] - c, pts[i + 1] - c);
-                normal += cross;
+                var span = closedPlanarCurve.SpanCount > 0 ? closedPlanarCurve.SpanDomain(s) : closedPlanarCurve.Domain;
+                for (int i = 0; i <= 64; i++)
+                {
+                    var d = closedPlanarCurve.DerivativeAt(span.ParameterAt(i / 64.0), 1, i == 64 ? CurveEvaluationSide.Below : CurveEvaluationSide.Above);
+                    double w = (i == 0 || i == 64 ? 1 : i % 2 == 1 ? 4 : 2) * span.Length / 64 / 3;
+                    slivers.Add((Vector3d.CrossProduct(new Point3d(d[0]) - c, d[1]) * w / 2, new Point3d(d[0])));
+                }
             }
-            var unit = normal; unit.Unitize();
-            double area = 0;
-            for (int i = 0; i + 1 < pts.Count; i++)
-            {
-                double a = Vector3d.CrossProduct(pts[i] - c, pts[i + 1] - c) * unit / 2;
-                area += a;
-                centroid += (new Vector3d(c) + new Vector3d(pts[i]) + new Vector3d(pts[i + 1])) / 3 * a;
-            }
+            var unit = slivers.Aggregate(Vector3d.Zero, (n, x) => n + x.cross); unit.Unitize();
+            double area = slivers.Sum(x => x.cross * unit);
             if (area <= 0) return null;
+            var centroid = slivers.Aggregate(Vector3d.Zero, (m, x) => m + (new Vector3d(c) + 2 * new Vector3d(x.p)) / 3 * (x.cross * unit));
             return new AreaMassProperties { Area = area, Centroid = new Point3d(centroid / area) };
         }
 

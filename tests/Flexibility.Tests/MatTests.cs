@@ -97,6 +97,10 @@ namespace Flexibility.Tests
             int before = doc.Objects.Count;
             Run.Component("BakeBrep", "Brep=box({0,0,0},{1,1,1})", "SplitFaces?=true", "bake=true");
             Assert.IsType<Brep>(doc.Objects.Skip(before).Single().Geometry);
+            // A circle comes through as its disk, measured as the disk it is.
+            var disk = (Brep)Run.Component("BakeBrep", "Brep=circle({3,1,0},2)").Values(0).Single();
+            Assert.Equal(4 * System.Math.PI, AreaMassProperties.Compute(disk).Area, 6);
+            Assert.Equal(0, AreaMassProperties.Compute(disk).Centroid.DistanceTo(new Point3d(3, 1, 0)), 6);
         }
 
         [Fact]
