@@ -107,8 +107,14 @@ namespace Rhino.DocObjects.Tables
             {
                 case null: return Guid.Empty;
                 // The file's leader has only the text, plane and points; the leader itself, with its
-                // own dimension style values (text height), is kept for the object.
-                case Leader l: var id = Table.AddLeader(l.PlainText, l.Plane, l.Points2D, Defaults(attributes)); _kept[id] = l.Duplicate(); return id;
+                // own dimension style values (text height), is kept for the object, reading those it
+                // has not set from the document style it names.
+                case Leader l:
+                    var id = Table.AddLeader(l.PlainText, l.Plane, l.Points2D, Defaults(attributes));
+                    var kept = (Leader)l.Duplicate();
+                    var named = Enumerable.Range(0, _doc.DimStyles.Count).Select(i => _doc.DimStyles[i]).FirstOrDefault(s => s.Id == l.DimensionStyleId);
+                    if (named != null && !kept.HasPropertyOverrides) kept.ParentDimensionStyle = named;
+                    _kept[id] = kept; return id;
                 case Hatch h: return Table.AddHatch(h, Defaults(attributes));
                 case ClippingPlaneSurface c: return Table.AddClippingPlane(c.Plane, c.Domain(0).Length, c.Domain(1).Length, _doc.Views.GetViewList(true, false).Select(v => v.ActiveViewportID), Defaults(attributes));
                 case TextEntity t: return Table.AddText(t.PlainText, t.Plane, t.TextHeight, t.Font?.FamilyName ?? "Arial", false, false, t.Justification, Defaults(attributes));

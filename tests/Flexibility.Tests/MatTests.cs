@@ -40,14 +40,20 @@ namespace Flexibility.Tests
             var added = doc.Objects.Skip(before).ToList();
             Assert.Equal(6, added.Count);
             Assert.All(added, o => Assert.Single(o.Attributes.GetGroupList()));
+            // The arrows read the text height and arrow size of the document style they name.
+            Assert.All(added.Select(o => o.Geometry).OfType<Rhino.Geometry.Leader>(), l => Assert.Equal((0.3, 0.2), (l.TextHeight, l.LeaderArrowSize)));
         }
 
         [Fact]
         public void Dim_curve_previews_the_dimension_line_extended_by_the_extensions()
         {
-            var c = Run.Component("DimCurve_OBSOLETE", "Crv=line({0,0,0},{4,0,0})", "Side={0,1,0}", "Offset=1", "Toward=0.2", "Away=0.2", "Ext=0.2", "TextView=true", "Run=true", "Bake=false", "Group=false", "ByStyle=false", "TextHeight=0.3", "Precision=2", "ArrowSize=0.2", "ArrowStyle=SolidTriangle");
+            int before = RhinoDoc.ActiveDoc.Objects.Count;
+            var c = Run.Component("DimCurve_OBSOLETE", "Crv=line({0,0,0},{4,0,0})", "Side={0,1,0}", "Offset=1", "Toward=0.2", "Away=0.2", "Ext=0.2", "TextView=true", "Run=true", "Bake=true", "Group=false", "ByStyle=false", "TextHeight=0.3", "Precision=2", "ArrowSize=0.2", "ArrowStyle=SolidTriangle");
             Assert.Equal(4.4, ((Rhino.Geometry.Curve)c.Values(0)[0]).GetLength(), 6);
             Assert.Equal(2, c.Values(0).OfType<Rhino.Geometry.Leader>().Count());
+            var baked = RhinoDoc.ActiveDoc.Objects.Skip(before).Select(o => o.Geometry).OfType<Rhino.Geometry.Leader>().ToList();
+            Assert.Equal(2, baked.Count);
+            Assert.All(baked, l => Assert.Equal((0.3, 0.2), (l.TextHeight, l.LeaderArrowSize)));
         }
 
         [Fact]
