@@ -38,7 +38,7 @@ namespace Flexibility.Tests
         public void Collision_many_many_and_its_custom_forms_sort_touching_from_apart()
         {
             Assert.Equal(new object[] { true, true, false }, Run.Component("Collision_Many_Many", "G=" + Overlapping).Values(2));
-            Assert.Equal(new object[] { false, false }, Run.Component("Collision_Many_Many", "G=sphere({0,0,0},5)|line({10,0,0},{20,0,0})").Values(2));
+            Assert.Equal(new object[] { false, false }, Run.Component("Collision_Many_Many", "G=sphere({0,0,0},5)|line({4,4,-10},{4,4,10})").Values(2));
             Assert.Equal(new object[] { true, true, false }, Run.Component("Collision_Many_Many_Curve_Custom", "Crv=line({0,0,0},{2,0,0})|line({1,-1,0},{1,1,0})|line({5,5,0},{6,5,0})").Values(2));
             Assert.Equal(new object[] { true, true, false }, Run.Component("Collision_Many_Many_Mesh_Custom", "M=" + Overlapping).Values(2));
         }
