@@ -150,7 +150,8 @@ namespace Rhino.Geometry
         /// Each section, placed in the rail's frame where it lies, carried to the frame at each step,
         /// the sections' shapes blended between their stations; with an up direction the frames are
         /// roadlike, keeping their y axis nearest it. At a kink of the rail the row is mitred: each
-        /// point carried along the rail onto the plane that halves the turn.
+        /// point carried along the rail onto the plane that halves the turn, the rows between two
+        /// kinks carried by shares of it.
         /// </summary>
         internal static (List<List<Point3d>> rows, int across, List<int> kinks) AlongRail(Curve rail, IEnumerable<Curve> sections, Vector3d up)
         {
@@ -170,14 +171,30 @@ namespace Rhino.Geometry
             }).OrderBy(s => s.station).ToList();
             var (ts, kinks) = Steps(rail, shapes.Select(s => s.station));
             double e = 1e-6 * rail.Domain.Length;
-            return (ts.Select((t, i) =>
+            // How far each point of the row at a kink, in the frame from the side given, is carried along the rail onto the plane halving the turn.
+            double[] Carry(int k, int side)
             {
-                var f = frame(t);
-                var row = Blend(shapes, t).Select(l => f.PointAt(l.X, l.Y, l.Z)).ToList();
-                if (!kinks.Contains(i)) return row;
-                var halving = rail.TangentAt(t - e) + rail.TangentAt(t + e);
-                return row.Select(p => p - f.ZAxis * ((p - f.Origin) * halving / (f.ZAxis * halving))).ToList();
-            }).ToList(), across, kinks);
+                if (k < 0 || k >= ts.Count) return null;
+                var f = frame(ts[k] + side * e); f.Origin = rail.PointAt(ts[k]);
+                var halving = rail.TangentAt(ts[k] - e) + rail.TangentAt(ts[k] + e);
+                return Blend(shapes, ts[k]).Select(l => -((f.PointAt(l.X, l.Y, l.Z) - f.Origin) * halving) / (f.ZAxis * halving)).ToArray();
+            }
+            // Each piece between kinks: the carry tapers from the mitre at either end, so a straight piece stays ruled.
+            var bounds = new[] { -1 }.Concat(kinks).Concat(new[] { ts.Count }).ToList();
+            var rows = new List<List<Point3d>>();
+            for (int k = 1; k < bounds.Count; k++)
+            {
+                int a = Math.Max(bounds[k - 1], 0), b = Math.Min(bounds[k], ts.Count - 1);
+                double[] from = Carry(bounds[k - 1], 1), to = Carry(bounds[k], -1);
+                for (int i = bounds[k - 1] + 1; i <= b; i++)
+                {
+                    // The kink ending the piece is in the piece's own frame, from before it.
+                    var f = frame(i == bounds[k] ? ts[i] - e : ts[i]); f.Origin = rail.PointAt(ts[i]);
+                    double w = (ts[i] - ts[a]) / Math.Max(1e-12, ts[b] - ts[a]);
+                    rows.Add(Blend(shapes, ts[i]).Select((l, j) => f.PointAt(l.X, l.Y, l.Z) + f.ZAxis * ((from?[j] ?? 0) * (1 - w) + (to?[j] ?? 0) * w)).ToList());
+                }
+            }
+            return (rows, across, kinks);
         }
 
         /// <summary>

@@ -138,6 +138,8 @@ namespace Flexibility.Tests
                 Assert.Equal(2, brep.Faces.Count);
                 foreach (var p in new[] { new Point3d(2, 10, 2), new Point3d(2, 0, 0) }) Assert.Equal(0, brep.ClosestPoint(p).DistanceTo(p), 6);
             }
+            // Round a rail's corner a flat band is mitred: no fold, its area its width times the rail's length.
+            Assert.Equal(40, AreaMassProperties.Compute((Brep)Run.Component("Sweep1_2", "R1=polyline({0,0,0},{10,0,0},{10,10,0})", "S=line({0,-1,0},{0,1,0})").Values(0).Single()).Area, 6);
         }
 
         [Fact]
