@@ -112,7 +112,7 @@ namespace Rhino.DocObjects.Tables
                 case Leader l:
                     var id = Table.AddLeader(l.PlainText, l.Plane, l.Points2D, Defaults(attributes));
                     var kept = (Leader)l.Duplicate();
-                    var named = Enumerable.Range(0, _doc.DimStyles.Count).Select(i => _doc.DimStyles[i]).FirstOrDefault(s => s.Id == l.DimensionStyleId);
+                    var named = _doc.Model.AllDimStyles.FirstOrDefault(s => s.Id == l.DimensionStyleId);
                     if (named != null && !kept.HasPropertyOverrides) kept.ParentDimensionStyle = named;
                     _kept[id] = kept; return id;
                 case Hatch h: return Table.AddHatch(h, Defaults(attributes));

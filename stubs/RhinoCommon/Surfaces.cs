@@ -449,10 +449,16 @@ namespace Rhino.Geometry
             if (!Rhino.Geometry.Intersect.Intersection.PlanePlane(new Plane(p0, face0.NormalAt(uv0.X, uv0.Y)), new Plane(p1, face1.NormalAt(uv1.X, uv1.Y)), out axis)) return false;
             side0 = p0 - axis.ClosestPoint(p0, false); side1 = p1 - axis.ClosestPoint(p1, false);
             if (!side0.Unitize() || !side1.Unitize()) return false;
-            var line = axis;
-            var ts = new[] { face0, face1 }.SelectMany(f => f.DuplicateFace(false).DuplicateEdgeCurves()).SelectMany(c => new[] { c.PointAtStart, c.PointAtEnd }).Select(p => line.ClosestParameter(p)).ToList();
-            axis = new Line(line.PointAt(ts.Min()), line.PointAt(ts.Max()));
+            Interval r0 = Reach(face0.DuplicateFace(false), axis), r1 = Reach(face1.DuplicateFace(false), axis);
+            axis = new Line(axis.PointAt(Math.Min(r0.T0, r1.T0)), axis.PointAt(Math.Max(r0.T1, r1.T1)));
             return axis.Length > 0;
+        }
+
+        /// <summary>The stretch of the line (its parameters) that the ends of the brep's edges lie over.</summary>
+        private static Interval Reach(Brep brep, Line line)
+        {
+            var ts = brep.Edges.SelectMany(c => new[] { c.PointAtStart, c.PointAtEnd }).Select(p => line.ClosestParameter(p)).ToList();
+            return new Interval(ts.Min(), ts.Max());
         }
 
         /// <summary>
@@ -464,15 +470,15 @@ namespace Rhino.Geometry
         {
             var along = axis.Direction; along.Unitize();
             double e = tolerance / Math.Max(axis.Length, 1e-12);
-            Interval Reach(Brep b) { var ts = b.Edges.SelectMany(c => new[] { c.PointAtStart, c.PointAtEnd }).Select(q => axis.ClosestParameter(q)).ToList(); return new Interval(ts.Min(), ts.Max()); }
             var cutters = new List<Curve> { new LineCurve(axis.From + side * distance - along * axis.Length, axis.To + side * distance + along * axis.Length) };
             var source = face.DuplicateFace(false);
-            if (extend && (Reach(source).T0 > e || Reach(source).T1 < 1 - e))
+            var reach = Reach(source, axis);
+            if (extend && (reach.T0 > e || reach.T1 < 1 - e))
             {
                 source = face.UnderlyingSurface().ToBrep();
                 if (face.OrientationIsReversed) source.Flip();
                 double across = EdgeBox(source).Diagonal.Length;
-                var whole = Reach(source);
+                var whole = Reach(source, axis);
                 if (whole.T0 < -e) cutters.Add(new LineCurve(axis.From - side * across, axis.From + side * across));
                 if (whole.T1 > 1 + e) cutters.Add(new LineCurve(axis.To - side * across, axis.To + side * across));
             }

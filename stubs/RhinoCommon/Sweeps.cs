@@ -66,20 +66,7 @@ namespace Rhino.Geometry
             if (polylines.Any(p => p == null)) return (sections.Select(Section).ToList(), 3);
             var shares = polylines.SelectMany(p => Enumerable.Range(0, p.Count).Select(i => new Polyline(p.Take(i + 1)).Length / p.Length)).OrderBy(x => x).ToList();
             shares = shares.Where((x, i) => i == 0 || x - shares[i - 1] > 1e-9).ToList();
-            return (polylines.Select(p => shares.Select(x => At(p, x)).ToList()).ToList(), 1);
-        }
-
-        /// <summary>The polyline's point at a share of its length.</summary>
-        private static Point3d At(Polyline p, double share)
-        {
-            double left = share * p.Length;
-            for (int i = 1; i < p.Count; i++)
-            {
-                double d = p[i - 1].DistanceTo(p[i]);
-                if (left <= d || i == p.Count - 1) return p.PointAt(i - 1 + (d > 0 ? Math.Min(1, left / d) : 0));
-                left -= d;
-            }
-            return p[0];
+            return (sections.Select(s => shares.Select(x => { s.NormalizedLengthParameter(x, out double t); return s.PointAt(t); }).ToList()).ToList(), 1);
         }
 
         private static List<Point3d> Section(Curve c) => c.DivideByCount(Across - 1, true).Concat(c.IsClosed ? new[] { c.Domain.T1 } : new double[0]).Select(c.PointAt).ToList();
