@@ -154,6 +154,14 @@ namespace Flexibility.Gh.Subd
                         // Offset direction and side come from the face centre and normal given by
                         // DeFace.
                         off = Border[j1].Offset(center1, normal1, dist[num2], tolerance, CurveOffsetCornerStyle.Sharp);
+                        if (off == null || off.Length == 0)
+                        {
+                            AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Offset failed for face " + j1 + "; face kept unchanged.");
+                            Mesh kept = mesh1.DuplicateMesh().Faces.ExtractFaces(new List<int>() { j1 });
+                            listpanel.Add(kept);
+                            joinedmesh.Append(kept);
+                            continue;
+                        }
                         offsetcurve = pl.topoly(off[0]);     
                     }
                     else if (mode == 1)
