@@ -64,6 +64,11 @@ namespace Flexibility.Gh.Subd
             // The same document tolerance is used for edge, interior and angle tolerances. num3
             // receives an error code that is not checked.
             NurbsSurface srf = NurbsSurface.CreateNetworkSurface(crvs, continuity, DocumentTolerance(), DocumentTolerance(), DocumentTolerance(), out num3);
+            if (srf == null)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Network surface could not be created from the given curves.");
+                return;
+            }
             Brep brep = srf.ToBrep();
 
             // Rebuilds to degree 3 in both directions with U and V control points, so the control

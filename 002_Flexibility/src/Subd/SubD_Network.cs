@@ -69,6 +69,7 @@ namespace Flexibility.Subd
 
             // The document tolerance is used for edge, interior and angle tolerance alike.
             NurbsSurface network = NurbsSurface.CreateNetworkSurface(Crvs, cont, DocumentTolerance(), DocumentTolerance(), DocumentTolerance(), out i);
+            if (network == null) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Network surface could not be created from the given curves."); return; }
 
             Brep source_srf = network.ToBrep();
             // Rebuilt as degree 3 in both directions, with the divisions inputs as point counts in
