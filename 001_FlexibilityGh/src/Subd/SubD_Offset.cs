@@ -41,7 +41,7 @@ namespace Flexibility.Gh.Subd
             bool solid = false;
             bool Bothside = true;
             bool MergeAllFace = true;
-            da.GetData(0, ref Subd);
+            if (!da.GetData(0, ref Subd) || Subd == null) { return; }
             da.GetData(1, ref distance);
             da.GetData(2, ref solid);
             da.GetData(3, ref Bothside);
@@ -55,17 +55,20 @@ namespace Flexibility.Gh.Subd
                 // forward by twice it. The result spans from -d to +d around the input.
                 SubD mysubd = Subd.Offset(-distance, false);
                 // The solid flag is only set on the second offset, so one solid spans both sides.
-                mysubd = mysubd.Offset(2.0 * distance, true);
+                mysubd = mysubd?.Offset(2.0 * distance, true);
+                if (mysubd == null) { AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Offset failed."); return; }
                 if (MergeAllFace) { mysubd.MergeAllCoplanarFaces(RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, RhinoDoc.ActiveDoc.ModelAngleToleranceRadians); }
                 da.SetData(0, mysubd);
             }
             else if (Bothside && !solid)
             {
                 SubD mysubd = Subd.Offset(-distance , false);
+                if (mysubd == null) { AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Offset failed."); return; }
                 sides.Add(mysubd);
                 // The second sheet is offset from the first, so it ends at +distance from the
                 // original.
                 mysubd = mysubd.Offset(2.0 * distance , false);
+                if (mysubd == null) { AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Offset failed."); return; }
                 sides.Add(mysubd);
                 List<SubD> output = sides.ToList();
                 da.SetDataList(0, output);
@@ -86,6 +89,7 @@ namespace Flexibility.Gh.Subd
             else
             {
                 SubD mysubd = Subd.Offset(distance, solid);
+                if (mysubd == null) { AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Offset failed."); return; }
                 if (MergeAllFace) { mysubd.MergeAllCoplanarFaces(RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, RhinoDoc.ActiveDoc.ModelAngleToleranceRadians); }
                 da.SetData(0, mysubd);
             }

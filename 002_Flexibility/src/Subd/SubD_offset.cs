@@ -65,9 +65,7 @@ namespace Flexibility.Subd
             bool solid = false;
             bool boh = true;
             bool isMerge = true;
-            // GetData return values are not checked. If the Subd input holds no value, S stays
-            // null.
-            da.GetData(0, ref S);
+            if (!da.GetData(0, ref S) || S == null) return;
             da.GetData(1, ref distance);
             da.GetData(2, ref solid);
             da.GetData(3, ref boh);
@@ -80,7 +78,8 @@ namespace Flexibility.Subd
             if (boh&solid)
             {
                 SubD A = S.Offset(-distance, false);
-                A = A.Offset(2 * distance,true);
+                A = A?.Offset(2 * distance,true);
+                if (A == null) { AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Offset failed."); return; }
                 if(isMerge)
                 {
                     // Tolerances come from the active Rhino document, so the merge result depends
@@ -92,10 +91,12 @@ namespace Flexibility.Subd
             else if(boh && !solid)
             {
                 SubD A = S.Offset(-distance, false);
+                if (A == null) { AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Offset failed."); return; }
                 BPList.Add(A);
                 // The second offset starts from the already shifted copy, so 2 * distance brings
                 // it to +distance relative to the input S.
                 A = A.Offset(2 * distance, false);
+                if (A == null) { AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Offset failed."); return; }
                 BPList.Add(A);
 
                 // The unmerged pair goes out unless merging is on; then the merged list does.
@@ -119,6 +120,7 @@ namespace Flexibility.Subd
                 // One-sided case: the solid flag goes straight to Offset. With both sides off, the
                 // solid input is honoured here.
                 SubD A = S.Offset(distance, solid);
+                if (A == null) { AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Offset failed."); return; }
                 if (isMerge)
                 {
                     A.MergeAllCoplanarFaces(RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, RhinoDoc.ActiveDoc.ModelAngleToleranceRadians);
