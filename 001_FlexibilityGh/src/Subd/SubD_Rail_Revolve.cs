@@ -76,7 +76,17 @@ namespace Flexibility.Gh.Subd
             this.Message = "Mesh Output";
             // The profile sweeps around the axis while following the rail, and only the first face
             // of the resulting surface is used below.
+            if (profile == null || rail == null)
+            {
+                this.AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Profile and Rail are required.");
+                return;
+            }
             NurbsSurface srf = NurbsSurface.CreateRailRevolvedSurface(profile, rail, axis,flag1);
+            if (srf == null)
+            {
+                this.AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Rail revolved surface could not be created.");
+                return;
+            }
             Brep brep = srf.ToBrep();
             // Called with 3, 3, divU, divV and the document tolerance before the control net is
             // taken, so divU and divV set the net's resolution.

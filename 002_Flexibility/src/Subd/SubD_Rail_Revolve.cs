@@ -88,8 +88,9 @@ namespace Flexibility.Subd
             //create surface revolve
             Message = "Mesh Output";
             // scaleHeight is passed through to CreateRailRevolvedSurface. A null profile or rail,
-            // or a failed revolve, leaves RailRevolveSrf null, and the next line would throw.
-            var RailRevolveSrf = Rhino.Geometry.NurbsSurface.CreateRailRevolvedSurface(profile, rail, axis, scaleHeight);
+            // or a failed revolve, leaves RailRevolveSrf null, and the solve stops with an error.
+            var RailRevolveSrf = profile == null || rail == null ? null : Rhino.Geometry.NurbsSurface.CreateRailRevolvedSurface(profile, rail, axis, scaleHeight);
+            if (RailRevolveSrf == null) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Rail revolved surface could not be created."); return; }
             Brep brevoSrf = RailRevolveSrf.ToBrep();
             // The rebuild fixes degree 3 in both directions with divisionsU by divisionsV spans at
             // document tolerance. This sets the control-net density, which in turn sets the mesh
