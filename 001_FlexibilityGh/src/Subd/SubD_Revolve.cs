@@ -91,6 +91,11 @@ namespace Flexibility.Gh.Subd
             this.Message = "Mesh Output";
             // The surface is built from the clamped angles in radians.
             RevSurface revSurface = RevSurface.Create(profile, axis, domain.Min, domain.Max);
+            if (revSurface == null)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Revolution surface could not be created from the given domain.");
+                return;
+            }
             Brep brep = revSurface.ToBrep();
             // divU and divV are passed after the two 3s and before the tolerance, and they set the
             // size of the control net.

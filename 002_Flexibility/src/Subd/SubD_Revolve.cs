@@ -128,6 +128,7 @@ namespace Flexibility.Subd
             // RevSurface.Create takes angles in radians, which is why the conversion above must
             // come first.
             var revoSrf = Rhino.Geometry.RevSurface.Create(profile, axis, revorevolveDomain.Min, revorevolveDomain.Max);
+            if (revoSrf == null) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Revolution surface could not be created from the given domain."); return; }
             Brep Brep= revoSrf.ToBrep();
             // Degree 3 with divisionsU by divisionsV spans sets the density of the control-net
             // mesh.
