@@ -114,8 +114,8 @@ namespace Flexibility.Gh.Subd
 
                             List<Point3d> BVert = new List<Point3d>();
                             List<Point3d> TVert = new List<Point3d>();
-                            foreach (var x in newA) BVert.Add(subdA.Vertices[x]);
-                            foreach (var x in newB) TVert.Add(subdB.Vertices[x]);
+                            foreach (var x in newA) BVert.Add(subdA.TopologyVertices[x]);
+                            foreach (var x in newB) TVert.Add(subdB.TopologyVertices[x]);
                             var bp = new Polyline(BVert); var tp = new Polyline(TVert);
                             curves.Add(bp.ToNurbsCurve()); curves.Add(tp.ToNurbsCurve());
 
