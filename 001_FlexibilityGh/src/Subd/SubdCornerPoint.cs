@@ -58,6 +58,7 @@ namespace Flexibility.Gh.Subd
         {
             SubD A = new SubD(); List<Point3d> Pts = new List<Point3d>(); double d = 1000;
             da.GetData(0, ref A); da.GetDataList(1, Pts); da.GetData(2, ref d);
+            A = (SubD)A.Duplicate();
 
             // SubD vertices form a linked list, so they are walked with Next, not indexed; the
             // first pass uses First.
