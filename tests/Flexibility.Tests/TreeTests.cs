@@ -49,6 +49,8 @@ namespace Flexibility.Tests
             Assert.Equal(new[] { "{0}", "{1}" }, c.Paths(2));
             Assert.Equal(new[] { "y", "x", "z" }, c.Texts(2));
             Assert.Equal(new[] { "x", "z", "y" }, Run.Component("Branch by key", "k=b|a|b", "List=x|y|z", "S?=false").Texts(2));
+            // A list shorter than the keys: the keys past its end are skipped.
+            Assert.Equal(new[] { "y", "x" }, Run.Component("Branch by key", "k=b|a|b", "List=x|y").Texts(2));
         }
 
         [Fact]

@@ -93,9 +93,9 @@ namespace Flexibility.Gh.Tree
         {
             if (side == GH_ParameterSide.Output) return false;
 
-            // Index 0 is the sort toggle and stays fixed. Inputs may be added or removed only
-            // after it.
-            if (index == 0) return false;
+            // Index 0 is the sort toggle and index 1 the key list; both stay fixed. Inputs may be
+            // added only after them.
+            if (index <= 1) return false;
 
             return true;
         }
@@ -149,7 +149,7 @@ namespace Flexibility.Gh.Tree
         /// <summary>
         /// Puts data[j] on branch {i}, where i is the position of key[j] among the distinct keys,
         /// sorted ordinally if requested. For example, keys [b, a, b] with data [1, 2, 3] and sort
-        /// on give {0}:[2] and {1}:[1, 3]. data must be at least as long as key.
+        /// on give {0}:[2] and {1}:[1, 3]. Keys beyond the end of data are skipped.
         /// </summary>
         public static IGH_Structure SortKey(List<string> key, List<IGH_Goo> data, bool sort)
         {
@@ -159,7 +159,7 @@ namespace Flexibility.Gh.Tree
             GH_Structure<IGH_Goo> ret = new GH_Structure<IGH_Goo>();
             for (int i = 0; i < groups.Count; i++)
             {
-                for (int j = 0; j < key.Count; j++)
+                for (int j = 0; j < key.Count && j < data.Count; j++)
                     if (key[j] == groups[i]) ret.Append(data[j], new GH_Path(i));
             }
             return ret;

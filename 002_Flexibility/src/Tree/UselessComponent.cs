@@ -99,8 +99,8 @@ namespace Flexibility.Tree
             // DestroyParameter, so their indices stay paired.
             if (side == GH_ParameterSide.Output) return false;
 
-            // Index 0 holds the sort toggle and must stay first.
-            if (index == 0) return false;
+            // Index 0 holds the sort toggle and index 1 the key list; both must stay first.
+            if (index <= 1) return false;
 
             return true;
         }
@@ -143,7 +143,7 @@ namespace Flexibility.Tree
 
         /// <summary>
         /// Groups data by key position. For key [b, a, b], data [x, y, z] and sort = true, the
-        /// result is {0}: y and {1}: x, z. Data must have at least as many items as key.
+        /// result is {0}: y and {1}: x, z. Keys beyond the end of data are skipped.
         /// </summary>
         public static IGH_Structure SortKey(List<string> key, List<IGH_Goo> data, bool sort)
         {
@@ -158,7 +158,7 @@ namespace Flexibility.Tree
             for (int i = 0; i < Unik_Key.Count; i++)
             {
                 // Items with the same key keep their original order inside the branch.
-                for (int d = 0; d < key.Count; d++) if (key[d] == Unik_Key[i]) New_tree.Append(data[d], new GH_Path(i));
+                for (int d = 0; d < key.Count && d < data.Count; d++) if (key[d] == Unik_Key[i]) New_tree.Append(data[d], new GH_Path(i));
             }
             return New_tree;
         }
