@@ -190,10 +190,14 @@ namespace Flexibility.Gh.action
         else
         {
           Point3d[] bbxcorners = boundingboxList[counter].GetCorners();
-          // Takes the first five corners in the order GetCorners returns them.
+          // Takes five corners outlining the face that spans the box's two non-flat directions.
+          Box flatbx = boundingboxList[counter];
+          int[] cornerIdx = flatbx.X.Length == 0 ? new int[] { 0, 3, 7, 4, 0 }
+            : flatbx.Y.Length == 0 ? new int[] { 0, 1, 5, 4, 0 }
+            : new int[] { 0, 1, 2, 3, 4 };
           for(int cnt = 0;cnt < 5; cnt++)
           {
-            p3d.Add(bbxcorners[cnt]);
+            p3d.Add(bbxcorners[cornerIdx[cnt]]);
           }
           Polyline p = new Polyline(p3d);
           bxcrv.Add(p.ToNurbsCurve());
