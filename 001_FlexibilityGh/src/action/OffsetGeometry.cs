@@ -153,7 +153,7 @@ namespace Flexibility.Gh.action
                     }
 
                     else
-                        da.SetDataList(0, list);
+                        da.SetDataList(0, list2);
 
 
                 }
@@ -208,7 +208,7 @@ namespace Flexibility.Gh.action
                     }
 
                     else
-                        da.SetDataList(0, list);
+                        da.SetDataList(0, list2);
 
                   
                 }
