@@ -32,6 +32,7 @@ namespace Flexibility.Gh.action
             pManager.AddBooleanParameter("Run", "Run", "Run",GH_ParamAccess.item, false);
             // With no item access text wired, GetData returns false and the active view is used.
             pManager.AddTextParameter("ViewportNames", "ViewNames", "ViewportNames\n if no name The ActiveView will be View", GH_ParamAccess.item);
+            pManager[2].Optional = true;
             // Angle is in degrees and is converted to radians before rotating; the default is
             // 10.55 degrees.
             pManager.AddNumberParameter("angleRotation", "angleRotation", "angleRotation", GH_ParamAccess.item,10.55);
@@ -145,7 +146,7 @@ namespace Flexibility.Gh.action
             {
                 // trueOrFalse picks the direction, with true rotating right. Each solve with run
                 // true adds another step, so the turn accumulates.
-                view.ActiveViewport.KeyboardRotate(trueOrFalse, Rhino.RhinoMath.ToRadians(angle));
+                view.ActiveViewport.KeyboardRotate(true, Rhino.RhinoMath.ToRadians(trueOrFalse ? angle : -angle));
             }
             // refrash doc
             view.Redraw();
