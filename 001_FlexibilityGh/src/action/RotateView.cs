@@ -31,6 +31,7 @@ namespace Flexibility.Gh.action
             pManager.AddGeometryParameter("Geometry", "Geo", "Geometry", GH_ParamAccess.list);
             pManager.AddBooleanParameter("Run", "Run", "Run", GH_ParamAccess.item, false);
             pManager.AddTextParameter("ViewportNames", "ViewNames", "ViewportNames\n if no name The ActiveView will be View", GH_ParamAccess.item);
+            pManager[2].Optional = true;
             pManager.AddNumberParameter("AngleRotation", "Angle", "angleRotation", GH_ParamAccess.item, 10.55);
             // Defaults to the world Z axis, so without input the view turns about a vertical axis.
             pManager.AddVectorParameter("Vector", "vector", "Vector for Rotate around it", GH_ParamAccess.item, Vector3d.ZAxis);
