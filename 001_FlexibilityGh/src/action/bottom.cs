@@ -34,8 +34,9 @@ namespace Flexibility.Gh.action
             // the editor layout differs, this cast or index fails.
             var toolStrip = (ToolStrip)Instances.DocumentEditor.Controls[0].Controls[1];
             ToolStripButton tsbUndo = new ToolStripButton("t");
-            // Each true solve adds another set of buttons, so repeated solves with add on give
-            // duplicates; remove clears them all because it matches by Name.
+            // Buttons are added only when they are not already on the toolbar, so repeated solves
+            // with add on give no duplicates; remove clears them all because it matches by Name.
+            if (toolStrip.Items.ContainsKey("Undo")) isAdd = false;
             if (isAdd)
             {
                 tsbUndo = new ToolStripButton("Undo", Properties.Resources.undoo, (sender, e) => Instances.ActiveCanvas.Document.Undo(), "Undo");
