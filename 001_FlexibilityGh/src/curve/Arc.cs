@@ -74,10 +74,14 @@ namespace Flexibility.Gh.curve
             // the end point's side.
             Plane base1 = new Plane(center, start, end);
             double an = Vector3d.VectorAngle(vs, ve);
-            // VectorAngle gives the smaller angle, between 0 and pi. Subtracting 2 pi sweeps the
-            // other way round; for example, 90 degrees becomes -270 degrees.
+            // VectorAngle gives the smaller angle, between 0 and pi. Taking the rest of the full turn
+            // on a plane with reversed Y axis sweeps the other way round; for example, 90 degrees
+            // becomes 270 degrees in the opposite direction.
             if (flip)
-                an = an - (2 * Math.PI);
+            {
+                an = (2 * Math.PI) - an;
+                base1 = new Plane(center, base1.XAxis, -base1.YAxis);
+            }
             // The radius comes from the start point only, so an end point at a different distance
             // is reached only in direction, not in position.
             double radias = vs.Length;
@@ -99,6 +103,11 @@ namespace Flexibility.Gh.curve
 
             double angle = RhinoMath.ToRadians(degrees);
             angle = flip ? angle * -1 : angle;
+            if (angle < 0)
+            {
+                angle = -angle;
+                base1 = new Plane(center, base1.XAxis, -base1.YAxis);
+            }
             Rhino.Geometry.Arc arc = new Rhino.Geometry.Arc(base1, radias, angle);
 
             // The second line uses the computed arc end, because this mode has no end point input.
