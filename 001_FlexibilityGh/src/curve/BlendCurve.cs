@@ -159,7 +159,7 @@ namespace Flexibility.Gh.curve
                 // flags: B's from revABothside and A's from revBBothside.
                 if (i == 1) { ReversB = _ReversABothside; ReversA = _ReversBBothside; }
 
-                Curve blend_crv = Curve.CreateBlendCurve(CrvA, blend_tA, ReversA, (BlendContinuity)ContinuityA, CrvB, blend_tB, ReversB, (BlendContinuity)ContinuityB);
+                Curve blend_crv = Curve.CreateBlendCurve(CrvA, blend_tA, ReversA, (BlendContinuity)((ContinuityA + 2) % 3), CrvB, blend_tB, ReversB, (BlendContinuity)((ContinuityB + 2) % 3));
                 allBlendCrvs.Add(blend_crv);
 
                 // A[0] and B[0] are only filled on pass 0 with Bothside on, so this branch always
