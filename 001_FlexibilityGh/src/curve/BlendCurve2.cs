@@ -26,11 +26,11 @@ namespace Flexibility.Gh.curve
             pManager.AddCurveParameter("CurveB", "CrvB", "CurveB", GH_ParamAccess.item);
             pManager.AddBooleanParameter("flipA", "flipA", "flipA", GH_ParamAccess.item, false);
             pManager.AddBooleanParameter("flipB", "flipB", "flipB", GH_ParamAccess.item, false);
-            pManager.AddIntegerParameter("blendContinuity", "blendC", "(Curvature = 0)-(Position = 1)-(Tangency=2)", GH_ParamAccess.item, 2);
+            pManager.AddIntegerParameter("blendContinuity", "blendC", "(Position = 0)-(Tangency = 1)-(Curvature=2)", GH_ParamAccess.item, 2);
             var Continuity = (Grasshopper.Kernel.Parameters.Param_Integer)Params.Input[4];
-            Continuity.AddNamedValue("*Curvature ", 0);
-            Continuity.AddNamedValue("*Position ", 1);
-            Continuity.AddNamedValue("*Tangency", 2);
+            Continuity.AddNamedValue("*Position ", 0);
+            Continuity.AddNamedValue("*Tangency ", 1);
+            Continuity.AddNamedValue("*Curvature", 2);
             pManager.AddNumberParameter("blugeA", "blugeA", "Numbers can be negative or positive", GH_ParamAccess.item, 0.5);
             pManager.AddNumberParameter("blugeB", "blugeB", "Numbers can be negative or positive", GH_ParamAccess.item, 0.5);
             pManager.AddNumberParameter("trimA", "trimA", "trimA", GH_ParamAccess.item, 0.0);
