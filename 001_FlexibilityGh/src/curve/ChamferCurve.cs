@@ -118,9 +118,9 @@ namespace Flexibility.Gh.curve
                 // The second corner defaults to the endpoint of each curve other than the current
                 // pick point.
                 Point3d pt0A = cA_ps.Equals(ptcA) ? cA_pe : cA_ps; Point3d pt0B = cB_ps.Equals(ptcB) ? cB_pe : cB_ps;
-                // In both-side mode each point list needs at least two items; index 1 is the
+                // In both-side mode each point list may supply a second item; index 1 is the
                 // second corner.
-                if (da.GetDataList(6, ptA) && da.GetDataList(7, ptB)) { ptcA = ptA[0]; ptcB = ptB[0]; pt0A = ptA[1]; pt0B = ptB[1]; }
+                if (da.GetDataList(6, ptA) && da.GetDataList(7, ptB)) { ptcA = ptA[0]; ptcB = ptB[0]; if (ptA.Count > 1 && ptB.Count > 1) { pt0A = ptA[1]; pt0B = ptB[1]; } }
                 Curve[] curves1 = Curve.CreateFilletCurves(curveA, ptcA, curveB, ptcB, 0.001, false, true, extendArc_, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
                 Curve curvefirst = curves1[0]; Curve curvesecond = curves1[1];
                 if (swap) { RP.swap(ref curvefirst, ref curvesecond); }

@@ -168,13 +168,12 @@ namespace Flexibility.curve
                 // second listed points are supplied.
                 Point3d tw = points1.Equals(pointA) ? points2 : points1;
                 Point3d outt = point3.Equals(pointB) ? point4 : point3;
-                // Supplied points must then hold at least two entries each, since index 1 is read.
+                // Supplied points give the second corners only when both lists hold two entries.
                 if (da.GetDataList<Point3d>(6, PointA) && da.GetDataList(7, PointB))
                 {
                     pointA = PointA[0];
                     pointB = PointB[0];
-                    tw = PointA[1];
-                    outt = PointB[1];
+                    if (PointA.Count > 1 && PointB.Count > 1) { tw = PointA[1]; outt = PointB[1]; }
                 }
                 Curve[] curvesb = Curve.CreateFilletCurves(A_New, pointA, B_New, pointB, 0.001, false, true, ExtendArc2, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
 
