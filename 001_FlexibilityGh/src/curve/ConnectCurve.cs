@@ -151,7 +151,8 @@ namespace Flexibility.Gh.curve
                     RepaimitCrvA, p0A, repCrvB, p0B, 0.001,
                 false, true, exttendarc,
                 RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
-                // The code expects at least two fillet pieces; an empty result would throw here.
+                // The code expects at least two fillet pieces; with fewer the solve stops here.
+                if (flip1 == null || flip1.Length < 2) { AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Fillet could not be created."); return; }
                 Curve f1 = flip1[0];
                 Curve f2 = flip1[1];
                 if (Swap)
@@ -181,6 +182,7 @@ namespace Flexibility.Gh.curve
             {
                 // One-side mode: the first output takes the pieces straight, and the second joins
                 // the NURBS versions into single curves.
+                if (fill == null || fill.Length < 2) { AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Fillet could not be created."); return; }
                 DA.SetDataList(0, RP.conect(fill[0], fill[1], 50));
                 var crvJoin = Curve.JoinCurves(RP.conect(fill[0].ToNurbsCurve(), fill[1].ToNurbsCurve()));
                 DA.SetDataList(1, crvJoin);

@@ -163,6 +163,7 @@ namespace Flexibility.curve
                 }
 
                 Curve[] FilletEnd = Curve.CreateFilletCurves(curveA, pointStartA, curveB, pointEndA, 0.001, false, true, extendArc, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
+                if (FilletEnd == null || FilletEnd.Length < 2) { AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Fillet could not be created."); return; }
                 Curve crv1 = FilletEnd[0];
                 Curve crv2 = FilletEnd[1];
                 if (swap) RP.swap(ref crv1, ref crv2);
@@ -187,6 +188,7 @@ namespace Flexibility.curve
             {
                 // One-side output: the separate connected pieces, then a version joined from NURBS
                 // copies.
+                if (fillet == null || fillet.Length < 2) { AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Fillet could not be created."); return; }
                 da.SetDataList(0, RP.conect(fillet[0], fillet[1], 50));
                 Curve[] JC = Curve.JoinCurves(RP.conect(fillet[0].ToNurbsCurve(), fillet[1].ToNurbsCurve()));
                 da.SetDataList(1, JC);
