@@ -87,12 +87,16 @@ namespace Flexibility.Gh.curve
             da.GetData(2, ref vectorA);
             da.GetData(3, ref vectorB);
 
-            // If only one curve is supplied, the other stays null and goes to CreateCurve2View as
-            // null.
+            // If only one curve is supplied, the component reports a warning and stops.
             if (!e0 & !e1)
             {
                 curveA = crvFront;
                 curveB = crvTop;
+            }
+            if (curveA == null || curveB == null)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Both curves are needed.");
+                return;
             }
 
 
@@ -105,6 +109,12 @@ namespace Flexibility.Gh.curve
 
 
             var views = curves;
+
+            if (views == null || views.Length == 0)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "The two views give no curve.");
+                return;
+            }
 
             da.SetDataList(0, views);
 
