@@ -97,9 +97,15 @@ namespace Flexibility.Gh.curve
 
 
                 // Only the first intersection event is used, so a profile crossing the plane more
-                // than once contributes one point, and a profile that misses the plane throws
-                // here.
-                t = Intersection.CurvePlane(Crv, plane, DocumentTolerance())[0].ParameterA;
+                // than once contributes one point, and a profile that misses the plane is skipped
+                // with a warning.
+                var events = Intersection.CurvePlane(Crv, plane, DocumentTolerance());
+                if (events == null || events.Count == 0)
+                {
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "A curve does not intersect the section plane and was skipped.");
+                    continue;
+                }
+                t = events[0].ParameterA;
                 NewPts.Add(Crv.PointAt(t));
 
             }
@@ -120,15 +126,15 @@ namespace Flexibility.Gh.curve
             if (close)
                 pt.Add(pt[0]);
 
-            // Any value other than 0 or 1 falls back to square-root chord spacing; all three
-            // choices are periodic styles.
+            // Any value other than 0 or 1 falls back to square-root chord spacing; the periodic
+            // styles are used only when the curve is closed.
             var ktstl = CurveKnotStyle.Uniform;
             if (KnotStyle == 0)
-                ktstl = CurveKnotStyle.UniformPeriodic;
+                ktstl = close ? CurveKnotStyle.UniformPeriodic : CurveKnotStyle.Uniform;
             else if (KnotStyle == 1)
-                ktstl = CurveKnotStyle.ChordPeriodic;
+                ktstl = close ? CurveKnotStyle.ChordPeriodic : CurveKnotStyle.Chord;
             else
-                ktstl = CurveKnotStyle.ChordSquareRootPeriodic;
+                ktstl = close ? CurveKnotStyle.ChordSquareRootPeriodic : CurveKnotStyle.ChordSquareRoot;
 
             return Curve.CreateInterpolatedCurve(pt, Degree, ktstl);
         }
