@@ -162,14 +162,14 @@ namespace Flexibility.Gh.curve
                 pt.Add(pt[0]);
 
             // Any value other than 0 or 1, including out-of-range input, falls back to square-root
-            // chord spacing; all three choices are periodic styles.
+            // chord spacing; periodic styles are used only for closed curves.
             var ktstl = CurveKnotStyle.Uniform;
             if (KnotStyle == 0)
-                ktstl = CurveKnotStyle.UniformPeriodic;
+                ktstl = close ? CurveKnotStyle.UniformPeriodic : CurveKnotStyle.Uniform;
             else if (KnotStyle == 1)
-                ktstl = CurveKnotStyle.ChordPeriodic;
+                ktstl = close ? CurveKnotStyle.ChordPeriodic : CurveKnotStyle.Chord;
             else
-                ktstl = CurveKnotStyle.ChordSquareRootPeriodic;
+                ktstl = close ? CurveKnotStyle.ChordSquareRootPeriodic : CurveKnotStyle.ChordSquareRoot;
 
             return Curve.CreateInterpolatedCurve(pt, Degree, ktstl);
         }
