@@ -59,6 +59,11 @@ namespace Flexibility.Gh.curve
             // fillet arcs fit.
             var crv = Curve.CreateFilletCornersCurve(curve, r, tolerance, angleTolerance);
             PolyCurve s = crv as PolyCurve;
+            if (s == null)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "The corners could not be filleted with this radius.");
+                return;
+            }
             // Nesting is removed first, so Explode returns flat segments and each segment
             // contributes exactly one start point.
             s.RemoveNesting();
@@ -74,7 +79,7 @@ namespace Flexibility.Gh.curve
             }
             // A closed input repeats the first point to close the outline; an open input adds the
             // end of the last segment instead.
-            if (curve.IsClosed) getPts.Add(chamfer[0].PointAt(0.0));
+            if (curve.IsClosed) getPts.Add(chamfer[0].PointAtStart);
             else { var tmp = chamfer[chamfer.Count - 1].DuplicateCurve(); rp.ReparametrizeCurve(tmp); getPts.Add(tmp.PointAt(1.0)); }
 
             // With one point per segment boundary, consecutive points are the ends of each arc or
