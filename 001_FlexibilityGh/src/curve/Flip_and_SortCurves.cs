@@ -91,10 +91,10 @@ namespace Flexibility.Gh.curve
             //srot by guidCurve
             if (ghCurves & ghsortRef)
             {
-                // Each curve is represented by its point at parameter 0, which after flipping is
+                // Each curve is represented by its start point, which after flipping is
                 // its start relative to the guide.
                 foreach (var a in A)
-                    P.Add(a.PointAt(0));
+                    P.Add(a.PointAtStart);
                 // Relies on the sort returning a tree-like result; a null return would fail on
                 // AllData.
                 curve = sort(A, P, D).AllData();
