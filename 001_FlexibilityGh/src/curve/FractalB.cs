@@ -112,9 +112,8 @@ namespace Flexibility.Gh.curve
                 for (int ii = 0; ii < _pl_.Count; ii++)
                 {
                     List<Point3d> _pl = new List<Point3d>();
-                    // For ii=0 this divides by zero and gives infinity; it is only kept when amp
-                    // equals exactly 0.5, otherwise amp is used.
-                    double par = 0.48 / (double)ii;
+                    // 0.48 / (ii + 1) is used only when amp is exactly 0.5; otherwise amp is used.
+                    double par = 0.48 / (double)(ii + 1);
                     par = amp == 0.5 ? par : amp;
 
                     var nc = _pl_[ii].ToNurbsCurve();
