@@ -75,9 +75,9 @@ namespace Flexibility.Gh.curve
             // an empty result would fail on crvs[0].
             crvs = Curve.JoinCurves(data);
             var Lines = crvs[0].ToNurbsCurve();
-            // Rebuilding to degree 1 with 1 control point asks for a simple straight curve; total
+            // Rebuilding to degree 1 with 2 control points asks for a simple straight curve; total
             // length is Line1 + Line2, 5.0 by default.
-            var rebuildCurve = Lines.Rebuild(1, 1, false);
+            var rebuildCurve = Lines.Rebuild(2, 1, false);
             da.SetData(0, rebuildCurve);
         }
 
