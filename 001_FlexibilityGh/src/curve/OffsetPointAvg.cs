@@ -43,9 +43,10 @@ namespace Flexibility.Gh.curve
             Polyline OffsetAvrageSegment = avg.AvragePointOffset(Pl, P, Pl.CenterPoint());
 
             // The vertices are copied into a list so they can be averaged; for a closed polyline
-            // the repeated end point is counted twice.
+            // the repeated end point is skipped so it is counted once.
             var PloiList = new List<Point3d>();
-            for (int i = 0; i < Pl.Count; i++){
+            int vertexCount = Pl.IsClosed ? Pl.Count - 1 : Pl.Count;
+            for (int i = 0; i < vertexCount; i++){
                 PloiList.Add(Pl[i]);
             }
 

@@ -56,10 +56,10 @@ namespace Flexibility.curve { public class OffsetPointAvg : GH_Component
 
             var pls = new List<Point3d>();
 
-            // Every vertex is copied in order, so the second result is centred on the vertex
-            // average. With unevenly spaced vertices this centre differs from the segment-based
-            // one.
-            for (int i = 0; i < pl.Count; i++)
+            // Every vertex is copied in order, the repeated end of a closed polyline once, so the
+            // second result is centred on the vertex average. With unevenly spaced vertices this
+            // centre differs from the segment-based one.
+            for (int i = 0; i < (pl.IsClosed ? pl.Count - 1 : pl.Count); i++)
             {
                 pls.Add(pl[i]);
             }
