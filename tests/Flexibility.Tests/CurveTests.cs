@@ -82,6 +82,9 @@ namespace Flexibility.Tests
             var c = Run.Component("PolygonAngle", "pLine=polyline({0,0,0},{1,0,0},{1,1,0},{0,0,0})");
             Assert.Equal(new[] { 45.0, 90, 45 }, c.Numbers(0).Select(v => Math.Round(v, 6)));
             Assert.Equal(new[] { 315.0, 270, 315 }, c.Numbers(1).Select(v => Math.Round(v, 6)));
+            // An L drawn clockwise: its reflex inner corner reads 270.
+            var l = Run.Component("PolygonAngle", "pLine=polyline({0,0,0},{0,2,0},{1,2,0},{1,1,0},{2,1,0},{2,0,0},{0,0,0})");
+            Assert.Equal(new[] { 90.0, 90, 90, 270, 90, 90 }, l.Numbers(0).Select(v => Math.Round(v, 6)));
         }
 
         [Fact]

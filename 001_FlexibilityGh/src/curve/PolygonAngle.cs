@@ -37,6 +37,12 @@ namespace Flexibility.Gh.curve
             var i = 0;
 
             var Count = polygon.SegmentCount;
+            // A closed planar polygon measures each corner on its plane, turned to run
+            // counter-clockwise, so reflex corners read above 180 degrees.
+            var plane = Plane.WorldXY;
+            var inPlane = polygon.IsClosed && fce.TryGetPlane(out plane);
+            if (inPlane && fce.ClosedCurveOrientation(plane) == CurveOrientation.Clockwise)
+                plane.Flip();
             // A closed polygon also measures the corner between the last and first segment; an
             // open one starts at index 1 and skips the end points.
             if (polygon.IsClosed)
@@ -50,7 +56,9 @@ namespace Flexibility.Gh.curve
                 // The angle is between the previous segment's forward direction and the current
                 // segment reversed, so it is the inner corner angle. For example, a square gives
                 // 90 degrees.
-                angles.Add((Rhino.RhinoMath.ToDegrees(Vector3d.VectorAngle(new Vector3d(polygon.GetSegments()[i].PointAt(1) - polygon.GetSegments()[i].PointAt(0)), polygon.GetSegments()[index].PointAt(0) - polygon.GetSegments()[index].PointAt(1)))));
+                angles.Add(inPlane
+                    ? Rhino.RhinoMath.ToDegrees(Vector3d.VectorAngle(polygon.GetSegments()[index].PointAt(0) - polygon.GetSegments()[index].PointAt(1), new Vector3d(polygon.GetSegments()[i].PointAt(1) - polygon.GetSegments()[i].PointAt(0)), plane))
+                    : (Rhino.RhinoMath.ToDegrees(Vector3d.VectorAngle(new Vector3d(polygon.GetSegments()[i].PointAt(1) - polygon.GetSegments()[i].PointAt(0)), polygon.GetSegments()[index].PointAt(0) - polygon.GetSegments()[index].PointAt(1)))));
             }
 
             // The completed angle is 360 minus each corner, so 90 gives 270.
