@@ -549,6 +549,9 @@ namespace Flexibility.Tests
             Assert.Equal(16, ((Curve)c.Values(0).Single()).GetLength(), 6);
             Assert.Equal(new[] { 2, 2.828427, 2 }, c.Values(1).Cast<Curve>().Select(x => System.Math.Round(x.GetLength(), 6)));
             Assert.Equal(2, c.Values(2).Count);
+            // Both sides of a straight line: one offset each way.
+            var both = Run.Component("RibbonOffset", "Crv=line({0,0,0},{10,0,0})", "d=2", "dPoint={5,5,0}", "norm={0,0,1}", "B?=true", "t=0.001").Values(0).Cast<Curve>();
+            Assert.Equal(new[] { 2.0, -2 }, both.Select(k => Math.Round(k.PointAt(k.Domain.Mid).Y, 6)));
         }
 
         [Fact]

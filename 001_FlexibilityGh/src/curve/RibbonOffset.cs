@@ -34,7 +34,7 @@ namespace Flexibility.Gh.curve
 
         /// <summary>
         /// One side makes a single ribbon offset. Both sides offset twice, with direction points
-        /// shifted along the start-to-middle vector, then join the cross sections and merge the two
+        /// shifted to either side of the middle point, then join the cross sections and merge the two
         /// surfaces.
         /// </summary>
         protected override void SolveInstance(IGH_DataAccess da)
@@ -86,13 +86,14 @@ namespace Flexibility.Gh.curve
                     var pointPrev = crv.PointAt(0);
                     var pointNext = crv.PointAt(0.5);
                     var vec = new Vector3d(pointNext - pointPrev);
-                    // The first direction point is the start shifted by half the start-to-middle
-                    // vector, and the second is the end shifted by twice that vector, so each
-                    // ribbon uses its own reference point.
-                    var polarPlaneP1 = Transform.Translation(vec / 2);
-                    var polarPlaneP2= Transform.Translation(vec * 2);
-                    var PointOut2 = crv.PointAt(0);
-                    var PointOut3 = crv.PointAt(1);
+                    // The two direction points are the middle point shifted by the offset distance
+                    // to either side, across the tangent there, so each ribbon uses its own side.
+                    var side = Vector3d.CrossProduct(nor, crv.TangentAt(0.5));
+                    side.Unitize();
+                    var polarPlaneP1 = Transform.Translation(side * dist);
+                    var polarPlaneP2= Transform.Translation(-side * dist);
+                    var PointOut2 = crv.PointAt(0.5);
+                    var PointOut3 = crv.PointAt(0.5);
 
                     PointOut2.Transform(polarPlaneP1);
                     PointOut3.Transform(polarPlaneP2);

@@ -94,18 +94,14 @@ namespace Flexibility.curve
                 rp.ReparametrizeCurve(curve);
 
                 //move the point and input it to directionPoint
-                Point3d p0 = curve.PointAt(0);
-                Point3d p1 = curve.PointAt(0.5);
-                // The direction point for each side is built from the chord between the start and
-                // the mid-parameter point. With p0=(0,0,0) and p1=(4,0,0), v_P=(4,0,0): the first
-                // point shifts by (2,0,0) and the second by (8,0,0).
-                Vector3d v_P = new Vector3d((p1 - p0));
-                Transform t1 = Rhino.Geometry.Transform.Translation(v_P / 2);
-                Transform t2 = Rhino.Geometry.Transform.Translation(v_P * 2);
-                // The first direction point starts at the curve start and the second at the curve
-                // end, so the two offsets take different sides.
-                Rhino.Geometry.Point3d p0_t1 = curve.PointAt(0);
-                Rhino.Geometry.Point3d p0_t2 = curve.PointAt(1);
+                // The two direction points are the mid-parameter point shifted by the distance to
+                // either side, across the tangent there, so the two offsets take different sides.
+                Vector3d v_P = Vector3d.CrossProduct(normal, curve.TangentAt(0.5));
+                v_P.Unitize();
+                Transform t1 = Rhino.Geometry.Transform.Translation(v_P * distance);
+                Transform t2 = Rhino.Geometry.Transform.Translation(-v_P * distance);
+                Rhino.Geometry.Point3d p0_t1 = curve.PointAt(0.5);
+                Rhino.Geometry.Point3d p0_t2 = curve.PointAt(0.5);
                 p0_t1.Transform(t1);
                 p0_t2.Transform(t2);
 
