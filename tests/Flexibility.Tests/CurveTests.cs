@@ -69,10 +69,10 @@ namespace Flexibility.Tests
         [Fact]
         public void Spiral_ngon_shortens_each_edge_by_the_gap()
         {
-            var spiral = (Curve)Run.Component("SpiralNgon", "len=6.85", "n=2", "Seg=4", "gap=0.08").Values(0).Single();
+            var spiral = (Curve)Run.Component("SpiralNgon", "len=6.85", "n=1", "Seg=4", "gap=0.08").Values(0).Single();
             Assert.Equal(6.77 + 6.69 + 6.61 + 6.53, spiral.GetLength(), 6);
             // The turn of a heptagon is 360/7 degrees, so seven equal edges close.
-            var heptagon = (Curve)Run.Component("SpiralNgon", "len=5", "n=2", "Seg=7", "gap=0").Values(0).Single();
+            var heptagon = (Curve)Run.Component("SpiralNgon", "len=5", "n=1", "Seg=7", "gap=0").Values(0).Single();
             Assert.Equal(0, heptagon.PointAtStart.DistanceTo(heptagon.PointAtEnd), 6);
         }
 

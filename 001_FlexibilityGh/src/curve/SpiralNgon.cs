@@ -64,9 +64,9 @@ namespace Flexibility.Gh.curve
                 // segment counts that don't divide 360 are rounded down, and a segment count of
                 // zero throws.
                 Vector3d vec = Vector3d.YAxis; double f = RhinoMath.ToRadians((180 - (segments - 2) * 180 / segments) * amplifyRandom);
-                // Starting at 1 means only n - 1 modules are built. When n is 1 or less, crv stays
+                // n modules are built. When n is 0 or less, crv stays
                 // empty and the output is empty.
-                for (int i = 1; i < n; i++)
+                for (int i = 0; i < n; i++)
                 {
                     for (int j = 0; j < segments; j++)
                     {

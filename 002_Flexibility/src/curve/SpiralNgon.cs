@@ -78,9 +78,8 @@ namespace Flexibility.curve
                 // 45°, with 7 about 51.43°. amplifyRandom then scales the angle.
                 var angle = RhinoMath.ToRadians((180 - (segments - 2) * 180.0 / (segments)) * (amplifyRandom));
                
-                // The loop starts at 1, so it builds n − 1 modules. With n = 12 and 8 segments
-                // that is 88 edges.
-                for (int i = 1; i < n; i++)
+                // The loop builds n modules. With n = 12 and 8 segments that is 96 edges.
+                for (int i = 0; i < n; i++)
                 {
                     for (int j = 0; j < segments; j++)
                     {
