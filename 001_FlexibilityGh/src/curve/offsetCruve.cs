@@ -95,6 +95,11 @@ namespace Flexibility.Gh.curve
             {
                 var OneSideOffs = new List<object>(); 
                 var  crs1 = cr.Offset(Dir, VecNor, d * (-1), DocumentTolerance(), DocumentTolerance(), A, (CurveOffsetCornerStyle)Corner, CurveOffsetEndStyle.None);
+                if (crs1 == null || crs1.Length == 0)
+                {
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Offset failed.");
+                    return;
+                }
                 OneSideOffs.Add(crs1[0]);
 
                 var crs2 = crs1[0].Offset(Dir, VecNor, d * 2, DocumentTolerance(), DocumentTolerance(), A, (CurveOffsetCornerStyle)Corner, (CurveOffsetEndStyle)endStyle);
