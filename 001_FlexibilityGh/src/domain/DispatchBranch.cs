@@ -71,7 +71,8 @@ namespace Flexibility.Gh.domain
 
 
                 // An index that is given twice adds that branch's items twice to Branch.
-                sortedValues.AddRange(min.Branch(path), path);
+                if (min.PathExists(path))
+                    sortedValues.AddRange(min.Branch(path), path);
             }
 
             // Renumbering makes both outputs sequential, so the original path numbers are lost.

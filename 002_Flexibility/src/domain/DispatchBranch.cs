@@ -74,7 +74,8 @@ namespace Flexibility.domain
                 // An index given twice is removed once but its branch is added to the output
                 // twice.
                 cull.RemovePath(path);
-                branch.AddRange(build.Branch(path), path);
+                if (build.PathExists(path))
+                    branch.AddRange(build.Branch(path), path);
             }
 
             if (renumber)
