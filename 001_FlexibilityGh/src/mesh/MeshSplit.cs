@@ -105,20 +105,22 @@ namespace Flexibility.Gh.mesh
 
             var Cuttermeshes = new List<Mesh>();
             var CutCRV = new List<Curve>();
-            // Cutters are sorted by exact runtime type name, so a curve type not listed here, such
-            // as an arc or polycurve, falls through to the error message.
+            // Cutters are sorted by runtime type; any curve type is converted to a NURBS curve.
             foreach (var item in cutter)
             {
                 if (item.GetType().ToString() == "Rhino.Geometry.Mesh") Cuttermeshes.Add(item as Mesh);
-                else if (item.GetType().ToString() == "Rhino.Geometry.NurbsCurve" || item.GetType().ToString() == "Rhino.Geometry.PolylineCurve" ||
-                    item.GetType().ToString() == "Rhino.Geometry.Polyline" || item.GetType().ToString() == "Rhino.Geometry.LineCurve"
-                    || item.GetType().ToString() == "Rhino.Geometry.Line ") CutCRV.Add((item as Curve).ToNurbsCurve());
+                else if (item is Curve) CutCRV.Add((item as Curve).ToNurbsCurve());
                 else if (item.GetType().ToString() == "Rhino.Geometry.Brep")
                 {
                     var cc = item as Brep;
-                    // Only the first mesh of the brep render mesh is kept, so multi-face breps can
-                    // lose faces as cutters.
-                    Cuttermeshes.Add(Mesh.CreateFromBrep(cc, MeshingParameters.FastRenderMesh)[0]);
+                    // All meshes of the brep render mesh are joined into one cutter.
+                    var brepMeshes = Mesh.CreateFromBrep(cc, MeshingParameters.FastRenderMesh);
+                    if (brepMeshes != null && brepMeshes.Length > 0)
+                    {
+                        var brepMesh = new Mesh();
+                        foreach (var bm in brepMeshes) brepMesh.Append(bm);
+                        Cuttermeshes.Add(brepMesh);
+                    }
                 }
                 else if (item.GetType().ToString() == "Rhino.Geometry.SubD")
                 {
@@ -136,12 +138,19 @@ namespace Flexibility.Gh.mesh
                 for (int i = 0; i < CutCRV.Count; i++)
                 {
                     // Directions reuse the last entry when there are fewer directions than curves;
-                    // with no directions at all the index becomes -1 and the lookup throws.
+                    // with no directions at all the curve is pulled straight onto the mesh.
                     index = (i >= directions.Count) ? directions.Count - 1 : i;
+                    if (index < 0)
+                    {
+                        projectCrvs.Add(TargetMesh.PullCurve(CutCRV[i], tol));
+                        continue;
+                    }
 
                     // Only the first projection result per curve is used, then pulled onto the
-                    // mesh so it lies on the surface for the split.
-                    projectCrvs.Add(TargetMesh.PullCurve(Curve.ProjectToMesh(CutCRV[i], TargetMesh, directions[index], tol)[0], tol));
+                    // mesh so it lies on the surface for the split; a curve that misses is skipped.
+                    var projected = Curve.ProjectToMesh(CutCRV[i], TargetMesh, directions[index], tol);
+                    if (projected == null || projected.Length == 0) continue;
+                    projectCrvs.Add(TargetMesh.PullCurve(projected[0], tol));
 
 
                 }
