@@ -80,6 +80,7 @@ namespace Flexibility.Gh.mesh
             da.GetData(1, ref ifTrim);
             da.GetData(2, ref ifMerg);
             da.GetData(3, ref mode);
+            targetMeshForbrep = targetMeshForbrep.DuplicateMesh();
             // The 0 is the ratio argument passed with the document angle tolerance.
             if (mode == 1) targetMeshForbrep.Faces.ConvertTrianglesToQuads(GH_Component.DocumentAngleTolerance(), 0);
 
@@ -89,7 +90,7 @@ namespace Flexibility.Gh.mesh
             // faces the conversion left separate.
             if(ifMerg) targetMeshForbrep.MergeAllCoplanarFaces(GH_Component.DocumentTolerance(), GH_Component.DocumentAngleTolerance());
             var outbrep = Brep.CreateFromMesh(targetMeshForbrep, ifTrim);
-            if (ifMerg) outbrep.MergeCoplanarFaces(GH_Component.DocumentTolerance(), GH_Component.DocumentAngleTolerance());
+            if (ifMerg && outbrep != null) outbrep.MergeCoplanarFaces(GH_Component.DocumentTolerance(), GH_Component.DocumentAngleTolerance());
             da.SetData(0, outbrep);
 
         }
