@@ -40,6 +40,11 @@ namespace Flexibility.Gh.mesh
             // The local variable is named Mesh, so the type has to be written with its full name
             // here.
             Mesh[] Mesh = Rhino.Geometry.Mesh.CreateBooleanSplit(msh, mshspliter);
+            if (Mesh == null)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Boolean split failed.");
+                return;
+            }
             
             da.SetDataList(0, Mesh.ToList());
         }
