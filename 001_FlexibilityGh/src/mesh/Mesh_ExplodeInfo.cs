@@ -50,6 +50,7 @@ namespace Flexibility.Gh.mesh
             bool flipmesh =false;
             int mode = 0;
             da.GetData(0, ref mesh);
+            mesh = mesh?.DuplicateMesh();
             da.GetData(1, ref index);
             da.GetData(2, ref flipmesh);
             da.GetData(3, ref mode);
