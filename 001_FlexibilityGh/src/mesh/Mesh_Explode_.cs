@@ -51,6 +51,7 @@ namespace Flexibility.Gh.mesh
             Mesh mesh = new Mesh();
             int  weldOrun  = 0;
             da.GetData(0, ref mesh);
+            mesh = mesh.DuplicateMesh();
             da.GetData(1, ref weldOrun);
 
             Grasshopper.DataTree<int> facetopologicalvertices = new Grasshopper.DataTree<int>();

@@ -58,6 +58,7 @@ namespace Flexibility.mesh
             DataTree<int> tree = new DataTree<int>();
             DataTree<int> contree = new DataTree<int>();
             da.GetData(0, ref mesh);
+            mesh = mesh.DuplicateMesh();
             da.GetData(1, ref weld);
 
             // Normals are rebuilt and unified before welding, so weld and unweld act on a
