@@ -174,6 +174,7 @@ namespace Flexibility.Gh.mesh
                     PolylineCurve pCrv = item.ToPolyline(0.000001, 0.000001, 0, 0);
                     Rhino.Geometry.Polyline polyline = pCrv.ToPolyline();
                     mPolyline = Rhino.Geometry.Mesh.CreateFromClosedPolyline(polyline);
+                    if (mPolyline == null) continue;
 
                     //fix normal
                     mPolyline.UnifyNormals();
