@@ -142,6 +142,11 @@ namespace Flexibility.Gh.mesh
                 if (modes[index] == 0)
                 {
                     crv = polysl[i].Offset(frame[i1], insetdist[i0], GH_Component.DocumentTolerance(), CurveOffsetCornerStyle.Sharp);
+                    if (crv == null || crv.Length == 0)
+                    {
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Offset failed for polyline " + i);
+                        continue;
+                    }
                     plD = crv[0].topoly();
 
 
