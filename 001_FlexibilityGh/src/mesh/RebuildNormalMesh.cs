@@ -54,6 +54,7 @@ namespace Flexibility.Gh.mesh
             Mesh mesh = new Mesh();
             var Unify = false;
             da.GetData(0, ref mesh);
+            mesh = mesh.DuplicateMesh();
             da.GetData(1, ref Unify);
             // Normals are rebuilt before unifying, so when unify flips faces the normals are not
             // computed again afterwards.
