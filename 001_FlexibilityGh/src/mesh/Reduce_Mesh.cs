@@ -78,6 +78,7 @@ namespace Flexibility.Gh.mesh
 
             // Reduce changes the mesh in place, so the unweld and explode steps below act on the
             // reduced mesh.
+            mesh = mesh.DuplicateMesh();
             mesh.Reduce(polyCount, distortion, accuracy, normalize);
             if (unweld)
                 mesh.Unweld(RhinoMath.ToRadians(MFnormalAngle), true);
