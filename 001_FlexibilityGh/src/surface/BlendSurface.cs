@@ -46,14 +46,14 @@ namespace Flexibility.Gh.surface
             // reordering inputs above them breaks these casts and the GetData indices in
             // SolveInstance.
             Param_Integer P_Integer1 = (Param_Integer)pManager[8];
-            P_Integer1.AddNamedValue("*Curvature ", 0);
-            P_Integer1.AddNamedValue("*Position ", 1);
-            P_Integer1.AddNamedValue("*Tangency", 2);
+            P_Integer1.AddNamedValue("*Curvature ", 2);
+            P_Integer1.AddNamedValue("*Position ", 0);
+            P_Integer1.AddNamedValue("*Tangency", 1);
 
             Param_Integer P_Integer2 = (Param_Integer)pManager[9];
-            P_Integer2.AddNamedValue("#Curvature ", 0);
-            P_Integer2.AddNamedValue("#Position ", 1);
-            P_Integer2.AddNamedValue("#Tangency", 2);
+            P_Integer2.AddNamedValue("#Curvature ", 2);
+            P_Integer2.AddNamedValue("#Position ", 0);
+            P_Integer2.AddNamedValue("#Tangency", 1);
         }
 
         /// <summary>
