@@ -82,9 +82,16 @@ namespace Flexibility.Gh.surface
             var a = new List<Brep>();
             // The result is taken in the order chamfer, then trimmed A, then trimmed B, keeping
             // only the first piece of each array.
+            if (r == null || r.Length == 0)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Chamfer surface could not be created.");
+                return;
+            }
             a.Add(r[0]);
-            a.Add(out_surfA[0]);
-            a.Add(out_surfB[0]);
+            if (out_surfA != null && out_surfA.Length > 0)
+                a.Add(out_surfA[0]);
+            if (out_surfB != null && out_surfB.Length > 0)
+                a.Add(out_surfB[0]);
            
             // Joining can return fewer breps than the three inputs when their edges meet within
             // tolerance.

@@ -72,11 +72,11 @@ namespace Flexibility.surface
             Brep[] outExt=null;
             Brep[] breps = Brep.CreateChamferSurface(bA.Faces[0], new Point2d(uvA.X, uvA.Y), radiusA, bB.Faces[0], new Point2d(uvB.X, uvB.Y), radiusB, trim, extend, tolerance, out outTrim, out outExt);
             var breList =new List<Brep>();
-            // Only the first item of each result array is kept, and all three must be non-empty or
-            // indexing throws.
+            // Only the first item of each result array is kept; with no chamfer the solve stops.
+            if (breps == null || breps.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Chamfer surface could not be created."); return; }
             breList.Add(breps[0]);
-             breList.Add(outTrim[0]);
-            breList.Add(outExt[0]);
+            if (outTrim != null && outTrim.Length > 0) breList.Add(outTrim[0]);
+            if (outExt != null && outExt.Length > 0) breList.Add(outExt[0]);
             // When joining, the chamfer and both face pieces are joined at the input tolerance
             // into as few Breps as join allows.
             if (joinS)
