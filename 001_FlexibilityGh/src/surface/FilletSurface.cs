@@ -67,9 +67,16 @@ namespace Flexibility.Gh.surface
                     List<Brep> list = new List<Brep>();
             // The output is the first fillet plus the first cap piece from each side; any further
             // fillets or caps returned by the call are dropped.
+            if (fillets == null || fillets.Length == 0)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Fillet surface could not be created.");
+                return;
+            }
             list.Add(fillets[0]);
-            list.Add(capsA[0]);
-            list.Add(capsB[0]);
+            if (capsA != null && capsA.Length > 0)
+                list.Add(capsA[0]);
+            if (capsB != null && capsB.Length > 0)
+                list.Add(capsB[0]);
             // Joining uses the same tolerance as the fillet, so a tighter tolerance can leave the
             // pieces unjoined and yield more than one Brep.
             if (joint)

@@ -89,6 +89,11 @@ namespace Flexibility.surface
                     var OutCurveAB = Brep.CreateFilletSurface(inputBrepA.Faces[0], new Point2d(uvPointInSrfA.X, uvPointInSrfA.Y), 
                                                               inputBrepB[i].Faces[0], new Point2d(uvPointInSrfB.X, uvPointInSrfB.Y), 
                                                               radius, trim, extend, tolerance, out AttachedPlanerSrfs, out OtherPlanSrf);
+                    if (OutCurveAB == null || OutCurveAB.Length == 0)
+                    {
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Fillet surface could not be created.");
+                        return;
+                    }
 
 
                     // The trimmed or extended input pieces and the fillet surfaces are gathered so
