@@ -93,10 +93,14 @@ namespace Flexibility.Gh.surface
 
                 var sList = new List<double> {sr};
                 var eList = new List<double> {er};
-                // Only the first brep from each pass goes on; an empty result makes brp[0] fail on
-                // the next pass or at output.
+                // Only the first brep from each pass goes on; an empty result stops the solve.
                 brp = Brep.CreateFilletEdges(brp[0], ei, sList, eList, (BlendType) bt, (RailType) railType,
                     tolerance);
+                if (brp == null || brp.Length == 0)
+                {
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Fillet failed.");
+                    return;
+                }
             }
 
             da.SetData(0, brp[0]);

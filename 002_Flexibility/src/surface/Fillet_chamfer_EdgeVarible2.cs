@@ -97,6 +97,7 @@ namespace Flexibility.surface
                     (BlendType)_blendType,
                     (RailType)_railtypemode,
                     _tolerance);
+                if (Breps == null || Breps.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Fillet failed."); return; }
 
             }
 
