@@ -117,7 +117,7 @@ namespace Flexibility.Tests
                 var face = ((Brep)Run.Component("LoftPoints", "Crv=line({0,0,0},{4,0,0})|line({0,2,1},{4,2,1})|line({0,4,0},{4,4,0})", "LType=" + type, "AlignP=false").Values(0).Single()).Faces[0];
                 return face.PointAt(face.Domain(0).ParameterAt(0.25), face.Domain(1).Mid).Z;
             }
-            Assert.Equal(0.5, QuarterHeight("3"), 6);
+            Assert.Equal(0.5, QuarterHeight("4"), 6);
             Assert.Equal(0.75, QuarterHeight("0"), 6);
             // A start point closes the loft to it.
             var capped = (Brep)Run.Component("LoftPoints", "Crv=circle({0,0,0},1)|circle({0,0,2},1.5)|circle({0,0,4},1)", "S={0,0,-1}").Values(0).Single();

@@ -80,14 +80,15 @@ namespace Flexibility.Gh.surface
               da.GetData(4, ref splitf);
             da.GetData(5, ref mode);
             da.GetData(6, ref modePoint);
+            LoftType loftType = mode == 3 ? LoftType.Uniform : mode == 4 ? LoftType.Straight : mode == 5 ? LoftType.Developable : (LoftType)mode;
             // modePoint picks which of the two points are passed; Point3d.Unset tells
             // CreateFromLoft to leave that end open, and any value other than 0, 1 or 2 lofts
             // without points.
             if (modePoint == 0)
             {
-                // mode is cast straight to LoftType, so its numbering must match the named values
-                // registered for input 5.
-                surfAll = Brep.CreateFromLoft(crvs, point1, Point3d.Unset, (LoftType)mode, Closed);
+                // loftType maps mode to LoftType following the named values registered for
+                // input 5.
+                surfAll = Brep.CreateFromLoft(crvs, point1, Point3d.Unset, loftType, Closed);
                 // Any mode above 4 is labelled Developable here, whatever LoftType the cast
                 // produces.
                 if (mode == 0)
@@ -107,7 +108,7 @@ namespace Flexibility.Gh.surface
             else if(modePoint == 1)
             {
 
-                surfAll = Brep.CreateFromLoft(crvs, Point3d.Unset, point2, (LoftType)mode, Closed);
+                surfAll = Brep.CreateFromLoft(crvs, Point3d.Unset, point2, loftType, Closed);
 
                 if (mode == 0)
                     Message = "by endPoint\n Normal";
@@ -125,7 +126,7 @@ namespace Flexibility.Gh.surface
 
             else if(modePoint == 2)
             {
-                surfAll = Brep.CreateFromLoft(crvs, point1, point2, (LoftType)mode, Closed);
+                surfAll = Brep.CreateFromLoft(crvs, point1, point2, loftType, Closed);
                 if (mode == 0)
                     Message = "by start And endPoint\n Normal";
                 else if (mode == 1)
@@ -141,7 +142,7 @@ namespace Flexibility.Gh.surface
             }
             else
             {
-                surfAll = Brep.CreateFromLoft(crvs, Point3d.Unset, Point3d.Unset, (LoftType)mode, Closed);
+                surfAll = Brep.CreateFromLoft(crvs, Point3d.Unset, Point3d.Unset, loftType, Closed);
                 if (mode == 0)
                     Message = "without Point\n Normal";
                 else if (mode == 1)
@@ -156,6 +157,12 @@ namespace Flexibility.Gh.surface
                     Message = "withoutPoint\n Developable";
             }
 
+
+            if (surfAll == null || surfAll.Length == 0)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Loft failed for the given curves.");
+                return;
+            }
 
             // SplitKinkyFaces changes the first Brep in place, before it is taken as the result.
             if (splitf)

@@ -88,9 +88,9 @@ namespace Flexibility.surface
 
 
 
-            // The integer is cast straight to LoftType, and the message below names any value
-            // above 4 as Developable.
-            surfaces = Brep.CreateFromLoft(crvs, spu, epu, (LoftType)loftType, close);
+            // The integer follows the named values of the type input, and the message below names
+            // any value above 4 as Developable.
+            surfaces = Brep.CreateFromLoft(crvs, spu, epu, loftType == 3 ? LoftType.Uniform : loftType == 4 ? LoftType.Straight : loftType == 5 ? LoftType.Developable : (LoftType)loftType, close);
             if (loftType == 0) Message = "\n\f Normal";
             else if (loftType == 1) Message = "\n\f loose";
             else if (loftType == 2) Message = "\n\f Tight";
@@ -101,6 +101,7 @@ namespace Flexibility.surface
 
             // Only the first brep from the loft is split and output; any further breps are
             // dropped.
+            if (surfaces == null || surfaces.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Loft failed for the given curves."); return; }
             if (split) surfaces[0].Faces.SplitKinkyFaces();
             var outSrfaces = surfaces[0];
 
