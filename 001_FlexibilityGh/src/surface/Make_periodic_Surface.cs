@@ -70,7 +70,7 @@ namespace Flexibility.Gh.surface
                 {
                     // With capping, the periodic surface becomes a Brep and its planar holes are
                     // closed using the document tolerance.
-                    Brep capbrep = Surface.CreatePeriodicSurface(surf, dirc, smooth).ToBrep().CapPlanarHoles(GhComp.DocumentTolerance());
+                    Brep capbrep = Surface.CreatePeriodicSurface(surf, dirc, smooth)?.ToBrep()?.CapPlanarHoles(GhComp.DocumentTolerance());
 
                     da.SetData(0, capbrep);
 
