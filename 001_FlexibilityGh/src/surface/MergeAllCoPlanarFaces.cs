@@ -65,7 +65,7 @@ namespace Flexibility.Gh.surface
                
                     else if (type == "Rhino.Geometry.Mesh"&&!toSubD)
                 {
-                    Mesh mesh = geo as Mesh;
+                    Mesh mesh = (geo as Mesh).DuplicateMesh();
                  
                     // Meshes are merged in place with both the document tolerance and the document
                     // angle tolerance.
