@@ -119,9 +119,11 @@ namespace Flexibility.Gh.surface
             da.GetData(6, ref pointSpacing);
             da.GetData(7, ref flexibility);
             da.GetData(8, ref surfacePull);
-            // GetDataList appends to the list rather than replacing it, so the list's length
-            // depends on what GetDataList does with the four prefilled values.
-            da.GetDataList(9, fixEdges);
+            // GetDataList appends to the list rather than replacing it, so input is read into an
+            // empty list that replaces the four prefilled values only when data arrives.
+            List<bool> fixEdgesIn = new List<bool>();
+            if (da.GetDataList(9, fixEdgesIn))
+                fixEdges = fixEdgesIn;
             da.GetData(10, ref divisions);
 
             // CreatePatch takes a bool array, so the list is copied element by element; whatever
