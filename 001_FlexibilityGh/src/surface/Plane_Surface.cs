@@ -78,6 +78,11 @@ namespace Flexibility.Gh.surface
             // Builds a planar NURBS surface over XSize by YSize in plane coordinates; for example,
             // the defaults give a 15 by 15 patch of degree 5 with 12 by 12 control points.
             NurbsSurface CreateFromPlane = NurbsSurface.CreateFromPlane(Plane, XSize, YSize, uDegree, vDegree, uPtCount, vPtCount);
+            if (CreateFromPlane == null)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Surface could not be created; each point count must be greater than its degree.");
+                return;
+            }
             // The mesh is the control-point net, not a render mesh, so its vertex count equals
             // uPtCount times vPtCount, which is 144 with the defaults.
             Mesh CreateFromSurfaceControlNet = Mesh.CreateFromSurfaceControlNet(CreateFromPlane);

@@ -56,6 +56,7 @@ namespace Flexibility.surface
 			// CreateFromPlane needs each point count above its degree, e.g. degree 5 with 6
 			// points; with the defaults the net is 6 by 6.
 			Rhino.Geometry.NurbsSurface nurbsSurface = Rhino.Geometry.NurbsSurface.CreateFromPlane(plane, interval_1, interval_2, num, num2, num3, num4);
+			if (nurbsSurface == null) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Surface could not be created; each point count must be greater than its degree."); return; }
 			
 			// The mesh is built from the control points, not from the surface itself, so its
 			// vertices lie on the control net.
