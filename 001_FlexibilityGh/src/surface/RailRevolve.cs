@@ -80,7 +80,10 @@ namespace Flexibility.Gh.surface
                     // output type therefore changes from NurbsSurface to Brep when this option is
                     // on.
                     Brep convert_Onne = Brep.TryConvertBrep(RailSrf);
-                    convert_Onne.Faces.SplitKinkyFaces();
+                    if (convert_Onne == null)
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Rail revolve failed.");
+                    else
+                        convert_Onne.Faces.SplitKinkyFaces();
                     geo_out = convert_Onne;
                 }
                 else

@@ -57,7 +57,8 @@ namespace Flexibility.surface
                     // Conversion to a Brep is only needed because SplitKinkyFaces works on Brep
                     // faces, not on a plain surface.
                     Brep brep = Brep.TryConvertBrep(nurbsSurface);
-                    brep.Faces.SplitKinkyFaces();
+                    if (brep == null) AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Rail revolve failed.");
+                    else brep.Faces.SplitKinkyFaces();
                     g = brep;
                 }
                 else g = nurbsSurface;
