@@ -70,9 +70,9 @@ namespace Flexibility.Gh.surface
             da.GetDataList(1, knot);
             da.GetData(2, ref index);
             da.GetData(3, ref bSections);
-            // The angle tolerance, not the distance tolerance, is passed; q receives the fit
+            // The document distance tolerance is passed; q receives the fit
             // quality through the ref argument.
-            Rhino.Geometry.Surface[] Refitsrf = srf.Faces[0].RefitTrim(srf.Edges[index],new List<double>(knot),DocumentAngleTolerance(),bSections, ref q);
+            Rhino.Geometry.Surface[] Refitsrf = srf.Faces[0].RefitTrim(srf.Edges[index],new List<double>(knot),DocumentTolerance(),bSections, ref q);
             var fitQ = q;
             // RefitTrim returns an array, but the output uses item access, so the array is written
             // through SetDataList.

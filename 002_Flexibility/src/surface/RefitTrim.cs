@@ -56,7 +56,7 @@ namespace Flexibility.surface
 
             // boundingFit is filled by the call and reported as the fit quality; the knot list is
             // copied so the call cannot alter the input list.
-            Surface[] surface = brep.Faces[0].RefitTrim(brep.Edges[curveIndex], new List<double>(knots), DocumentAngleTolerance(), bSections, ref boundingFit);
+            Surface[] surface = brep.Faces[0].RefitTrim(brep.Edges[curveIndex], new List<double>(knots), DocumentTolerance(), bSections, ref boundingFit);
 
             Double bestFit = boundingFit;
 
