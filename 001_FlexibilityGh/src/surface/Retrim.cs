@@ -56,7 +56,9 @@ namespace Flexibility.Gh.surface
             Brep Target = null;
             da.GetData(0, ref Source);
             da.GetData(1, ref Target);
-            // Both inputs are shrunk in place, and only the first face of each is used.
+            // Copies of both inputs are shrunk, and only the first face of each is used.
+            Source = Source.DuplicateBrep();
+            Target = Target.DuplicateBrep();
             Source.Faces.ShrinkFaces();
             Target.Faces.ShrinkFaces();
             // Trimming uses a fixed 0.01 tolerance, while the copy-trim below uses the active

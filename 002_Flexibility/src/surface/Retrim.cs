@@ -46,6 +46,8 @@ namespace Flexibility.surface
 
             da.GetData(0, ref SrcBrep);
             da.GetData(1, ref trgBrep);
+            SrcBrep = SrcBrep.DuplicateBrep();
+            trgBrep = trgBrep.DuplicateBrep();
 
             SrcBrep.Faces.ShrinkFaces();
             trgBrep.Faces.ShrinkFaces();
