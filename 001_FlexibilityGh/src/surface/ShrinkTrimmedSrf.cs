@@ -39,6 +39,7 @@ namespace Flexibility.Gh.surface
             // the surface as it was before shrinking.
             Brep originalDump = srf.DuplicateBrep();
           
+            srf = srf.DuplicateBrep();
             bool shrinkSrf = srf.Faces.ShrinkFaces();
 
             // Only face 0 is used for both untrimmed outputs, so any other faces of a multi-face

@@ -41,7 +41,8 @@ namespace Flexibility.surface
             da.GetData(0, ref s);
 
             Brep sT = s.DuplicateBrep();
-            // Shrinks the input in place; the result flag reports whether shrinking happened.
+            // Shrinks a copy of the input; the result flag reports whether shrinking happened.
+            s = s.DuplicateBrep();
             Boolean shrink1 = s.Faces.ShrinkFaces();
             Surface S1 = sT.Faces[0].DuplicateSurface();
             // Read after shrinking, so this is the reduced underlying surface of the first face.
