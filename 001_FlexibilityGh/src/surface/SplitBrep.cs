@@ -40,7 +40,7 @@ namespace Flexibility.Gh.surface
                     case GH_Line line: converted.Add(line.Value.ToNurbsCurve()); break;
                     case GH_Box box: converted.Add(box.Value.ToBrep()); break;
                     case GH_Surface srf: converted.Add(srf.Value); break;
-                    case GH_Point pt: converted.Add(new Point(pt.Value)); break;
+                    case GH_Point pt: converted.Add(new Rhino.Geometry.Point(pt.Value)); break;
                     case GH_Curve crv: converted.Add(crv.Value); break;
                     case GH_Mesh msh: converted.Add(msh.Value); break;
                     case GH_Brep brep: converted.Add(brep.Value); break;
