@@ -41,7 +41,15 @@ namespace Flexibility.Gh.surface
 
             // Only the X and Y of each UV point are used, as 2D parameters, and Z is ignored.
             // Distance and angle tolerances come from the document.
-            for (int i = 1; i < breps.Count; i++) mergedBreps = Brep.MergeSurfaces(mergedBreps, breps[i], DocumentTolerance(), Rhino.RhinoDoc.ActiveDoc.ModelAngleToleranceRadians, new Point2d(ptA.X, ptA.Y), new Point2d(ptB.X, ptB.Y), Roundless, smooth);
+            for (int i = 1; i < breps.Count; i++)
+            {
+                mergedBreps = Brep.MergeSurfaces(mergedBreps, breps[i], DocumentTolerance(), Rhino.RhinoDoc.ActiveDoc.ModelAngleToleranceRadians, new Point2d(ptA.X, ptA.Y), new Point2d(ptB.X, ptB.Y), Roundless, smooth);
+                if (mergedBreps == null)
+                {
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The surfaces could not be merged.");
+                    return;
+                }
+            }
             // This splits in place, so the Brep that is output and baked already has split faces.
             if (splitKinkyFacess) mergedBreps.Faces.SplitKinkyFaces();
             da.SetData(0, mergedBreps);

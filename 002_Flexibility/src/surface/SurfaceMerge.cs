@@ -85,6 +85,7 @@ namespace Flexibility.surface
                 // with B, then that result with C, and input order affects the outcome.
                 brepsUnion = Brep.MergeSurfaces(brepsUnion, breps[i], DocumentTolerance(), RhinoDoc.ActiveDoc.ModelAngleToleranceRadians,
                     new Point2d(pta.X, pta.Y), new Point2d(ptb.X, ptb.Y), roundless, smooth);
+                if (brepsUnion == null) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The surfaces could not be merged."); return; }
             }
             // Faces are split before output and before baking, so the baked object matches what is
             // shown.
