@@ -57,7 +57,12 @@ namespace Flexibility.Gh.surface
                 // SplitKinkyFaces then breaks the Brep at the kinked span edges, giving up to one
                 // panel per cell.
                 nurbsSurface = NurbsSurface.CreateFromPoints(points, uPoints + 1, vPoints + 1, 1, 1);
-                var brepSrfPanel = Brep.TryConvertBrep(nurbsSurface);
+                var brepSrfPanel = nurbsSurface == null ? null : Brep.TryConvertBrep(nurbsSurface);
+                if (brepSrfPanel == null)
+                {
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Point count must equal (U+1)*(V+1)");
+                    return;
+                }
                 brepSrfPanel.Faces.SplitKinkyFaces();
                 for (int i = 0; i < brepSrfPanel.Faces.Count; i++)  surfaceList.Add(brepSrfPanel.Faces.ExtractFace(i)); //surfacePanel proccess and make it a list
                 da.SetDataList(0, surfaceList);

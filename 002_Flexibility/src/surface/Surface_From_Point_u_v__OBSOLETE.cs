@@ -98,7 +98,8 @@ namespace Flexibility.surface
                 // Rebuilding at degree 1 in both directions gives a flat bilinear patch per grid
                 // cell, so every face kink falls on a grid line.
                 nurbsSrf = NurbsSurface.CreateFromPoints(points, Ucount + 1, Vcount + 1, 1, 1);
-                Brep nsrf = Brep.TryConvertBrep(nurbsSrf);
+                Brep nsrf = nurbsSrf == null ? null : Brep.TryConvertBrep(nurbsSrf);
+                if (nsrf == null) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Point count must equal (U+1)*(V+1)"); return; }
                 // Splitting at the kinks turns the single degree-1 face into one face per cell,
                 // which the loop then extracts as separate panels.
                 nsrf.Faces.SplitKinkyFaces();
