@@ -33,6 +33,11 @@ namespace Flexibility.Gh.surface
             da.GetData(3, ref closed);
             da.GetData(4, ref splitF);
             Brep[] srf=null;
+            if (!hasRail1 && !hasRail2)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "At least one rail is required.");
+                return;
+            }
             // With fewer than two rails, a one-rail sweep runs on whichever rail is present, and
             // rail1 is used when given.
             if (!hasRail1 || !hasRail2)
@@ -50,6 +55,11 @@ namespace Flexibility.Gh.surface
             }
             // Only the first Brep from the sweep is split and output. Any further Breps it returns
             // are discarded.
+            if (srf == null || srf.Length == 0)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Sweep failed.");
+                return;
+            }
             if (splitF) srf[0].Faces.SplitKinkyFaces();
             result=srf[0];
             da.SetData(0, result);

@@ -102,6 +102,7 @@ namespace Flexibility.surface
 
             // Only the first brep of the sweep result is split and output; any further breps
             // returned by the sweep are dropped.
+            if (breps2 == null || breps2.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Sweep failed."); return; }
             if (split) breps2[0].Faces.SplitKinkyFaces();
             breps = breps2[0];
             //Output of value
