@@ -62,6 +62,7 @@ namespace Flexibility.Gh.surface
             // one rail is connected.
             pManager[0].Optional = true;
             pManager[1].Optional = true;
+            pManager[7].Optional = true;
 
 
         }
@@ -152,6 +153,11 @@ namespace Flexibility.Gh.surface
                     else
                     { this.Message = $"withoutPoint\n Refit"; }
                 }
+                if (brep == null || brep.Length == 0)
+                {
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Sweep failed.");
+                    return;
+                }
                 // Kinky faces are split in place on the first Brep before it is output.
                 if (splitFace == true)
                 {
@@ -168,12 +174,17 @@ namespace Flexibility.Gh.surface
                 Curve rail = rail1;
                 // If both rails fail, rail1 remains null and the one-rail sweep gets a null rail.
                 if (getRail2) { rail = rail2; }
+                if (rail == null)
+                {
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "No rail curve supplied.");
+                    return;
+                }
                 if (bypntchose == 0)//by Start Point
                 {
                     // The one-rail sweep uses a roadlike frame with world Z as up, global blending
-                    // and no mitering, and passes the document angle tolerance rather than the
-                    // distance tolerance used by the two-rail branch.
-                    brep = Brep.CreateFromSweep(rail, Sections,starPnt,Point3d.Unset, SweepFrame.Roadlike, Vector3d.ZAxis, isclose, SweepBlend.Global, SweepMiter.None, GH_Component.DocumentAngleTolerance(), (SweepRebuild)rebuild, rebuildpntcount, refittol);
+                    // and no mitering, and passes the same document distance tolerance as the
+                    // two-rail branch.
+                    brep = Brep.CreateFromSweep(rail, Sections,starPnt,Point3d.Unset, SweepFrame.Roadlike, Vector3d.ZAxis, isclose, SweepBlend.Global, SweepMiter.None, GH_Component.DocumentTolerance(), (SweepRebuild)rebuild, rebuildpntcount, refittol);
                     if (rebuild == 0)
                     { this.Message = $"by startPoint\n None"; }
                     else if (rebuild == 1)
@@ -183,7 +194,7 @@ namespace Flexibility.Gh.surface
                 }
                 else if (bypntchose == 1)//By End Point
                 {
-                    brep = Brep.CreateFromSweep(rail, Sections, Point3d.Unset, endpnt, SweepFrame.Roadlike, Vector3d.ZAxis, isclose, SweepBlend.Global, SweepMiter.None,GH_Component.DocumentAngleTolerance(), (SweepRebuild)rebuild, rebuildpntcount, refittol);
+                    brep = Brep.CreateFromSweep(rail, Sections, Point3d.Unset, endpnt, SweepFrame.Roadlike, Vector3d.ZAxis, isclose, SweepBlend.Global, SweepMiter.None,GH_Component.DocumentTolerance(), (SweepRebuild)rebuild, rebuildpntcount, refittol);
                     if (rebuild == 0)
                     { this.Message = $"By EndPoint\n None"; }
                     else if (rebuild == 1)
@@ -193,7 +204,7 @@ namespace Flexibility.Gh.surface
                 }
                 else if (bypntchose == 2)//by Start and End Point
                 {
-                    brep = Brep.CreateFromSweep(rail, Sections, starPnt, endpnt, SweepFrame.Roadlike, Vector3d.ZAxis, isclose, SweepBlend.Global, SweepMiter.None, GH_Component.DocumentAngleTolerance(), (SweepRebuild)rebuild, rebuildpntcount, refittol);
+                    brep = Brep.CreateFromSweep(rail, Sections, starPnt, endpnt, SweepFrame.Roadlike, Vector3d.ZAxis, isclose, SweepBlend.Global, SweepMiter.None, GH_Component.DocumentTolerance(), (SweepRebuild)rebuild, rebuildpntcount, refittol);
                     if (rebuild == 0)
                     { this.Message = $"byStart and End Point\n None"; }
                     else if (rebuild == 1)
@@ -203,13 +214,18 @@ namespace Flexibility.Gh.surface
                 }
                 else//withoutPoints
                 {
-                    brep = Brep.CreateFromSweep(rail, Sections, Point3d.Unset, Point3d.Unset, SweepFrame.Roadlike, Vector3d.ZAxis, isclose, SweepBlend.Global, SweepMiter.None, GH_Component.DocumentAngleTolerance(), (SweepRebuild)rebuild, rebuildpntcount, refittol);
+                    brep = Brep.CreateFromSweep(rail, Sections, Point3d.Unset, Point3d.Unset, SweepFrame.Roadlike, Vector3d.ZAxis, isclose, SweepBlend.Global, SweepMiter.None, GH_Component.DocumentTolerance(), (SweepRebuild)rebuild, rebuildpntcount, refittol);
                     if (rebuild == 0)
                     { this.Message = $"withoutPoint\n None"; }
                     else if (rebuild == 1)
                     { this.Message = $"withoutPoint\n Rebuild"; }
                     else
                     { this.Message = $"withoutPoint\n Refit"; }
+                }
+                if (brep == null || brep.Length == 0)
+                {
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Sweep failed.");
+                    return;
                 }
                 if (splitFace == true)
                 {

@@ -129,6 +129,7 @@ namespace Flexibility.surface
             isClosed, SweepBlend.Global, SweepMiter.Trimmed, DocumentTolerance(), SweepRebuild.None, 0, 0);
             }
 
+            if (brep == null || brep.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Sweep failed."); return; }
             if (split) brep[0].Faces.SplitKinkyFaces();
 
             // Only the first brep is output even though the output is declared as a list.
