@@ -62,8 +62,13 @@ namespace Flexibility.Gh.surface
 
             
             // CreateFromSweepSegmented returns an array, and the code takes its first element
-            // without checking that anything was returned.
+            // once the sweep has returned something.
             brep = Brep.CreateFromSweepSegmented(rail, Sections, close,tol);
+            if (brep == null || brep.Length == 0)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Sweep failed.");
+                return;
+            }
 
 
                 

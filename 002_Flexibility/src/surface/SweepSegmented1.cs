@@ -52,7 +52,8 @@ namespace Flexibility.surface
             da.GetData(3, ref tolerance);
             brep = Brep.CreateFromSweepSegmented(rail, shape, closed, tolerance);
             // Only the first segment brep is output; any further segments the sweep returns are
-            // dropped, and an empty result throws here.
+            // dropped, and an empty result stops the solve with an error.
+            if (brep == null || brep.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Sweep failed."); return; }
             da.SetData(0, brep[0]);
 #pragma warning restore
         }
