@@ -45,9 +45,9 @@ namespace Flexibility.Gh.action
             if (boolean)
             {
                 Message = " Objects Removed!";
-                // The solution is scheduled on a new GH_Document rather than the one holding this
-                // component; ds is the delay in milliseconds, 5 by default.
-                GH_Document x = new GH_Document();
+                // The solution is scheduled on the document holding this component; ds is the delay
+                // in milliseconds, 5 by default.
+                GH_Document x = OnPingDocument();
                 x.ScheduleSolution(ds, SolutionCallback);
             }
         }

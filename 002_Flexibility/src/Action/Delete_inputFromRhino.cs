@@ -55,7 +55,7 @@ namespace Flexibility.action
             if (c == true)
             {
                 Message = " Objects Removed!";
-                GH_Document myDocument = new GH_Document();
+                GH_Document myDocument = OnPingDocument();
                 // The delay d is in milliseconds; the callback runs when this scheduled solution
                 // fires, reading ids as they are at that time.
                 myDocument.ScheduleSolution(d, new GH_Document.GH_ScheduleDelegate(SolutionCallback));
