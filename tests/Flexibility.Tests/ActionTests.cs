@@ -121,6 +121,8 @@ namespace Flexibility.Tests
         {
             Assert.Equal(2, Run.Component("RemoveDuplicateCurves", "Crvs=line({0,0,0},{1,0,0})|line({0,0,0},{1,0,0})|line({0,0,0},{2,0,0})").Values(0).Count);
             Assert.Equal(2, Run.Component("RemoveDuplicateCurves", "Crvs=line({0,0,0},{1,0,0})|line({0,0,0},{1,0,0})|line({0,1,0},{1,1,0})", "Fast=false").Values(0).Count);
+            // The same points in another order make another curve.
+            Assert.Equal(2, Run.Component("RemoveDuplicateCurves", "Crvs=polyline({0,0,0},{1,0,0},{1,1,0})|polyline({1,0,0},{0,0,0},{1,1,0})").Values(0).Count);
         }
 
         private const string Square1 = "surface({0,0,0},{1,0,0},{1,1,0},{0,1,0})", Square2 = "surface({2,0,0},{3,0,0},{3,1,0},{2,1,0})";

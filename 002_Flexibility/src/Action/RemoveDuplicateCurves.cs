@@ -136,7 +136,7 @@ namespace Flexibility.action
             }
 
             /// <summary>
-            /// XOR makes the result independent of control point order. The products can overflow
+            /// Control points are combined in sequence, so their order changes the result. The products can overflow
             /// int and wrap, and the cast to uint keeps the bits. Example: IsClosed true gives
             /// GetHashCode 1, saltHash gives 2, and 2 * 4099 = 8198; false contributes 0.
             /// </summary>
@@ -146,8 +146,8 @@ namespace Flexibility.action
 
                 for (int i = 0; i < crv.Points.Count; i++)
                 {
-                    num ^= saltHash(crv.Points[i].Location.GetHashCode(), salt) * 1039;
-                    num ^= saltHash(crv.Points[i].Weight.GetHashCode(), salt) * 1049;
+                    num = unchecked(num * 31 + saltHash(crv.Points[i].Location.GetHashCode(), salt) * 1039);
+                    num = unchecked(num * 31 + saltHash(crv.Points[i].Weight.GetHashCode(), salt) * 1049);
                 }
 
                 num ^= crv.Degree * 1559;
