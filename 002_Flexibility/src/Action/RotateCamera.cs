@@ -147,6 +147,11 @@ namespace Flexibility.action
 			Rhino.Display.RhinoView _view = doc.Views.ActiveView;
 			// The second argument makes the name match case-sensitive.
 			if (takeName) _view = RhinoDoc.ActiveDoc.Views.Find(viewName,true);
+			if (takeName && _view == null)
+			{
+				AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "No view named " + viewName + " was found.");
+				return;
+			}
 			if (run)
 			{
 				// KeyboardRotate takes radians. For example, 90 in degree mode becomes about
