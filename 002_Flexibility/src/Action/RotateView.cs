@@ -151,6 +151,11 @@ namespace Flexibility.action
 			Rhino.Display.RhinoView _view = doc.Views.ActiveView;
 			// The second argument makes the name match case-sensitive.
 			if (takeName) _view = RhinoDoc.ActiveDoc.Views.Find(viewName, true);
+			if (_view == null)
+			{
+				AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "No view found with the name " + viewName);
+				return;
+			}
 			if (run)
 			{
 				// Rotate takes radians. For example, 45 in degree mode becomes about 0.7854.
