@@ -74,6 +74,7 @@ namespace Flexibility.action
             pManager.AddNumberParameter("height", "h?", "Extrude height? ", Grasshopper.Kernel.GH_ParamAccess.item);
             Params.Input[6].Optional = true;
             pManager.AddBooleanParameter("Fix", "Fx?", "Fix  Arabic(Farsi) ", Grasshopper.Kernel.GH_ParamAccess.item);
+            Params.Input[7].Optional = true;
 
             // Small caps scale is expected between 0 and 1. A value of 1 leaves lower case letters
             // at full size.
