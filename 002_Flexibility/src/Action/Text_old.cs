@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using Rhino;
 using Rhino.Geometry;
 using Rhino.DocObjects;
+using GH_IO.Serialization;
 
 using Rhino.NodeInCode;
 
@@ -20,10 +21,20 @@ namespace Flexibility.action
   public class TextOutlines : GH_Component
   {
     /// <summary>
-    /// Unlike Text, this component has no Read or Write override, so the toggle goes back to true
-    /// whenever a file is reopened.
+    /// Stored through the Read and Write overrides, so the toggle keeps its state when a file is
+    /// reopened.
     /// </summary>
     private bool _fix = true;
+    public override bool Write(GH_IWriter writer)
+    {
+      writer.SetBoolean("Fix", _fix);
+      return base.Write(writer);
+    }
+    public override bool Read(GH_IReader reader)
+    {
+      if (reader.ItemExists("Fix")) Fix = reader.GetBoolean("Fix");
+      return base.Read(reader);
+    }
     public TextOutlines() : base("Text Outlines", "TextOutlines", "Flexibility\n\f CreateTextOutlines", "Flexibility", "Action")
     {
       // Sets the label as soon as the component is built, because the field initializer does not
@@ -293,6 +304,7 @@ namespace Flexibility.action
       pManager[1].Optional = true;
       // With no value or default, a missing input leaves fix at its local default of true.
       pManager.AddBooleanParameter("Fix", "Fx?", "Fix Arabic(Farsi) ", GH_ParamAccess.item);
+      pManager[7].Optional = true;
 
     }
     protected override void RegisterOutputParams(GH_OutputParamManager pManager)
