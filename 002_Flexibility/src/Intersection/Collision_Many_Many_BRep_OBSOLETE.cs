@@ -100,9 +100,9 @@ namespace Flexibility.Intersections
             List<bool> result = new List<bool>();
 
             // Create arrays for parallel processing
+            Brps.RemoveAll(b => b == null);
             var brepArray = Brps.ToArray();
-            // Unlike the curve component, a null brep here is not guarded and would fault while
-            // computing its box.
+            // Null breps are removed from the list above so that every box can be computed.
             var bounds = brepArray.Select(b => b.GetBoundingBox(true)).ToArray();
 
             // Use boolean array for lock-free marking
