@@ -111,7 +111,7 @@ namespace Flexibility.Intersections
             Brep[] brepArray = breps.ToArray();
 
             // Cache bounding boxes to avoid redundant calculations
-            BoundingBox[] bounds = brepArray.Select(b => b.GetBoundingBox(true)).ToArray();
+            BoundingBox[] bounds = brepArray.Select(b => b == null ? BoundingBox.Empty : b.GetBoundingBox(true)).ToArray();
 
             // Track which Breps have intersections
             bool[] hasIntersections = new bool[brepArray.Length];
@@ -121,12 +121,13 @@ namespace Flexibility.Intersections
             {
                 Brep brepI = brepArray[i]; // Brep at index i
                 BoundingBox boundI = bounds[i]; // Bounding box for Brep at index i
+                if (brepI == null) return; // Null items intersect nothing
 
                 // Each unordered pair is tested once. With 5 Breps that is 10 calls at most,
                 // before box rejection.
                 for (int j = i + 1; j < brepArray.Length; j++)
                 {
-                    if (!QuickBoundingBoxIntersection(boundI, bounds[j])) continue; // Quick bounding box check
+                    if (brepArray[j] == null || !QuickBoundingBoxIntersection(boundI, bounds[j])) continue; // Quick bounding box check
 
                     // Precise intersection test using Rhino geometry library
                     if (Rhino.Geometry.Intersect.Intersection.BrepBrep(brepI, brepArray[j], RhinoDoc.ActiveDoc.ModelAbsoluteTolerance,
