@@ -111,7 +111,7 @@ namespace Flexibility.Intersections
             Curve[] curveArray = curves.ToArray();
 
             // Cache bounding boxes to avoid redundant calculations
-            BoundingBox[] bounds = curveArray.Select(c => c.GetBoundingBox(true)).ToArray();
+            BoundingBox[] bounds = curveArray.Select(c => c == null ? BoundingBox.Empty : c.GetBoundingBox(true)).ToArray();
 
             // Track which curves have intersections
             bool[] hasIntersections = new bool[curveArray.Length];
@@ -122,11 +122,12 @@ namespace Flexibility.Intersections
                 // Get current curve and its bounding box for comparison
                 Curve curveI = curveArray[i];
                 BoundingBox boundI = bounds[i];
+                if (curveI == null) return;
 
                 // Compare against remaining curves
                 for (int j = i + 1; j < curveArray.Length; j++)
                 {
-                    if (!QuickBoundingBoxIntersection(boundI, bounds[j])) continue; // Quick bounding box check
+                    if (curveArray[j] == null || !QuickBoundingBoxIntersection(boundI, bounds[j])) continue; // Quick bounding box check
 
                     // Precise intersection test using Rhino geometry library
                     CurveIntersections intersections = Rhino.Geometry.Intersect.Intersection.CurveCurve(curveI, curveArray[j],
