@@ -12,6 +12,8 @@ namespace Flexibility.Tests
             Assert.Equal(2, c.Values(0).Count);
             Assert.Single(c.Values(1));
             Assert.Equal(new object[] { true, true, false }, c.Values(2));
+            // The touching curves come out in their input order.
+            Assert.Equal(new[] { 0.0, 1 }, Run.Component("Collision_Many_Many_Curve", "Cr=line({0,0,0},{3,0,0})|line({1,-1,0},{1,1,0})").Values(0).Cast<Rhino.Geometry.Curve>().Select(k => k.PointAtStart.X));
         }
 
         private const string Overlapping = "box({0,0,0},{2,2,2})|box({1,1,1},{3,3,3})|box({5,5,5},{6,6,6})";

@@ -322,8 +322,8 @@ namespace Flexibility.Intersections
             DA.GetData(2, ref curveSegmentCount);
             DA.GetData(3, ref meshingParameter);
 
-            var intersecting = new ConcurrentBag<GeometryBase>();
-            var nonIntersecting = new ConcurrentBag<GeometryBase>();
+            var intersecting = new List<GeometryBase>();
+            var nonIntersecting = new List<GeometryBase>();
             var results = new List<bool>();
 
             if (!second)

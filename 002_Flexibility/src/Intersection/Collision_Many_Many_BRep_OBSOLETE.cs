@@ -95,8 +95,8 @@ namespace Flexibility.Intersections
             // The return value is ignored, so an empty or missing input gives three empty outputs.
             DA.GetDataList(0, Brps);
 
-            ConcurrentBag<Brep> intersectingBag = new ConcurrentBag<Brep>();
-            ConcurrentBag<Brep> nonIntersectingBag = new ConcurrentBag<Brep>();
+            List<Brep> intersectingBag = new List<Brep>();
+            List<Brep> nonIntersectingBag = new List<Brep>();
             List<bool> result = new List<bool>();
 
             // Create arrays for parallel processing

@@ -103,8 +103,8 @@ namespace Flexibility.Intersections
             DA.GetDataList(0, breps); // Retrieve input Breps
 
             // Bags for thread-safe parallel processing
-            ConcurrentBag<Brep> intersectingBrepsBag = new ConcurrentBag<Brep>(); // List of Breps with intersections
-            ConcurrentBag<Brep> nonIntersectingBrepsBag = new ConcurrentBag<Brep>(); // List of Breps without intersections
+            List<Brep> intersectingBrepsBag = new List<Brep>(); // List of Breps with intersections
+            List<Brep> nonIntersectingBrepsBag = new List<Brep>(); // List of Breps without intersections
             List<bool> results = new List<bool>(); // Result of intersection check for each Brep
 
             // Convert to array for processing

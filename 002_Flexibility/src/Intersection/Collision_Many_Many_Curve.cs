@@ -103,8 +103,8 @@ namespace Flexibility.Intersections
             DA.GetDataList(0, curves); // Retrieve input curves
 
             // Bags for thread-safe parallel processing
-            ConcurrentBag<Curve> intersectingCurvesBag = new ConcurrentBag<Curve>();
-            ConcurrentBag<Curve> nonIntersectingCurvesBag = new ConcurrentBag<Curve>();
+            List<Curve> intersectingCurvesBag = new List<Curve>();
+            List<Curve> nonIntersectingCurvesBag = new List<Curve>();
             List<bool> results = new List<bool>();
 
             // Convert to array for processing

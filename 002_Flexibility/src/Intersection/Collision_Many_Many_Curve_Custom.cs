@@ -135,8 +135,8 @@ namespace Flexibility.Intersections
             if (!hasSecondInput)
             {
                 // SELF INTERSECTION CASE
-                ConcurrentBag<Curve> intersectingBag = new ConcurrentBag<Curve>();
-                ConcurrentBag<Curve> nonIntersectingBag = new ConcurrentBag<Curve>();
+                List<Curve> intersectingBag = new List<Curve>();
+                List<Curve> nonIntersectingBag = new List<Curve>();
                 List<bool> result = new List<bool>();
 
                 // Create arrays for parallel processing

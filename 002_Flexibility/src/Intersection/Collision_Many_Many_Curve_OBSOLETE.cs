@@ -88,8 +88,8 @@ namespace Flexibility.Intersections
             var featureBZSrfs = new List<Curve>();
             DA.GetDataList(0, featureBZSrfs);
 
-            var intersecting = new ConcurrentBag<Curve>();
-            var nonIntersecting = new ConcurrentBag<Curve>();
+            var intersecting = new List<Curve>();
+            var nonIntersecting = new List<Curve>();
             var results = new List<bool>();
 
             // Convert list to array for efficient access

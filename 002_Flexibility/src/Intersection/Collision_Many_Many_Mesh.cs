@@ -103,8 +103,8 @@ namespace Flexibility.Intersections
             DA.GetDataList(0, meshes); // Retrieve input meshes
 
             // Bags for thread-safe parallel processing
-            ConcurrentBag<Mesh> intersectingMeshesBag = new ConcurrentBag<Mesh>();
-            ConcurrentBag<Mesh> nonIntersectingMeshesBag = new ConcurrentBag<Mesh>();
+            List<Mesh> intersectingMeshesBag = new List<Mesh>();
+            List<Mesh> nonIntersectingMeshesBag = new List<Mesh>();
             List<bool> results = new List<bool>();
 
             // Convert to array for processing

@@ -94,8 +94,8 @@ namespace Flexibility.Intersections
             // The return value is ignored, so an empty input just produces empty outputs.
             DA.GetDataList(0, Msh);
 
-            ConcurrentBag<Mesh> intersectingBag = new ConcurrentBag<Mesh>();
-            ConcurrentBag<Mesh> nonIntersectingBag = new ConcurrentBag<Mesh>();
+            List<Mesh> intersectingBag = new List<Mesh>();
+            List<Mesh> nonIntersectingBag = new List<Mesh>();
             List<bool> result = new List<bool>();
 
             // Create arrays for parallel processing
