@@ -111,7 +111,7 @@ namespace Flexibility.Intersections
             Mesh[] meshArray = meshes.ToArray();
 
             // Cache bounding boxes to avoid redundant calculations
-            BoundingBox[] bounds = meshArray.Select(m => m.GetBoundingBox(true)).ToArray();
+            BoundingBox[] bounds = meshArray.Select(m => m != null ? m.GetBoundingBox(true) : BoundingBox.Empty).ToArray();
 
             // Track which meshes have intersections
             bool[] hasIntersections = new bool[meshArray.Length];
@@ -121,11 +121,13 @@ namespace Flexibility.Intersections
             {
                 // Get current mesh and its bounding box for comparison
                 Mesh meshI = meshArray[i];
+                if (meshI == null) return;
                 BoundingBox boundI = bounds[i];
 
                 // Compare against remaining meshes
                 for (int j = i + 1; j < meshArray.Length; j++)
                 {
+                    if (meshArray[j] == null) continue;
                     if (!QuickBoundingBoxIntersection(boundI, bounds[j])) continue; // Quick bounding box check
 
                     // Precise intersection test using Rhino geometry library
