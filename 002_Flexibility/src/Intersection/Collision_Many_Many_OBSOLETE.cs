@@ -259,6 +259,10 @@ namespace Flexibility.Intersections
                         case Grasshopper.Kernel.Types.GH_SubD subD:
                             testGeometry.Add(subD.Value);
                             break;
+
+                        case Grasshopper.Kernel.Types.GH_Extrusion extrusion:
+                            testGeometry.Add(extrusion.Value.ToBrep());
+                            break;
                     }
                 }
             }
