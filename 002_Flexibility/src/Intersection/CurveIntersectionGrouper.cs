@@ -55,6 +55,7 @@ namespace Flexibility.Intersections
 
                 var a = curveArray[i];
                 var boxA = bounds[i];
+                boxA.Inflate(tol);
 
                 // Starting at i+1 tests each unordered pair once. The worst case is still n²/2
                 // intersection calls.
