@@ -581,7 +581,7 @@ namespace Flexibility.Intersections
                 if (polyA != null)
                 {
                     var inx = Rhino.Geometry.Intersect.Intersection.MeshPolyline(b.CachedMesh, polyA, out _);
-                    if (inx != null && inx.Length > 0) return true;
+                    return inx != null && inx.Length > 0;
                 }
             }
 
@@ -591,7 +591,7 @@ namespace Flexibility.Intersections
                 if (polyB != null)
                 {
                     var inx = Rhino.Geometry.Intersect.Intersection.MeshPolyline(a.CachedMesh, polyB, out _);
-                    if (inx != null && inx.Length > 0) return true;
+                    return inx != null && inx.Length > 0;
                 }
             }
 
