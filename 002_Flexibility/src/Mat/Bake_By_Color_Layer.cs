@@ -115,7 +115,10 @@ namespace Flexibility.Mat
                 {
                     IGH_GeometricGoo g = geometry[i];
                     if (g == null)
+                    {
+                        geoList.Add(null);
                         continue;
+                    }
 
                     // The wrapper types are matched first so that each one is converted in a known
                     // way. For example, circles, arcs, lines and rectangles become NURBS curves,
@@ -165,9 +168,8 @@ namespace Flexibility.Mat
                     }
 
                     GeometryBase directGeo = null;
-                    // Items that match no case and cannot be converted are dropped without a
-                    // message. Indices in geoList then shift, so later items take the attributes
-                    // of earlier positions.
+                    // Items that match no case and cannot be converted get a null placeholder
+                    // without a message, so later items keep the attributes of their own positions.
                     if (g.CastTo(out directGeo) && directGeo != null)
                     {
                         geoList.Add(directGeo);
@@ -217,6 +219,8 @@ namespace Flexibility.Mat
                         geoList.Add(new Rhino.Geometry.Point(pt));
                         continue;
                     }
+
+                    geoList.Add(null);
                 }
             }
 
@@ -314,7 +318,7 @@ namespace Flexibility.Mat
                         Color.White,
                         1.0
                     );
-                    if (renderMat != null) previewMaterials.Add(new GH_Material(renderMat));
+                    if (renderMat != null && previewMesh != null) previewMaterials.Add(new GH_Material(renderMat));
 
                     // Everything above this line only produces preview output. The document is
                     // changed only past this point.
