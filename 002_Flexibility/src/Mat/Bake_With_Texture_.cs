@@ -296,7 +296,7 @@ namespace Flexibility.Mat
             Rhino.DocObjects.Material material = new Rhino.DocObjects.Material();
             material.DiffuseColor = diffuseColor;
             material.Reflectivity = reflectivity;
-            material.RefractionGlossiness = reflectionGlossiness;
+            material.ReflectionGlossiness = reflectionGlossiness;
             material.Transparency = transparency;
 
             ApplyMaterialProperties(
@@ -644,7 +644,7 @@ namespace Flexibility.Mat
         {
             material.DiffuseColor = diffuseColor;
             material.Reflectivity = reflectivity;
-            material.RefractionGlossiness = reflectionGlossiness;
+            material.ReflectionGlossiness = reflectionGlossiness;
             material.Transparency = transparency;
 
             if (!string.IsNullOrWhiteSpace(texturePath))
