@@ -174,6 +174,7 @@ namespace Flexibility.Mat
             Rhino.RhinoDoc doc = Rhino.RhinoDoc.ActiveDoc; //to check layer name 
             List<string> list1 = new List<string>();
             List<string> list2 = new List<string>();
+            List<int> layerIndices = new List<int>();
             List<int> indicesI = new List<int>();
             List<TextureMapping> TextureMapping = new List<TextureMapping>();
 
@@ -187,6 +188,7 @@ namespace Flexibility.Mat
             foreach (Rhino.DocObjects.Layer layer in doc.Layers)
             {
                 list1.Add(layer.Name);
+                layerIndices.Add(layer.Index);
             }
 
             // mapping texture
@@ -215,9 +217,9 @@ namespace Flexibility.Mat
 
             foreach (int index2 in index)
             {
-                // Names are looked up by full path, so a nested layer whose short name differs
-                // from its path may not be found and returns -1.
-                indicesI.Add(doc.Layers.FindByFullPath(list1[index2], 0));
+                // The layer index is taken from the entry picked in list1, so nested layers are
+                // resolved as well.
+                indicesI.Add(layerIndices[index2]);
                 list2.Add(list1[index2]);
             }
             // With fewer indices than geometry the last index is repeated. With no index at all the last-index lookup throws, although the input description
@@ -226,7 +228,7 @@ namespace Flexibility.Mat
             {
                 for (int g = 0; g < (Geos.Count - index.Count); g++)
                 {
-                    indicesI.Add(doc.Layers.FindByFullPath(list1[index[index.Count - 1]], 0));
+                    indicesI.Add(layerIndices[index[index.Count - 1]]);
                     list2.Add(list1[index[index.Count - 1]]);
                 }
 
