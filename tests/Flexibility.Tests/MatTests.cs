@@ -203,13 +203,13 @@ namespace Flexibility.Tests
         }
 
         [Fact]
-        public void Custom_curve_preview_draws_with_the_named_linetype_pattern_and_skips_an_unknown_one()
+        public void Custom_curve_preview_draws_with_the_named_linetype_pattern_and_an_unknown_one_continuous()
         {
             // A new document has Rhino's standard linetypes: Dashed is a dash of 1 and a gap of 0.5, here at half scale.
             Rhino.RhinoDoc.ActiveDoc.Linetypes.LinetypeScale = 0.5;
             var drawn = Run.Preview(Run.Component("Custom_Curve_Preview", "C=line({0,0,0},{10,0,0})", "L=Dashed", "Col=255,0,0", "Top=true")).Single();
             Assert.Equal(("Curve 0.5 0.25", 255), (drawn.Kind, (int)drawn.Colour.R));
-            Assert.Empty(Run.Preview(Run.Component("Custom_Curve_Preview", "C=line({0,0,0},{10,0,0})", "L=No Such Linetype")));
+            Assert.Equal("Curve", Run.Preview(Run.Component("Custom_Curve_Preview", "C=line({0,0,0},{10,0,0})", "L=No Such Linetype")).Single().Kind);
         }
 
         [Fact]

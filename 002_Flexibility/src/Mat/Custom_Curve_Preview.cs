@@ -98,13 +98,12 @@ namespace Flexibility.Mat
             // Not TopMost first
             foreach (var (curve, color, linetype, isTopMost) in _displayCurves)
             {
-                // Curves whose linetype was not found in the document are neither drawn here nor
-                // shown anywhere.
-                if (linetype == null) continue; // Skip if no valid linetype
-
                 if (isTopMost) continue; // Drawn in the next pass
 
                 var displayColor = Attributes.Selected ? args.WireColour_Selected : color;
+
+                // Curves whose linetype was not found in the document are drawn continuous.
+                if (linetype == null) { args.Display.DrawCurve(curve, displayColor); continue; }
 
                 // Use the linetype to get the pattern
                 var pen = DisplayPen.FromLinetype(linetype, displayColor, doc.Linetypes.LinetypeScale);
@@ -122,11 +121,11 @@ namespace Flexibility.Mat
                 drawTopMost = true;
                 foreach (var (curve, color, linetype, isTopMost) in _displayCurves)
                 {
-                    if (linetype == null) continue; // Skip if no valid linetype
-
                     if (!isTopMost) continue; // Not drawn in the previous pass
 
                     var displayColor = Attributes.Selected ? args.WireColour_Selected : color;
+
+                    if (linetype == null) { args.Display.DrawCurve(curve, displayColor); continue; }
 
                     // Use the linetype to get the pattern
                     var pen = DisplayPen.FromLinetype(linetype, displayColor, doc.Linetypes.LinetypeScale);
