@@ -64,8 +64,8 @@ namespace Flexibility.Mat
             var colors = new List<System.Drawing.Color>();
             bool topMost = false;
 
-            if (!DA.GetDataList(0, geometry)) return;
-            if (!DA.GetDataList(1, colors)) return;
+            if (!DA.GetDataList(0, geometry)) { _items.Clear(); previousG = null; return; }
+            if (!DA.GetDataList(1, colors)) { _items.Clear(); previousG = null; return; }
             if (!DA.GetData(2, ref topMost)) return;
 
             // Stored on the instance because the draw overrides run outside SolveInstance and read
@@ -98,7 +98,7 @@ namespace Flexibility.Mat
                 {
                     var customItem = new GH_CustomPreviewItem
                     {
-                        Geometry = GH_Convert.ToGeometricGoo(geometry[i]),
+                        Geometry = GH_Convert.ToGeometricGoo(geometry[i]) as IGH_PreviewData,
                         Colour = System.Drawing.Color.FromArgb(colors[colorIndex].A, //A is ignored if the conversion to drawing.material is not with an opacity option. Or if the preview colour setting in GH is different from sketch
                             colors[colorIndex].R,
                             colors[colorIndex].G,
