@@ -1559,10 +1559,12 @@ namespace Flexibility.Mat
             double toward,
             double away)
         {
-            Vector3d normal = Unitized(
-                Vector3d.CrossProduct(
-                    plane.Normal,
-                    tangent));
+            Vector3d normal = Vector3d.CrossProduct(
+                plane.Normal,
+                tangent);
+
+            if (!normal.Unitize())
+                return null;
 
             if (normal * (sourcePoint - dimensionPoint) < 0.0)
             {
@@ -1789,6 +1791,9 @@ namespace Flexibility.Mat
                 plane,
                 values.Toward,
                 values.Away);
+
+            if (startCross == null || endCross == null)
+                return null;
 
             // The text midpoint is taken after extension. Equal extensions at both ends keep that
             // midpoint where it was.
