@@ -100,8 +100,8 @@ namespace Flexibility.Mat
                 // The box plane and its three intervals set the mapping's placement and size; the
                 // final true is the capped flag of CreateBoxMapping.
                 var texMapping = TextureMapping.CreateBoxMapping(box.Plane, box.X, box.Y, box.Z, true);
-                // Writes texture coordinates into the input mesh instance itself rather than a
-                // duplicate.
+                // Writes texture coordinates into a duplicate of the input mesh.
+                mesh = mesh.DuplicateMesh();
                 mesh.TextureCoordinates.SetTextureCoordinates(texMapping);
                 da.SetData(0, mesh);
             }
