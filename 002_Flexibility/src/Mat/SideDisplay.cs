@@ -41,6 +41,13 @@ namespace Flexibility.Mat
         protected override Bitmap Icon => Flexibility.Properties.Resources.normaldis;
 
         public override BoundingBox ClippingBox => _bbox;
+
+        public override void ClearData()
+        {
+            base.ClearData();
+            _meshes.Clear();
+            _bbox = BoundingBox.Empty;
+        }
         public override GH_Exposure Exposure => GH_Exposure.quarternary;
 
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
@@ -178,7 +185,7 @@ namespace Flexibility.Mat
             MeshingParameters mp;
             try
             {
-                mp = new MeshingParameters(minEdge, edge);
+                mp = new MeshingParameters { MinimumEdgeLength = minEdge, MaximumEdgeLength = edge };
             }
             catch
             {
