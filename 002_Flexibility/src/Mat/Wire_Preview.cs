@@ -157,6 +157,7 @@ namespace Flexibility.Mat
             {
                 _curve = C;
                 _colorCurve = colorC;
+                _thicknessCurve = thicknessCurve_;
                 
                 
                 
