@@ -95,7 +95,7 @@ using Grasshopper.Kernel.Types;
                 if (obj is GH_Panel panel && panel.NickName == "All Components Used")
                 {
                     panel.UserText = AnalyzeActiveGhDoc();
-                    panel.ExpireSolution(true);
+                    doc.ScheduleSolution(1, d => panel.ExpireSolution(false));
                     found = true;
                     break;
                 }
