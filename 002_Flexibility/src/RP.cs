@@ -107,10 +107,10 @@ namespace Flexibility
             c1.ClosestPoints(c2, out ptCA, out ptCB);
             CurveEnd c1s = CurveEnd.Start;
             CurveEnd c2s = CurveEnd.Start;
-            // The exact point comparison decides which end of each curve lies nearest the other
-            // curve. Any other point selects the end.
-            if (!ptCA.Equals(c1.PointAt(0.0))) c1s = CurveEnd.End;
-            if (!ptCB.Equals(c2.PointAt(0.0))) c2s = CurveEnd.End;
+            // The distance comparison decides which end of each curve lies nearest the other
+            // curve. The end is selected only when it is nearer the closest point than the start.
+            if (ptCA.DistanceTo(c1.PointAtStart) > ptCA.DistanceTo(c1.PointAtEnd)) c1s = CurveEnd.End;
+            if (ptCB.DistanceTo(c2.PointAtStart) > ptCB.DistanceTo(c2.PointAtEnd)) c2s = CurveEnd.End;
 
             // Trim removes the given length from the chosen end.
             Curve c1sh = c1.Trim(c1s, distA);
