@@ -73,7 +73,7 @@ namespace Flexibility.Rhno8
                         list.Add(item.Value);
                     intTree.AddRange(list, p);
                 }
-                // After simplifying, the branches are read back by the paths {0}, {1} and so on,
+                // After simplifying, the branches are read back by their position in the tree,
                 // so the input tree's own path names do not pick the group.
                 intTree.SimplifyPaths();
 
@@ -85,7 +85,7 @@ namespace Flexibility.Rhno8
                     n = Math.Min(i, distance.Count - 1);
                     // Each inset works on the result of the previous one, so face indices in later
                     // branches refer to the Brep after the earlier insets.
-                    brep = brep.InsetFaces(intTree.EnsurePath(new Grasshopper.Kernel.Data.GH_Path(i)), distance[n], loose, noSeams, crease, 1e-5, 0.0001);
+                    brep = brep.InsetFaces(intTree.Branch(i), distance[n], loose, noSeams, crease, 1e-5, 0.0001);
                 }
                 DA.SetData(0, brep);
             }
