@@ -76,7 +76,8 @@ namespace Flexibility.Subd
             da.GetDataList(6, index);
             da.GetData(7, ref panelMode);
             // Splits edges where faces meet at more than 90 degrees, so those faces no longer
-            // share vertices. This acts on the input mesh instance itself.
+            // share vertices. This acts on a copy of the input mesh.
+            mesh = mesh.DuplicateMesh();
             mesh.Unweld(Rhino.RhinoMath.ToRadians(90), true);
             // point3d to move and normel to move towards
 
@@ -122,6 +123,14 @@ namespace Flexibility.Subd
                         if (mm == 0)
                         {
                             cc = crvs[i].Offset(pt, n, ll[variable], tolerance, CurveOffsetCornerStyle.Sharp);
+                            if (cc == null || cc.Length == 0)
+                            {
+                                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Offset failed for face " + i);
+                                Mesh failed = mesh.DuplicateMesh().Faces.ExtractFaces(new List<int> { i });
+                                meshFrame.Add(failed);
+                                frameToRender.Append(failed);
+                                continue;
+                            }
                             centralP = cc[0].topoly(); // output central panel
                         }
                         else if (mm == 1)
