@@ -108,8 +108,7 @@ namespace Flexibility.Gh.Subd
                 // This component has no crease input, so the creased preset is always used and
                 // only interpolation varies.
                 SubDCreationOptions subDCreationOptions = SubDCreationOptions.ConvexCornersAndInteriorCreases;
-                if (interpolate)
-                    subDCreationOptions.InterpolateMeshVertices = true;
+                subDCreationOptions.InterpolateMeshVertices = interpolate;
                 da.SetData(0, SubD.CreateFromMesh(mesh, subDCreationOptions));
             }
 

@@ -127,10 +127,10 @@ namespace Flexibility.Subd
             {
                 var oCreationOptions = new SubDCreationOptions();
                 // Interpolation is applied to the shared ConvexCornersAndInteriorCreases preset,
-                // which keeps the flag for later uses.
+                // which keeps the flag, so it is set on every solve.
                 var oOption = SubDCreationOptions.ConvexCornersAndInteriorCreases;
                
-                if (interpolate) oOption.InterpolateMeshVertices = true;
+                oOption.InterpolateMeshVertices = interpolate;
 
               result =  SubD.CreateFromMesh(m, oOption);
               
