@@ -39,13 +39,13 @@ namespace Flexibility.Subd
 
         protected override void SolveInstance(IGH_DataAccess da)
         {
-            // Vertex edits go straight to the SubD received from the input, with no duplicate
-            // taken first.
+            // Vertex edits are made on a duplicate of the SubD received from the input.
             SubD subd = new SubD();
             List<Point3d> pts = new List<Point3d>();
             List<int> index = new List<int>();
 
             da.GetData(0, ref subd);
+            subd = (SubD)subd.Duplicate();
             da.GetDataList(1, pts);
             da.GetDataList(2, index);
 
@@ -54,8 +54,13 @@ namespace Flexibility.Subd
             for (int k = 0; k < index.Count && pts.Count > 0; k++)
             {
                 // Find looks the vertex up by its id, not by list position; an id with no vertex
-                // returns no vertex and the assignment below fails.
+                // returns no vertex and is reported as a warning and skipped.
                 SubDVertex v = subd.Vertices.Find(index[k]);
+                if (v == null)
+                {
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "No vertex with id " + index[k]);
+                    continue;
+                }
                 // When there are fewer points than indices the last point is reused: 4 indices
                 // with 2 points map to points 0, 1, 1, 1.
                 v.ControlNetPoint = pts[Math.Min(k, pts.Count - 1)];
