@@ -35,6 +35,7 @@ namespace Flexibility.Subd
 
 
             da.GetData(0, ref subd);
+            subd = (SubD)subd.Duplicate();
             da.GetDataList(1, pts);
             da.GetData(2, ref dist);
 
@@ -55,7 +56,7 @@ namespace Flexibility.Subd
                     vx.Tag = SubDVertexTag.Corner;
                 }
             }
-            // The input SubD is changed in place. The cache is cleared and the tags recomputed so
+            // A copy of the input SubD is changed. The cache is cleared and the tags recomputed so
             // the new corner tags affect the limit surface.
             subd.ClearEvaluationCache();
             subd.UpdateAllTagsAndSectorCoefficients();
