@@ -171,6 +171,7 @@ namespace Grasshopper.Kernel.Parameters
         public Param_Integer() : base("Integer", "Int", "d2c3f4df-b813-416f-b7a3-775a57bcdeef") { }
         public Dictionary<int, string> NamedValues { get; } = new Dictionary<int, string>();
         public void AddNamedValue(string name, int value) => NamedValues[value] = name;
+        public void ClearNamedValues() => NamedValues.Clear();
     }
     public class Param_Boolean : GH_StandInParam<GH_Boolean> { public Param_Boolean() : base("Boolean", "Bool", "7569f10d-c503-4201-aafe-a5668d1cf61d") { } }
     public class Param_String : GH_StandInParam<GH_String> { public Param_String() : base("Text", "Txt", "a05a1367-64db-4d57-8794-e945bfdcab36") { } }

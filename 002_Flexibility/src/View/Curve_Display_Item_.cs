@@ -124,6 +124,7 @@ namespace Flexibility.View
    
 
             if (_lineType == null) return;
+            _lineType.ClearNamedValues();
 
             // The default linetype goes first under value -1, matching the pattern input's
             // default.
