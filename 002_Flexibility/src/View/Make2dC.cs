@@ -23,6 +23,7 @@ using System.Collections;
 using Rhino.Geometry.Intersect;
 using Rhino.DocObjects;
 using Flexibility.Properties;
+using System.Globalization;
 
 namespace Flexibility.View
 {
@@ -519,16 +520,16 @@ namespace Flexibility.View
 
                         visCurves = innkcrv.ToList();
                         hidCurves = hidCurves2d.ToList();
-                        innkcrv.AddRange(seccurves2d);
                         visCurves2d = innkcrv;
                         var thickSrf2_ = Brep.CreatePlanarBreps(seccurves2d,
-                            RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
+                            RhinoDoc.ActiveDoc.ModelAbsoluteTolerance) ?? new Brep[0];
                         var clip3dPtsc = clip3dPts.ToList();
 
                         if (clipMethod)
                         {
                             foreach (var p in clip3dPtsc)
                             {
+                                bool inside = thickSrf2_.Length == 0;
                                 foreach (var srf in thickSrf2_)
                                 {
                                     // The surface is offset by -1 and the result by +2 to form a
@@ -539,11 +540,12 @@ namespace Flexibility.View
 
                                     p.Domain = new Interval(0, 1);
                                     // The clip curve is sampled at a fixed parameter 0.1535 of its
-                                    // normalised domain; curves whose sample lies outside the
+                                    // normalised domain; curves whose sample lies outside every
                                     // thickened section solid are removed.
-                                    if (!brp2[0].IsPointInside(p.PointAt(0.1535), 0.0000000001, true))
-                                        clip3dPts.Remove(p);
+                                    if (brp2[0].IsPointInside(p.PointAt(0.1535), 0.0000000001, true))
+                                        inside = true;
                                 }
+                                if (!inside) clip3dPts.Remove(p);
                                 // The snapshot is taken again after each curve so that the outer
                                 // loop never enumerates a list it has changed.
                                 clip3dPtsc = clip3dPts.ToList();
@@ -729,9 +731,8 @@ namespace Flexibility.View
             var rl = new double[raw.Length];
             for (int i = 0; i < raw.Length; i++)
             {
-                // Parsing follows the current culture, so in a locale that uses a comma for
-                // decimals, "0.1" may not parse as one tenth.
-                if (!double.TryParse(raw[i], out double ri))
+                // Parsing uses the invariant culture, so "0.1" is one tenth in every locale.
+                if (!double.TryParse(raw[i], NumberStyles.Float, CultureInfo.InvariantCulture, out double ri))
                     throw new Exception(raw[i] + " is a not a valid number.");
                 // Zero or negative values would stop t0 from growing in ApplyDashPattern and the
                 // loop would never end, so they are rejected here.
