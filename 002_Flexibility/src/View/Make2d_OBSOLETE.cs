@@ -8,6 +8,7 @@ using Rhino.Geometry;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.Linq;
 
 namespace Flexibility.View;
@@ -95,17 +96,19 @@ public class Make2d_OBSOLETE : GH_Component
     }
 
     /// <summary>
-    /// In legacy mode this returns early, so the preview lists and clip box are not cleared and
-    /// earlier curves keep being drawn on top of new ones.
+    /// In legacy mode this shows a message; the preview lists and clip box are cleared in either
+    /// mode.
     /// </summary>
     protected override void BeforeSolveInstance()
     {
         if (!CorrectFrame)
         {
             base.Message = "Legacy Frame";
-            return;
         }
-        base.Message = null;
+        else
+        {
+            base.Message = null;
+        }
         _clip = BoundingBox.Empty;
         _curves.Clear();
         _colors.Clear();
@@ -392,7 +395,7 @@ public class Make2d_OBSOLETE : GH_Component
             for (int i = 0; i <= num; i++)
             {
                 double result;
-                if (!double.TryParse(array[i], out result))
+                if (!double.TryParse(array[i], NumberStyles.Float, CultureInfo.InvariantCulture, out result))
                 {
                     throw new Exception(array[i] + " is a not a valid number.");
                 }
@@ -594,6 +597,10 @@ public class Make2d_OBSOLETE : GH_Component
                 if (list2.Count == 1)
                 {
                     result = list3[0];
+                }
+                else if (list.Count == 0)
+                {
+                    result = 1;
                 }
                 else
                 {
