@@ -114,6 +114,7 @@ namespace Flexibility.View
             var currentView = doc.Views.ActiveView;
             // Matches the view name case-sensitively.
             if (names) currentView = Rhino.RhinoDoc.ActiveDoc.Views.Find(viewport, true);
+            if (currentView == null) { AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "No viewport found with the given name."); return; }
             if (run)
             {
                 // KeyboardRotate takes radians. For example, 90 in degree mode becomes about
