@@ -116,6 +116,7 @@ namespace Flexibility.View
             var currentView = doc.Views.ActiveView;
             // Matches the view name case-sensitively.
             if (names) currentView = Rhino.RhinoDoc.ActiveDoc.Views.Find(viewport, true);
+            if (currentView == null) { AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "No open view matches the viewport name."); return; }
             if (run)
             {
                 // Viewport rotation expects radians. For example, 45 degrees becomes about 0.7854.
