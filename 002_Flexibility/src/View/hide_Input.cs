@@ -36,6 +36,7 @@ namespace Flexibility.View
             public string Name;
             public string Layer;
             public Color Color;
+            public ObjectColorSource Source = ObjectColorSource.ColorFromObject;
         }
 
         // Key by GUID
@@ -79,15 +80,20 @@ namespace Flexibility.View
 
         private void ApplyOriginalColor(Guid id, Color color)
         {
+            ApplyOriginalColor(id, color, ObjectColorSource.ColorFromObject);
+        }
+
+        private void ApplyOriginalColor(Guid id, Color color, ObjectColorSource source)
+        {
             var obj = RhinoDoc.ActiveDoc.Objects.Find(id);
             if (obj == null) return;
 
             // The attributes are duplicated and then committed through ModifyAttributes, so the
             // change goes through the document table.
             var attrs = obj.Attributes.Duplicate();
-            // The colour source is forced to ColorFromObject; otherwise an object coloured by its
-            // layer would not display the restored ObjectColor.
-            attrs.ColorSource = ObjectColorSource.ColorFromObject;
+            // The stored colour source is restored together with ObjectColor, so an object coloured
+            // by its layer goes back to its layer colour.
+            attrs.ColorSource = source;
             attrs.ObjectColor = color;
             RhinoDoc.ActiveDoc.Objects.ModifyAttributes(id, attrs, true);
         }
@@ -115,7 +121,8 @@ namespace Flexibility.View
                             Layer = (obj.Attributes.LayerIndex >= 0)
                                     ? RhinoDoc.ActiveDoc.Layers[obj.Attributes.LayerIndex].FullPath
                                     : "",
-                            Color = obj.Attributes.ObjectColor
+                            Color = obj.Attributes.ObjectColor,
+                            Source = obj.Attributes.ColorSource
                         };
                     }
 
@@ -130,7 +137,7 @@ namespace Flexibility.View
                     // Revert to stored original
                     if (originalColors.ContainsKey(id))
                     {
-                        ApplyOriginalColor(id, originalColors[id].Color);
+                        ApplyOriginalColor(id, originalColors[id].Color, originalColors[id].Source);
                     }
                     else
                     {
@@ -141,15 +148,16 @@ namespace Flexibility.View
                             : "";
 
                         // If the GUID is not stored, the first saved entry whose object name and
-                        // layer path both match is used. Two objects with the same name on the
-                        // same layer (including empty name and empty layer) can therefore revert
+                        // layer path both match is used. Unnamed objects are not matched. Two
+                        // objects with the same name on the same layer can therefore revert
                         // to the colour of whichever entry Values enumerates first.
                         var foundData = originalColors.Values.FirstOrDefault(c =>
+                            currentName.Length > 0 &&
                             c.Name == currentName &&
                             c.Layer == currentLayer
                         );
                         if (foundData != null)
-                            ApplyOriginalColor(id, foundData.Color);
+                            ApplyOriginalColor(id, foundData.Color, foundData.Source);
                     }
                 }
             }
@@ -438,38 +446,36 @@ namespace Flexibility.View
                 {
                     var p = new Param_Surface();
                     p.CreateAttributes();
-                    foreach (var branch in data.Branches)
-                        foreach (var g in branch.OfType<GH_Surface>())
-                            p.SetPersistentData(g);
+                    p.SetPersistentData(data.Branches.SelectMany(branch => branch.OfType<GH_Surface>()).Cast<object>().ToArray());
                     param = p;
                 }
                 else if (allBreps)
                 {
                     var p = new Param_Brep();
                     p.CreateAttributes();
-                    foreach (var branch in data.Branches)
-                        foreach (var g in branch.OfType<GH_Brep>())
-                            p.SetPersistentData(g);
+                    p.SetPersistentData(data.Branches.SelectMany(branch => branch.OfType<GH_Brep>()).Cast<object>().ToArray());
                     param = p;
                 }
                 else if (mixed)
                 {
                     var p = new Param_Brep();
                     p.CreateAttributes();
+                    var items = new List<object>();
                     foreach (var branch in data.Branches)
                     {
                         foreach (var item in branch)
                         {
                             if (item is GH_Brep brep)
-                                p.SetPersistentData(brep);
+                                items.Add(brep);
                             else if (item is GH_Surface surf)
                             {
                                 var conv = Brep.TryConvertBrep((GeometryBase)surf.Value);
                                 if (conv != null)
-                                    p.SetPersistentData(new GH_Brep(conv));
+                                    items.Add(new GH_Brep(conv));
                             }
                         }
                     }
+                    p.SetPersistentData(items.ToArray());
                     param = p;
                 }
             }
@@ -486,62 +492,56 @@ namespace Flexibility.View
                 p.CreateAttributes();
                 // The "as" cast yields null for items of another type, so mismatched items are
                 // passed on as nulls.
-                foreach (var item in data)
-                    p.SetPersistentData(new object[] { item as GH_Surface });
+                p.SetPersistentData(data.AllData(true).Select(item => (object)(item as GH_Surface)).ToArray());
                 param = p;
             }
             else if (src is Param_Curve)
             {
                 var p = new Param_Curve();
                 p.CreateAttributes();
-                foreach (var item in data)
-                    p.SetPersistentData(item as GH_Curve);
+                p.SetPersistentData(data.AllData(true).Select(item => (object)(item as GH_Curve)).ToArray());
                 param = p;
             }
             else if (src is Param_Point)
             {
                 var p = new Param_Point();
                 p.CreateAttributes();
-                foreach (var item in data)
-                    p.SetPersistentData(item as GH_Point);
+                p.SetPersistentData(data.AllData(true).Select(item => (object)(item as GH_Point)).ToArray());
                 param = p;
             }
             else if (src is Param_Mesh)
             {
                 var p = new Param_Mesh();
                 p.CreateAttributes();
-                foreach (var item in data)
-                    p.SetPersistentData(item as GH_Mesh);
+                p.SetPersistentData(data.AllData(true).Select(item => (object)(item as GH_Mesh)).ToArray());
                 param = p;
             }
             else if (src is Param_SubD)
             {
                 var p = new Param_SubD();
                 p.CreateAttributes();
-                foreach (var item in data)
-                    p.SetPersistentData(item as GH_SubD);
+                p.SetPersistentData(data.AllData(true).Select(item => (object)(item as GH_SubD)).ToArray());
                 param = p;
             }
             else if (src is Param_Extrusion)
             {
                 var p = new Param_Extrusion();
                 p.CreateAttributes();
-                foreach (var item in data)
-                    p.SetPersistentData(item as GH_Extrusion);
+                p.SetPersistentData(data.AllData(true).Select(item => (object)(item as GH_Extrusion)).ToArray());
                 param = p;
             }
             else if (src is Param_Hatch)
             {
                 var p = new Param_Hatch();
                 p.CreateAttributes();
-                foreach (var item in data)
-                    p.SetPersistentData(item as GH_Hatch);
+                p.SetPersistentData(data.AllData(true).Select(item => (object)(item as GH_Hatch)).ToArray());
                 param = p;
             }
             else if (src is Param_TextEntity)
             {
                 var p = new Param_TextEntity();
                 p.CreateAttributes();
+                var items = new List<object>();
                 foreach (var item in data)
                 {
                     if (GH_Convert.ToGeometryBase(item) is TextEntity textEnt)
@@ -549,9 +549,10 @@ namespace Flexibility.View
                         var dup = ((GeometryBase)textEnt).Duplicate();
                         var gtxt = GH_Convert.ToGeometricGoo(dup);
                         if (gtxt != null)
-                            p.SetPersistentData(new object[] { gtxt });
+                            items.Add(gtxt);
                     }
                 }
+                p.SetPersistentData(items.ToArray());
                 param = p;
             }
 
