@@ -454,10 +454,11 @@ namespace Flexibility.curve
                     blendCrv.Domain = crvDomain;
 
                     double t = 0; double t2 = 0;
-                    // If ClosestPoint succeeds, the start of CA is the end to trim or extend. tt1
-                    // is the distance from CA's start to the blend's start. For example, a blend
-                    // beginning 2.5 units from CA's start gives tt1 = 2.5.
-                    if (blendCrv.ClosestPoint(CA.PointAt(1), out t))
+                    // If CA's start lies nearer the blend's start than CA's end does, the start of
+                    // CA is the end to trim or extend. tt1 is the distance from that end of CA to
+                    // the blend's start. For example, a blend beginning 2.5 units from CA's start
+                    // gives tt1 = 2.5.
+                    if (CA.PointAt(0).DistanceTo(blendCrv.PointAt(0)) <= CA.PointAt(1).DistanceTo(blendCrv.PointAt(0)))
                     {
                         extendhead = CurveEnd.Start; blendCrv.ClosestPoint(CA.PointAt(0), out t);
                         tt1 = Math.Abs((CA.PointAt(0)).DistanceTo(blendCrv.PointAt(0)));
@@ -465,13 +466,13 @@ namespace Flexibility.curve
                     else
                     {
                         extendhead = CurveEnd.End; blendCrv.ClosestPoint(CA.PointAt(0), out t2);
-                        tt1 = Math.Abs((CA.PointAt(0)).DistanceTo(blendCrv.PointAt(0)));
+                        tt1 = Math.Abs((CA.PointAt(1)).DistanceTo(blendCrv.PointAt(0)));
                     }
 
 
-                    // Same rule for CB. tt2 is the distance from CB's start to the blend's end
-                    // point.
-                    if (blendCrv.ClosestPoint(CB.PointAt(0), out t))
+                    // Same rule for CB, against the blend's end point. tt2 is the distance from
+                    // the chosen end of CB to the blend's end point.
+                    if (CB.PointAt(0).DistanceTo(blendCrv.PointAt(1)) <= CB.PointAt(1).DistanceTo(blendCrv.PointAt(1)))
                     {
                         extendTail = CurveEnd.Start; blendCrv.ClosestPoint(CB.PointAt(0), out t);
                         tt2 = Math.Abs((CB.PointAt(0)).DistanceTo(blendCrv.PointAt(1)));
@@ -479,7 +480,7 @@ namespace Flexibility.curve
                     else
                     {
                         extendTail = CurveEnd.End; blendCrv.ClosestPoint(CB.PointAt(0), out t2);
-                        tt2 = Math.Abs((CB.PointAt(0)).DistanceTo(blendCrv.PointAt(1)));
+                        tt2 = Math.Abs((CB.PointAt(1)).DistanceTo(blendCrv.PointAt(1)));
                     }
 
                     Curve CA2 = CA; Curve CB2 = CB;
