@@ -75,7 +75,9 @@ namespace Flexibility.curve
             da.GetData(10, ref Join);
 
 
-            // Reverse acts on the curve Grasshopper handed in, so the flip decides which ends face
+            CurveA = CurveA.DuplicateCurve();
+            CurveB = CurveB.DuplicateCurve();
+            // Reverse acts on a local copy of each input curve, so the flip decides which ends face
             // each other in the blend.
             if (flipA) CurveA.Reverse();
             if (flipB) CurveB.Reverse();
@@ -114,6 +116,11 @@ namespace Flexibility.curve
                     B_New = CurveB.Trim((CurveEnd)min, trimB);
                 else
                     B_New = CurveB;
+                if (A_New == null || B_New == null)
+                {
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Trim length must be shorter than the curve.");
+                    return;
+                }
 
                 // The blend is rebuilt against the trimmed curves so it meets their new ends.
                 blend = Curve.CreateBlendCurve(A_New, B_New, (BlendContinuity)blendContinuity, blugeA, blugeB);
