@@ -82,6 +82,11 @@ namespace Flexibility.curve
             // All input curves form the planar region; only the first Brep and its first face are
             // used afterwards.
             var boundry = Brep.CreatePlanarBreps(curve, tolerance);
+            if (boundry == null || boundry.Length == 0)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "No planar region could be made from the input curves.");
+                return;
+            }
 
             Rectangle3d boundin = Voronoi.ractan(boundry[0]);
             Plane plan = Plane.WorldXY;
