@@ -113,6 +113,9 @@ namespace Flexibility.Tests
             var lens = Run.Component("CurveRegion__", "Crves=circle({0,0,0},2)|circle({2,0,0},2)").Values(0).Cast<Curve>().ToList();
             Assert.Equal(3, lens.Count);
             Assert.All(lens, r => Assert.True(r.IsClosed));
+            // Four strips whose traces run past the curves' count, and a second group whose outer boundary is left out too.
+            var strips = Run.Component("CurveRegion__", "Crves=rectangle({0,0,0},4,4)|line({1,-1,0},{1,5,0})|line({2,-1,0},{2,5,0})|line({3,-1,0},{3,5,0})|rectangle({10,0,0},2,2)|line({11,-1,0},{11,3,0})").Values(0).Cast<Curve>();
+            Assert.Equal(new[] { 10.0, 10, 10, 10, 6, 6 }, strips.Select(r => Math.Round(r.GetLength(), 6)));
         }
 
         [Fact]

@@ -241,9 +241,9 @@ namespace Flexibility.curve
                     }
 
                     count += 1;
-                    // The count guard stops the walk after curves.Count - 1 steps, so a trace that
+                    // The count guard stops the walk after cons.Count - 1 steps, so a trace that
                     // never closes still ends.
-                    if (!(count == curves.Count-  1))
+                    if (!(count == cons.Count-  1))
                     {
                         continue;
                     }
@@ -254,20 +254,17 @@ namespace Flexibility.curve
             }
 
             // Clear the first(or last) Region
-            int max = -1;
-            double max_value = -1;
-
-            // The trace with the most edges is taken to be the outer boundary and is also left
-            // out, so only the inner regions remain.
-            for (int i = 0; i <= counts.Count - 1; i += 1)
+            // Traces keep their region on the right, so inner regions run clockwise in the XY
+            // plane and every outer boundary runs counterclockwise; those are also left out, so
+            // only the inner regions remain.
+            for (int i = 0; i <= crvRegions.Paths.Count - 1; i += 1)
             {
-                if (counts[i] > max_value)
+                int first = cons.First(e => belongs[e] == i);
+                if (!heads.Contains(i) && IsOuterLoop(crvRegions.Branch(new GH_Path(i)), crvs[first], first % 2 == 1, DocumentTolerance()))
                 {
-                    max = i;
-                    max_value = counts[i];
+                    heads.Add(i);
                 }
             }
-            heads.Add(max);
 
             //Get List from DataTree
 
@@ -290,6 +287,25 @@ namespace Flexibility.curve
             //-------------------------------------
 
             DA.SetDataList(0, crvOut);
+        }
+
+        private static bool IsOuterLoop(List<Curve> edges, Curve edge, bool reversed, double tolerance)
+        {
+            Curve[] joined = Curve.JoinCurves(edges, tolerance);
+            if (joined.Length == 0 || !joined[0].IsClosed)
+                return false;
+            Curve loop = joined[0];
+            Rhino.Geometry.CurveOrientation orient = loop.ClosedCurveOrientation(Vector3d.ZAxis);
+            if (orient == Rhino.Geometry.CurveOrientation.Undefined)
+                return false;
+            double mid = edge.Domain.Mid;
+            Vector3d dir = edge.TangentAt(mid);
+            if (reversed)
+                dir.Reverse();
+            double t;
+            loop.ClosestPoint(edge.PointAt(mid), out t);
+            bool sameWay = loop.TangentAt(t) * dir > 0;
+            return (orient == Rhino.Geometry.CurveOrientation.CounterClockwise) == sameWay;
         }
 
         /// <summary>
