@@ -109,6 +109,7 @@ namespace Flexibility.curve
                 CurveA = crv1;
                 CurveB = crv2;
             }
+            if (CurveA == null || CurveB == null) return;
 
 
             // CreateCurve2View intersects the sweeps of each planar curve along its vector, using
@@ -117,10 +118,10 @@ namespace Flexibility.curve
 
 
             Curve[] connect = A_V2View;
+            if (connect == null || connect.Length == 0) return;
 
              da.SetDataList(0, connect);
-            // connect[0] is read without a length check; an empty result from CreateCurve2View
-            // would fail here.
+            // connect[0] is read only after the empty-result check above.
             prvc(connect[0], 2, Color.Gold, 5);
              prvc(connect[0], 0, Color.Goldenrod, 1);
 
