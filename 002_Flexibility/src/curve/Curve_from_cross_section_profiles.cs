@@ -104,8 +104,10 @@ namespace Flexibility.curve
             foreach (var curve in crv)
             {
                 // Takes only the first intersection of each curve with the section plane; a curve
-                // that misses the plane gives an empty result and indexing it fails.
-                var refPt = Intersection.CurvePlane(curve, plan, DocumentTolerance())[0].ParameterA;
+                // that misses the plane is skipped.
+                var hits = Intersection.CurvePlane(curve, plan, DocumentTolerance());
+                if (hits == null || hits.Count == 0) continue;
+                var refPt = hits[0].ParameterA;
 
                 // Points are kept in the order of the input curves, and that order sets the order
                 // in which the result curve passes through them.
@@ -135,14 +137,14 @@ namespace Flexibility.curve
 
             CurveKnotStyle knotStyle = 0;
 
-            // 0 is uniform, 1 is chord and any other value is square root chord spacing, all
-            // periodic.
+            // 0 is uniform, 1 is chord and any other value is square root chord spacing, periodic
+            // when closed.
             if (KnotStyle == 0)
-                knotStyle = CurveKnotStyle.UniformPeriodic;
+                knotStyle = close ? CurveKnotStyle.UniformPeriodic : CurveKnotStyle.Uniform;
             else if (KnotStyle == 1)
-                knotStyle = CurveKnotStyle.ChordPeriodic;
+                knotStyle = close ? CurveKnotStyle.ChordPeriodic : CurveKnotStyle.Chord;
             else
-                knotStyle = CurveKnotStyle.ChordSquareRootPeriodic;
+                knotStyle = close ? CurveKnotStyle.ChordSquareRootPeriodic : CurveKnotStyle.ChordSquareRoot;
 
 
 
