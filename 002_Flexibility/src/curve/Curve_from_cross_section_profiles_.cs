@@ -138,13 +138,13 @@ namespace Flexibility.curve
             DataTree<Point3d> newPt1 = new DataTree<Point3d>();
             // Transposes the tree: branch i collects the i-th point of every profile, one point
             // per profile, and that row is then interpolated into one output curve.
-            for (int i = 0; i < count + 1; i++)
+            for (int i = 0; i < t.Length; i++)
             {
                 List<Point3d> ptx = new List<Point3d>();
                 for (int j = 0; j < newPt0.BranchCount; j++)
                 {
                     GH_Path path = new GH_Path(j);
-                    // Every branch has exactly count + 1 items because each profile was sampled
+                    // Every branch has exactly t.Length items because each profile was sampled
                     // the same number of times.
                     ptx.Add(newPt0[path, i]);
                 }
@@ -173,15 +173,15 @@ namespace Flexibility.curve
             CurveKnotStyle knotStyle = 0;
            
             if (KnotStyle == 0)
-                knotStyle = CurveKnotStyle.UniformPeriodic;
+                knotStyle = close ? CurveKnotStyle.UniformPeriodic : CurveKnotStyle.Uniform;
             else if (KnotStyle == 1)
-                knotStyle = CurveKnotStyle.ChordPeriodic;
+                knotStyle = close ? CurveKnotStyle.ChordPeriodic : CurveKnotStyle.Chord;
             else
-                knotStyle = CurveKnotStyle.ChordSquareRootPeriodic;
+                knotStyle = close ? CurveKnotStyle.ChordSquareRootPeriodic : CurveKnotStyle.ChordSquareRoot;
 
        
 
-            // Every style used is a periodic knot style, including when the curve is open.
+            // Periodic knot styles are used only when the curve is closed.
             return Curve.CreateInterpolatedCurve(pt, Degree, knotStyle);
         }
         //___________________________________________________________________________
