@@ -309,7 +309,6 @@ namespace Flexibility.curve
                 if (bRTemporary.Count == 1)
                 {
                     cutted = bRTemporary[0];
-                    wayIn = false;
                 }
                 else
                 {
@@ -470,10 +469,10 @@ namespace Flexibility.curve
 
                 BoundingBox curveBb = cutted.GetBoundingBox(true);
                 BoundingBox cuttleBb = cutter.GetBoundingBox(true);
-                // This is the cutter's lowest Y minus 1.2 times the land's lowest Y, and it is the
+                // This is 1.2 times the cutter's lowest Y minus the land's lowest Y, and it is the
                 // upper end of the Brent bracket. Example: cutter bottom at Y 10 and land bottom
-                // at Y 0 give 10.
-                maxYtranslation = cuttleBb.Center.Y - cuttleBb.Diagonal.Y / 2 - (curveBb.Center.Y - curveBb.Diagonal.Y / 2) * 1.2;
+                // at Y 0 give 12.
+                maxYtranslation = (cuttleBb.Center.Y - cuttleBb.Diagonal.Y / 2 - (curveBb.Center.Y - curveBb.Diagonal.Y / 2)) * 1.2;
             }
             /// <summary>
             /// Slides the closed cutter down by dy and sums the areas of its overlap with the land.
@@ -657,8 +656,8 @@ namespace Flexibility.curve
 
                     iterationsUsed++;
 
-                    // This tolerance grows with |b|. Example: t 0.01 at b 50 gives 1.01.
-                    tol = 2.0 * t * Math.Abs(b) + t;   // This is the x-axis error tolerance:  tol = 2 eps * |b| + delta x.
+                    // The |b| term uses machine epsilon, so the tolerance stays close to t.
+                    tol = 2.0 * 2.220446049250313E-16 * Math.Abs(b) + t;   // This is the x-axis error tolerance:  tol = 2 eps * |b| + delta x.
                     m = 0.5 * (c - b);   // Half the width of the current bracket
                     errorEstimate = m;
 
@@ -830,8 +829,8 @@ namespace Flexibility.curve
                 Curve ku = null;
                 var cc = new List<Curve>();
 
-                // A direction already parallel to +Y is left unrotated.
-                if (direction.IsParallelTo(Vector3d.YAxis) != 1)
+                // A direction already parallel to -Y is left unrotated.
+                if (direction.IsParallelTo(Vector3d.YAxis) != -1)
                 {
                     // The angle is unsigned, so each quadrant picks its own formula. Each one
                     // turns direction onto -Y, for example +X is turned by 90° + 180°. The
