@@ -168,14 +168,16 @@ namespace Flexibility.curve
                             if (curveD == null)
                                 break;
 
-                            // Each pass overwrites counter, so only the last distance decides
-                            // whether the round stops.
+                            // The round stops only when no distance fits the remaining curve.
+                            counter = 100;
                             foreach (var item in dist)
-                                counter = ((curveD.DivideEquidistant(item)).Length <= 1) ? 100 : 0;
+                                if ((curveD.DivideEquidistant(item)).Length > 1) counter = 0;
                             if (counter != 0) break;
 
                             foreach (var item in dist)
                             {
+                                if (curveD == null)
+                                    break;
                                 if (!(curveD.DivideEquidistant(item).Length > 1))
                                     continue;
 
@@ -184,12 +186,12 @@ namespace Flexibility.curve
                                 pC = curveD.DuplicateCurve().DivideEquidistant(item)[1];
                                 // A point is kept only if it lies on the untrimmed copy within
                                 // RhinoMath.ZeroTolerance.
-                                if (IsPointOnCurve(trimmedCurve, pC, 0))
+                                if (IsPointOnCurve(trimmedCurve, pC, 0) && curveD.ClosestPoint(pC, out double t))
                                 {
                                     pointLO.Add(pC);
-                                    // Moving the start to the new point makes the next division
+                                    // Trimming at the new point makes the next division
                                     // measure from there.
-                                    curveD.SetStartPoint(pC);
+                                    curveD = curveD.Trim(t, curveD.Domain.T1);
                                 }
 
                             }
@@ -197,7 +199,7 @@ namespace Flexibility.curve
                         }
                         // The curve end is always appended, so the final segment can be shorter
                         // than any distance.
-                        pointLO.Add(curveD.PointAtEnd);
+                        pointLO.Add(trimmedCurve.PointAtEnd);
                         pointL = pointLO.ToList();
                     }
 
