@@ -174,26 +174,27 @@ namespace Flexibility.curve
         // by lenght
         if (mode ==0)
         {
-            // Any count other than two uses only the first length and first style for the end
-            // chosen by side. With no lengths supplied, the default of 2.85 applies. Side is cast
-            // straight to CurveEnd, so 0 is None and 3 is Both.
-            if (lenght.Count !=2)  
+            // Any count other than two, or a side below 3, uses only the first length and first
+            // style for the end chosen by side. With no lengths supplied, the default of 2.85
+            // applies. Side is cast to CurveEnd, so 0 is None and any side above 2 is Both.
+            CurveEnd lenEnd = stage > 2 ? CurveEnd.Both : (CurveEnd)stage;
+            if (lenght.Count !=2 || stage < 3)  
             {
                 // A positive length extends, zero keeps the curve as it is, and a negative length
                 // trims by its absolute value. For example, -1.5 trims 1.5 units off the chosen
                 // end.
                 if (lenght[0]>0)
-                    extCur = curve.Extend((CurveEnd)stage, lenght[0], (CurveExtensionStyle) style[0]);
+                    extCur = curve.Extend(lenEnd, lenght[0], (CurveExtensionStyle) style[0]);
                 else if (lenght[0]==0)
                     extCur = curve;
                 else
-                    extCur = curve.Trim((CurveEnd)stage, -lenght[0]) as Curve;
+                    extCur = curve.Trim(lenEnd, -lenght[0]) as Curve;
             } 
-            else if (stage ==3 && lenght.Count ==2) 
+            else if (stage > 2 && lenght.Count ==2) 
             {
-                // With two lengths and side 3, each end gets its own length and style: start uses
-                // length[0] and style[0], end uses length[1] and style[1]. Style must then hold
-                // two entries.
+                // With two lengths and side 3 or above, each end gets its own length and style:
+                // start uses length[0] and style[0], end uses length[1] and style[1]. When style
+                // holds one entry, the end reuses style[0].
                 if (lenght[0]>0)
                     curve = curve.Extend((CurveEnd)1, lenght[0], (CurveExtensionStyle) style[0]);
                 else if (lenght[0]==0)
@@ -203,7 +204,7 @@ namespace Flexibility.curve
                 // This second step works on the curve returned by the first, so the end change is
                 // applied after the start has already been extended or trimmed.
                 if(lenght[1]>0)
-                    curve = curve.Extend((CurveEnd)2, lenght[1], (CurveExtensionStyle) style[1]);
+                    curve = curve.Extend((CurveEnd)2, lenght[1], (CurveExtensionStyle) style[style.Count > 1 ? 1 : 0]);
                 else if (lenght[1]==0)
                     curve = curve.DuplicateCurve();
                 else
