@@ -103,6 +103,7 @@ namespace Flexibility.curve
             // A color with zero alpha, or an empty color, would draw invisible text, so black is
             // used instead.
             System.Drawing.Color textC = (textColor.IsEmpty || textColor.A == 0) ? System.Drawing.Color.Black : textColor;
+            int first = _text.Count;
             if (min.IsValid)
             {
                 _text.Add("Min");
@@ -129,7 +130,7 @@ namespace Flexibility.curve
                 attr.ColorSource = ObjectColorSource.ColorFromObject;
                 attr.ObjectColor = textC;
 
-                for (int i = 0; i < _text.Count; i++)
+                for (int i = first; i < _text.Count; i++)
                 {
                    // Labels are laid on a plane whose normal is the direction vector, so they face
                    // along it.
@@ -217,6 +218,7 @@ namespace Flexibility.curve
                 curve.Domain = iv;
 
                 Plane plane = new Plane(curve.PointAt(0.0),curve.PointAt(0.5),curve.PointAt(0.98));
+                if (!plane.IsValid && !curve.TryGetPlane(out plane)) plane = Plane.WorldXY;
                 BoundingBox bbx = curve.GetBoundingBox(plane);
 
                 // The first four box corners form one face of the box in plane space. Corner 7 is
@@ -224,7 +226,7 @@ namespace Flexibility.curve
                 List<Point3d> pts = bbx.GetCorners().ToList();
                 if (pts.Count < 4)  return null;
 
-                pts.RemoveRange(4 ,3); //Remove pts[4,5,6]
+                pts.RemoveRange(4 ,4); //Remove pts[4,5,6,7]
                 pts.Add(pts[0]);
                 
                 Polyline pLine = new Polyline(pts);
