@@ -153,6 +153,11 @@ namespace Flexibility.Gh.curve
              // A radius of 0.001 gives a nearly sharp corner, and its two trimmed curves are used
              // as the plain connection.
              var extendconect = Curve.CreateFilletCurves(c0, ptAA, c1, ptBB, 0.001, false, true, extendArc, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
+            if (extend == null || extend.Length < 3)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Fillet failed for the given curves and radius.");
+                return;
+            }
             curvs.Add(extend[0]);
             // The chamfer is the chord between the ends of the fillet arc, extend[2], placed
             // between the two trimmed curves.

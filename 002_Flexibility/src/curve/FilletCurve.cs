@@ -175,6 +175,11 @@ namespace Flexibility.curve
             // Called on duplicates and without joining, so three pieces come back: trimmed A,
             // trimmed B and the arc at index 2; their order is what the indexing below depends on.
             Curve[] crvSi = Curve.CreateFilletCurves(cA.DuplicateCurve(), PointOnA, cB.DuplicateCurve(), PointOnB, r1, false, true, ex, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
+            if (crvSi == null || crvSi.Length < 3)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Fillet failed for the given curves and radius.");
+                return;
+            }
             // A radius of 0.001 gives an almost sharp corner; its trimmed pieces are used to build
             // the connecting curve.
             Curve[] cm = Curve.CreateFilletCurves(cA, PointOnA, cB, PointOnB, 0.001, false, true, ex, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
