@@ -68,9 +68,14 @@ namespace Flexibility.curve
                 crvF = Fillet.FilletCorner(crv, r);
 
 
-            // The result must be a PolyCurve or crvFc is null and the next call throws;
+            // The result must be a PolyCurve, otherwise an error is reported and nothing is output;
             // RemoveNesting flattens sub-polycurves so Explode returns single segments.
             var crvFc = crvF as PolyCurve;
+            if (crvFc == null)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Fillet failed, try a smaller radius.");
+                return;
+            }
             crvFc.RemoveNesting();
             var crvSegments = crvFc.Explode();
 
@@ -89,7 +94,7 @@ namespace Flexibility.curve
             // A closed curve repeats the first start point so the polyline closes; an open curve
             // adds the last segment's end point instead.
             if (crv.IsClosed)
-                ptStart.Add(SegmentStart[0].PointAt(0));
+                ptStart.Add(SegmentStart[0].PointAtStart);
             else
             {
                 var Segmentend = SegmentStart[SegmentStart.Count - 1].DuplicateCurve();
