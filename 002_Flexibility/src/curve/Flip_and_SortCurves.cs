@@ -95,10 +95,11 @@ namespace Flexibility.curve
                 {
                     // Start points are read after any flipping, so sorting uses the flipped start
                     // points.
-                    sp.Add(item.PointAt(0));
+                    sp.Add(item.PointAtStart);
                    
                 }
-                result = sort(curves, sp, guidesort).AllData();
+                dynamic sorted = sort(curves, sp, guidesort);
+                result = sorted != null ? sorted.AllData() : curves;
                
             }
             else
