@@ -118,7 +118,13 @@ namespace Flexibility.curve
             {
                 // ToPolyline with all-zero tolerances approximates the curve and ToPolyline() then
                 // extracts the points. If the input cannot be converted, the result is null.
-                Polyline plc = pl.ToPolyline(0, 0, 0, 0).ToPolyline();
+                PolylineCurve plCrv = pl.ToPolyline(0, 0, 0, 0);
+                if (plCrv == null)
+                {
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Polyline input could not be converted to a polyline.");
+                    return;
+                }
+                Polyline plc = plCrv.ToPolyline();
                 polyline = plc;
             }
 
@@ -297,13 +303,13 @@ namespace Flexibility.curve
             List<Color> colors = new List<Color>(); ;
 
             // The colours are reused, repeated cyclically, or trimmed so there is exactly one per
-            // vertex. An empty list makes the modulo below divide by zero.
+            // vertex. An empty list leaves the mesh without vertex colours.
             if (color.Count == vertexCount)
             {
                 // This shares the caller's list rather than copying it.
                 colors = color;
             }
-            else if (color.Count < vertexCount)
+            else if (color.Count > 0 && color.Count < vertexCount)
             {
                 for (int i = 0; i < vertexCount; i++)
                 {
