@@ -72,7 +72,7 @@ namespace Flexibility.curve
             // Only the first joined curve is used, which relies on the two halves meeting at st.
             NurbsCurve join = joinedlines[0].ToNurbsCurve();
             // The joined curve is rebuilt as a single curve of degree 1 before it is output.
-            Curve output = join.Rebuild(1, 1, false);
+            Curve output = join.Rebuild(2, 1, false);
             da.SetData(0, output);
         }
 
