@@ -87,9 +87,8 @@ namespace Flexibility.curve
                     s.Transform(Transform.Rotation(RhinoMath.ToRadians(anglelist[p]), linelist[i - 1].PointAt(1)));
                     linelist.Add(new Line(linelist[i - 1].PointAt(1), s * sw, lenlist[i]));
 
-                    // The post-increment inside the condition is discarded when the conditional
-                    // assigns p, so p stays unchanged and every rotated edge reads the same angle.
-                    p = p++ <= indx.Count - 1 ? p++ : anglelist.Count - 1;
+                    // p moves to the next angle and stays on the last angle once the list runs out.
+                    p = p < anglelist.Count - 1 ? p + 1 : anglelist.Count - 1;
                 }
                 else if (i % 2 == 0 && i > 0 && indx.Contains(i))
                 {
@@ -98,7 +97,7 @@ namespace Flexibility.curve
                     s.Transform(Transform.Rotation(RhinoMath.ToRadians(anglelist[p]), linelist[i - 1].PointAt(1)));
                     linelist.Add(new Line(linelist[i - 1].PointAt(1), s * sw, lenlist[i]));
 
-                    p = p++ <= indx.Count - 1 ? p++ : anglelist.Count - 1;
+                    p = p < anglelist.Count - 1 ? p + 1 : anglelist.Count - 1;
                 }
                 else if (i % 2 != 0 && i > 0)
                     linelist.Add(new Line(linelist[i - 1].PointAt(1), Vector3d.YAxis * sw, lenlist[i]));
