@@ -148,15 +148,15 @@ namespace Flexibility.curve
                 var segs1 = curve.GetSubCurves();
                 var _pts = segs1.ToList().SelectMany(i =>
                 {
-                    i.DivideByCount(count, tangents, out var pts);
+                    i.DivideByCount(count, true, out var pts);
                     return pts.ToList();
                 }).ToList();
 
-                // Points are deduplicated by coordinate sum. Two different points with equal sums,
-                // such as (1,2,0) and (2,1,0), collapse into one, and the first one seen is kept.
+                // Points are deduplicated by position, removing the shared end points that
+                // neighbouring segments both return; the first one seen is kept.
                 var sum = _pts.Select(i => i.X + i.Y + i.Z).ToList();
                 var list1 = sum.Union(sum).ToList();
-                var list2 = list1.Select(i => _pts[sum.IndexOf(i)]).ToList();
+                var list2 = _pts.Distinct().ToList();
 
                 // Repeating the first point makes the interpolated curve close.
                 if (curve.IsClosed)
