@@ -163,7 +163,7 @@ namespace Flexibility.curve
             }
             else
             {
-                adj = AdjustSeam(crvs);
+                adj = AdjustSeam(crvs.Select(c => c.DuplicateCurve()).ToList());
             }
             // AdjustR overrides the choice above: it always sets seams by parameter first, then
             // chains those results.
