@@ -206,11 +206,11 @@ namespace Flexibility.curve
             if (!tangent.Unitize() || tangent.IsTiny()) 
                 tangent = Vector3d.XAxis;
 
-            // The frame's second axis is horizontal and perpendicular to the tangent, so the
-            // polygons stand upright across each segment.
+            // The frame's first axis is horizontal and perpendicular to the tangent and its second
+            // axis is vertical, so the polygons stand upright across each segment.
             Vector3d xAxis = Vector3d.CrossProduct(Vector3d.ZAxis, tangent);  //cross product with target vector and unit z component
 
-            return new Plane(curve.PointAt(t), tangent, xAxis); //생성된 평면 xaxis : perpendicular vector
+            return new Plane(curve.PointAt(t), xAxis, Vector3d.ZAxis); //생성된 평면 xaxis : perpendicular vector
         }
 
         public override GH_Exposure Exposure => GH_Exposure.tertiary;
