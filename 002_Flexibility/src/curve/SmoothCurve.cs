@@ -100,9 +100,9 @@ Object u, v, and n coordinates
                     // to preserve end tangents.
                     if (rebuild >= 1)
                     {
-                        // Rebuild can return null, and the next pass or SetData would then receive
-                        // null.
-                        tc = tc.DuplicateCurve().Rebuild(rebuild, tc.Degree, true);
+                        // Rebuild can return null, in which case the curve from this pass is kept.
+                        Curve rebuilt = tc.DuplicateCurve().Rebuild(rebuild, tc.Degree, true);
+                        if (rebuilt != null) { tc = rebuilt; }
 
                     }
                 }
