@@ -83,9 +83,9 @@ namespace Flexibility.curve
                 paramOfInt.Add(pt.ParameterB);
             }
 
-            // With no self-intersections the parameter list is empty, and Split then returns no
-            // pieces rather than the whole curve.
-            Curve[] Curves = crv.Split(paramOfInt);
+            // With no self-intersections the parameter list is empty, and Split would return no
+            // pieces, so the whole curve is passed through instead.
+            Curve[] Curves = paramOfInt.Count == 0 ? new Curve[] { crv } : crv.Split(paramOfInt);
             List<double> param = paramOfInt;
             List<Point3d> pts = pointsOfInt;
 
