@@ -81,22 +81,25 @@ namespace Flexibility.curve
             
             Rhino.Geometry.Point3d ptB;
             Rhino.Geometry.Point3d ptA;
-            // The end nearest the target is found by exact point equality, so the start is
-            // extended whenever the closest point differs at all from the end point.
+            // The end nearest the target is the one lying closer to the closest point found on
+            // the base curve.
             crv.ClosestPoints(crv2, out ptB, out ptA);
-            CurveEnd e = ptEnd.Equals(ptB) ? CurveEnd.End : CurveEnd.Start;
+            CurveEnd e = ptEnd.DistanceTo(ptB) <= ptStart.DistanceTo(ptB) ? CurveEnd.End : CurveEnd.Start;
             Curve crv1 = crv.ExtendByLine(e, geo);
             // This replaces the line extension made just above, so the chosen style decides the
             // result.
             crv1 = crv.Extend(e,CurveStyle2,geo);
+            if (crv1 == null) return results;
             results.Add(crv1);
             results.Add(crv1);
 
             var intersections = Rhino.Geometry.Intersect.Intersection.CurveCurve(crv1, crv2, 0.000001, 0.000001);
             // Only the first hit is used; if the extended curve misses the target, the event list
-            // is empty and indexing it throws.
+            // is empty and only the extended curve is returned.
+            if (intersections == null || intersections.Count == 0) return results;
             double pos = intersections[0].ParameterB;
             Curve[] crv2Splits = crv2.ToNurbsCurve().Split(pos);
+            if (crv2Splits == null || crv2Splits.Length < 2) return results;
             // For example, pieces of length 7 and 3 give the 7 piece when large is true and the 3
             // piece otherwise; equal lengths pick the first piece for large and the second for
             // short.
