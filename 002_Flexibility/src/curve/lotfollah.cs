@@ -167,10 +167,10 @@ namespace Flexibility.curve { public class lotfollah : GH_Component
 
             var Curvesla2 = new List<Curve>();
 
-            // curvescomp is read by index up to N − 1, so it needs at least N rings. Even rings
+            // curvescomp is read by index up to N − 1 or its last ring, whichever is first. Even rings
             // stay in place (a rotation by 0). Odd rings turn by half a sector, e.g. 11.25° for k
             // = 16, so neighbouring rings alternate.
-            for (int e = 0; e < N; e++)
+            for (int e = 0; e < Math.Min(N, curvescomp.Count); e++)
             {
                 var tf = Transform.Rotation(RhinoMath.ToRadians(0), Point3d.Origin);
                 var tf2 = Transform.Rotation(RhinoMath.ToRadians(angulo/2.0), Point3d.Origin);
