@@ -112,6 +112,11 @@ namespace Flexibility.curve { public class offsetCruve : GH_Component
             if (twoside == true && !crv.IsClosed && endStyle != 0)
             {
                 var cc2 = crv.Offset(Point, normal, distance * -1.0, tol, tol2, loose, (CurveOffsetCornerStyle)cornerStyle, CurveOffsetEndStyle.None);
+                if (cc2 == null || cc2.Length == 0)
+                {
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Offset failed.");
+                    return;
+                }
                 var Ccrvve = cc2[0].Offset(Point, normal, distance * 2, tol, tol2, loose, (CurveOffsetCornerStyle)cornerStyle, (CurveOffsetEndStyle)endStyle);
 
                 da.SetDataList(0, Ccrvve);
@@ -120,6 +125,11 @@ namespace Flexibility.curve { public class offsetCruve : GH_Component
             {
                 var jj = new List<object>();
                 var cc2 = crv.Offset(Point, normal, distance * -1.0, tol, tol2, loose, (CurveOffsetCornerStyle)cornerStyle, CurveOffsetEndStyle.None);
+                if (cc2 == null || cc2.Length == 0)
+                {
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Offset failed.");
+                    return;
+                }
                 jj.Add(cc2[0]);
                 var Ccrvve = cc2[0].Offset(Point, normal, distance * 2, tol, tol2, loose, (CurveOffsetCornerStyle)cornerStyle, (CurveOffsetEndStyle)endStyle);
                 jj.Add(Ccrvve[0]);
