@@ -92,10 +92,17 @@ namespace Flexibility
                 }
                 else
                 {
-                    // With a guide present the surface is passed through unflipped and b stays
-                    // false.
-                    a = srfT;
+                    // With a guide present the surface is flipped only when it faces opposite to
+                    // the guide, and b reports whether it was flipped.
                     b = false;
+                    if (DetermineFlipTarget(srfT.Value.Faces[0], Guide.ToBrep().Faces[0]))
+                    {
+                        srfT = new GH_Surface(srfT);
+                        srfT.Value.Flip();
+                        srfT.ReferenceID = new System.Guid();
+                        b = true;
+                    }
+                    a = srfT;
                 }
 
             }
