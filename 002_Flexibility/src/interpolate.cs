@@ -14,10 +14,10 @@ namespace Flexibility
 
             CurveKnotStyle style = CurveKnotStyle.Uniform;
             // 0 maps to uniform, 1 to chord and any other value to square-root chord, and every
-            // choice is a periodic style.
-            if (KnotStyle == 0) style = CurveKnotStyle.UniformPeriodic;
-            else if (KnotStyle == 1) style = CurveKnotStyle.ChordPeriodic;
-            else style = CurveKnotStyle.ChordSquareRootPeriodic;
+            // choice is a periodic style when closing.
+            if (KnotStyle == 0) style = close ? CurveKnotStyle.UniformPeriodic : CurveKnotStyle.Uniform;
+            else if (KnotStyle == 1) style = close ? CurveKnotStyle.ChordPeriodic : CurveKnotStyle.Chord;
+            else style = close ? CurveKnotStyle.ChordSquareRootPeriodic : CurveKnotStyle.ChordSquareRoot;
 
             return Curve.CreateInterpolatedCurve(pt, Degree, style);
         }
