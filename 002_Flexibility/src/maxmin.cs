@@ -106,8 +106,9 @@ namespace Flexibility
                 // XY angle is aligned.
                 Transform rotTrans = Transform.Rotation(angle, c1.PointAt(0));
                 Transform rotTransInv = Transform.Rotation(-angle, c1.PointAt(0));
-                // This rotates the caller's curve in place, not the copy c1; the result points are
+                // This rotates the copy c1, not the caller's curve; the result points are
                 // mapped back through the inverse rotation.
+                curve = c1;
                 curve.Transform(rotTrans);
                 arr = curve.ExtremeParameters((Vector3d.XAxis));
 
@@ -163,7 +164,7 @@ namespace Flexibility
             BoundingBox b = curve.GetBoundingBox(plane);
             List<Point3d> bneta = b.GetCorners().ToList();
             // Keeps corners 0 to 3, the bottom face of the box, and drops the rest.
-            bneta.RemoveRange(4, 3);        //remove unwanted coordinates
+            bneta.RemoveRange(4, 4);        //remove unwanted coordinates
             bneta.Add(bneta[0]);        //repeat the first corner to draw a closed curve
             NurbsCurve rectangle = new Polyline(bneta).ToNurbsCurve();
             // The box is computed in plane coordinates, so the rectangle is mapped back from world
