@@ -71,8 +71,10 @@ namespace Flexibility.mesh
                     item.GetType().ToString() == "Rhino.Geometry.PolylineCurve" ||
                     item.GetType().ToString() == "Rhino.Geometry.Polyline" ||
                     item.GetType().ToString() == "Rhino.Geometry.LineCurve" ||
+                    item.GetType().ToString() == "Rhino.Geometry.ArcCurve" ||
+                    item.GetType().ToString() == "Rhino.Geometry.PolyCurve" ||
                     item.GetType().ToString() == "Rhino.Geometry.Line ") cutterCurve.Add((item as Curve).ToNurbsCurve());
-                else if (item.GetType().ToString() == "Rhino.Geometry.Brep") { Brep igeo = item as Brep; cutterMesh.Add(Mesh.CreateFromBrep(igeo, MeshingParameters.FastRenderMesh)[0]); }
+                else if (item.GetType().ToString() == "Rhino.Geometry.Brep") { Brep igeo = item as Brep; var brepMesh = new Mesh(); foreach (var m in Mesh.CreateFromBrep(igeo, MeshingParameters.FastRenderMesh) ?? new Mesh[0]) brepMesh.Append(m); cutterMesh.Add(brepMesh); }
                 else if (item.GetType().ToString() == "Rhino.Geometry.SubD") { SubD igeo = item as SubD; cutterMesh.Add(Mesh.CreateFromSubD(igeo, 1)); }
                 else this.AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "input mesh Or Curve  Only");
             }
@@ -85,12 +87,15 @@ namespace Flexibility.mesh
                 {
 
                     // Curves past the end of the direction list reuse the last direction; with no
-                    // directions at all this index is -1.
+                    // directions at all the world Z axis is used.
                     iPos = u >= direction.Count ? direction.Count - 1 : u;
+                    Vector3d dir = direction.Count == 0 ? Vector3d.ZAxis : direction[iPos];
+                    Curve[] projected = Curve.ProjectToMesh(cutterCurve[u], inputMesh, dir, tolerance);
+                    if (projected == null || projected.Length == 0) continue;
 
                     // Only the first projection of each curve is pulled onto the mesh, giving one
                     // polyline per cutter curve.
-                    Outwires.Add(inputMesh.PullCurve(Curve.ProjectToMesh(cutterCurve[u], inputMesh, direction[iPos], tolerance)[0], tolerance));
+                    Outwires.Add(inputMesh.PullCurve(projected[0], tolerance));
                 }
                 List<PolylineCurve> RailsPojected = Outwires;
 
