@@ -46,8 +46,9 @@ namespace Flexibility.mesh
             da.GetData(1, ref TrimmedTriangles);
             da.GetData(2, ref MergeFaces);
             da.GetData(3, ref mode);
+            Mesh = Mesh.DuplicateMesh();
 
-            // Face conversion edits the input mesh in place before the Brep is built.
+            // Face conversion edits a copy of the input mesh before the Brep is built.
             if (mode == 1) Mesh.Faces.ConvertTrianglesToQuads(Grasshopper.Kernel.GH_Component.DocumentAngleTolerance(), 0);
             if (mode == 2) Mesh.Faces.ConvertQuadsToTriangles();
 
@@ -57,8 +58,8 @@ namespace Flexibility.mesh
             // document tolerances, so fewer flat pieces reach the output.
             if (MergeFaces) Mesh.MergeAllCoplanarFaces(Grasshopper.Kernel.GH_Component.DocumentTolerance(), Grasshopper.Kernel.GH_Component.DocumentAngleTolerance());
             Brep brep = Brep.CreateFromMesh(Mesh, TrimmedTriangles);
-            // If CreateFromMesh returns null this call dereferences it.
-            if (MergeFaces) brep.MergeCoplanarFaces(Grasshopper.Kernel.GH_Component.DocumentTolerance(), Grasshopper.Kernel.GH_Component.DocumentAngleTolerance());
+            // If CreateFromMesh returns null this call is skipped.
+            if (MergeFaces && brep != null) brep.MergeCoplanarFaces(Grasshopper.Kernel.GH_Component.DocumentTolerance(), Grasshopper.Kernel.GH_Component.DocumentAngleTolerance());
             da.SetData(0, brep);
         }
 
