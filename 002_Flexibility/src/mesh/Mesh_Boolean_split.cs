@@ -33,6 +33,11 @@ namespace Flexibility.mesh
             // All meshes are split by all splitters in one call, and every resulting piece goes
             // into a single flat list.
             Mesh[] meshes = Mesh.CreateBooleanSplit(mesh, spliter);
+            if (meshes == null)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Mesh boolean split failed.");
+                return;
+            }
 
             da.SetDataList(0, meshes.ToList());
         }
