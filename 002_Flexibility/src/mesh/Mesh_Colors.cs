@@ -165,10 +165,11 @@ namespace Flexibility.mesh
 
                 var Crangeset = normalface;
 
-                // Appends to the vertex colours of the mesh taken from the input; the same object
+                // Sets the vertex colours on a copy of the mesh taken from the input; the copy
                 // goes out on output 5.
-                M.VertexColors.AppendColors(coloset.ToArray());
-                var MC = M; 
+                var MC = M.DuplicateMesh();
+                MC.VertexColors.Clear();
+                MC.VertexColors.AppendColors(coloset.ToArray());
 
 
                  da.SetDataList(3, Colorset);
@@ -282,6 +283,8 @@ namespace Flexibility.mesh
         //.................................
         private void prvc(Curve curve, int mode, Color Colour, int Width)
         {
+            if (curve == null)
+                return;
             string pat = "";
 
             if (mode == 0)
