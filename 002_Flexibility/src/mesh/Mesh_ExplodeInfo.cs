@@ -54,6 +54,7 @@ namespace Flexibility.mesh
             int mode = 0;
 
             da.GetData(0, ref mesh);
+            mesh = mesh?.DuplicateMesh();
             da.GetData(1, ref index);
             da.GetData(2, ref flip);
             da.GetData(3, ref mode);
