@@ -134,6 +134,8 @@ namespace Flexibility.mesh
                     var polyCurve = crv.ToPolyline(0.000001, 0.000001, 0, 0);
                     var polyline = polyCurve.ToPolyline();
                     MeshPoly = Mesh.CreateFromClosedPolyline(polyline);
+                    if (MeshPoly == null)
+                        continue;
                     MeshPoly.UnifyNormals();
                     MeshPoly.RebuildNormals();
                     meshcollect.Add(MeshPoly);
@@ -152,6 +154,7 @@ namespace Flexibility.mesh
 
             //check if mesh holes and normal need to flip and join uncoplanar mesh
 
+            var pieces = new List<Mesh>();
             for (int i = 0; i < meshcollect2.Count; i++)
             {
                 // Holes are filled before flipping and merging, so those steps also act on the
@@ -174,13 +177,27 @@ namespace Flexibility.mesh
                     // Edges sharper than 30 degrees are unwelded, and the mesh is then split into
                     // separate pieces along them.
                     meshcollect2[i].Unweld(RhinoMath.ToRadians(30), true);
-                    meshcollect2[i].ExplodeAtUnweldedEdges();
+                    var parts = meshcollect2[i].ExplodeAtUnweldedEdges();
+                    if (parts != null && parts.Length > 0)
+                    {
+                        foreach (var part in parts)
+                        {
+                            part.UnifyNormals();
+                            part.RebuildNormals();
+                        }
+                        pieces.AddRange(parts);
+                    }
+                    else
+                        pieces.Add(meshcollect2[i]);
                 }
                 // Normals are unified and rebuilt after every optional step so the last edit
                 // leaves consistent normals.
                 meshcollect2[i].UnifyNormals();
                 meshcollect2[i].RebuildNormals();
             }
+
+            if (unweld)
+                meshcollect2 = pieces;
 
             //set output data
             da.SetDataList(0, meshcollect2);
