@@ -97,6 +97,7 @@ namespace Flexibility.mesh
                     // The offset uses the plane matched to this curve, so it follows the plane
                     // input. Only the first curve the offset returns is kept.
                     os = polyNew[counter].Offset(pln[d], dist[c], GH_Component.DocumentTolerance(), CurveOffsetCornerStyle.Sharp);
+                    if (os == null || os.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Offset failed for curve " + counter); continue; }
                     polyline1 = os[0].topoly();
                 }else if (mode[n] == 1)
                 {
