@@ -35,6 +35,7 @@ namespace Flexibility.mesh
             da.GetData(1, ref UnNormals);
 
             // Normals are rebuilt before unifying, so unify acts on freshly computed face normals.
+            mrn = mrn.DuplicateMesh();
             mrn.RebuildNormals();
             if(UnNormals)
             mrn.UnifyNormals();
