@@ -54,6 +54,7 @@ namespace Flexibility.mesh
             da.GetData(5, ref Unweld);
             da.GetData(6, ref Explode);
             da.GetData(7, ref Angle);
+            mesh = mesh.DuplicateMesh();
             // Reduce edits this mesh in place, before any unweld or explode step.
             mesh.Reduce(con, dist, accu, normal);
 
