@@ -45,6 +45,7 @@ namespace Flexibility.mesh
             da.GetData(3, ref Explode);
 
             //stuff
+            mesh = mesh.DuplicateMesh();
             mesh.Unweld(RhinoMath.ToRadians(Angle), mNormal);
             // Explode needs the unweld above to have happened first, because it splits only at
             // unwelded edges.
