@@ -46,6 +46,7 @@ namespace Flexibility.Gh.mesh
 
 
             da.GetData(0, ref mesh);
+            mesh = mesh.DuplicateMesh();
             da.GetData(1, ref modifyNormals);
             da.GetData(2, ref persent);
             da.GetData(3, ref explode);

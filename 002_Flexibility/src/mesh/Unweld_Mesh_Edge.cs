@@ -43,6 +43,7 @@ namespace Flexibility.mesh
             double persent = 1;
             bool Explode = false;
             DA.GetData(0, ref mesh);
+            mesh = mesh.DuplicateMesh();
             DA.GetData(1, ref modifyNormals);
             DA.GetData(2, ref persent);
             DA.GetData(3, ref Explode);
