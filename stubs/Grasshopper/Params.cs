@@ -92,6 +92,7 @@ namespace Grasshopper.Kernel
         }
 
         protected virtual void CollectVolatileData_Custom() { }
+        protected virtual void OnVolatileDataCollected() { }
         public override void CollectData()
         {
             m_data = new GH_Structure<T>();
@@ -104,6 +105,7 @@ namespace Grasshopper.Kernel
                 }
             }
             else CollectVolatileData_Custom();
+            OnVolatileDataCollected();
             if (Simplify) m_data.Simplify(GH_SimplificationMode.CollapseAllOverlaps);
             if (DataMapping == GH_DataMapping.Flatten) m_data.Flatten();
             if (DataMapping == GH_DataMapping.Graft) m_data.Graft(GH_GraftMode.GraftAll);
