@@ -169,7 +169,7 @@ public class Directional_Morpher_ : GH_Component
                 {
                     // Only the first target Brep is searched here, while projection uses the whole
                     // list.
-                    ok = m_target[0].ClosestPoint(input, out cp, out ci, out s, out u, m_tol, out normal);
+                    ok = m_target[0].ClosestPoint(input, out cp, out ci, out s, out u, 0.0, out normal);
                 }
                 catch { ok = false; }
                 if (ok)
