@@ -202,6 +202,8 @@ namespace Flexibility.panel
             {
                 var data = new List<double>();
                 var rawDiff = list.Max() - list.Min();
+                if (rawDiff == 0)
+                    rawDiff = 1;
                 foreach (var aValue in list)
                 {
                     if (Target.T0 < Target.T1)
