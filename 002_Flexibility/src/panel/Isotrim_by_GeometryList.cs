@@ -191,6 +191,7 @@ namespace Flexibility.Panel
                 var max = list.Max();
                 var min = list.Min();
                 var dist = max - min;
+                if (dist == 0) dist = 1;
                 foreach (var item in list)
                     if (Target.T0 < Target.T1) // Ascending
                         ls.Add((item - list.Min()) / dist * (Target.Max - Target.Min) + Target.Min);
