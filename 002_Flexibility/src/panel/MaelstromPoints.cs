@@ -118,8 +118,9 @@ namespace Flexibility.Panel
             var list_value = new List<double>();
             if (list.Count == 0)
                 return list_value;
-            // With all values equal the span is zero and the division yields NaN.
+            // With all values equal the span is zero, so every value maps to the start of Target.
             double y = list.Max() - list.Min();
+            if (y == 0) y = 1;
             foreach (double x in list)
             {
                 if (Target.T0 < Target.T1)
