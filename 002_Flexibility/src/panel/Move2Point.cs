@@ -114,6 +114,12 @@ namespace Flexibility.Panel
             // The duplicate is moved so the input geometry stays unchanged.
             GeometryBase geo2 = geo.Duplicate();
 
+            if (P1.IsValid != P2.IsValid)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Both Pt1 and Pt2 are needed to define the move vector.");
+                return;
+            }
+
             Vector3d Vec = new Rhino.Geometry.Vector3d(P2 - P1);
             // Unitize fails on a zero vector, leaving it zero, so coincident points give no move.
             if (U)
