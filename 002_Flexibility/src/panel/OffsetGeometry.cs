@@ -186,9 +186,9 @@ namespace Flexibility.Panel
                         }
 
 
-                    // When merging is off, solidMesh stays empty. In that case this call replaces
-                    // the list set just above with an empty list.
-                    da.SetDataList(0, solidMesh);
+                    // When merging is off, solidMesh stays empty. In that case output 0 keeps
+                    // the list set just above.
+                    if (MergeAllFaceTorF) da.SetDataList(0, solidMesh);
                 }
 
                 else
@@ -238,9 +238,9 @@ namespace Flexibility.Panel
                         }
 
 
-                    // As in the mesh branch, this empty list replaces output 0 unless merging is
+                    // As in the mesh branch, output 0 keeps the list set above unless merging is
                     // on.
-                    da.SetDataList(0, solidSubD);
+                    if (MergeAllFaceTorF) da.SetDataList(0, solidSubD);
                 }
 
                 else
