@@ -186,7 +186,7 @@ namespace Flexibility.Panel
             }
 
 
-            // knotstyle 0 uniform periodic 1 chord periodic 2 sqrt periodic
+            // knotstyle 0 uniform 1 chord 2 sqrt, periodic only when close is set
             public static Curve intcrv(List<Point3d> pt, int KnotStyle, int Degree, bool close)
             {
                 // Closing appends the first point again, so the caller's list grows by one and the
@@ -195,9 +195,9 @@ namespace Flexibility.Panel
                 CurveKnotStyle Knot = CurveKnotStyle.Uniform;
                 // Any KnotStyle other than 0 or 1 falls through to the square-root chord style;
                 // the initial Uniform value is always overwritten.
-                if (KnotStyle == 0) { Knot = CurveKnotStyle.UniformPeriodic; }
-                else if (KnotStyle == 1) { Knot = CurveKnotStyle.ChordPeriodic; }
-                else { Knot = CurveKnotStyle.ChordSquareRootPeriodic; }
+                if (KnotStyle == 0) { Knot = close ? CurveKnotStyle.UniformPeriodic : CurveKnotStyle.Uniform; }
+                else if (KnotStyle == 1) { Knot = close ? CurveKnotStyle.ChordPeriodic : CurveKnotStyle.Chord; }
+                else { Knot = close ? CurveKnotStyle.ChordSquareRootPeriodic : CurveKnotStyle.ChordSquareRoot; }
                 var C = Curve.CreateInterpolatedCurve(pt, Degree, Knot);
                 return C;
                 
