@@ -98,6 +98,7 @@ namespace Flexibility.panel
         private void RunScript(Mesh m, int l, bool f, Interval distRange, List<GeometryBase> attractors, ref object A)
         {
             if (m == null) return;
+            m = m.DuplicateMesh();
 
             List<Mesh> meshGroup = new List<Mesh>();
             bool createNewColors = false;
@@ -107,8 +108,8 @@ namespace Flexibility.panel
             // l must be at least 1, because the result is read from meshGroup[l - 1].
             for (int loopIteration = 1; loopIteration <= l; loopIteration++)
             {
-                // Pass 1 works on the input mesh itself, so the grey placeholder colours are
-                // written into it. Later meshes always carry colours, so only pass 1 can set
+                // Pass 1 works on a copy of the input mesh, so the grey placeholder colours are
+                // written into the copy. Later meshes always carry colours, so only pass 1 can set
                 // createNewColors.
                 if (loopIteration > 1) m = meshGroup[loopIteration - 2];
 
