@@ -57,6 +57,7 @@ namespace Flexibility.surface
             int index = 2;
             List<double> parameter = new List<double>();
             da.GetData(0, ref brep);
+            brep = brep?.DuplicateBrep();
             da.GetData(1, ref index);
             da.GetDataList(2, parameter);
             da.GetData(3, ref Ethikness);
