@@ -38,10 +38,13 @@ namespace Flexibility.surface
             if (!DA.GetDataList(1, myindex)) return;
             if (!DA.GetDataList(2, myCurve)) return;
 
-            // Each split replaces the whole Brep, and face numbers can shift after a split, so
+            // Each successful split replaces the whole Brep, and face numbers can shift after a split, so
             // later indices refer to the new Brep's faces.
             for (int i = 0; i < myindex.Count; i++)
-                myBrep = myBrep.Faces[myindex[i]].Split(myCurve, Rhino.RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
+            {
+                Brep split = myBrep.Faces[myindex[i]].Split(myCurve, Rhino.RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
+                if (split != null) myBrep = split;
+            }
 
             DA.SetData(0, myBrep);
         }
