@@ -61,7 +61,7 @@ namespace Flexibility.Gh.surface
             if (union)
             {
                 var a = Brep.CreateBooleanUnion(brep, tol);
-                bb = a.ToList();
+                bb = a != null ? a.ToList() : brep;
             }
             else
                 bb = brep;
@@ -84,8 +84,7 @@ namespace Flexibility.Gh.surface
                     // and brep are dropped.
                     if (res)
                         if (crvs.Length != 0)
-                            if (crvs[0].IsClosable(tol))
-                                if (crvs[0].IsClosed)
+                            if (crvs[0].IsClosed || crvs[0].IsClosable(tol))
                                 {
                                     crvs[0].MakeClosed(tol);
                                     // The planar face is built at a fixed 0.001, not at the tol

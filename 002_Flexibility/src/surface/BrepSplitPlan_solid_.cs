@@ -53,7 +53,7 @@ namespace Flexibility.surface
                 // Union runs first, so the slicing works on the merged shapes instead of on
                 // overlapping inputs.
                 UnionBreps = Brep.CreateBooleanUnion(breps, Tolerance);
-                BreOnUnion = UnionBreps.ToList();
+                BreOnUnion = UnionBreps != null ? UnionBreps.ToList() : breps;
             }
             else
                 BreOnUnion = breps;
@@ -76,7 +76,7 @@ namespace Flexibility.surface
                         if (CurvesOut.Length == 0) continue;
                         // Only the first section curve is capped; a plane that cuts several
                         // separate loops caps just one of them.
-                        if (CurvesOut[0].IsClosable(Tolerance) && CurvesOut[0].IsClosed)
+                        if (CurvesOut[0].IsClosed || CurvesOut[0].IsClosable(Tolerance))
                         {
                             CurvesOut[0].MakeClosed(Tolerance);
                             // The cap is built at a fixed 0.001, not the input tolerance.
