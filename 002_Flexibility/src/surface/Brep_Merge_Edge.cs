@@ -38,8 +38,8 @@ namespace Flexibility.surface
             da.GetData(0, ref brep);
             bool a= da.GetData(1, ref index);
             bool b= da.GetData(2, ref tol);
-            // Without a tol input, the active document's angle tolerance in degrees is used.
-            double angleTolerance =    Rhino.RhinoDoc.ActiveDoc.ModelAngleToleranceDegrees;
+            // Without a tol input, the active document's angle tolerance in radians is used.
+            double angleTolerance =    Rhino.RhinoDoc.ActiveDoc.ModelAngleToleranceRadians;
             int intVall=0;
             // This read is not used, but it still throws when index is outside the edge list, even
             // in merge-all mode.
