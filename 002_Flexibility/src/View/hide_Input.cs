@@ -78,11 +78,6 @@ namespace Flexibility.View
             }
         }
 
-        private void ApplyOriginalColor(Guid id, Color color)
-        {
-            ApplyOriginalColor(id, color, ObjectColorSource.ColorFromObject);
-        }
-
         private void ApplyOriginalColor(Guid id, Color color, ObjectColorSource source)
         {
             var obj = RhinoDoc.ActiveDoc.Objects.Find(id);

@@ -199,7 +199,6 @@ namespace Flexibility.curve
             }
 
             // Collect the regions
-            List<int> counts = new List<int>();
             List<int> heads = new List<int>();
             foreach (var con in cons)
             {
@@ -212,7 +211,6 @@ namespace Flexibility.curve
                 }
 
                 // Othewise
-                int cnt = 1;
                 int crvRegionInd = crvRegions.Paths.Count;
                 int indx = con;
 
@@ -231,7 +229,6 @@ namespace Flexibility.curve
                     }
                     indx = nexts[indx];
                     crvRegions.Add(crvs[indx], new GH_Path(crvRegionInd));
-                    cnt += 1;
                     belongs[indx] = crvRegionInd;
 
                     // The loop closes once the next edge is the starting edge.
@@ -250,20 +247,6 @@ namespace Flexibility.curve
 
                     break;
                 }
-                counts.Add(cnt);
-            }
-
-            // Clear the first(or last) Region
-            // Traces keep their region on the right, so inner regions run clockwise in the XY
-            // plane and every outer boundary runs counterclockwise; those are also left out, so
-            // only the inner regions remain.
-            for (int i = 0; i <= crvRegions.Paths.Count - 1; i += 1)
-            {
-                int first = cons.First(e => belongs[e] == i);
-                if (!heads.Contains(i) && IsOuterLoop(crvRegions.Branch(new GH_Path(i)), crvs[first], first % 2 == 1, DocumentTolerance()))
-                {
-                    heads.Add(i);
-                }
             }
 
             //Get List from DataTree
@@ -276,7 +259,13 @@ namespace Flexibility.curve
                 if (!heads.Contains(path.Indices[0]))
                 {
                     // Only the first joined curve is kept for each region.
-                    crvOut.Add(Curve.JoinCurves(crvRegions.Branch(path), DocumentTolerance())[0]);
+                    Curve loop = Curve.JoinCurves(crvRegions.Branch(path), DocumentTolerance())[0];
+                    // Traces keep their region on the right, so inner regions run clockwise in the
+                    // XY plane and every outer boundary runs counterclockwise; those are also left
+                    // out, so only the inner regions remain.
+                    int first = cons.First(e => belongs[e] == path.Indices[0]);
+                    if (!IsOuterLoop(loop, crvs[first], first % 2 == 1))
+                        crvOut.Add(loop);
                 }
 
 
@@ -289,12 +278,10 @@ namespace Flexibility.curve
             DA.SetDataList(0, crvOut);
         }
 
-        private static bool IsOuterLoop(List<Curve> edges, Curve edge, bool reversed, double tolerance)
+        private static bool IsOuterLoop(Curve loop, Curve edge, bool reversed)
         {
-            Curve[] joined = Curve.JoinCurves(edges, tolerance);
-            if (joined.Length == 0 || !joined[0].IsClosed)
+            if (!loop.IsClosed)
                 return false;
-            Curve loop = joined[0];
             Rhino.Geometry.CurveOrientation orient = loop.ClosedCurveOrientation(Vector3d.ZAxis);
             if (orient == Rhino.Geometry.CurveOrientation.Undefined)
                 return false;

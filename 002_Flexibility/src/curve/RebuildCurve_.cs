@@ -154,8 +154,6 @@ namespace Flexibility.curve
 
                 // Points are deduplicated by position, removing the shared end points that
                 // neighbouring segments both return; the first one seen is kept.
-                var sum = _pts.Select(i => i.X + i.Y + i.Z).ToList();
-                var list1 = sum.Union(sum).ToList();
                 var list2 = _pts.Distinct().ToList();
 
                 // Repeating the first point makes the interpolated curve close.
