@@ -57,8 +57,8 @@ namespace Flexibility.surface
             IGH_GeometricGoo item = null;
             GeometryBase @base = null;
             // Primitive goo types are turned into NURBS curves or breps so the extrusion code gets
-            // RhinoCommon geometry. Unlisted types leave @base null, and the next GetType call
-            // then throws.
+            // RhinoCommon geometry. Unlisted types leave @base null, and the component then
+            // reports an error and stops.
             if (da.GetData(0, ref item))
             {
                 switch (item)
@@ -108,6 +108,12 @@ namespace Flexibility.surface
             da.GetData(4, ref bak);
             da.GetData(5, ref cap);
 
+            if (@base == null)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Base geometry type is not supported.");
+                return;
+            }
+
             string Geometry_Input = @base.GetType().ToString();
 
             // XOR of three inequalities: for any type name at most one comparison is false, so the
@@ -119,6 +125,11 @@ namespace Flexibility.surface
                 // Any non-curve that reaches this path, such as a mesh or point, becomes null
                 // here.
                 var crv = @base as Curve;
+                if (crv == null)
+                {
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Base must be a curve, surface or brep.");
+                    return;
+                }
 
                 if (B_S)
                 {
