@@ -108,6 +108,12 @@ namespace Flexibility.surface
                     // other results are dropped.
                     var joinedBreps = Brep.JoinBreps(SurfaceList, DocumentTolerance());
 
+                    if (joinedBreps == null || joinedBreps.Length == 0)
+                    {
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Fillet and join produced no brep.");
+                        return;
+                    }
+
                     inputBrepA = joinedBreps[0];
                 }
 
