@@ -36,6 +36,9 @@ namespace Flexibility.Tests
             var pieces = c.Values(0).Cast<Brep>().Select(b => b.GetBoundingBox(true)).ToList();
             Assert.Equal(2, pieces.Count);
             Assert.All(pieces, b => Assert.Equal(50, b.Diagonal.X * b.Diagonal.Y, 6));
+            // A last value that cannot cut still leaves the remainder as the last piece.
+            var past = Run.Component("Parameter_Subdivide_Surface", "Srf=surface({0,0,0},{10,0,0},{10,10,0},{0,10,0})", "U=0.5|2", "V=0|1");
+            Assert.Equal(new[] { 5.0, 10.0 }, past.Values(0).Cast<Brep>().Select(b => b.GetBoundingBox(true).Max.X));
         }
 
         [Fact]

@@ -128,15 +128,11 @@ namespace Flexibility.panel
                             // The remainder keeps its original parameters, so later values in u
                             // still refer to the full 0..1 range.
                             surface = splitted[1];
-
-                            // After the last split the remainder is the final piece, so it is
-                            // added here.
-                            if (i == filteredList[filteredList.Count - 1])
-                            {
-                                iTrims.Add(splitted[1]);
-                            }
                         }
                     }
+
+                    // After the last split the remainder is the final piece, so it is added here.
+                    iTrims.Add(surface);
 
                     return iTrims;
                 }

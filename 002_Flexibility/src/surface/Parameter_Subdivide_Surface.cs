@@ -119,13 +119,12 @@ namespace Flexibility.surface
                     {
                         ss.Add(l[0]);
                         surface = l[1];
-
-                        // The far piece is kept only after the last value. With cuts at 0.25, 0.5
-                        // and 0.75, three near pieces plus this remainder make four patches.
-                        if (v == uList[uList.Count - 1])
-                            ss.Add(l[1]);
                     }
                 }
+
+                // The remainder is kept after the last value. With cuts at 0.25, 0.5
+                // and 0.75, three near pieces plus this remainder make four patches.
+                ss.Add(surface);
                 return ss;
             }
         }
