@@ -145,8 +145,8 @@ namespace Flexibility.surface
             var KK = ll.ToList();
             // The first and last sections are dropped and replaced with lines joining the rail
             // ends at parameters 0 and 1, so the sweep spans the full rails.
-            KK.RemoveAt(0);
-            KK.RemoveAt(KK.Count-1);
+            if (KK.Count > 0) KK.RemoveAt(0);
+            if (KK.Count > 0) KK.RemoveAt(KK.Count-1);
 
 
             var L1 = new Line(c1.PointAt(0), c2.PointAt(0));
@@ -161,10 +161,10 @@ namespace Flexibility.surface
             // until the sweep succeeds without collision or the loop ends.
             if (brep.Length == 0|| ramp.TestC(LastLine))
             {
-                for (int i = 1; i < ll.Count; i++)
+                for (int i = 1; i < ll.Count && ll.Count - 1 - i < LastLine.Count; i++)
                 {
                     // Indexes follow ll.Count while LastLine shrinks, so removal positions shift
-                    // each pass.
+                    // each pass, and the loop stops once a position falls past the end.
                     LastLine.RemoveAt(ll.Count-1-i);
                     brep = Brep.CreateFromSweep(new_c1, new_c2, LastLine, false, tol);
 
@@ -172,6 +172,7 @@ namespace Flexibility.surface
                     { break;}
                     else 
                     {
+                        if (i >= LastLine.Count) break;
                         LastLine.RemoveAt(i);
                         brep = Brep.CreateFromSweep(new_c1, new_c2, LastLine, false, tol);
                         if (brep.Length != 0&&!ramp.TestC(LastLine)) { break; } }
