@@ -294,6 +294,9 @@ namespace Flexibility.Tests
             Assert.Equal((6, 5), (plain.Points.CountU, plain.Points.CountV));
             var quad = Rebuilt("Quad=true", "met?=false");
             Assert.Equal((10, 5), (quad.Points.CountU, quad.Points.CountV));
+            // A surface narrower than it is high still gets the fewest points its degree allows across.
+            var narrow = (Brep)Run.Component("RebuildSurface", "Srf=surface({0,0,0},{2,0,0},{2,10,0},{0,10,0})", "uDeg=3", "vCount=5", "Quad=true").Values(0).Single();
+            Assert.Equal(4, ((NurbsSurface)narrow.Surfaces[0]).Points.CountU);
         }
 
         [Fact]

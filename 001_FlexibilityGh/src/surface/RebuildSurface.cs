@@ -120,7 +120,7 @@ namespace Flexibility.Gh.surface
                 // above gives 22; when the width is no greater than the height, the value is only
                 // rounded.
                 uSample = uDom <= Vdom ? Math.Round(uSample) : Math.Round(uSample) - 2.0;
-                int uSample_Int = (int)uSample;
+                int uSample_Int = Math.Max((int)uSample, uDegree + 1);
                 _fsurface = _nurbsNow.Rebuild(uDegree, vDegree, uSample_Int, vSample);
             }
             else

@@ -113,7 +113,7 @@ namespace Flexibility.surface
                 double uQUad = MinSU / MinSV * x;
                 // Rounding uses banker's rounding, so 2.5 becomes 2 and 3.5 becomes 4.
                 uQUad = MinSU > MinSV ? (Math.Round(uQUad, MidpointRounding.ToEven)) : (Math.Round(uQUad, MidpointRounding.ToEven) - 2);
-                int uCountQuad = (int)uQUad;
+                int uCountQuad = Math.Max((int)uQUad, uDegree + 1);
 
                 tsrfRS = itSrf.Rebuild(uDegree, vDegree, uCountQuad, x);
             }
