@@ -68,6 +68,10 @@ namespace Flexibility.Tests
             var box = ((Rhino.Geometry.Brep)c.Values(0).Single()).GetBoundingBox(true);
             Assert.Equal(2, box.Diagonal.X, 6);
             Assert.True(box.Max.Z > 0 && box.Max.Z <= 1);
+            // Diamonds read the points in the same rows: 3 rows of 5 tile the 4 by 2 grid.
+            var rows = string.Join("|", Enumerable.Range(0, 15).Select(i => "{" + i % 5 + "," + i / 5 + ",0}"));
+            var diamonds = Run.Component("Surface_From_Point_u_v_", "pts=" + rows, "u=2", "V=4", "mode=8").Values(0).Cast<Rhino.Geometry.Brep>();
+            Assert.Equal(8, diamonds.Sum(b => Rhino.Geometry.AreaMassProperties.Compute(b).Area), 6);
         }
 
         [Fact]

@@ -250,12 +250,12 @@ namespace Flexibility.surface
                     u = 0;
                     while (u <= m)
                     {
-                        // Here u moves fastest along the flat list, so a row holds (m + 1) points.
-                        // For example, with m = 4 the point gridpoints[2, 1] is pointList[1 * 5 +
-                        // 2], which is pointList[7]. This is the opposite of the row reading in
-                        // the panel classes. If the list has fewer than (m + 1) * (n + 1) points,
-                        // this line throws.
-                        gridpoints[u, v] = pointList[v * (m + 1) + u];
+                        // Here v moves fastest along the flat list, so a row holds (n + 1) points.
+                        // For example, with n = 4 the point gridpoints[2, 1] is pointList[2 * 5 +
+                        // 1], which is pointList[11]. This matches the row reading in the panel
+                        // classes. If the list has fewer than (m + 1) * (n + 1) points, this line
+                        // throws.
+                        gridpoints[u, v] = pointList[u * (n + 1) + v];
                         u++;
                     }
                     v++;
