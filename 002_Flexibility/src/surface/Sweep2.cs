@@ -108,7 +108,7 @@ namespace Flexibility.surface
                       rebuildPointCount, refitTolerance, preserveHeight,alignSections);
             }
             // The exclusive or runs this branch only when exactly one rail is given; with neither
-            // rail, brep stays null and the next access throws.
+            // rail, brep stays null and a warning is reported below.
             if (hasRail1 ^ hasRail2)
             {
                 // A lone second rail is moved into rail1 so the one-rail sweep below can use a
