@@ -456,9 +456,8 @@ namespace Flexibility
                 
                     rep(ref crv_b);
 
-                // The reference point comes from the previous input curve as given, at param in
-                // that curve's own domain.
-                crv_b.ClosestPoint(crvA[j - 1].PointAt(param), out n);
+                // The reference point is the seam of the previous output curve.
+                crv_b.ClosestPoint(outPut[j - 1].PointAtStart, out n);
                 crv_b.ChangeClosedCurveSeam(n);
 
                 outPut.Add(crv_b);

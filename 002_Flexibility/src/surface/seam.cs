@@ -44,7 +44,7 @@ namespace Flexibility.surface
                 double tempPara;
                 // The new seam is the point closest to where the previous curve's seam lies, so
                 // seams follow one another from curve to curve.
-                crvb.ClosestPoint(crv[i - 1].PointAt(para), out tempPara);
+                crvb.ClosestPoint(toreturncrv[i - 1].PointAtStart, out tempPara);
                 crvb.ChangeClosedCurveSeam(tempPara);
                 para = tempPara;
                 toreturncrv.Add(crvb);
