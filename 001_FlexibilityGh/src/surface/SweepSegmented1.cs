@@ -61,8 +61,8 @@ namespace Flexibility.Gh.surface
             da.GetData(3, ref tol);
 
             
-            // CreateFromSweepSegmented returns an array, and the code takes its first element
-            // once the sweep has returned something.
+            // CreateFromSweepSegmented returns an array, and the code writes it once the sweep
+            // has returned something.
             brep = Brep.CreateFromSweepSegmented(rail, Sections, close,tol);
             if (brep == null || brep.Length == 0)
             {
@@ -74,8 +74,8 @@ namespace Flexibility.Gh.surface
                 
 
            
-                // Only brep[0] is written, so any additional Breps from the sweep are not output.
-                da.SetData(0, brep[0]);
+                // Every Brep the sweep returns is written.
+                da.SetDataList(0, brep);
             
 
         }

@@ -51,10 +51,10 @@ namespace Flexibility.surface
             // arrives at all.
             da.GetData(3, ref tolerance);
             brep = Brep.CreateFromSweepSegmented(rail, shape, closed, tolerance);
-            // Only the first segment brep is output; any further segments the sweep returns are
-            // dropped, and an empty result stops the solve with an error.
+            // Every segment brep the sweep returns is output, and an empty result stops the solve
+            // with an error.
             if (brep == null || brep.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Sweep failed."); return; }
-            da.SetData(0, brep[0]);
+            da.SetDataList(0, brep);
 #pragma warning restore
         }
 
