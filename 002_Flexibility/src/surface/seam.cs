@@ -46,7 +46,6 @@ namespace Flexibility.surface
                 // seams follow one another from curve to curve.
                 crvb.ClosestPoint(toreturncrv[i - 1].PointAtStart, out tempPara);
                 crvb.ChangeClosedCurveSeam(tempPara);
-                para = tempPara;
                 toreturncrv.Add(crvb);
             }
 
