@@ -9,7 +9,7 @@ using Rhino.Geometry.Intersect;
 
 namespace Rhino.Geometry
 {
-    public static class Batch3
+    public static class FurtherStandIns
     {
         extension(Curve curve)
         {
