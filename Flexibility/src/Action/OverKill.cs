@@ -9,7 +9,6 @@ using Flexibility.Properties;
 using System.Windows.Forms;
 using Application = Rhino.RhinoApp;
 using Point = Rhino.Geometry.Point;
-using Picture = System.Drawing.Bitmap;
 using Rhino.Geometry.Intersect;
 using static Grasshopper.Kernel.GH_DocumentObject;
 using GH_IO.Serialization;

@@ -7,7 +7,6 @@ using Flexibility.Properties;
 using System.Windows.Forms;
 using Application = Rhino.RhinoApp;
 using Point = Rhino.Geometry.Point;
-using Picture = System.Drawing.Bitmap;
 
 namespace Flexibility.action
 {
@@ -45,7 +44,7 @@ namespace Flexibility.action
 
         }
         #region Properties
-        protected override Picture Icon => Resources.PointCloude;
+        protected override System.Drawing.Bitmap Icon => Resources.PointCloude;
 
         public override GH_Exposure Exposure => GH_Exposure.senary;
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Threading.Tasks;
-using Picture = System.Drawing.Bitmap;
 using Flexibility.Properties;
 using Rhino.Geometry;
 using Grasshopper;
@@ -240,7 +239,7 @@ namespace Flexibility.action
 
         #region Properties
 
-        protected override Picture Icon => Resources.DUP_GEO;
+        protected override Bitmap Icon => Resources.DUP_GEO;
 
         public override GH_Exposure Exposure => GH_Exposure.senary;
 
