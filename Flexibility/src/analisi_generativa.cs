@@ -822,7 +822,7 @@ namespace Flexibility
         {
             var listItem = Rhino.NodeInCode.Components.FindComponent("ListItem");
             object[] inputs = new object[] { List, Indices, wrap };
-            if ((object)listItem != null)
+            if (listItem != null)
             {
                 string[] warnings;
                 object[] outputs = listItem.Evaluate(inputs, true, out warnings);
@@ -838,7 +838,7 @@ namespace Flexibility
         {
             var cullIndex = Rhino.NodeInCode.Components.FindComponent("CullIndex");
             object[] inputs = new object[] { List, Indices, wrap};
-            if ((object)cullIndex != null)
+            if (cullIndex != null)
             {
                 string[] warnings;
                 object[] outputs = cullIndex.Evaluate(inputs, true, out warnings);

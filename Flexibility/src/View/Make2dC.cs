@@ -123,13 +123,13 @@ namespace Flexibility.View
             else
             {
                 ComputeOverride = true;
-                ((GH_DocumentObject)this).ExpireSolution(recompute: true);
+                ExpireSolution(recompute: true);
             }
         }
 
         public override void CreateAttributes()
         {
-            if ((object)m_attributes == null)
+            if (m_attributes == null)
             {
                 m_attributes = new Make2DComponentAttributes(this);
             }
@@ -806,7 +806,7 @@ namespace Flexibility.View
                 get
                 {
                     // A null view has an empty box, so it adds nothing to the preview bounds.
-                    if ((object)Value == null)
+                    if (Value == null)
                     {
                         return BoundingBox.Empty;
                     }
@@ -824,7 +824,7 @@ namespace Flexibility.View
                 }
             }
 
-            public override bool IsValid => (object)Value != null;
+            public override bool IsValid => Value != null;
 
             public override string TypeDescription => "Make2D projection";
 
@@ -846,7 +846,7 @@ namespace Flexibility.View
             public override bool CastFrom(object source)
             {
                 ViewportInfo val = source as ViewportInfo;
-                if ((object)val == null)
+                if (val == null)
                 {
                     return false;
                 }
@@ -872,7 +872,7 @@ namespace Flexibility.View
 
             public void DrawViewportWires(GH_PreviewWireArgs args)
             {
-                if ((object)Value == null)
+                if (Value == null)
                 {
                     return;
                 }
@@ -913,7 +913,7 @@ namespace Flexibility.View
 
             public override IGH_Goo Duplicate()
             {
-                if ((object)Value == null)
+                if (Value == null)
                 {
                     return new Make2DViewInfoGoo();
                 }
@@ -930,7 +930,7 @@ namespace Flexibility.View
 
             public override object ScriptVariable()
             {
-                if ((object)Value == null)
+                if (Value == null)
                 {
                     return null;
                 }
@@ -939,7 +939,7 @@ namespace Flexibility.View
 
             public override string ToString()
             {
-                if ((object)Value == null)
+                if (Value == null)
                 {
                     return "null view";
                 }
