@@ -35,14 +35,14 @@ namespace Flexibility.surface
             Curve a = null;
             Curve b = null;
            var c= default(Line);
-            var bool_1 = false;
-            var bool_2 = false;
+            var scaleHeight = false;
+            var splitKinkyFaces = false;
 
             da.GetData(0, ref a);
             da.GetData(1, ref b);
             da.GetData(2, ref c);
-            da.GetData(3, ref bool_1);
-            da.GetData(4, ref bool_2);
+            da.GetData(3, ref scaleHeight);
+            da.GetData(4, ref splitKinkyFaces);
             // Stays null when no profile arrives, so the output is then empty rather than an
             // error.
             GeometryBase g = null;
@@ -50,9 +50,9 @@ namespace Flexibility.surface
             {
                 // The rail is not null-checked; with scaleHeight true the profile height is scaled
                 // along the rail.
-                Rhino.Geometry.NurbsSurface nurbsSurface = Rhino.Geometry.NurbsSurface.CreateRailRevolvedSurface(a, b, c, bool_1);
+                Rhino.Geometry.NurbsSurface nurbsSurface = Rhino.Geometry.NurbsSurface.CreateRailRevolvedSurface(a, b, c, scaleHeight);
                 
-                if (bool_2)
+                if (splitKinkyFaces)
                 {
                     // Conversion to a Brep is only needed because SplitKinkyFaces works on Brep
                     // faces, not on a plain surface.
