@@ -103,17 +103,16 @@ namespace Flexibility.curve
             else
             {
                 var segs = curve.GetSubCurves();
-                var num2 = new List<Point3d>();
+                var divisionPoints = new List<Point3d>();
                 foreach (var seg in segs)
                 {
                     seg.DivideByCount(count, tangents, out var pts);
-                    num2.AddRange(pts);
+                    divisionPoints.AddRange(pts);
                 }
 
                 // Distinct removes the shared end points that neighbouring segments both return.
-                var pDis = num2.Distinct().ToList();
-                var _tmp = Curve.CreateInterpolatedCurve(pDis, deg);
-                a = _tmp;
+                var pDis = divisionPoints.Distinct().ToList();
+                a = Curve.CreateInterpolatedCurve(pDis, deg);
 
                 b = pDis;
             }
@@ -160,8 +159,7 @@ namespace Flexibility.curve
                 if (curve.IsClosed)
                     list2.Add(list2[0]);
 
-                var _tmp = Curve.CreateInterpolatedCurve(list2, cDeg);
-                a = _tmp;
+                a = Curve.CreateInterpolatedCurve(list2, cDeg);
 
                 b = list2;
             }
@@ -177,9 +175,9 @@ namespace Flexibility.curve
             {
                 var _canvas = Instances.ActiveCanvas;
 
-                var _tmp = _canvas.Document.Objects.OfType<GH_Component>();
+                var components = _canvas.Document.Objects.OfType<GH_Component>();
 
-                foreach (var compo in _tmp)
+                foreach (var compo in components)
                 {
                     if (compo.Params.Input.Count > 4
                         && compo.Params.Input[4].VolatileDataCount == 0) return true;
