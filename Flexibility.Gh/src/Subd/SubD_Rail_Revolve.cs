@@ -60,7 +60,7 @@ namespace Flexibility.Gh.Subd
             bool interpolate = false;
             bool crease = false;
             bool subdOrMesh = true;
-            bool flag1 = false;
+            bool scaleHeight = false;
             da.GetData(0, ref profile);
             da.GetData(1, ref axis);
             da.GetData(2, ref rail);
@@ -69,7 +69,7 @@ namespace Flexibility.Gh.Subd
             da.GetData(5, ref interpolate);
             da.GetData(6, ref crease);
             da.GetData(7, ref subdOrMesh);
-            da.GetData(8, ref flag1);
+            da.GetData(8, ref scaleHeight);
 
 
             // This message stays only on the mesh path, because the SubD branch overwrites it.
@@ -81,7 +81,7 @@ namespace Flexibility.Gh.Subd
                 this.AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Profile and Rail are required.");
                 return;
             }
-            NurbsSurface srf = NurbsSurface.CreateRailRevolvedSurface(profile, rail, axis,flag1);
+            NurbsSurface srf = NurbsSurface.CreateRailRevolvedSurface(profile, rail, axis,scaleHeight);
             if (srf == null)
             {
                 this.AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Rail revolved surface could not be created.");

@@ -54,24 +54,24 @@ namespace Flexibility.Mat
               // when the leader is created.
               RhinoDoc doc = RhinoDoc.ActiveDoc;
             List<Point3d> list = new List<Point3d>();
-            string val = "";
-            double val2 = 2.55;
-            bool boolean = false;
+            string text = "";
+            double height = 2.55;
+            bool bake = false;
             da.GetDataList(0, list);
-            da.GetData(1, ref val);
-            da.GetData(2, ref val2);
-            da.GetData(3, ref boolean);
+            da.GetData(1, ref text);
+            da.GetData(2, ref height);
+            da.GetData(3, ref bake);
             Guid value;
                         value = new Guid();
 
 
             // Uses the document's first dim style and the world XY plane, so the leader is always
             // built in that plane regardless of point heights.
-            leaderr = Leader.CreateWithRichText(val, Plane.WorldXY, doc.DimStyles[0], list.ToArray());
-            leaderr.TextHeight = val2;
+            leaderr = Leader.CreateWithRichText(text, Plane.WorldXY, doc.DimStyles[0], list.ToArray());
+            leaderr.TextHeight = height;
             // Every solve with bake true adds another leader to the document, so leaving it on
             // adds a new copy on each recompute.
-            if (boolean)
+            if (bake)
             {
                 value = doc.Objects.AddLeader(leaderr);
                 // The output is set only when baking, so it stays empty while bake is false.

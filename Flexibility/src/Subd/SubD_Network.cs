@@ -52,16 +52,16 @@ namespace Flexibility.Subd
             List<Curve> Crvs = new List<Curve>();
             int cont = 2;
             // Fallbacks only; the parameters themselves default to 13.
-            int val0 = 12;
-            int val1 = 12;
+            int divisionsU = 12;
+            int divisionsV = 12;
             bool interpolate = false;
             bool creases = false;
             bool output = true;
             int i = 0;
             da.GetDataList(0, Crvs);
             da.GetData(1, ref cont);
-            da.GetData(2, ref val0);
-            da.GetData(3, ref val1);
+            da.GetData(2, ref divisionsU);
+            da.GetData(3, ref divisionsV);
             da.GetData(4, ref interpolate);
             da.GetData(5, ref creases);
             da.GetData(6, ref output);
@@ -74,7 +74,7 @@ namespace Flexibility.Subd
             Brep source_srf = network.ToBrep();
             // Rebuilt as degree 3 in both directions, with the divisions inputs as point counts in
             // U and V.
-            Brep source_srf1 = (rb.rebuildSrf(source_srf, 3, 3, val0, val1, DocumentTolerance()));
+            Brep source_srf1 = (rb.rebuildSrf(source_srf, 3, 3, divisionsU, divisionsV, DocumentTolerance()));
             // Only the first face of the rebuilt Brep is meshed. Its control points become the
             // mesh vertices, so the divisions set the mesh density.
             Mesh meshFromBrep = Mesh.CreateFromSurfaceControlNet(source_srf1.Faces[0]);

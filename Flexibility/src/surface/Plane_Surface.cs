@@ -36,26 +36,26 @@ namespace Flexibility.surface
 		protected override void SolveInstance(IGH_DataAccess da)
 		{
 			Plane plane=new Plane();
-			Interval interval_1=new Interval();
-			Interval interval_2=new Interval();
+			Interval xSize=new Interval();
+			Interval ySize=new Interval();
 
 			// Fallbacks of 5 for degrees and point counts; the registered input defaults (degree
 			// 5, count 6) normally replace them.
-			int num = 5;
-			int num2 = 5;
-			int num3 = 5;
-			int num4 = 5;
+			int uDegree = 5;
+			int vDegree = 5;
+			int uPointCount = 5;
+			int vPointCount = 5;
 			da.GetData(0,ref plane); 
-			da.GetData(1,ref interval_1);
-			da.GetData(2,ref interval_2); 
-			da.GetData(3,ref num);
-			da.GetData(4,ref num2);
-			da.GetData(5,ref num3); 
-			da.GetData(6,ref num4);
+			da.GetData(1,ref xSize);
+			da.GetData(2,ref ySize); 
+			da.GetData(3,ref uDegree);
+			da.GetData(4,ref vDegree);
+			da.GetData(5,ref uPointCount); 
+			da.GetData(6,ref vPointCount);
 
 			// CreateFromPlane needs each point count above its degree, e.g. degree 5 with 6
 			// points; with the defaults the net is 6 by 6.
-			Rhino.Geometry.NurbsSurface nurbsSurface = Rhino.Geometry.NurbsSurface.CreateFromPlane(plane, interval_1, interval_2, num, num2, num3, num4);
+			Rhino.Geometry.NurbsSurface nurbsSurface = Rhino.Geometry.NurbsSurface.CreateFromPlane(plane, xSize, ySize, uDegree, vDegree, uPointCount, vPointCount);
 			if (nurbsSurface == null) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Surface could not be created; each point count must be greater than its degree."); return; }
 			
 			// The mesh is built from the control points, not from the surface itself, so its
