@@ -121,8 +121,8 @@ public class Make2d_OBSOLETE : GH_Component
     /// </summary>
     protected override void SolveInstance(IGH_DataAccess da)
     {
-        bool flag = true;
-        List<GeometryBase> list = new List<GeometryBase>();
+        bool run = true;
+        List<GeometryBase> geo = new List<GeometryBase>();
         List<Plane> clippingplanes = new List<Plane>();
         bool clipflip = false;
         bool tangentedges = false;
@@ -136,7 +136,7 @@ public class Make2d_OBSOLETE : GH_Component
         {
             return;
         }
-        List<GeometryBase> list2 = new List<GeometryBase>();
+        List<GeometryBase> geometry = new List<GeometryBase>();
         checked
         {
             foreach (IGH_GeometricGoo item in input)
@@ -146,55 +146,55 @@ public class Make2d_OBSOLETE : GH_Component
                 switch (item)
                 {
                     case GH_Circle gH_Circle:
-                        list2.Add(gH_Circle.Value.ToNurbsCurve());
+                        geometry.Add(gH_Circle.Value.ToNurbsCurve());
                         break;
                     case GH_Rectangle gH_Rectangle:
-                        list2.Add(gH_Rectangle.Value.ToNurbsCurve());
+                        geometry.Add(gH_Rectangle.Value.ToNurbsCurve());
                         break;
                     case GH_Arc gH_Arc:
-                        list2.Add(gH_Arc.Value.ToNurbsCurve());
+                        geometry.Add(gH_Arc.Value.ToNurbsCurve());
                         break;
                     case GH_Line gH_Line:
-                        list2.Add(gH_Line.Value.ToNurbsCurve());
+                        geometry.Add(gH_Line.Value.ToNurbsCurve());
                         break;
                     case GH_Box gH_Box:
-                        list2.Add(gH_Box.Value.ToBrep());
+                        geometry.Add(gH_Box.Value.ToBrep());
                         break;
                     case GH_Surface gH_Surface:
-                        list2.Add(gH_Surface.Value);
+                        geometry.Add(gH_Surface.Value);
                         break;
                     case GH_Curve gH_Curve:
-                        list2.Add(gH_Curve.Value);
+                        geometry.Add(gH_Curve.Value);
                         break;
                     case GH_Mesh gH_Mesh:
-                        list2.Add(gH_Mesh.Value);
+                        geometry.Add(gH_Mesh.Value);
                         break;
                     case GH_Brep gH_Brep:
-                        list2.Add(gH_Brep.Value);
+                        geometry.Add(gH_Brep.Value);
                         break;
                     case GH_SubD gH_SubD:
-                        list2.Add(gH_SubD.Value);
+                        geometry.Add(gH_SubD.Value);
                         break;
                     case GH_Extrusion gH_Extrusion:
-                        list2.Add(gH_Extrusion.Value);
+                        geometry.Add(gH_Extrusion.Value);
                         break;
                 }
             }
         }
-        list = list2;
-        da.GetData(0, ref flag);
+        geo = geometry;
+        da.GetData(0, ref run);
         // Whether any clipping plane arrived decides the section path both for outputs and for
         // preview.
-        bool flag2 = da.GetDataList(2, clippingplanes);
+        bool getclipplane = da.GetDataList(2, clippingplanes);
         da.GetData(3, ref clipflip);
         da.GetData(4, ref tangentedges);
         da.GetData(5, ref tangentseams);
         da.GetData(6, ref viscolor);
         da.GetData(7, ref hidcolor);
         da.GetData(8, ref seccolor);
-        List<Curve> list3 = new List<Curve>();
-        List<Curve> list4 = new List<Curve>();
-        List<Curve> list5 = new List<Curve>();
+        List<Curve> seccurves2d = new List<Curve>();
+        List<Curve> visCurves = new List<Curve>();
+        List<Curve> hidCurves = new List<Curve>();
         RhinoView activeView = RhinoDoc.ActiveDoc.Views.ActiveView;
         HiddenLineDrawingParameters hiddenLineDrawingParameters = new HiddenLineDrawingParameters
         {
@@ -206,7 +206,7 @@ public class Make2d_OBSOLETE : GH_Component
         // This overrides the TangentSeams input set just above, so seams are never included.
         hiddenLineDrawingParameters.IncludeTangentSeams = false;
         hiddenLineDrawingParameters.SetViewport(activeView.ActiveViewport);
-        if (flag2)
+        if (getclipplane)
         {
             foreach (Plane item2 in clippingplanes)
             {
@@ -219,17 +219,17 @@ public class Make2d_OBSOLETE : GH_Component
                 hiddenLineDrawingParameters.AddClippingPlane(item2);
             }
         }
-        foreach (GeometryBase item3 in list)
+        foreach (GeometryBase item3 in geo)
         {
             if (item3 != null)
             {
                 hiddenLineDrawingParameters.AddGeometry(item3, null);
             }
         }
-        List<string> list6 = new List<string>();
-        List<Curve> list7 = new List<Curve>();
-        List<Curve> list8 = new List<Curve>();
-        if (flag)
+        List<string> visType = new List<string>();
+        List<Curve> visCurves3d = new List<Curve>();
+        List<Curve> hidCurves3d = new List<Curve>();
+        if (run)
         {
             // The second argument asks for multiple threads.
             HiddenLineDrawing hiddenLineDrawing = HiddenLineDrawing.Compute(hiddenLineDrawingParameters, true);
@@ -250,79 +250,79 @@ public class Make2d_OBSOLETE : GH_Component
                     }
                     if (segment.SegmentVisibility == HiddenLineDrawingSegment.Visibility.Visible)
                     {
-                        // The silhouette type name is stored in step with list7; make.section
+                        // The silhouette type name is stored in step with visCurves3d; make.section
                         // depends on this pairing to pick out "SectionCut" curves.
                         string item4 = segment.ParentCurve.SilhouetteType.ToString();
-                        list7.Add(curve);
-                        list6.Add(item4);
+                        visCurves3d.Add(curve);
+                        visType.Add(item4);
                     }
                     else if (segment.SegmentVisibility == HiddenLineDrawingSegment.Visibility.Hidden)
                     {
-                        list8.Add(curve);
+                        hidCurves3d.Add(curve);
                     }
                 }
                 // Flattens the view-space result onto world XY so the drawing lies in a plane.
                 Transform xform = Transform.PlanarProjection(Plane.WorldXY);
-                foreach (Curve item5 in list7)
+                foreach (Curve item5 in visCurves3d)
                 {
                     item5.Transform(xform);
                 }
-                foreach (Curve item6 in list8)
+                foreach (Curve item6 in hidCurves3d)
                 {
                     item6.Transform(xform);
                 }
-                List<Curve> list9 = list7;
-                List<Curve> list10 = list8;
-                List<string> list11 = list6;
+                List<Curve> visCurves2d = visCurves3d;
+                List<Curve> hidCurves2d = hidCurves3d;
+                List<string> visType2d = visType;
                 // Curves get the domain 0 to 1 so that PointAt(0.5) below lands mid-parameter.
                 Interval collapsedInterval = new Interval(0.0, 1.0);
-                if (flag2)
+                if (getclipplane)
                 {
-                    List<Curve> section = new List<Curve>();
-                    List<Curve> arc = new List<Curve>();
-                    make.section(list7, list6, out list3, out section);
-                    list3 = Curve.JoinCurves(list3).ToList();
+                    List<Curve> clipCurves = new List<Curve>();
+                    List<Curve> innkcrv = new List<Curve>();
+                    make.section(visCurves3d, visType, out seccurves2d, out clipCurves);
+                    seccurves2d = Curve.JoinCurves(seccurves2d).ToList();
                     // Each joined section curve is closed with a straight chord between its ends
                     // so it can serve as a boundary for containment and planar breps.
-                    list3 = make.closecurve(list3);
-                    foreach (Curve item8 in section)
+                    seccurves2d = make.closecurve(seccurves2d);
+                    foreach (Curve item8 in clipCurves)
                     {
                         item8.Domain = collapsedInterval;
                         // Codes 2 (inside exactly one closed section) and 3 (ambiguous) drop the
                         // curve; visible lines passing through the cut material are removed this
                         // way.
-                        int num = make.pointinCurve(list3, item8.PointAt(0.5));
-                        if (num != 2 && num != 3)
+                        int ckingCurve = make.pointinCurve(seccurves2d, item8.PointAt(0.5));
+                        if (ckingCurve != 2 && ckingCurve != 3)
                         {
-                            arc.Add(item8);
+                            innkcrv.Add(item8);
                         }
                     }
-                    list4 = arc.ToList();
-                    list5 = list8.ToList();
-                    arc.AddRange(list3);
+                    visCurves = innkcrv.ToList();
+                    hidCurves = hidCurves3d.ToList();
+                    innkcrv.AddRange(seccurves2d);
                     // Visible output then holds the kept non-section curves followed by the closed
                     // section curves.
-                    list9 = arc;
-                    Brep[] value = Brep.CreatePlanarBreps(list3, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
-                    da.SetDataList(3, list3);
+                    visCurves2d = innkcrv;
+                    Brep[] value = Brep.CreatePlanarBreps(seccurves2d, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
+                    da.SetDataList(3, seccurves2d);
                     da.SetDataList(4, value);
                 }
-                da.SetDataList(0, list9);
-                da.SetDataList(1, list10);
-                da.SetDataList(2, list11);
+                da.SetDataList(0, visCurves2d);
+                da.SetDataList(1, hidCurves2d);
+                da.SetDataList(2, visType2d);
             }
             checked
             {
                 // Without clipping planes only visible and hidden lines are previewed, then the
                 // method returns.
-                if (!flag2)
+                if (!getclipplane)
                 {
-                    foreach (Curve item9 in list7)
+                    foreach (Curve item9 in visCurves3d)
                     {
                         prvc(item9, 0, viscolor, 1);
                     }
                     {
-                        foreach (Curve item10 in list8)
+                        foreach (Curve item10 in hidCurves3d)
                         {
                             prvc(item10, 2, hidcolor, 1);
                         }
@@ -330,15 +330,15 @@ public class Make2d_OBSOLETE : GH_Component
                     }
                 }
                 // Section outlines are drawn twice as wide as the other lines.
-                foreach (Curve item11 in list3)
+                foreach (Curve item11 in seccurves2d)
                 {
                     prvc(item11, 0, seccolor, 2);
                 }
-                foreach (Curve item12 in list4)
+                foreach (Curve item12 in visCurves)
                 {
                     prvc(item12, 0, viscolor, 1);
                 }
-                foreach (Curve item13 in list5)
+                foreach (Curve item13 in hidCurves)
                 {
                     prvc(item13, 2, hidcolor, 1);
                 }
@@ -383,31 +383,31 @@ public class Make2d_OBSOLETE : GH_Component
         {
             return null;
         }
-        string[] array = pattern.Split(' ');
-        if (array == null || array.Length == 0)
+        string[] raw = pattern.Split(' ');
+        if (raw == null || raw.Length == 0)
         {
             return null;
         }
         checked
         {
-            double[] array2 = new double[array.Length - 1 + 1];
-            int num = array.Length - 1;
-            for (int i = 0; i <= num; i++)
+            double[] rl = new double[raw.Length - 1 + 1];
+            int last = raw.Length - 1;
+            for (int i = 0; i <= last; i++)
             {
-                double result;
-                if (!double.TryParse(array[i], NumberStyles.Float, CultureInfo.InvariantCulture, out result))
+                double ri;
+                if (!double.TryParse(raw[i], NumberStyles.Float, CultureInfo.InvariantCulture, out ri))
                 {
-                    throw new Exception(array[i] + " is a not a valid number.");
+                    throw new Exception(raw[i] + " is a not a valid number.");
                 }
                 // A zero or negative length would stop ApplyDashPattern from advancing along the
                 // curve.
-                if (result <= 0.0)
+                if (ri <= 0.0)
                 {
                     throw new Exception("Dashes or gaps must have a strictly positive length.");
                 }
-                array2[i] = result;
+                rl[i] = ri;
             }
-            return array2;
+            return rl;
         }
     }
 
@@ -425,37 +425,37 @@ public class Make2d_OBSOLETE : GH_Component
             }
             double length = curve.GetLength();
             List<Curve> list = new List<Curve>();
-            double num = 0.0;
-            int num2 = 0;
+            double t0 = 0.0;
+            int ip = 0;
             while (true)
             {
-                double num3 = pattern[num2++];
-                if (num2 >= pattern.Length)
+                double segmentLength = pattern[ip++];
+                if (ip >= pattern.Length)
                 {
-                    num2 = 0;
+                    ip = 0;
                 }
-                double num4 = num + num3;
-                if (num4 > length)
+                double t1 = t0 + segmentLength;
+                if (t1 > length)
                 {
                     // The final dash is clamped at the curve's end; the loop ends once the next
                     // start reaches the length.
-                    num4 = length;
+                    t1 = length;
                 }
-                curve.LengthParameter(num, out var t);
-                curve.LengthParameter(num4, out var t2);
+                curve.LengthParameter(t0, out var s0);
+                curve.LengthParameter(t1, out var s1);
                 // Trim may return null for a piece that is too short, and such a piece is skipped.
-                Curve curve2 = curve.Trim(t, t2);
-                if (curve2 != null)
+                Curve trimmed = curve.Trim(s0, s1);
+                if (trimmed != null)
                 {
-                    list.Add(curve2);
+                    list.Add(trimmed);
                 }
-                double num5 = pattern[num2++];
-                if (num2 >= pattern.Length)
+                double gapLength = pattern[ip++];
+                if (ip >= pattern.Length)
                 {
-                    num2 = 0;
+                    ip = 0;
                 }
-                num = num4 + num5;
-                if (!(num < length))
+                t0 = t1 + gapLength;
+                if (!(t0 < length))
                 {
                     break;
                 }
