@@ -506,44 +506,44 @@ public class Make2d_OBSOLETE : GH_Component
         /// </summary>
         public static void section(List<Curve> x, List<string> z, out List<Curve> A, out List<Curve> B)
         {
-            List<Curve> list = new List<Curve>();
-            List<Curve> list2 = new List<Curve>();
+            List<Curve> A1 = new List<Curve>();
+            List<Curve> B2 = new List<Curve>();
             checked
             {
-                int num = 0;
+                int i = 0;
                 foreach (Curve item in x)
                 {
-                    if (!(z[num] == "SectionCut"))
+                    if (!(z[i] == "SectionCut"))
                     {
-                        list2.Add(item);
+                        B2.Add(item);
                     }
                     else
                     {
-                        list.Add(item);
+                        A1.Add(item);
                     }
-                    num++;
+                    i++;
                 }
-                A = list;
-                B = list2;
+                A = A1;
+                B = B2;
             }
         }
 
         public static List<Curve> closecurve(List<Curve> curve)
         {
             Interval collapsedInterval = new Interval(0.0, 1.0);
-            List<Curve> list = new List<Curve>();
+            List<Curve> crvadd = new List<Curve>();
             checked
             {
                 foreach (Curve item in curve)
                 {
-                    List<NurbsCurve> list2 = new List<NurbsCurve>();
+                    List<NurbsCurve> adpCrv = new List<NurbsCurve>();
                     NurbsCurve nurbsCurve = item.ToNurbsCurve();
                     nurbsCurve.Domain = collapsedInterval;
-                    list2.Add(nurbsCurve);
-                    list2.Add(new Line(nurbsCurve.PointAt(0.0), nurbsCurve.PointAt(1.0)).ToNurbsCurve());
-                    list.AddRange(Curve.JoinCurves(list2).ToList());
+                    adpCrv.Add(nurbsCurve);
+                    adpCrv.Add(new Line(nurbsCurve.PointAt(0.0), nurbsCurve.PointAt(1.0)).ToNurbsCurve());
+                    crvadd.AddRange(Curve.JoinCurves(adpCrv).ToList());
                 }
-                return list;
+                return crvadd;
             }
         }
 
@@ -553,10 +553,10 @@ public class Make2d_OBSOLETE : GH_Component
         /// </summary>
         public static int pointinCurve(List<Curve> crv, Point3d pts)
         {
-            List<PointContainment> list = new List<PointContainment>();
-            List<PointContainment> list2 = new List<PointContainment>();
-            List<int> list3 = new List<int>();
-            int result;
+            List<PointContainment> ckin = new List<PointContainment>();
+            List<PointContainment> clip = new List<PointContainment>();
+            List<int> cr = new List<int>();
+            int val;
             Interval collapsedInterval = new Interval(0.0, 1.0);
             checked
             {
@@ -566,47 +566,47 @@ public class Make2d_OBSOLETE : GH_Component
                     item.Domain = collapsedInterval;
                     // The test plane passes through three points on the curve, which gives the
                     // curve's own plane when the curve is planar.
-                    PointContainment item2 = item.Contains(pts, new Plane(item.PointAt(0.0), item.PointAt(0.25), item.PointAt(0.75)), RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
-                    list.Add(item2);
+                    PointContainment crvpt = item.Contains(pts, new Plane(item.PointAt(0.0), item.PointAt(0.25), item.PointAt(0.75)), RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
+                    ckin.Add(crvpt);
                 }
-                int num = 0;
-                foreach (PointContainment item3 in list)
+                int ix = 0;
+                foreach (PointContainment ci in ckin)
                 {
-                    if (item3 == PointContainment.Inside)
+                    if (ci == PointContainment.Inside)
                     {
-                        list2.Add(item3);
-                        list3.Add(2);
+                        clip.Add(ci);
+                        cr.Add(2);
                         continue;
                     }
-                    if (item3 == PointContainment.Coincident)
+                    if (ci == PointContainment.Coincident)
                     {
-                        list2.Add(item3);
-                        list3.Add(0);
+                        clip.Add(ci);
+                        cr.Add(0);
                         continue;
                     }
                     // Outside is only recorded when the last result is reached; earlier outside
                     // results add nothing.
-                    if (num == list.Count - 1)
+                    if (ix == ckin.Count - 1)
                     {
-                        list2.Add(item3);
-                        list3.Add(1);
+                        clip.Add(ci);
+                        cr.Add(1);
                         break;
                     }
-                    num++;
+                    ix++;
                 }
-                if (list2.Count == 1)
+                if (clip.Count == 1)
                 {
-                    result = list3[0];
+                    val = cr[0];
                 }
-                else if (list.Count == 0)
+                else if (ckin.Count == 0)
                 {
-                    result = 1;
+                    val = 1;
                 }
                 else
                 {
-                    result = 3;
+                    val = 3;
                 }
-                return result;
+                return val;
             }
         }
     }
