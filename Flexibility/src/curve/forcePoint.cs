@@ -153,9 +153,9 @@ namespace Flexibility.curve
 
             public static int ptinCurves(List<Curve> crv, Point3d pts, double tol)
             {
-                List<PointContainment> list = new List<PointContainment>();
-                List<PointContainment> list2 = new List<PointContainment>();
-                List<int> list3 = new List<int>();
+                List<PointContainment> ckin = new List<PointContainment>();
+                List<PointContainment> clip = new List<PointContainment>();
+                List<int> cr = new List<int>();
 
                 foreach (Curve curve in crv)
                 {
@@ -166,54 +166,51 @@ namespace Flexibility.curve
                     // Containment is tested in this plane, so a curve whose three points are
                     // collinear gives no usable plane.
                     Plane plane = new Plane(curve.PointAt(0.0), curve.PointAt(0.25), curve.PointAt(0.75));
-                    PointContainment pointContainment2 = curve.Contains(pts, plane, tol);
-                    list.Add(pointContainment2);
+                    PointContainment crvpt = curve.Contains(pts, plane, tol);
+                    ckin.Add(crvpt);
                 }
 
-                // num counts curves that were neither Inside nor Coincident. A 1 (outside) is
+                // ix counts curves that were neither Inside nor Coincident. A 1 (outside) is
                 // recorded only when the last curve is reached and every curve before it was also
                 // outside.
-                int num = 0;
-                foreach (PointContainment mm in list)
+                int ix = 0;
+                foreach (PointContainment ci in ckin)
                 {
-                    if (mm == PointContainment.Inside)
+                    if (ci == PointContainment.Inside)
                     {
-                        list2.Add(mm);
-                        list3.Add(2);
+                        clip.Add(ci);
+                        cr.Add(2);
                     }
-                    else if (mm == PointContainment.Coincident)
+                    else if (ci == PointContainment.Coincident)
                     {
-                        list2.Add(mm);
-                        list3.Add(0);
+                        clip.Add(ci);
+                        cr.Add(0);
                     }
                     else
                     {
-                        if (num == list.Count - 1)
+                        if (ix == ckin.Count - 1)
                         {
-                            list2.Add(mm);
-                            list3.Add(1);
+                            clip.Add(ci);
+                            cr.Add(1);
                             break;
                         }
-                        num++;
+                        ix++;
                     }
                 }
-                string str;
-                int num2;
+                int val;
                 // Returns 2 when the point is inside exactly one curve, 0 when it lies on exactly
                 // one, 1 when it is outside all of them, and 3 when it hits more than one curve.
                 // With an empty curve list nothing is recorded and 3 is returned. Callers treat
                 // only 2 as inner.
-                if (list2.Count == 1)
+                if (clip.Count == 1)
                 {
-                    str = list2[0].ToString();
-                    num2 = list3[0];
+                    val = cr[0];
                 }
                 else
                 {
-                    str = "Coincident and Inside";
-                    num2 = 3;
+                    val = 3;
                 }
-                return num2;
+                return val;
             }
 
             
