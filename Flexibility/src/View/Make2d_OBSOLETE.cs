@@ -275,7 +275,7 @@ public class Make2d_OBSOLETE : GH_Component
                 List<Curve> hidCurves2d = hidCurves3d;
                 List<string> visType2d = visType;
                 // Curves get the domain 0 to 1 so that PointAt(0.5) below lands mid-parameter.
-                Interval collapsedInterval = new Interval(0.0, 1.0);
+                Interval unitInterval = new Interval(0.0, 1.0);
                 if (getclipplane)
                 {
                     List<Curve> clipCurves = new List<Curve>();
@@ -287,7 +287,7 @@ public class Make2d_OBSOLETE : GH_Component
                     seccurves2d = make.closecurve(seccurves2d);
                     foreach (Curve item8 in clipCurves)
                     {
-                        item8.Domain = collapsedInterval;
+                        item8.Domain = unitInterval;
                         // Codes 2 (inside exactly one closed section) and 3 (ambiguous) drop the
                         // curve; visible lines passing through the cut material are removed this
                         // way.
@@ -530,7 +530,7 @@ public class Make2d_OBSOLETE : GH_Component
 
         public static List<Curve> closecurve(List<Curve> curve)
         {
-            Interval collapsedInterval = new Interval(0.0, 1.0);
+            Interval unitInterval = new Interval(0.0, 1.0);
             List<Curve> crvadd = new List<Curve>();
             checked
             {
@@ -538,7 +538,7 @@ public class Make2d_OBSOLETE : GH_Component
                 {
                     List<NurbsCurve> adpCrv = new List<NurbsCurve>();
                     NurbsCurve nurbsCurve = item.ToNurbsCurve();
-                    nurbsCurve.Domain = collapsedInterval;
+                    nurbsCurve.Domain = unitInterval;
                     adpCrv.Add(nurbsCurve);
                     adpCrv.Add(new Line(nurbsCurve.PointAt(0.0), nurbsCurve.PointAt(1.0)).ToNurbsCurve());
                     crvadd.AddRange(Curve.JoinCurves(adpCrv).ToList());
@@ -557,13 +557,13 @@ public class Make2d_OBSOLETE : GH_Component
             List<PointContainment> clip = new List<PointContainment>();
             List<int> cr = new List<int>();
             int val;
-            Interval collapsedInterval = new Interval(0.0, 1.0);
+            Interval unitInterval = new Interval(0.0, 1.0);
             checked
             {
                 foreach (Curve item in crv)
                 {
                     // This changes the domain of the caller's curves in place.
-                    item.Domain = collapsedInterval;
+                    item.Domain = unitInterval;
                     // The test plane passes through three points on the curve, which gives the
                     // curve's own plane when the curve is planar.
                     PointContainment crvpt = item.Contains(pts, new Plane(item.PointAt(0.0), item.PointAt(0.25), item.PointAt(0.75)), RhinoDoc.ActiveDoc.ModelAbsoluteTolerance);
