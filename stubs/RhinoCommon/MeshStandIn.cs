@@ -219,12 +219,23 @@ namespace Rhino.Geometry
 
             /// <summary>
             /// Turns faces so that neighbours agree (a shared edge runs opposite ways in the two),
-            /// spreading from the first face of each piece; returns how many were turned.
+            /// spreading from the first face of each piece; returns how many were turned. As in
+            /// Rhino, the face normals follow and the vertex normals are left as they were.
             /// </summary>
             public int UnifyNormals()
             {
                 var faces = mesh.Faces; var topo = mesh.TopologyEdges;
-                var seen = new bool[faces.Count]; int flipped = 0;
+                // Read before any face turns: each face's corners as topology vertices, in order.
+                var corners = Enumerable.Range(0, faces.Count).Select(f => mesh.TopologyVertices.IndicesFromFace(f)).ToArray();
+                var edges = Enumerable.Range(0, faces.Count).Select(f => topo.GetEdgesForFace(f)).ToArray();
+                var ends = Enumerable.Range(0, topo.Count).Select(e => topo.GetTopologyVertices(e)).ToArray();
+                var neighbours = Enumerable.Range(0, topo.Count).Select(e => topo.GetConnectedFaces(e)).ToArray();
+                bool Forward(int f, int e)
+                {
+                    var v = corners[f];
+                    return Enumerable.Range(0, v.Length).Any(i => v[i] == ends[e].I && v[(i + 1) % v.Length] == ends[e].J);
+                }
+                var seen = new bool[faces.Count]; var turn = new bool[faces.Count];
                 for (int start = 0; start < faces.Count; start++)
                 {
                     if (seen[start]) continue;
@@ -233,19 +244,21 @@ namespace Rhino.Geometry
                     while (queue.Count > 0)
                     {
                         int f = queue.Dequeue();
-                        foreach (int e in topo.GetEdgesForFace(f))
+                        foreach (int e in edges[f])
                         {
-                            var con = topo.GetConnectedFaces(e, out bool[] same);
+                            var con = neighbours[e];
                             if (con.Length != 2) continue;
-                            int k = con[0] == f ? 1 : 0, g = con[k];
+                            int g = con[0] == f ? con[1] : con[0];
                             if (seen[g]) continue;
                             seen[g] = true;
-                            if (same[0] == same[1]) { faces.SetFace(g, Reversed(faces[g])); flipped++; }
+                            turn[g] = (Forward(f, e) != turn[f]) == Forward(g, e);
                             queue.Enqueue(g);
                         }
                     }
                 }
-                if (flipped > 0) mesh.RebuildNormals();
+                for (int f = 0; f < faces.Count; f++) if (turn[f]) faces.SetFace(f, Reversed(faces[f]));
+                int flipped = turn.Count(t => t);
+                if (flipped > 0) mesh.FaceNormals.ComputeFaceNormals();
                 return flipped;
             }
 

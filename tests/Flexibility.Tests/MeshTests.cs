@@ -63,6 +63,14 @@ namespace Flexibility.Tests
             var mesh = (Mesh)Run.Component("RebuildNormalMesh", "M=" + Box, "UN?=true").Values(0).Single();
             var centre = new Point3d(0.5, 0.5, 0.5);
             Assert.All(Enumerable.Range(0, mesh.Faces.Count), f => Assert.True(mesh.FaceNormals[f] * (mesh.Faces.GetFaceCenter(f) - centre) > 0));
+            // Two quads wound against each other: the turned face's vertices point up as well.
+            var strip = new Mesh();
+            foreach (var (x, y) in new[] { (0, 0), (1, 0), (1, 1), (0, 1), (2, 0), (2, 1) }) strip.Vertices.Add(x, y, 0);
+            strip.Faces.AddFace(0, 1, 2, 3);
+            strip.Faces.AddFace(1, 2, 5, 4);
+            var tree = Run.Tree((new Grasshopper.Kernel.Data.GH_Path(0), new object[] { strip }));
+            var unified = (Mesh)Run.WithTree("RebuildNormalMesh", 0, tree, "UN?=true").Values(0).Single();
+            Assert.All(Enumerable.Range(0, unified.Normals.Count), v => Assert.Equal(1, unified.Normals[v].Z, 6));
         }
 
         [Fact]

@@ -56,10 +56,9 @@ namespace Flexibility.Gh.mesh
             da.GetData(0, ref mesh);
             mesh = mesh.DuplicateMesh();
             da.GetData(1, ref Unify);
-            // Normals are rebuilt before unifying, so when unify flips faces the normals are not
-            // computed again afterwards.
-            mesh.RebuildNormals();
+            // Normals are rebuilt after unifying, so the vertex normals follow the flipped faces.
             if (Unify) mesh.UnifyNormals();
+            mesh.RebuildNormals();
             da.SetData(0, mesh);
         }
 

@@ -34,11 +34,11 @@ namespace Flexibility.mesh
             da.GetData(0, ref mrn);
             da.GetData(1, ref UnNormals);
 
-            // Normals are rebuilt before unifying, so unify acts on freshly computed face normals.
+            // Normals are rebuilt after unifying, so the vertex normals follow the flipped faces.
             mrn = mrn.DuplicateMesh();
-            mrn.RebuildNormals();
             if(UnNormals)
             mrn.UnifyNormals();
+            mrn.RebuildNormals();
 
 
 
