@@ -784,12 +784,11 @@ namespace Flexibility
         {
             DataTree<Point3d> Tree2 = new DataTree<Point3d>();
 
-            // Reads branches by the paths {0}, {1} and so on, not by the tree's own paths.
-            // EnsurePath creates an empty branch when one is missing. Each item must be a boxed
-            // Point3d, or the cast throws.
+            // Reads the branches in order, whatever their paths, into the paths {0}, {1} and so
+            // on. Each item must be a boxed Point3d, or the cast throws.
             for (int branchIndex = 0; branchIndex < Tree.BranchCount; branchIndex++)
             {
-                Tree2.AddRange(Tree.EnsurePath(new GH_Path(branchIndex)).ConvertAll(j => (Point3d)j), new GH_Path(branchIndex));
+                Tree2.AddRange(Tree.Branch(branchIndex).ConvertAll(j => (Point3d)j), new GH_Path(branchIndex));
             }
             return Tree2;
         }

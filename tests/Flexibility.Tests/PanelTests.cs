@@ -14,6 +14,10 @@ namespace Flexibility.Tests
             var patches = c.Values(0).Cast<Brep>().ToList();
             Assert.True(patches.Count >= 4);
             Assert.Equal(100, patches.Sum(b => { var box = b.GetBoundingBox(true); return box.Diagonal.X * box.Diagonal.Y; }), 6);
+            // A single patch is its own random pick and keeps the start of the division range.
+            var one = System.Threading.Tasks.Task.Run(() => Run.Component("Isotrim_Random", "Srf=surface({0,0,0},{10,0,0},{10,10,0},{0,10,0})", "U=1", "V=1", "D=1 To 3", "n=1").Values(0));
+            Assert.True(one.Wait(60000));
+            Assert.Single(one.Result);
         }
     
         [Fact]
@@ -173,6 +177,11 @@ namespace Flexibility.Tests
             var c = Run.WithTree("Triangle_Curve", 0, tree, "Wrappaths=false", "Wrapitems=false", "degree=1", "close=true");
             Assert.NotEmpty(c.Values(0));
             Assert.NotEmpty(c.Values(1));
+            // Rows on nested paths are read in order too, and the solve ends.
+            var nested = Run.Tree((new Grasshopper.Kernel.Data.GH_Path(0, 0), new object[] { new Point3d(0, 0, 0), new Point3d(1, 0, 0) }), (new Grasshopper.Kernel.Data.GH_Path(1, 0), new object[] { new Point3d(0, 1, 0), new Point3d(1, 1, 0) }));
+            var solve = System.Threading.Tasks.Task.Run(() => Run.WithTree("Triangle_Curve", 0, nested, "Wrappaths=false", "Wrapitems=false", "degree=1", "close=false").Values(0));
+            Assert.True(solve.Wait(60000));
+            Assert.Equal(2, solve.Result.Count);
         }
 
         [Fact]

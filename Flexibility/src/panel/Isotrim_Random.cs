@@ -138,12 +138,13 @@ namespace Flexibility.Panel
             /// <summary>
             /// Linearly maps the list's min..max onto Target. Example: {2,4,6} onto 1..5 gives
             /// 1,3,5. A reversed Target mirrors the result, so the nearest patch gets the largest
-            /// value.
+            /// value. Equal values, such as a single one, all map to the start of Target.
             /// </summary>
             public static List<double> remap(List<double> list, Interval Target)
             {
                 var newlist = new List<double>();
                 var diferance = list.Max() - list.Min();
+                if (diferance == 0) diferance = 1;
                 foreach (var item in list)
                 {
                     if (Target.T0 < Target.T1)
@@ -193,8 +194,8 @@ namespace Flexibility.Panel
 
                         // The same seed is used on every call, so all patches in a pass measure to
                         // the same chosen patch. Enumerable.Range excludes the upper bound, so
-                        // indices run from 0 to Count-2.
-                        var randomSrf = randomN.randomInt(1, seed, new Interval(0, allSurf.Count - 1))[0];
+                        // indices run from 0 to Count-1.
+                        var randomSrf = randomN.randomInt(1, seed, new Interval(0, allSurf.Count))[0];
                         var cen = Rhino.Geometry.AreaMassProperties.Compute(allSurf[randomSrf]).Centroid;
                         dis.Add(point3d.DistanceTo(cen));
                     }

@@ -130,7 +130,7 @@ namespace Flexibility.Panel
                 {
                     // Items are cast straight to Point3d, so every item in the input tree must be
                     // a point.
-                    TreePt.AddRange(Tree.EnsurePath(new Grasshopper.Kernel.Data.GH_Path(i)).ConvertAll(j => (Point3d)j), new Grasshopper.Kernel.Data.GH_Path(i));
+                    TreePt.AddRange(Tree.Branch(i).ConvertAll(j => (Point3d)j), new Grasshopper.Kernel.Data.GH_Path(i));
                 }
                 return TreePt;
             }
