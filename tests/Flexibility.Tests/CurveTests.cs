@@ -471,6 +471,11 @@ namespace Flexibility.Tests
             var rebuilt = (Curve)Run.Component("RebuildCurve+", "Crv=polyline({0,0,0},{4,0,0},{4,4,0})", "N=6").Values(0).Single();
             Assert.Equal(0, Distance(rebuilt, new Point3d(4, 0, 0)), 6);
             Assert.Equal(8, rebuilt.GetLength(), 6);
+            // The given degree holds beside another kind of component whose fifth input is empty.
+            var c = Run.Component("RebuildCurve+", "Crv=polyline({0,0,0},{4,0,0},{4,4,0},{8,4,0})", "N=6", "Spl=false", "Deg=3");
+            c.OnPingDocument().AddObject(FlexibilityHost.Host.Find("Bake_With_Texture_").CreateInstance(), false);
+            c.ExpireSolution(true);
+            Assert.Equal(3, ((Curve)c.Values(0).Single()).Degree);
         }
 
         [Fact]
@@ -511,6 +516,12 @@ namespace Flexibility.Tests
             var blend = (Curve)c.Values(1).Single();
             Assert.Equal(0, blend.PointAtStart.Y, 6);
             Assert.Equal(10, blend.PointAtEnd.X, 6);
+            // A flip turns a copy: the wired curve keeps its direction and a new solve gives the same blend.
+            var flipped = Run.Component("Blend Curve", "CrvA=line({0,0,0},{5,0,0})", "CrvB=line({10,5,0},{10,10,0})", "flA=true", "flB=false", "RevA=false", "RevB=false", "revAB=false", "revBB=false");
+            var first = ((Curve)flipped.Values(1).Single()).PointAtStart;
+            flipped.ExpireSolution(true);
+            Assert.Equal(first, ((Curve)flipped.Values(1).Single()).PointAtStart);
+            Assert.Equal(new Point3d(0, 0, 0), ((Curve)flipped.Params.Input[0].VolatileData.AllData(true).Single().ScriptVariable()).PointAtStart);
         }
 
         [Fact]

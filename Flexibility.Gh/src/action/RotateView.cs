@@ -145,8 +145,8 @@ namespace Flexibility.Gh.action
             if(run)
             {
                 // The pivot is the centre of the combined bounding box of all converted inputs,
-                // recomputed here. The angle is passed on exactly as given.
-                view.ActiveViewport.Rotate(angle, vector, bbx(geometry).Center);
+                // recomputed here. The angle is given in degrees and turned into radians.
+                view.ActiveViewport.Rotate(Rhino.RhinoMath.ToRadians(angle), vector, bbx(geometry).Center);
             }
             // refrash doc
             view.Redraw();

@@ -141,6 +141,9 @@ namespace Flexibility.Gh.curve
             // of the already trimmed curves.
             int side = Bothside ? 2 : 1;
 
+            // Copies, so the input curves shared with other components stay as they are.
+            CrvA = CrvA.DuplicateCurve();
+            CrvB = CrvB.DuplicateCurve();
             CrvA.Domain = domain;
             CrvB.Domain = domain;
 
@@ -175,14 +178,15 @@ namespace Flexibility.Gh.curve
                     CrvB.Domain = domain;
                 }
                 blend_crv.Domain = domain;
-                // The closest-point test picks the CurveEnd value, 1 for start and 2 for end. The
-                // distance from CrvA's start to the blend start is how far to trim or extend.
-                if (blend_crv.ClosestPoint(CrvA.PointAt(1), out btA)) { a_cmode = 1; blend_crv.ClosestPoint(CrvA.PointAt(0), out btA); dstA_toCompare = Math.Abs(CrvA.PointAt(0).DistanceTo(blend_crv.PointAt(0))); }
-                else { a_cmode = 2; blend_crv.ClosestPoint(CrvA.PointAt(0), out btA); dstA_toCompare = Math.Abs(CrvA.PointAt(0).DistanceTo(blend_crv.PointAt(0))); }
+                // The end of CrvA nearer the blend start picks the CurveEnd value, 1 for start and 2
+                // for end. The distance from that end to the blend start is how far to trim or
+                // extend.
+                if (CrvA.PointAt(0).DistanceTo(blend_crv.PointAt(0)) <= CrvA.PointAt(1).DistanceTo(blend_crv.PointAt(0))) { a_cmode = 1; blend_crv.ClosestPoint(CrvA.PointAt(0), out btA); dstA_toCompare = Math.Abs(CrvA.PointAt(0).DistanceTo(blend_crv.PointAt(0))); }
+                else { a_cmode = 2; blend_crv.ClosestPoint(CrvA.PointAt(0), out btA); dstA_toCompare = Math.Abs(CrvA.PointAt(1).DistanceTo(blend_crv.PointAt(0))); }
                 // For B the distance is measured to the blend end, because the blend runs from A
                 // to B.
-                if (blend_crv.ClosestPoint(CrvB.PointAt(0), out btB)) { b_cmode = 1; blend_crv.ClosestPoint(CrvB.PointAt(0), out btB); dstB_toCompare = Math.Abs(CrvB.PointAt(0).DistanceTo(blend_crv.PointAt(1))); }
-                else { b_cmode = 2; blend_crv.ClosestPoint(CrvB.PointAt(0), out btB); dstB_toCompare = Math.Abs(CrvB.PointAt(0).DistanceTo(blend_crv.PointAt(1))); }
+                if (CrvB.PointAt(0).DistanceTo(blend_crv.PointAt(1)) <= CrvB.PointAt(1).DistanceTo(blend_crv.PointAt(1))) { b_cmode = 1; blend_crv.ClosestPoint(CrvB.PointAt(0), out btB); dstB_toCompare = Math.Abs(CrvB.PointAt(0).DistanceTo(blend_crv.PointAt(1))); }
+                else { b_cmode = 2; blend_crv.ClosestPoint(CrvB.PointAt(0), out btB); dstB_toCompare = Math.Abs(CrvB.PointAt(1).DistanceTo(blend_crv.PointAt(1))); }
 
 
                 trimACrv_toCompare = CrvA;

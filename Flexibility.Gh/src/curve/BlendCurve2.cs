@@ -76,6 +76,9 @@ namespace Flexibility.Gh.curve
             da.GetData(9, ref Bothside);
             da.GetData(10, ref Joint);
 
+            // Copies, so the input curves shared with other components stay as they are.
+            crvA = crvA.DuplicateCurve();
+            crvB = crvB.DuplicateCurve();
             if (flipA) { crvA.Reverse(); }
             if (flipB) { crvB.Reverse(); }
             int side = Bothside ? 2 : 1;

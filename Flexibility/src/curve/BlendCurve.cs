@@ -133,9 +133,11 @@ namespace Flexibility.curve
 
             
             // Every curve is reparameterised to 0..1 so that PointAt(0) and PointAt(1) are always
-            // its ends. This changes the input curves themselves, and the duplicates made below
-            // inherit the same domain.
+            // its ends. This is done on copies, so the input curves shared with other components
+            // stay as they are, and the duplicates made below inherit the same domain.
             Interval crvDomain = new Interval(0, 1);
+            CA = CA.DuplicateCurve();
+            CB = CB.DuplicateCurve();
             CA.Domain = crvDomain;
             CB.Domain = crvDomain;
 

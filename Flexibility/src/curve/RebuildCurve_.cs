@@ -92,8 +92,8 @@ namespace Flexibility.curve
                 var _contextCompo = ComponentCheck();
                 foreach (var seg in segs)
                 {
-                    // The choice between the segment's own degree and the input degree depends on
-                    // a canvas-wide check, not on this component.
+                    // The segment's own degree is used when a Rebuild Curve component on the canvas
+                    // has no Degree data.
                     var byDeg = _contextCompo ? seg.Degree : degree;
                     list.Add(seg.Rebuild(count, byDeg, tangents));
                 }
@@ -166,8 +166,8 @@ namespace Flexibility.curve
         }
 
         /// <summary>
-        /// Returns true if any component on the active canvas has a fifth input with no data. Any
-        /// failure, such as having no canvas, yields false.
+        /// Returns true if a Rebuild Curve component on the active canvas has no data in its fifth
+        /// input, the Degree. Any failure, such as having no canvas, yields false.
         /// </summary>
         private static bool ComponentCheck()
         {
@@ -175,7 +175,7 @@ namespace Flexibility.curve
             {
                 var _canvas = Instances.ActiveCanvas;
 
-                var components = _canvas.Document.Objects.OfType<GH_Component>();
+                var components = _canvas.Document.Objects.OfType<RebuildCurve_>();
 
                 foreach (var compo in components)
                 {

@@ -157,10 +157,12 @@ namespace Flexibility.curve
                 List<PointContainment> clip = new List<PointContainment>();
                 List<int> cr = new List<int>();
 
-                foreach (Curve curve in crv)
+                foreach (Curve attractor in crv)
                 {
-                    // Reparameterising to 0..1 changes the caller's curve objects, and it lets the
+                    // A copy is reparameterised to 0..1, so the caller's curves, which the parallel
+                    // version shares between threads, are only read; the 0..1 domain lets the
                     // plane below be built from the same fractions of every curve.
+                    Curve curve = attractor.DuplicateCurve();
                     curve.Domain = new Interval(0.0, 1.0);
                     // The plane goes through the points at 0, 0.25 and 0.75 of the curve.
                     // Containment is tested in this plane, so a curve whose three points are
