@@ -41,6 +41,10 @@ namespace Flexibility.Tests
         {
             Assert.Equal(new object[] { true, true, false }, Run.Component("Collision_Many_Many", "G=" + Overlapping).Values(2));
             Assert.Equal(new object[] { false, false }, Run.Component("Collision_Many_Many", "G=sphere({0,0,0},5)|line({4,4,-10},{4,4,10})").Values(2));
+            // An extrusion in the second list is tested against each of the first.
+            var rod = new Grasshopper.Kernel.Types.GH_Extrusion(Rhino.Geometry.Extrusion.Create(new Rhino.Geometry.Circle(new Rhino.Geometry.Point3d(0, 0, -5), 1).ToNurbsCurve(), 10, true));
+            var mix = Run.Tree((new Grasshopper.Kernel.Data.GH_Path(0), new object[] { rod }));
+            Assert.Equal(new object[] { true, false }, Run.WithTree("Collision_Many_Many", 1, mix, "G=line({-5,0,0},{5,0,0})|line({20,0,0},{30,0,0})").Values(2));
             Assert.Equal(new object[] { true, true, false }, Run.Component("Collision_Many_Many_Curve_Custom", "Crv=line({0,0,0},{2,0,0})|line({1,-1,0},{1,1,0})|line({5,5,0},{6,5,0})").Values(2));
             Assert.Equal(new object[] { true, true, false }, Run.Component("Collision_Many_Many_Mesh_Custom", "M=" + Overlapping).Values(2));
         }

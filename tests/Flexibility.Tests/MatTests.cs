@@ -94,6 +94,9 @@ namespace Flexibility.Tests
             Run.Component("Bake_With_Texture_", "Geo=box({0,0,0},{1,1,1})", "Bake?=true", "Nam=Tex", "MatN=M1", "Dif-C=255,0,0");
             var baked = doc.Objects.Skip(before).Single();
             Assert.Equal("Tex", doc.Layers[baked.Attributes.LayerIndex].Name);
+            // With no layer name the Layer Index is the layer.
+            Run.Component("Bake_With_Texture_", "Geo=box({0,0,0},{1,1,1})", "Bake?=true", "Lix=0");
+            Assert.Equal(0, doc.Objects.Last().Attributes.LayerIndex);
         }
 
         [Fact]

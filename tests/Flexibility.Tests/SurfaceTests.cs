@@ -185,7 +185,8 @@ namespace Flexibility.Tests
         public void Extrude_2_side_extrudes_both_ways_and_caps()
         {
             var c = Run.Component("Extrude2Side", "Base=rectangle({0,0,0},2,2)", "dir={0,0,1}", "B?=true", "Splt?=false", "bak?=false", "cap?=true");
-            Assert.Equal(2, BoxOf(c).Diagonal.Z, 6);
+            Assert.Equal(-0.5, BoxOf(c).Min.Z, 6);  // half of dir to each side
+            Assert.Equal(0.5, BoxOf(c).Max.Z, 6);
             Assert.StartsWith("Bothside", c.Message);
             Assert.EndsWith("Cap on", c.Message);
             var solid = (Brep)c.Values(0).Single();
@@ -544,12 +545,13 @@ namespace Flexibility.Tests
         }
 
         [Fact]
-        public void Fillet_chamfer_edge_2_cuts_the_edges_one_after_another_by_the_last_result_s_indices()
+        public void Fillet_chamfer_edge_2_cuts_the_given_edges_of_the_input_one_after_another()
         {
+            // Edge 0 runs along x at the origin and edge 8 up z from it.
             var b = (Brep)Run.Component("Fillet_chamfer_EdgeVarible2", "Brep=box({0,0,0},{10,10,10})", "EdgeIndeces=0|8", "StartRadii=2|1", "EndRadii=2|1", "blendType=0", "railType=0").Values(0).Single();
             Assert.True(b.IsSolid);
             Assert.All(b.Faces, f => Assert.True(f.IsPlanar(1e-6)));
-            Assert.Superset(new HashSet<string> { "0,0,2", "0,2,0", "10,2,0", "10,0,2", "10,10,9", "10,9,10", "0,9,10", "0,10,9" }, new HashSet<string>(b.Vertices.Select(v => v.Location.ToString())));
+            Assert.Superset(new HashSet<string> { "0,2,0", "10,2,0", "10,0,2", "1,0,10", "0,1,10", "0,1,1", "1,0,2" }, new HashSet<string>(b.Vertices.Select(v => v.Location.ToString())));
             // A chamfer after a fillet: only the faces at the chamfered edge's ends need be flat.
             var mixed = (Brep)Run.Component("Fillet_chamfer_EdgeVarible2", "Brep=box({0,0,0},{10,10,10})", "EdgeIndeces=0|5", "StartRadii=1|2", "EndRadii=1|2", "blendType=1|0", "railType=0").Values(0).Single();
             Assert.True(mixed.IsSolid);

@@ -310,6 +310,9 @@ namespace Flexibility.Intersections
                         case GH_SubD ghbrep:
                             geo2.Add(ghbrep.Value);
                             break;
+                        case GH_Extrusion ghbrep:
+                            geo2.Add(ghbrep.Value.ToBrep());
+                            break;
                     }
                 }
             }

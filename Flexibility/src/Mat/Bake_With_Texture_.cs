@@ -217,7 +217,7 @@ namespace Flexibility.Mat
 
             try
             {
-                // A blank layer name bakes to a top-level layer "A".
+                // A blank layer name bakes to the Layer Index layer, else to the current layer.
                 string effectiveLayerPath = string.IsNullOrWhiteSpace(layerName) ? "A" : layerName;
                 // The default material name comes from the leaf of the path. "Parent::Child::Leaf"
                 // gives "Leaf_mat", and a blank path gives "A_mat".
@@ -225,7 +225,7 @@ namespace Flexibility.Mat
 
                 int resolvedLayerIndex = ResolveBakeLayerIndex(
                     doc,
-                    effectiveLayerPath,
+                    layerName,
                     layerIndex,
                     diffuseColor,
                     effectiveMaterialName,

@@ -90,10 +90,10 @@ namespace Flexibility.surface
             tree_B2.AddRange(BreOnUnion);
             List<Brep> B_list = tree_B2.AllData();
             // Caps and original Breps are passed together so CreateSolid can close each region the
-            // planes bound.
+            // planes bound. It is null when no region is closed, and the output is then empty.
             Brep[] out_Brep = Brep.CreateSolid(B_list, Tolerance);
 
-            da.SetDataList(0, out_Brep.ToList());
+            da.SetDataList(0, out_Brep);
 
         }
 

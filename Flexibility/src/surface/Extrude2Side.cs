@@ -149,11 +149,11 @@ namespace Flexibility.surface
                 {
                     //Special Bothside extrude
                     Curve C = crv.DuplicateCurve();
-                    // For both-side extrusion the curve moves back by dir, then extrudes by 2·dir.
-                    // Example: dir (0,0,5) gives a span from z-5 to z+5.
-                    Transform T = Transform.Translation(-1 * dir);
+                    // For both-side extrusion the curve moves back by half of dir, then extrudes by
+                    // dir. Example: dir (0,0,5) gives a span from z-2.5 to z+2.5.
+                    Transform T = Transform.Translation(-0.5 * dir);
                     C.Transform(T);
-                    BB = Surface.CreateExtrusion(C, 2 * dir);
+                    BB = Surface.CreateExtrusion(C, dir);
                 }
 
                 //Split Kinky Faces
@@ -202,16 +202,16 @@ namespace Flexibility.surface
                 }
 
 
-                // Uses the same shift-back and double-length scheme as the curve branch.
+                // Uses the same half shift-back scheme as the curve branch.
                 if (B_S is false)
                     BB = extrude.ExtrudeBrep(brep, dir);
                 else
                 {
                     //Special Extrude
                     Brep C = brep.DuplicateBrep();
-                    Transform T = Transform.Translation(-1 * dir);
+                    Transform T = Transform.Translation(-0.5 * dir);
                     C.Transform(T);
-                    BB = extrude.ExtrudeBrep(C, 2 * dir);
+                    BB = extrude.ExtrudeBrep(C, dir);
                 }
 
                 B = (dynamic)BB;

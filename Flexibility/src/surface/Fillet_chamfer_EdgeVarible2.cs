@@ -74,11 +74,14 @@ namespace Flexibility.surface
 
             Brep[] Breps = new Brep[1];
             Breps[0] = _inputbrep;
-            // Each pass fillets one edge of the brep produced by the previous pass, so the edge
-            // indices refer to whatever edges that intermediate brep has.
+            // Each pass fillets one edge of the brep produced by the previous pass. A fillet
+            // numbers the edges anew, so each input edge is found again on that brep as the edge
+            // nearest the input edge's midpoint.
             for (int i = 0; i < _IntList_edgelist.Count; i++)
             {
-                List<int> _edges = new List<int>() { _IntList_edgelist[i] };
+                Curve _inputEdge = _inputbrep.Edges[_IntList_edgelist[i]];
+                Point3d _mid = _inputEdge.PointAt(_inputEdge.Domain.Mid);
+                List<int> _edges = new List<int>() { Enumerable.Range(0, Breps[0].Edges.Count).OrderBy(k => { Breps[0].Edges[k].ClosestPoint(_mid, out double t); return Breps[0].Edges[k].PointAt(t).DistanceTo(_mid); }).First() };
                 // When the radius and blend type lists are shorter than the edge list, the last
                 // value is repeated; for radii 1, 2 and three edges, the third edge gets 2.
                 double _startRadius = i < _NumList_startradius.Count ? _NumList_startradius[i]
