@@ -157,17 +157,15 @@ namespace Flexibility.curve
                 List<PointContainment> clip = new List<PointContainment>();
                 List<int> cr = new List<int>();
 
-                foreach (Curve attractor in crv)
+                foreach (Curve curve in crv)
                 {
-                    // A copy is reparameterised to 0..1, so the caller's curves, which the parallel
-                    // version shares between threads, are only read; the 0..1 domain lets the
-                    // plane below be built from the same fractions of every curve.
-                    Curve curve = attractor.DuplicateCurve();
-                    curve.Domain = new Interval(0.0, 1.0);
+                    // The fractions are read off each curve's own domain, so the caller's curves,
+                    // which the parallel version shares between threads, are only read.
+                    Interval domain = curve.Domain;
                     // The plane goes through the points at 0, 0.25 and 0.75 of the curve.
                     // Containment is tested in this plane, so a curve whose three points are
                     // collinear gives no usable plane.
-                    Plane plane = new Plane(curve.PointAt(0.0), curve.PointAt(0.25), curve.PointAt(0.75));
+                    Plane plane = new Plane(curve.PointAt(domain.ParameterAt(0.0)), curve.PointAt(domain.ParameterAt(0.25)), curve.PointAt(domain.ParameterAt(0.75)));
                     PointContainment crvpt = curve.Contains(pts, plane, tol);
                     ckin.Add(crvpt);
                 }
